@@ -1,0 +1,36 @@
+using umw;
+using Collision2D;
+
+namespace FENNOVEL
+{
+    class KedamaFlyingGenerator : EnemyGeneratorSuper
+    {
+        Vector2D Target;
+        public KedamaFlyingGenerator(Vector2D InitPos, Vector2D Tar)
+        {
+            Target = Tar;
+            InitPositon = InitPos;
+            actorType = Common.ActorType.Enemy;
+            ActorName = "KedamaGenerator";
+            EnemyKedamaFlying sample = new EnemyKedamaFlying(Position, Position);
+        }
+        public override BodyActor2D GenarateEnemy()
+        {
+            EnemyKedamaFlying child = new EnemyKedamaFlying(InitPositon, Target);
+            this.Scene.AddActor(child);
+            GenerateTimer = 0; //リセット
+            return child;
+        }
+        public override BodyActor2D CatchActor()
+        {
+            if(!ChildIsAlive)
+            {
+                ChildIsAlive = true;
+                Child = GenarateEnemy();
+                return Child.CatchActor();
+
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+namespace FENNOVEL
+{
+    class TimeCouter
+    {
+        int MAX =30;
+        int Now =0;
+        public bool EndFlag = false;
+        public bool InitFlag = true;
+        public TimeCouter(int SetMillSec)
+        {
+            Now = 0;
+            MAX = (int)(SetMillSec*0.06);
+            EndFlag = false;
+            InitFlag = true;
+        }
+        public void Update()
+        {
+            Now++;
+            if (Now >= MAX) EndFlag = true;
+
+        }
+        public bool TerminalCount()
+        {
+            if (Now >= MAX) return true;
+            return false;
+        }
+        public float GetCurrentSate()
+        {
+            return (float)Now / MAX;
+        }
+        public bool GetInitFlagStateAndSetFlagFlase()
+        {
+            if (InitFlag)
+            {
+                InitFlag = false;
+                return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FENNOVEL
+{
+    static class GimmickParams
+    {
+        public enum KeysColor { R, G, B, Y }
+    }
+}

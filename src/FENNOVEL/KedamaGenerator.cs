@@ -1,0 +1,55 @@
+using umw;
+
+namespace FENNOVEL
+{
+    class KedamaGenerator : EnemyGeneratorSuper
+    {
+        bool turn;
+
+        public KedamaGenerator(Vector2D InitPos,bool Turn=false)
+        {
+            this.turn = Turn;
+            InitPositon = InitPos;
+            actorType = Common.ActorType.Enemy;
+            ActorName = "KedamaGenerator";
+
+             GraphicsManager.CreateTexture("gfx/enemy/Kedama/Kedama.dds");
+             new EnemyKedama(Position, true);
+        }
+
+        protected override void InitGen()
+        {
+            EnemyKedama ek = new EnemyKedama(new Vector2D(-100, -100), false);
+
+            ek.BeVanished();
+        }
+        public override BodyActor2D GenarateEnemy()
+        {
+            
+            EnemyKedama ek = new EnemyKedama(this.InitPositon, this.turn);
+
+               Scene.AddActor(ek);
+              
+
+            GenerateTimer = 0;
+
+            return ek;
+            
+        }
+
+        public override BodyActor2D CatchActor()
+        {
+            if (!ChildIsAlive)
+            {
+                ChildIsAlive = true;
+
+                Child = GenarateEnemy();
+                return Child.CatchActor();
+            }else
+            {
+                return null;
+            }
+            
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using umw;
+using Collision2D;
+
+
+namespace FENNOVEL
+{
+    class MapChip : FixedObject
+    {
+        public MapChip(Vector2D pos,Vector2D BodySize,Texture texture)
+            :base(pos,BodySize)
+        {
+
+            Texture = texture;
+            DrawingPriority =  3;
+
+            ActorName = "Fixed";
+        }
+
+        public override void OnUpdate()
+        {
+            Position = body.GetPosition();
+        }
+    }
+}

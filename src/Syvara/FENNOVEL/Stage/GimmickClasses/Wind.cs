@@ -1,0 +1,67 @@
+using Collision2D;
+using umw;
+
+namespace FENNOVEL
+{
+    internal class Wind : BodyActor2D
+    {
+        private int LeafID;
+
+        public Wind(Vector2D Position, int Leaf)
+        {
+            LeafID = Leaf;
+            this.Position = Position;
+            actorType = Common.ActorType.Gimmick;
+            ActorName = "Wind";
+            DrawingPriority = 4;
+        }
+
+        public override void OnStart()
+        {
+            CanTake = false;
+            Texture = GraphicsManager.CreateTexture("gfx/gimmick/Wind.dds");
+            world = ((EntityStageScene)Scene).GetWorld();
+            ObjectRectangle r = world.manager.CreateRectangle(42, 42, 256, 80);
+            r.PosX = Position.X;
+            r.PosY = Position.Y;
+            r.IsHit = true;
+            body = new Body(r, world);
+            body.EnableGravityEffect(false);
+            body.SetActor(this);
+        }
+
+        public override void OnUpdate()
+        {
+            if (Time < 3)
+            {
+                IsShown = false;
+            }
+            else if (LeafID != -1)
+            {
+                IsShown = true;
+                int l2 = LeafID % 3;
+                Src = Common.CutTexture(l2, 0, 64, 32);
+            }
+
+            if (CollisionObjectList.Length > 0)
+            {
+                foreach (CollisionObject r in CollisionObjectList)
+                {
+                    if ((r.GetAttribute().TypeGroup & 16) != 0)
+                    {
+                        BeVanished();
+                        return;
+                    }
+                }
+            }
+
+            body.SetVelocity(new Vector2D(0, -10));
+            Position = body.GetPosition();
+            Vector2D i33 = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
+            if (Position.X > i33.X + 64 || Position.X < -64 || Position.Y > i33.Y + 64 || Position.Y < -64)
+            {
+                BeVanished();
+            }
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using umw;
+
+namespace FENNOVEL
+{
+    class UI_CorrectionItemMover : Actor2DSprite
+    {
+        Vector2D tarPos;
+        StageManagerScene SMS;
+        bool big;
+        public UI_CorrectionItemMover(Vector2D InitPos, Vector2D TarPos,StageManagerScene sms,bool big)
+        {
+            Position = InitPos;
+            SMS = sms;
+            this.big = big;
+            this.tarPos = TarPos;
+            tarPos = new Vector2D(550, 460);
+            
+            Texture = GraphicsManager.CreateTexture("gfx/item/neji.dds");
+
+            if(big)
+            Src = Common.CutTexture(0, 0, 32, 32);
+            else
+            Src = Common.CutTexture(1, 0, 32, 32);
+
+            DrawingPriority = 17;
+        }
+
+        public override void OnUpdate()
+        {
+            Vector2D UnitVecc;
+            if ((tarPos - Position).Length() > 20)
+            {
+                UnitVecc = tarPos - Position;
+                UnitVecc.Normalize();
+
+                if ((tarPos - Position).Length() > 20)
+                    UnitVecc *= 20.0f;
+
+                Position += UnitVecc;
+
+                
+
+            }
+            else
+            {
+                UI_CollectionItem UCI = SMS.GetStageUIScene().UCI;
+                if (big)
+                    UCI.CanAdd = true;
+                else
+                    UCI.CanAdd = true;
+
+                BeVanished();
+
+            }
+
+        }
+    }
+}

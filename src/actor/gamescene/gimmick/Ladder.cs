@@ -1,0 +1,36 @@
+using umw;
+using Collision2D;
+
+namespace FENNOVEL
+{
+    class Ladder : BodyActor2D
+    {
+        public Ladder(Vector2D Pos)
+        {
+            Position = Pos;
+            actorType = Common.ActorType.Gimmick;
+            ActorName = "Ladder";
+            DrawingPriority = 4;
+        }
+        public override void OnStart()
+        {
+            CanTake = false;
+
+            Texture = GraphicsManager.CreateTexture("gfx/gimmick/Ladder.dds");
+            world = ((EntityStageScene)Scene).GetWorld();
+
+            ObjectRectangle shape = world.manager.CreateRectangle(1.0f, 64.0f,
+                8, 1);
+            shape.PosX = Position.X; shape.PosY = Position.Y;
+            shape.IsHit = true;  
+            body = new Body(shape, world);
+            body.EnableGravityEffect(false);
+            body.SetActor(this);
+        }
+
+        public override void OnUpdate()
+        {
+            Expand.ToInteger(this.Position);
+        }
+    }
+}

@@ -1,0 +1,58 @@
+namespace FENNOVEL
+{
+    using System;
+    using umw;
+
+    class ExplosionBig : BaseActor2D
+    {
+        Random rnd;
+        int count;
+        StaticSound SE;
+        public ExplosionBig(Vector2D Pos)
+        {
+            this.InitPositon = Pos;
+            this.Position = Pos;
+            this.actorType = Common.ActorType.Explosion;
+            this.ActorName = "Explosion";
+            this.DrawingPriority = 14;
+            this.IsShown = false;
+            rnd = new Random();
+            count = 5;
+            SE = SoundManager.CreateStaticSound("se/explosion/explosion.wav", 60, Option.MaxSEVolume, false);
+        }
+
+        public override void EnterRoom()
+        {
+            BeVanished();
+        }
+        public override void OnUpdate()
+        {
+
+            if (Time % 8 == 0)
+            {
+                SE.Play();
+            }
+            if (Time % 10 == 0)
+            {
+                float radious = 45;
+                float Radi = 1.0821042f;
+                float x1 = radious * (float)Math.Cos(Radi * count);
+                float y1 = radious * (float)Math.Sin(Radi * count);
+                if (count == 5)
+                {
+                    Explosion Ex2 = new Explosion(Position, false);
+                    this.Scene.AddActor(Ex2);
+                }
+                count--;
+                Explosion Ex = new Explosion(Position + new Vector2D(x1, y1), false);
+                this.Scene.AddActor(Ex);
+                Ex = new Explosion(Position + new Vector2D(-x1, -y1), false);
+                this.Scene.AddActor(Ex);
+            }
+            if (count == 0)
+            {
+                BeVanished();
+            }
+        }
+    }
+}

@@ -1,0 +1,110 @@
+using System;
+
+namespace FENNOVEL {
+    class QuestionScene : Scene2DPlus {
+        Scene2DPlus pare;
+        public QuestionScene(string Question, int ID, Scene2DPlus Parent) {
+            Priority = 9;
+            VirtualScreen = new umw.RectF(0.0f, 0.0f, Common.GameResolution.X, Common.GameResolution.Y);
+            pare = Parent;
+            QuestionActor Qact = new QuestionActor(Question, ID,Parent);
+            AddActor(Qact);
+
+        }
+        class QuestionActor : umw.Actor2D {
+            int QuestionID;
+            string text;
+            umw.Actor2DText Que;
+            float AngleAmp;
+            umw.Actor2DSprite Yes, No;
+            bool Flag;
+            Scene2DPlus Pare;
+            bool VanishFlag;
+            int VanishTimer = 30;
+            public QuestionActor(string text, int ID, Scene2DPlus Parent) {
+                Pare = Parent;
+                QuestionID = ID;
+                this.text = text;
+            }
+            public override void OnStart() {
+                Que = new umw.Actor2DText();
+                Que.Position = new umw.Vector2D(320, 160);
+                Que.Text = text;
+                Que.Font = Common.UzuraFont;
+                Que.DrawingPriority = 18;
+                Scene.AddActor(Que);
+                Yes = new umw.Actor2DSprite();
+                Yes.Texture = umw.GraphicsManager.CreateTexture("gfx/YesNo/Yes.dds");
+                Yes.Position = new umw.Vector2D(180, 300);
+                Yes.DrawingPriority = 18;
+                Scene.AddActor(Yes);
+                No = new umw.Actor2DSprite();
+                No.Texture = umw.GraphicsManager.CreateTexture("gfx/YesNo/No.dds");
+                No.Position = new umw.Vector2D(460, 300);
+                No.DrawingPriority = 18;
+                Scene.AddActor(No);
+                AngleAmp = 2;
+            }
+            public override void OnUpdate() {
+                if (Pare == null) {
+                    this.BeVanished();
+                    return;
+                }
+                if (VanishFlag) {
+                    VanishTimer--;
+                    if (VanishTimer == 0) {
+                        Pare.GetQuestionResult(QuestionID, Flag);
+                        this.BeVanished();
+                        Scene.BeVanished();
+                    } else {
+                        bool f = true;
+                        if (VanishTimer / 5 % 2 == 0) f = false;
+                        if (Flag) Yes.IsShown = f;
+                        else No.IsShown = f;
+                    }
+                    return;
+                }
+                if (IO.GetArrowLeft() == umw.KeyState.Press || IO.GetArrowRight() == umw.KeyState.Press) {
+                    Flag = !Flag;
+                    umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cursor.wav", 10, Option.MaxSEVolume);
+                    se.Play(false);
+                    AngleAmp = 2;
+                }
+                if(IO.GetJumpKeyState() == umw.KeyState.Press) {
+                    umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, Option.MaxSEVolume);
+                    se.Play(false);
+                    VanishFlag = true;
+                }
+                if (Flag) {
+                    Yes.Color = umw.Color.White;
+                    Yes.Scale = new umw.Vector2D(1, 1);
+                    Yes.Angle = AngleAmp * (float)Math.Cos((Time / 30.0f) * Math.PI);
+                    No.Color = umw.Color.Gray;
+                    No.Scale = new umw.Vector2D(0.8f, 0.8f);
+                    No.Angle = 0.0f;
+                } else {
+                    No.Color = umw.Color.White;
+                    No.Scale = new umw.Vector2D(1, 1);
+                    No.Angle = AngleAmp * (float)Math.Cos((Time / 30.0f) * Math.PI);
+                    Yes.Color = umw.Color.Gray;
+                    Yes.Scale = new umw.Vector2D(0.8f, 0.8f);
+                    Yes.Angle = 0.0f;
+                }
+                if (AngleAmp < 0.01f) {
+                    AngleAmp = 0.0f;
+                } else {
+                    AngleAmp -= 0.02f;
+                }
+            }
+            public override void OnVanish(umw.Actor2DReasonForVanished reason) {
+                Que.BeVanished();
+                Yes.BeVanished();
+                No.BeVanished();
+            }
+            public override void OnDraw() {
+                DrawRectangle(new umw.Vector2D(0, 0), new umw.Vector2D(), umw.CenterPosition.LeftTop, 0.0f, new umw.Vector2D(1, 1), new umw.RectF(0, 0, 640, 480), null, new umw.Color(0, 0, 0, 0.5f), umw.AlphaBlend.Trans, 17);
+                base.OnDraw();
+            }
+        }
+    }
+}
