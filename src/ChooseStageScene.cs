@@ -12,7 +12,7 @@ namespace FENNOVEL
         private bool Kettei = false;
         int KetteiTimer = 40;
         bool DoSave = false;
-        public ChooseStageScene(Common.WorldList wl, int CurrentChose, bool doSave = false)
+        public ChooseStageScene(Common.WorldList wl, int CurrentChose = 0, bool doSave = false)
         {
             DoSave = doSave;
             ThisWorld = wl;

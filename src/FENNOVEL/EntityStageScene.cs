@@ -1025,7 +1025,7 @@ namespace FENNOVEL
         {
             this.ParentStageManager.GetSavedPlayerData().SetHP(3);
 
-            ((StageUIScene)this.ParentStageManager.GetStageUIScene()).IsUpdated = false;
+            ((StageUI)this.ParentStageManager.GetStageUIScene()).IsUpdated = false;
             if (this.ParentStageManager.GetSavedPlayerData().PlayerRest < 0)
             {
                 this.ParentStageManager.GameOver();

@@ -1,4 +1,4 @@
-using MagicStream;
+using static FENNOVEL.MagicStream;
 using umw;
 
 namespace FENNOVEL

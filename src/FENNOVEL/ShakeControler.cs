@@ -3,7 +3,7 @@ using umw;
 
 namespace FENNOVEL
 {
-    class ShakeControler : umi3d.BaseActor2D
+    class ShakeControler : BaseActor2D
     {
         EntityStageScene ESS;
 

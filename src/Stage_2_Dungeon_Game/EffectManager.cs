@@ -97,7 +97,7 @@ namespace FENNOVEL
 
 
         //再生
-        public void Play(Vector2D Pos, bool Vanish)
+        public void Play(Vector2D Pos, bool Vanish = false)
         {
 
             if (EffectCout > EffectLimit)

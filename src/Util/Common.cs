@@ -73,6 +73,7 @@ namespace FENNOVEL
         {
             Right,
             Left,
+            LEFT = Left,
         }
         public enum DrawingPriority
         {
@@ -95,7 +96,14 @@ namespace FENNOVEL
             UI_Middle = 16,
             UI_Front = 17,
             YesNo = 18,
-            All_Front = 19
+            All_Front = 19,
+            Block = Object, Box = Object, OneTimeSwitch = Gimmick, TSwicth = Gimmick,
+            EffectBack = Effect_Back, EffectFront = Effetct_Front, Character_Back = Enemy,
+        }
+        public enum UpdatePriority
+        {
+            AdditionalObject = 1,
+            Effect = ScenePriority.Pause,
         }
         public class PlayerData:ICloneable
         {
@@ -299,6 +307,20 @@ namespace FENNOVEL
             Arm = 128,
             Wind = 256,
             MagicStream=512,
+        }
+        //当たり判定の問い合わせ用。値は問い合わせ先が生成されたビット(マップチップ16、風256、梯子8、スイッチ64)
+        public enum TypeGroup : ushort
+        {
+            MapChip = CollisionBits.RigidObject, Entity = CollisionBits.RigidObject, Ladder = CollisionBits.Gimmick,
+            Wind = CollisionBits.Sensor, Player = CollisionBits.Wind,
+            PlayerSensor = CollisionBits.Arm, CatchedSensor = CollisionBits.Sensor,
+        }
+        public enum Team : ushort { Player = CollisionBits.Player }
+        public const ushort TypeGroupSENSOR = (ushort)CollisionBits.Sensor, TypeGroupJump = (ushort)CollisionBits.Wind, TypeGroupADJUST = (ushort)CollisionBits.RigidObject;
+        public const Collision2D.Team TeamNULL = Collision2D.Team.NULL, TeamNone = Collision2D.Team.NULL;
+        public static class ObjectAttribute
+        {
+            public enum Type : ushort { GIMMICKS = CollisionBits.RigidObject }
         }
         public class StageParams:ICloneable
         {

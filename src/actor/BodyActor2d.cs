@@ -71,7 +71,7 @@ namespace FENNOVEL
         }
 
         public CollisionObject[] GetHitRectangleObjects(Vector2D CenterPos, Vector2D RectSize,
-            ObjectAttribute attribute, CollisionObject[] ExceptionShape,bool DebugDrawingFlag)
+            ObjectAttribute attribute, CollisionObject[] ExceptionShape,bool DebugDrawingFlag = false, bool AllowableDip = false)
         {
             List<CollisionObject> ret = new List<CollisionObject>();
             int ch = 0;
@@ -109,7 +109,7 @@ namespace FENNOVEL
             return ret.ToArray();
         }
         public CollisionObject[] GetHitRectangleObjects(Vector2D CenterPos, Vector2D RectSize,
-            ObjectAttribute attribute, CollisionObject ExceptionShape, bool DebugDrawingFlag)
+            ObjectAttribute attribute, CollisionObject ExceptionShape, bool DebugDrawingFlag = false, bool AllowableDip = false)
         {
             List<CollisionObject> ret = new List<CollisionObject>();
             int ch = 0;
@@ -137,7 +137,7 @@ namespace FENNOVEL
             return ret.ToArray();
         }
         public CollisionObject[] GetHitRectangleObjects(Vector2D CenterPos, Vector2D RectSize,
-            ObjectAttribute attribute, float Angle, CollisionObject ExceptionShape, bool DebugDrawingFlag)
+            ObjectAttribute attribute, float Angle, CollisionObject ExceptionShape, bool DebugDrawingFlag = false)
         {
             List<CollisionObject> ret = new List<CollisionObject>();
             int ch = 0;

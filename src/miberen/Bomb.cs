@@ -44,7 +44,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            world = Scene.GetWorld();
+            world = GetScene().GetWorld();
             Collision2D.ObjectRectangle objectrectangle = world.manager.CreateRectangle(32, 32, 2, 240);
             objectrectangle.PosX = Position.X;
             objectrectangle.PosY = Position.Y;
@@ -95,7 +95,7 @@ namespace FENNOVEL
             if (IsTaking)
             {
                 body.EnableGravityEffect(false);
-                var playerpos = Scene.player.Position;
+                var playerpos = GetScene().player.Position;
                
                 body.SetPosition(playerpos + new umw.Vector2D(0, -64));
             }
@@ -160,7 +160,7 @@ namespace FENNOVEL
 
             Src = Common.CutTexture((Time / 20) % 2, 0, 32, 32);
 
-            umw.Vector2D MapSize = Scene.GetMapSizeCount() * 64;
+            umw.Vector2D MapSize = GetScene().GetMapSizeCount() * 64;
             if (Position.X > MapSize.X + 64 || Position.X < -64 || Position.Y > MapSize.Y + 64 || Position.Y < -64)
             {
                 BeVanished();

@@ -8,7 +8,7 @@ namespace FENNOVEL
 		public delegate void RecetFunc();
 
 
-		public void CreateSceneChanger(Scene2D Current, Scene2D Next, int ChangeTime, bool VanishCurrentScene)
+		public void CreateSceneChanger(Scene2D Current, Scene2D Next, int ChangeTime, bool VanishCurrentScene = true)
 		{
 			var actor = new GeneralSceneChanger(Current, Next, ChangeTime, VanishCurrentScene);
 			this.AddActor(actor);

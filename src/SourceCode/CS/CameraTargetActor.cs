@@ -39,7 +39,7 @@ namespace FENNOVEL
                 Position += new Vector2D(-Speed, 0);
             }
 
-            Vector2D MapSize = CurrentEntityScene.GetMapSizeCount() * 64;
+            Vector2D MapSize = ESS.GetMapSizeCount() * 64;
             Point2D GReso = new Point2D((int)Common.GameResolution.X, (int)Common.GameResolution.Y);
             if (MapSize.X - GReso.X / 2 < Position.X)
             {

@@ -34,7 +34,7 @@ namespace FENNOVEL
 
             Scene.AddActor(exp);
 
-            world = CurrentEntityScene.GetWorld();
+            world = GetScene().GetWorld();
 
             ObjectRectangle rect = world.manager.CreateRectangle(42, 42, 32, 91);//空中投げされるので、特殊な条件になる
             rect.PosX = Position.X;

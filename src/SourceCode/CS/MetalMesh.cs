@@ -40,7 +40,7 @@ namespace FENNOVEL
         public override void OnStart()
         {
             DrawingPriority =4;
-            world = CurrentEntityScene.GetWorld();
+            world = GetScene().GetWorld();
 
             ObjectRectangle rect = world.manager.CreateRectangle(64, 32, 16, 19);
             rect.PosX = Position.X;

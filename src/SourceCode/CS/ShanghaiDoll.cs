@@ -44,7 +44,7 @@ namespace FENNOVEL
         public override void OnStart()
         {
             Position = InitPositon;
-            world = CurrentEntityScene.GetWorld();
+            world = GetScene().GetWorld();
             ObjectRectangle rect = world.manager.CreateRectangle(42, 42, 2, 243);
             rect.PosX = Position.X;
             rect.PosY = Position.Y;
@@ -84,7 +84,7 @@ namespace FENNOVEL
             if (IsTaking)
             {
                 body.EnableGravityEffect(false);
-                Vector2D player = CurrentEntityScene.player.Position;
+                Vector2D player = GetScene().player.Position;
                 body.SetPosition(player + new Vector2D(0, -64));
                 IsFlying = false;
             }
@@ -112,7 +112,7 @@ namespace FENNOVEL
                 Position = body.GetPosition();
             }
 
-            Vector2D MapSize = CurrentEntityScene.GetMapSizeCount() * 64;
+            Vector2D MapSize = GetScene().GetMapSizeCount() * 64;
             if (Position.X > MapSize.X + 64 || Position.X < -64 ||
                 Position.Y > MapSize.Y + 64 || Position.Y < -64)
             {

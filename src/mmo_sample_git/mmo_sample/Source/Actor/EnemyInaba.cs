@@ -5,6 +5,7 @@ namespace FENNOVEL
 
     class EnemyInaba : BodyActor2D
     {
+        const int EnemySize = 42;
         Common.Direction EnemyDirect;
 
         readonly int ShootCount;
@@ -349,7 +350,7 @@ namespace FENNOVEL
                             GetHit = true;
                         }
                         OnFloor = true;
-                        bool MoveCheck = Other.GetBody().GetActor().OnMovingFloor;
+                        bool MoveCheck = Other.GetBodyActor2D().OnMovingFloor;
                         if (MoveCheck)
                         {
                             OnMovingFloor = true;

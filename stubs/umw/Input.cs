@@ -1,0 +1,102 @@
+// Stand-in for the maker's engine "umw" (absent from this repository): keyboard and pad input.
+// The keyboard is read from the game window's key events (Core's form calls SetKey); no pad is connected
+// unless a test attaches one. The game's files call the four key states by many names: each name is
+// given the value of the state its callers mean (see the comments).
+using System.Collections.Generic;
+
+namespace umw
+{
+    public enum KeyState
+    {
+        // not pressed. Up: Player.cs "both arrows Up -> stop", and a released jump key cuts a jump short.
+        NONE = 0, Non = 0, Up = 0,
+        // the first frame down: IO.cs returns CLICKED for a pad button's first frame, Title compares with ON;
+        // the menus (Push, JustPush, Press, ...) move one step for each press.
+        CLICKED = 1, Push = 1, Press = 1, JustPush = 1, ON = 1, DOWN = 1, keyDown = 1, Hit = 1, Executed = 1, PreesedTime = 1,
+        // held after the first frame: IO.cs returns PRESSED for a pad button held longer.
+        PRESSED = 2, Preesed = 2, Holding = 2, TuchNow = 2, Pressed = 2,
+        // the frame it comes up (EntityStageScene leaves camera mode on it).
+        Released = 3,
+    }
+
+    public enum KeyCode
+    {
+        KEY_Z, KEY_X, KEY_C, KEY_A, KEY_UP, KEY_DOWN, KEY_LEFT, KEY_RIGHT, F7, NumPad1, KeySpace,
+        X = KEY_X,
+    }
+
+    public static class Keyborad
+    {
+        static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> DownThisFrame = new HashSet<KeyCode>();
+        static readonly Dictionary<KeyCode, KeyState> States = new Dictionary<KeyCode, KeyState>();
+
+        /// <summary>A key event of the window (or of a test): down or up.</summary>
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down)
+            {
+                Held.Add(key);
+                DownThisFrame.Add(key);
+            }
+            else
+            {
+                Held.Remove(key);
+            }
+        }
+
+        /// <summary>Once a frame: a key pressed and let go within one frame still counts as down for that frame.</summary>
+        internal static void NextFrame()
+        {
+            foreach (KeyCode key in System.Enum.GetValues(typeof(KeyCode)))
+            {
+                bool down = Held.Contains(key) || DownThisFrame.Contains(key);
+                KeyState before;
+                States.TryGetValue(key, out before);
+                bool wasDown = before == KeyState.CLICKED || before == KeyState.PRESSED;
+                States[key] = down ? (wasDown ? KeyState.PRESSED : KeyState.CLICKED) : (wasDown ? KeyState.Released : KeyState.NONE);
+            }
+            DownThisFrame.Clear();
+        }
+
+        public static KeyState GetState(KeyCode key)
+        {
+            KeyState s;
+            States.TryGetValue(key, out s);
+            return s;
+        }
+    }
+
+    public static class Joystick
+    {
+        static readonly List<bool[]> Buttons = new List<bool[]>();
+        static readonly List<float[]> Axes = new List<float[]>();
+
+        public static int JoystickCount
+        {
+            get { return Buttons.Count; }
+        }
+
+        /// <summary>Connects a pad (only a test does this: no pad is connected here).</summary>
+        public static void Attach()
+        {
+            Buttons.Add(new bool[32]);
+            Axes.Add(new float[8]);
+        }
+
+        public static void SetButton(int joy, int button, bool down)
+        {
+            Buttons[joy][button] = down;
+        }
+
+        public static bool GetButtonDirect(int joy, int button)
+        {
+            return joy >= 0 && joy < Buttons.Count && button >= 0 && button < 32 && Buttons[joy][button];
+        }
+
+        public static float GetAxisDirect(int joy, int axis)
+        {
+            return joy >= 0 && joy < Axes.Count && axis >= 0 && axis < 8 ? Axes[joy][axis] : 0;
+        }
+    }
+}
