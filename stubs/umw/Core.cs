@@ -100,12 +100,6 @@ namespace umw
             return true;
         }
 
-        /// <summary>The size of the window's drawing area (the size the game asked for).</summary>
-        public static Point2D WindowSize
-        {
-            get { return new Point2D(Window.ClientSize.Width, Window.ClientSize.Height); }
-        }
-
         public static void AddScene(Scene2D scene)
         {
             Scenes.Add(scene);

@@ -33,18 +33,24 @@ namespace FENNOVEL.Tests
             }
         }
 
-        public static void Run(Func<IEnumerable<int>> script, int maxFrames = 20000)
+        /// <summary>True when the game ended by itself before the script did.</summary>
+        public static bool Run(Func<IEnumerable<int>> script, int maxFrames = 20000)
         {
             if (Folder == null) NewUser();
             foreach (KeyCode k in Enum.GetValues(typeof(KeyCode))) Keyborad.SetKey(k, false);
             IEnumerator<int> steps = script().GetEnumerator();
             int wait = 0, frames = 0;
+            bool scriptEnded = false;
             Core.AfterFrame = () =>
             {
                 if (++frames > maxFrames) throw new TimeoutException("the script did not end in " + maxFrames + " frames");
                 if (--wait > 0) return;
                 if (steps.MoveNext()) wait = steps.Current;
-                else Core.Exit();
+                else
+                {
+                    scriptEnded = true;
+                    Core.Exit();
+                }
             };
             try
             {
@@ -59,7 +65,9 @@ namespace FENNOVEL.Tests
                 Core.AfterFrame = null;
                 Core.FinalizeCore();
                 Folder = null;
+                Common.CurrentSaveData = null;
             }
+            return !scriptEnded;
         }
 
         /// <summary>Down and up within one frame: the game sees its first frame down.</summary>
@@ -72,6 +80,37 @@ namespace FENNOVEL.Tests
         public static T Scene<T>() where T : Scene2D
         {
             return Core.AllScenes.OfType<T>().LastOrDefault(s => s.IsAlive);
+        }
+
+        /// <summary>A save written by the game's own SaveDataManager, with these (world, stage) cleared.</summary>
+        public static SaveData Save(params int[] clearedWorldStage)
+        {
+            SaveData save = SaveDataManager.CreateNewSaveData();
+            for (int i = 0; i < clearedWorldStage.Length; i += 2)
+            {
+                save.SetStageClearFlag(clearedWorldStage[i], clearedWorldStage[i + 1], true);
+            }
+            SaveDataManager.SaveSaveData(save, "save1.nbs");
+            return save;
+        }
+
+        /// <summary>From the title (cursor on Continue), to the item: 0 New Game, 1 Continue, 2 Setting, 3 End.</summary>
+        public static IEnumerable<int> ToTitleItem(int item)
+        {
+            while (Scene<Title>() == null || !Scene<Title>().IsUpdated) yield return 5;
+            yield return 15;
+            for (int i = 1; i < item; i++)
+            {
+                Press(KeyCode.KEY_DOWN);
+                yield return 2;
+            }
+            if (item == 0)
+            {
+                Press(KeyCode.KEY_UP);
+                yield return 2;
+            }
+            Press(KeyCode.KEY_Z);
+            yield return 2;
         }
 
         public static IEnumerable<string> Texts(Scene2D scene)
