@@ -3,6 +3,7 @@
 // unless a test attaches one. The game's files call the four key states by many names: each name is
 // given the value of the state its callers mean (see the comments).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace umw
 {
@@ -48,7 +49,7 @@ namespace umw
         /// <summary>Once a frame: a key pressed and let go within one frame still counts as down for that frame.</summary>
         internal static void NextFrame()
         {
-            foreach (KeyCode key in System.Enum.GetValues(typeof(KeyCode)))
+            foreach (KeyCode key in System.Enum.GetValues(typeof(KeyCode)).Cast<KeyCode>().Distinct())
             {
                 bool down = Held.Contains(key) || DownThisFrame.Contains(key);
                 KeyState before;
@@ -77,11 +78,17 @@ namespace umw
             get { return Buttons.Count; }
         }
 
-        /// <summary>Connects a pad (only a test does this: no pad is connected here).</summary>
+        /// <summary>Connects a pad (only a test does this: no pad is connected here); Detach takes them away.</summary>
         public static void Attach()
         {
             Buttons.Add(new bool[32]);
             Axes.Add(new float[8]);
+        }
+
+        public static void Detach()
+        {
+            Buttons.Clear();
+            Axes.Clear();
         }
 
         public static void SetButton(int joy, int button, bool down)

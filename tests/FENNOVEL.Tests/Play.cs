@@ -29,7 +29,8 @@ namespace FENNOVEL.Tests
             if (!askWindowSize)
             {
                 File.WriteAllText(Path.Combine(Folder, "Setting.xml"),
-                    "<Setting><MaxBGM>40</MaxBGM><MaxSE>0.4</MaxSE><WindowSize>640 480</WindowSize><AskWindow>0</AskWindow></Setting>");
+                    "<Setting><MaxBGM>40</MaxBGM><MaxSE>0.4</MaxSE><JoyStickID>0</JoyStickID><JumpKey>0</JumpKey><AttackKey>1</AttackKey>" +
+                    "<PauseKey>2</PauseKey><CameraKey>3</CameraKey><WindowSize>640 480</WindowSize><AskWindow>0</AskWindow></Setting>");
             }
         }
 
