@@ -101,5 +101,62 @@ namespace FENNOVEL.Tests
             Assert.Equal(3 * 64, Stage().player.Position.X);
             Assert.Equal(0, Stage().GetStageparams().GetCollectItemCount());
         }
+    
+        /// <summary>A opens the pause; Down to the item, Z, and Yes to its question.</summary>
+        static IEnumerable<int> PauseAndChoose(int item)
+        {
+            Play.Press(KeyCode.KEY_A);
+            yield return 5;
+            Assert.NotNull(Play.Scene<PauseScene>());
+            Assert.False(Stage().IsUpdated);
+            for (int i = 0; i < item; i++)
+            {
+                Play.Press(KeyCode.KEY_DOWN);
+                yield return 3;
+            }
+            Play.Press(KeyCode.KEY_Z);
+            yield return 40;
+            if (item == 0) yield break;
+            Assert.NotNull(Play.Scene<QuestionScene>());
+            Play.Press(KeyCode.KEY_LEFT);
+            yield return 3;
+            Play.Press(KeyCode.KEY_Z);
+            yield return 100;
+        }
+
+        [Fact]
+        public void PauseContinuesRestartsTheAreaOrTheStageAndGivesUp()
+        {
+            Play.NewUser();
+            Play.Save();
+            Play.Run(Pause);
+        }
+
+        static IEnumerable<int> Pause()
+        {
+            foreach (int w in ToStage(0)) yield return w;
+            foreach (int w in WalkTo(8 * 64)) yield return w;
+            float x = Stage().player.Position.X;
+            foreach (int w in PauseAndChoose(0)) yield return w;
+            Assert.Null(Play.Scene<PauseScene>());
+            Assert.True(Stage().IsUpdated);
+            Assert.Equal(x, Stage().player.Position.X);
+
+            foreach (int w in PauseAndChoose(1)) yield return w;
+            Assert.Equal(3 * 64, Stage().player.Position.X);
+            Assert.True(Stage().IsUpdated);
+
+            foreach (int w in WalkTo(6 * 64)) yield return w;
+            StageManagerScene first = Play.Scene<StageManagerScene>();
+            foreach (int w in PauseAndChoose(2)) yield return w;
+            Assert.False(first.IsAlive);
+            Assert.NotSame(first, Play.Scene<StageManagerScene>());
+            Assert.Equal(0, Stage().GetStageparams().GetCollectItemCount());
+
+            foreach (int w in PauseAndChoose(3)) yield return w;
+            Assert.Null(Play.Scene<StageManagerScene>());
+            Assert.NotNull(Play.Scene<ChooseStageScene>());
+            Assert.False(Common.CurrentSaveData.IsStageCleared(1, 1));
+        }
     }
 }
