@@ -1,6 +1,6 @@
 // Stand-in for the maker's engine "umw" (absent from this repository): textures, fonts, sounds, effects and
 // the game's file access. No art, sound or effect file is read and nothing is heard: a texture keeps the
-// name of its file (the window labels its boxes with it), a sound keeps its play state, an effect "plays"
+// name of its file (the window labels its boxes with it), sounds are silent, an effect "plays"
 // for EffectFrames frames. FileManager opens the game's data files under the root folder beside the exe.
 using System.IO;
 
@@ -18,12 +18,7 @@ namespace umw
 
     public class Font
     {
-        public readonly string FileName;
-
-        internal Font(string fileName)
-        {
-            FileName = fileName;
-        }
+        internal Font() { }
     }
 
     public static class GraphicsManager
@@ -35,7 +30,7 @@ namespace umw
 
         public static Font CreateFont(string path)
         {
-            return new Font(path);
+            return new Font();
         }
     }
 
@@ -45,68 +40,28 @@ namespace umw
 
         public static StaticSound CreateStaticSound(string path, int count, float volume, bool loop = false)
         {
-            return new StaticSound(path);
+            return new StaticSound();
         }
 
         public static StreamSound CreateStreamSound(string path, int count)
         {
-            return new StreamSound(path);
+            return new StreamSound();
         }
     }
 
     public class StaticSound
     {
-        public readonly string FileName;
-        public int PlayCount { get; private set; }
-
-        internal StaticSound(string fileName)
-        {
-            FileName = fileName;
-        }
-
-        public void Play()
-        {
-            PlayCount++;
-        }
-
-        public void Play(bool loop)
-        {
-            PlayCount++;
-        }
+        public void Play() { }
+        public void Play(bool loop) { }
     }
 
     public class StreamSound
     {
-        public readonly string FileName;
-        public bool IsPlaying { get; private set; }
-        public float Volume { get; private set; }
-
-        internal StreamSound(string fileName)
-        {
-            FileName = fileName;
-        }
-
         public void SetLoop(float start, float end) { }
-
-        public void Play(int loops)
-        {
-            IsPlaying = true;
-        }
-
-        public void SetVolume(float volume)
-        {
-            Volume = volume;
-        }
-
-        public void FadeOut(float seconds)
-        {
-            IsPlaying = false;
-        }
-
-        public void Stop()
-        {
-            IsPlaying = false;
-        }
+        public void Play(int loops) { }
+        public void SetVolume(float volume) { }
+        public void FadeOut(float seconds) { }
+        public void Stop() { }
     }
 
     public class Effect
