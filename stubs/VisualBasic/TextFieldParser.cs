@@ -36,13 +36,13 @@ namespace Microsoft.VisualBasic.FileIO
             Delimiters = new string[0];
         }
 
-        /// <summary>True when only comment lines (or nothing) are left.</summary>
+        /// <summary>True when only blank or comment lines (or nothing) are left.</summary>
         public bool EndOfData
         {
             get { return NextLine() == null; }
         }
 
-        /// <summary>The next line that is not a comment, kept until it is read.</summary>
+        /// <summary>The next line that is neither blank nor a comment, kept until it is read.</summary>
         string NextLine()
         {
             while (Pending == null)
@@ -50,7 +50,8 @@ namespace Microsoft.VisualBasic.FileIO
                 string line = Reader.ReadLine();
                 if (line == null) return null;
                 LineNumber++;
-                if (CommentTokens == null || !CommentTokens.Any(t => t.Length > 0 && line.StartsWith(t, StringComparison.Ordinal)))
+                if (line.Trim().Length > 0
+                    && (CommentTokens == null || !CommentTokens.Any(t => t.Length > 0 && line.StartsWith(t, StringComparison.Ordinal))))
                 {
                     Pending = line;
                 }
