@@ -48,9 +48,9 @@ namespace Collision2D
         // EnemyGenerator (CheckHitRigidObject), which the bit 8, in no rigid shape's mask, would never do.
         GIMMICK = 64,
         RIGID = 16,
-        // The player's shot is the explosion of what it throws: Explosion.cs creates group 32 (the one
-        // shape whose mask 91 accepts GIMMICK among those a player causes).
-        PLAYERSHOT = 32,
+        // The player's shots: its catching arm (the catch asks as 128: an EnemyGenerator's CatchActor hands
+        // the player a new enemy) and the explosion of what it throws (Explosion.cs creates group 32).
+        PLAYERSHOT = 128 | 32,
         // Items (GoalKeyItem, Neji, Hart, ColorKey) create no shape at all; what a player carries onto a
         // switch is a rigid block (WeightBOX, GrassBox: group 16), so ITEM shares RIGID's bit.
         ITEM = 16,
