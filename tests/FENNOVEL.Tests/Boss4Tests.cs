@@ -19,29 +19,9 @@ namespace FENNOVEL.Tests
 
         static IEnumerable<int> Script()
         {
-            foreach (int w in Play.ToTitleItem(1)) yield return w;
-            while (Play.Scene<ChooseWorldScene>() == null) yield return 5;
-            yield return 60;
-            Play.Press(KeyCode.KEY_DOWN);   // World 1 -> World 4
-            yield return 2;
-            Play.Press(KeyCode.KEY_Z);
-            while (Play.Scene<ChooseStageScene>() == null) yield return 5;
-            yield return 60;
-            Play.Press(KeyCode.KEY_UP);     // Stage 1 -> BOSS
-            yield return 5;
-            Play.Press(KeyCode.KEY_Z);
-            while (Play.Scene<ConversationScene>() == null) yield return 5;
-            yield return 40;
-            Assert.Contains("あそぼ", string.Join("", Play.Texts(Play.Scene<ConversationScene>())));
-            while (Play.Scene<StageManagerScene>() == null)
-            {
-                Play.Press(KeyCode.KEY_Z);
-                yield return 20;
-            }
-
+            foreach (int w in Bosses.ToBossStage("あそぼ", KeyCode.KEY_DOWN)) yield return w;
             StageManagerScene stage = Play.Scene<StageManagerScene>();
             Assert.Equal(Common.WorldList.World4, stage.ThisWorld);
-            Assert.Equal(Common.StageList.StageBoss, stage.ThisStage);
             yield return 40;
             EntityStageScene area = stage.GetCurrentStageScene();
             Flan flan = area.AllActors.OfType<Flan>().Single();
@@ -57,15 +37,7 @@ namespace FENNOVEL.Tests
             Assert.True(System.Math.Abs(area.player.Position.X - goal.Position.X) < 10);
             Assert.True(flan.Position.X > flanStartX + 300, "Flan chased the player");
 
-            while (Play.Scene<ConversationScene>() == null) yield return 5;
-            yield return 40;
-            Assert.Contains("逃げきれた", string.Join("", Play.Texts(Play.Scene<ConversationScene>())));
-            while (Play.Scene<ChooseWorldScene>() == null)
-            {
-                Play.Press(KeyCode.KEY_Z);
-                yield return 20;
-            }
-            Assert.Null(Play.Scene<StageManagerScene>());
+            foreach (int w in Bosses.ThroughConversationTo<ChooseWorldScene>("逃げきれた")) yield return w;
             Assert.True(Common.CurrentSaveData.IsStageCleared(4, 6));
             Assert.True(SaveDataManager.IsWorldCleared(Common.CurrentSaveData, Common.WorldList.World4));
         }
