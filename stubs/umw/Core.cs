@@ -103,11 +103,7 @@ namespace umw
         public static void AddScene(Scene2D scene)
         {
             Scenes.Add(scene);
-            if (!scene.Started)
-            {
-                scene.Started = true;
-                scene.OnStart();
-            }
+            scene.OnStart();
         }
 
         public static IEnumerable<Scene2D> AllScenes

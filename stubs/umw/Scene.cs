@@ -209,7 +209,6 @@ namespace umw
         public bool IsAlive { get; private set; }
         public EffectManager EffectManager { get; private set; }
         internal readonly List<Actor2D> Actors = new List<Actor2D>();
-        internal bool Started;
 
         public Scene2D(bool useCamera)
         {
