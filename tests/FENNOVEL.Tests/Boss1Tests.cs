@@ -19,7 +19,7 @@ namespace FENNOVEL.Tests
         static IEnumerable<int> Boss()
         {
             foreach (int w in Bosses.ToBossStage("ここから先は通さないぜ")) yield return w;
-            Marisa1st boss = Bosses.Stage().AllActors.OfType<Marisa1st>().Single();
+            Marisa1st boss = StageTests.Stage().AllActors.OfType<Marisa1st>().Single();
 
             // Three blocks: when she stands, throw each from the top of a jump (Z, then X).
             for (int hp = 3; hp > 0; hp--)

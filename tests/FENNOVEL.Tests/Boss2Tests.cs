@@ -20,8 +20,8 @@ namespace FENNOVEL.Tests
         static IEnumerable<int> Boss()
         {
             foreach (int w in Bosses.ToBossStage("取材させてもらいますよ", KeyCode.KEY_RIGHT)) yield return w;
-            Stage2_aya boss = Bosses.Stage().AllActors.OfType<Stage2_aya>().Single();
-            Player player = Bosses.Stage().player;
+            Stage2_aya boss = StageTests.Stage().AllActors.OfType<Stage2_aya>().Single();
+            Player player = StageTests.Stage().player;
 
             // Four blocks: when she hovers level with the block and has stopped blinking, throw it (X).
             // Each hit knocks her further right, where she waits again.

@@ -13,7 +13,7 @@ namespace FENNOVEL.Tests
         static Tenko boss;
         static Player player;
 
-        static EntityStageScene Stage() { return Bosses.Stage(); }
+        static EntityStageScene Stage() { return StageTests.Stage(); }
         static string State() { return Bosses.State(boss); }
         static BodyActor2D Held() { return Stage().AllActors.OfType<BodyActor2D>().FirstOrDefault(a => a.IsTaking); }
 

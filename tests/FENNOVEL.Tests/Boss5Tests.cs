@@ -22,8 +22,8 @@ namespace FENNOVEL.Tests
         {
             foreach (int w in Bosses.ToBossStage("最後の勝負だ", KeyCode.KEY_RIGHT, KeyCode.KEY_DOWN)) yield return w;
             Assert.Equal(Common.WorldList.World5, Bosses.Manager().ThisWorld);
-            Stage5_Marisa boss = Bosses.Stage().AllActors.OfType<Stage5_Marisa>().Single();
-            Player player = Bosses.Stage().player;
+            Stage5_Marisa boss = StageTests.Stage().AllActors.OfType<Stage5_Marisa>().Single();
+            Player player = StageTests.Stage().player;
             Assert.False(Common.CurrentSaveData.IsStageCleared(5, 6));
             yield return 30; // the pile settles
 
@@ -65,7 +65,7 @@ namespace FENNOVEL.Tests
         /// lies in its way at that height; else jumps (Z) to throw it over the blocks at her feet.</summary>
         static IEnumerable<int> ThrowWhenItCanHit(Stage5_Marisa boss)
         {
-            EntityStageScene stage = Bosses.Stage();
+            EntityStageScene stage = StageTests.Stage();
             Player player = stage.player;
             for (int held = 0; ; held--)
             {

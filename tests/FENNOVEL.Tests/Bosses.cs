@@ -11,7 +11,6 @@ namespace FENNOVEL.Tests
     static class Bosses
     {
         internal static StageManagerScene Manager() { return Play.Scene<StageManagerScene>(); }
-        internal static EntityStageScene Stage() { return Manager() == null ? null : Manager().GetCurrentStageScene(); }
 
         internal static T Field<T>(object actor, Type type, string name)
         {
@@ -39,7 +38,7 @@ namespace FENNOVEL.Tests
             while (Play.Scene<ConversationScene>() == null) yield return 5;
             yield return 40;
             Assert.Contains(conversation, string.Join("", Play.Texts(Play.Scene<ConversationScene>())));
-            while (Stage() == null || !Stage().IsUpdated)
+            while (StageTests.Stage() == null || !StageTests.Stage().IsUpdated)
             {
                 Play.Press(KeyCode.KEY_Z);
                 yield return 20;
@@ -50,7 +49,7 @@ namespace FENNOVEL.Tests
         /// <summary>Walks left to the nearest block behind the player, catches it (X) and turns right.</summary>
         internal static IEnumerable<int> CatchBlockBehind()
         {
-            EntityStageScene stage = Stage();
+            EntityStageScene stage = StageTests.Stage();
             float x = stage.AllActors.OfType<Block>().Where(b => b.Position.X < stage.player.Position.X).Max(b => b.Position.X);
             Keyborad.SetKey(KeyCode.KEY_LEFT, true);
             while (stage.player.Position.X > x + 62) yield return 1;
