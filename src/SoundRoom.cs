@@ -154,7 +154,7 @@ namespace FENNOVEL
                     BGMVolume += 10;
                     if (BGMVolume > 100)
                     { BGMVolume = 100; }
-                    BGMVolume = (BGMVolume / 10) * 10;
+                    BGMVolume = (int)(BGMVolume / 10) * 10;
                     Option.MaxBGMVolume = BGMVolume;
                     Common.BGM.SetVolume(BGMVolume);
                 }
@@ -163,7 +163,7 @@ namespace FENNOVEL
                     BGMVolume -= 10;
                     if (BGMVolume < 0)
                     { BGMVolume = 0; }
-                    BGMVolume = (BGMVolume / 10) * 10;
+                    BGMVolume = (int)(BGMVolume / 10) * 10;
                     Option.MaxBGMVolume = BGMVolume;
                     Common.BGM.SetVolume(BGMVolume);
                 }

@@ -21,7 +21,7 @@ namespace FENNOVEL
             shadow = new Actor2DSprite();
             shadow.Texture = Texture;
             shadow.Scale = Scale;
-            DrawingPriority = 14;
+            shadow.DrawingPriority = 14;
             shadow.Position = Position + new Vector2D(2, 2);
             shadow.Color = umw.Color.Black;
             shadow.Color.A = 0.5f;
@@ -34,6 +34,11 @@ namespace FENNOVEL
             ang = (ang + 360.0f) % 360.0f;
             Angle = ang;
             shadow.Angle = Angle;
+        }
+
+        public override void OnVanish(Actor2DReasonForVanished reason)
+        {
+            shadow.BeVanished();
         }
 
         public void SetSpeed(float speed)

@@ -426,7 +426,7 @@ namespace FENNOVEL
         {
             int BulletCount = 15;
             float BulletRadian = 360 / BulletCount;
-            float DirNum = 1;
+            float DirNum = SwitchBack ? -1 : 1;
 
             if (cTimer.InitFlag)
             {

@@ -30,6 +30,7 @@ namespace FENNOVEL
             MapData current = null;
             string stageName = "";
 
+            using (reader)
             while (reader.Read())
             {
                 if (reader.NodeType == XmlNodeType.Element)
@@ -116,6 +117,7 @@ namespace FENNOVEL
             MapData current = null;
             string stageName = "";
 
+            using (reader)
             while (reader.Read())
             {
                 if (reader.NodeType == XmlNodeType.Element)

@@ -170,7 +170,7 @@ namespace FENNOVEL
                     break;
                 case 15://UPDOWNLEFT
                     mc = new MapChip(new Vector2D(Xpos, Ypos), new Vector2D(64, 64),MapTexture);
-                    mc.Src = Common.CutTexture(5, 4 + (Xpos / 2 + Ypos / 2 ) % 2, 64, 64);
+                    mc.Src = Common.CutTexture(5, 4 + (Xpos / 64 + Ypos / 64 ) % 2, 64, 64);
                     AddActor(mc);
                     break;
                 case 29://DOWNLEFTRIGHT
@@ -612,6 +612,7 @@ namespace FENNOVEL
             StreamReader sr = new StreamReader(FileManager.OpenRead(mapData.MapDataFilePath));
             int x = 0, y = 0;
             string line;
+            using (sr)
             while ((line = sr.ReadLine()) != null)
             {
                 string[] b = line.Split(' ');
@@ -641,6 +642,7 @@ namespace FENNOVEL
 
             //ファイルの記述によって
             StreamReader obj = new StreamReader(FileManager.OpenRead(mapData.ObjectDataFilePath), Encoding.Default);
+            using (obj)
             while ((line = obj.ReadLine()) != null)
             {
                 //#機能を付けて、書く行を認識

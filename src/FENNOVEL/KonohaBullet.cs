@@ -125,7 +125,7 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
 
-            if (CheckAttachToRigidObject() && IsCollisionToRigidObject)
+            if (IsCollisionToRigidObject && CheckAttachToRigidObject())
             {
                 SE_Vanish.Play(false);
                 BeVanished();

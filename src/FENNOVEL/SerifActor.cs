@@ -26,11 +26,11 @@ namespace FENNOVEL
 
             Back = new BackGrondChanger();
             Back.CenterPosition = CenterPosition.UPPER_LEFT;
+            AddActor(Back);
             if (texture == null)
                 Back.IsShown = false;
             else
                 Back.SetNextTexutre(texture, 30);
-            AddActor(Back);
 
             Serifback = new SerifBackground();
             Serifback.CenterPosition = CenterPosition.UPPER_LEFT;

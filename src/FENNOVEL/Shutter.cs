@@ -517,9 +517,9 @@ namespace FENNOVEL
                             IsFlying = false;
                             FixeRightLeftPosition = true;
                             var Distance = (CenterPos.Y - or.PosY) - (or.Height / 2 + sharedCO.Height / 2);
-                            if (newHitPos.Y < CenterPos.Y + Distance)
+                            if (newHitPos.Y < CenterPos.Y - Distance)
                             {
-                                newHitPos.Y = CenterPos.Y + Distance - 1f;
+                                newHitPos.Y = CenterPos.Y - Distance - 1f;
                                 tplap = true;
                             }
                             body.SetVelocityZero();

@@ -42,7 +42,7 @@ namespace FENNOVEL
             //文字変形メソッド
             string sendText = "";
 
-            string[] strArray = text.Split("/br".ToArray());
+            string[] strArray = text.Split(new[] { "/br" }, StringSplitOptions.None);
 
             foreach (string item in strArray)
             {

@@ -57,6 +57,7 @@ namespace FENNOVEL
             if (BGM!=null&&IsPlaying)
             {
                 BGM.FadeOut(Secound);
+                IsPlaying = false;
             }
         }
         private string NowPlay;

@@ -56,14 +56,14 @@ namespace FENNOVEL
         //入力情報を取得するメソッド
         public static uint GetJoyStickCount(int JoyID, int num)
         {
-            if (JoyID > -1 && Joystick.JoystickCount > 0)
+            if (JoyID > -1 && JoyID < Joystick.JoystickCount)
                 return JoyPush[JoyID][num];
             return 0;
         }
         //上記同様に入力情報を取得するメソッド
         public static uint GetArrowLeft(int JoyID)
         {
-            if (JoyID == -1 || Joystick.JoystickCount == 0)
+            if (JoyID == -1 || JoyID >= Joystick.JoystickCount)
                 return 0;
             return JoyArrow[JoyID][(int)dir.L];
         }
@@ -71,21 +71,21 @@ namespace FENNOVEL
 
         public static uint GetArrowRight(int JoyID)
         {
-            if (JoyID == -1 || Joystick.JoystickCount == 0)
+            if (JoyID == -1 || JoyID >= Joystick.JoystickCount)
                 return 0;
             return JoyArrow[JoyID][(int)dir.R];
         }
 
         public static uint GetArrowUp(int JoyID)
         {
-            if (JoyID == -1 || Joystick.JoystickCount == 0)
+            if (JoyID == -1 || JoyID >= Joystick.JoystickCount)
                 return 0;
             return JoyArrow[JoyID][(int)dir.U];
         }
 
         public static uint GetArrowDown(int JoyID)
         {
-            if (JoyID == -1 || Joystick.JoystickCount == 0)
+            if (JoyID == -1 || JoyID >= Joystick.JoystickCount)
                 return 0;
             return JoyArrow[JoyID][(int)dir.D];
         }

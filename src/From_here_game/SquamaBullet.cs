@@ -71,7 +71,7 @@ namespace FENNOVEL
         }
         public override void OnUpdate()
         {
-            if (CheckAttachToRigidObject() && IsCollisionToRigidObject)
+            if (IsCollisionToRigidObject && CheckAttachToRigidObject())
             {
                 vanishEffect.Play(Position, true);
                 SE_Vanish.Play();

@@ -113,7 +113,8 @@ namespace FENNOVEL
             handle = Scene.EffectManager.PlayEffect(VanishEffect, 0, 0, 0);
             Vector2D tmp = Pos;
             handle.SetBaseSRT(Size.X * 6, Size.Y * 6, 10, angleX, angleY, angleZ, tmp.X, -tmp.Y + 24, 0.0f);
-            EffectCout++;
+            if (!played)
+                EffectCout++;
             played = true;
         }
 

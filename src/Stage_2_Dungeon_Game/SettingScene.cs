@@ -103,7 +103,7 @@ namespace FENNOVEL
             menuBar = new MenuBarActor(ItemPosition[0], GraphicsManager.CreateTexture("gfx/title/BackBar.dds"));
             AddActor(menuBar);
 
-            SE = new VolumeSettingActor((Int32)Option.MaxSEVolume * 100, "SE");
+            SE = new VolumeSettingActor((Int32)(Option.MaxSEVolume * 100), "SE");
             SE.Position = ItemPosition[1];
             SE.CenterPosition = CenterPosition.Left_Middle;
             SE.Volume = (Int32)(Option.MaxSEVolume * 100);

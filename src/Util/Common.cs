@@ -103,7 +103,7 @@ namespace FENNOVEL
         public enum UpdatePriority
         {
             AdditionalObject = 1,
-            Effect = ScenePriority.Pause,
+            Effect = (int)ScenePriority.Pause,
         }
         public class PlayerData:ICloneable
         {
@@ -311,16 +311,16 @@ namespace FENNOVEL
         //当たり判定の問い合わせ用。値は問い合わせ先が生成されたビット(マップチップ16、風256、梯子8、スイッチ64)
         public enum TypeGroup : ushort
         {
-            MapChip = CollisionBits.RigidObject, Entity = CollisionBits.RigidObject, Ladder = CollisionBits.Gimmick,
-            Wind = CollisionBits.Sensor, Player = CollisionBits.Wind,
-            PlayerSensor = CollisionBits.Arm, CatchedSensor = CollisionBits.Sensor,
+            MapChip = (ushort)CollisionBits.RigidObject, Entity = (ushort)CollisionBits.RigidObject, Ladder = (ushort)CollisionBits.Gimmick,
+            Wind = (ushort)CollisionBits.Sensor, Player = (ushort)CollisionBits.Wind,
+            PlayerSensor = (ushort)CollisionBits.Arm, CatchedSensor = (ushort)CollisionBits.Sensor,
         }
-        public enum Team : ushort { Player = CollisionBits.Player }
+        public enum Team : ushort { Player = (ushort)CollisionBits.Player }
         public const ushort TypeGroupSENSOR = (ushort)CollisionBits.Sensor, TypeGroupJump = (ushort)CollisionBits.Wind, TypeGroupADJUST = (ushort)CollisionBits.RigidObject;
         public const Collision2D.Team TeamNULL = Collision2D.Team.NULL, TeamNone = Collision2D.Team.NULL;
         public static class ObjectAttribute
         {
-            public enum Type : ushort { GIMMICKS = CollisionBits.RigidObject }
+            public enum Type : ushort { GIMMICKS = (ushort)CollisionBits.RigidObject }
         }
         public class StageParams:ICloneable
         {

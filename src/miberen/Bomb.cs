@@ -164,6 +164,7 @@ namespace FENNOVEL
             if (Position.X > MapSize.X + 64 || Position.X < -64 || Position.Y > MapSize.Y + 64 || Position.Y < -64)
             {
                 BeVanished();
+                cntString.BeVanished();
             }
 
             SetPositionToInt();
@@ -578,9 +579,9 @@ namespace FENNOVEL
                                 FixeRightLeftPosition = true;
 
                                 float diff = MyPosition.Y - obj.PosY - (obj.Height / 2 + MyCollision.Height / 2);
-                                if (Penetration.Y < MyPosition.Y + diff)
+                                if (Penetration.Y < MyPosition.Y - diff)
                                 {
-                                    Penetration.Y = MyPosition.Y + diff - 1;
+                                    Penetration.Y = MyPosition.Y - diff - 1;
                                     collisionflag = true;
                                 }
                                 body.SetVelocityZero();
@@ -760,7 +761,7 @@ namespace FENNOVEL
             {
                 if (CO != null)
                 {
-                    if (IsFlying || Expand.abs(body.GetVelocity().Y) > 1 || CO.GetBodyActor2D().GetIsFlying() || CO.GetType().BaseType == typeof(BossBase))
+                    if (IsFlying || Expand.abs(body.GetVelocity().Y) > 1 || CO.GetBodyActor2D().GetIsFlying() || CO.GetBodyActor2D().GetType().BaseType == typeof(BossBase))
                     {
                         CO.GetBodyActor2D().Damage(this);
                         vanishFlag = true;

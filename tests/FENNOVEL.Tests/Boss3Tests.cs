@@ -6,8 +6,8 @@ using Xunit;
 
 namespace FENNOVEL.Tests
 {
-    /// <summary>World 3's boss, Tenko (stage 3/7): a thrown block takes her down to her last HP, which only an explosion
-    /// takes: a bomb from the Shanghai doll on the pedestal at the right wall.</summary>
+    /// <summary>World 3's boss, Tenko (stage 3/7): a block, thrown at her three times, takes her down to her last HP,
+    /// which only an explosion takes: a bomb from the Shanghai doll on the pedestal at the right wall.</summary>
     public class Boss3Tests
     {
         static Tenko boss;
@@ -37,17 +37,27 @@ namespace FENNOVEL.Tests
             player = Stage().player;
             Assert.Equal(4, Bosses.HP(boss));
 
-            // The block left of the player; thrown left at her once she has landed from her fall attack: it pushes her
-            // along the floor, hitting her until she has 1 HP.
-            foreach (int w in WalkTo(11 * 64 + 56)) yield return w;  // 56 px right of the block
-            foreach (int w in Turn(KeyCode.KEY_LEFT)) yield return w;
-            Play.Press(KeyCode.KEY_X);
-            yield return 15;
-            Assert.IsType<Block>(Held());
-            foreach (int w in DodgeHerFall(90, true)) yield return w;
-            foreach (int w in ThrowAtHer()) yield return w;
-            yield return 60;
-            Assert.Equal(1, Bosses.HP(boss));
+            // The block left of the player, caught from its right and thrown left at her once she has landed from her fall
+            // attack: it pushes her along the floor, but takes one HP only, as she cannot be hurt again while she blinks.
+            // Caught again from where it stops, carried to the middle of the room and thrown at her after her next fall,
+            // twice more: then she has 1 HP.
+            Block block = Stage().AllActors.OfType<Block>().Single(b => b.Position.X == 11 * 64);
+            for (int hp = 4; hp > 1; hp--)
+            {
+                foreach (int w in WalkTo(block.Position.X + 56)) yield return w;
+                foreach (int w in Turn(KeyCode.KEY_LEFT)) yield return w;
+                Play.Press(KeyCode.KEY_X);
+                yield return 15;
+                Assert.Same(block, Held());
+                if (hp < 4)
+                {
+                    foreach (int w in WalkTo(750)) yield return w;
+                }
+                foreach (int w in DodgeHerFall(hp == 4 ? 90 : 190, true)) yield return w;
+                foreach (int w in ThrowAtHer()) yield return w;
+                yield return 60;
+                Assert.Equal(hp - 1, Bosses.HP(boss));
+            }
 
             // Three fall attacks (with stars where she lands), then she stands still to summon keystones.
             for (int i = 0; i < 3; i++)

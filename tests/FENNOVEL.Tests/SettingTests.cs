@@ -96,6 +96,23 @@ namespace FENNOVEL.Tests
                 File.ReadAllText(Path.Combine(folder, "Setting.xml")));
         }
 
+        [Fact]
+        public void APadSavedAsTheSecondOneWithOnlyOneConnectedLeavesTheKeysWorking()
+        {
+            Play.NewUser();
+            string setting = Path.Combine(Play.Folder, "Setting.xml");
+            File.WriteAllText(setting, File.ReadAllText(setting).Replace("<JoyStickID>0</JoyStickID>", "<JoyStickID>1</JoyStickID>"));
+            Joystick.Attach();
+            try
+            {
+                Play.Run(ToSetting);
+            }
+            finally
+            {
+                Joystick.Detach();
+            }
+        }
+
         static IEnumerable<int> PadScript()
         {
             foreach (int w in ToSetting()) yield return w;

@@ -102,11 +102,10 @@ namespace FENNOVEL.Tests
             Keyborad.SetKey(KeyCode.KEY_C, true);
             yield return 5;
             Assert.True(stage.IsCameraMode);
-            for (int i = 0; i < 10; i++)
-            {
-                Play.Press(KeyCode.KEY_RIGHT);
-                yield return 2;
-            }
+            // held: 5 px a frame after its first
+            Keyborad.SetKey(KeyCode.KEY_RIGHT, true);
+            yield return 11;
+            Keyborad.SetKey(KeyCode.KEY_RIGHT, false);
             yield return 5;
             Assert.Equal(cameraX + 10 * 5, stage.GetCamera().Position.X);
             Assert.Equal(playerX, stage.player.Position.X);

@@ -74,6 +74,31 @@ namespace FENNOVEL.Tests
         }
 
         [Fact]
+        public void ASignShowsItsTextLineByLine()
+        {
+            Play.NewUser();
+            Play.Save();
+            Play.Run(Signs);
+        }
+
+        static IEnumerable<int> Signs()
+        {
+            foreach (int w in ToStage(0)) yield return w;
+            Stage().AddActor(new Sign(new umw.Vector2D(8 * 64, 8 * 64), "Bring a box/brto the door"));
+            foreach (int x in new[] { 4, 8 })
+            {
+                foreach (int w in WalkTo(x * 64)) yield return w;
+                Play.Press(KeyCode.KEY_UP);
+                yield return 30;
+                Assert.False(Stage().IsUpdated);
+                Assert.Contains(x == 4 ? "ネジを30個あつめよう\n" : "Bring a box\nto the door\n", Play.Texts(Play.Scene<SignScene>()));
+                Play.Press(KeyCode.KEY_Z);
+                yield return 5;
+                Assert.True(Stage().IsUpdated);
+            }
+        }
+
+        [Fact]
         public void DyingOnSpikesRestartsTheAreaWithFullHearts()
         {
             Play.NewUser();

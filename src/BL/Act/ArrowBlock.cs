@@ -543,7 +543,7 @@ namespace FENNOVEL
 							body.SetVelocityZero();
 						}
 
-						if (!OnFloor)
+						if (!OnFloor && !IsMovingFloor)
 						{
 							if (newPos.X < pos.X - xAdd)
 							{
@@ -651,9 +651,9 @@ namespace FENNOVEL
 							FixeRightLeftPosition = true;
 
                             yAdd = pos.Y - rec.PosY - (rec.Height / 2 + objRightBox.Height / 2);
-                            if (newPos2.Y < pos.Y + yAdd)
+                            if (newPos2.Y < pos.Y - yAdd)
                             {
-                                newPos2.Y = pos.Y + yAdd - 1;
+                                newPos2.Y = pos.Y - yAdd - 1;
                                 yJudgeTemp = true;
                             }
 

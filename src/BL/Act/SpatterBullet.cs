@@ -128,7 +128,7 @@ namespace FENNOVEL
         public override void OnUpdate()
 		{
 
-			if ( CheckAttachToRigidObject() &&IsCollisionToRigidObject)
+			if ( IsCollisionToRigidObject && CheckAttachToRigidObject())
 			{
 				SE_Vanish.Play(false);
 				BeVanished();

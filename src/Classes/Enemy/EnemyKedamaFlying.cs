@@ -217,9 +217,9 @@ namespace FENNOVEL
                         {
                             ObjectRectangle Rect = (ObjectRectangle)a;
                             float OffsetY = pos.Y - Rect.PosY - (Rect.Height / 2 + rect.Height / 2);
-                            if (TmpPosition.Y < pos.Y + OffsetY)
+                            if (TmpPosition.Y < pos.Y - OffsetY)
                             {
-                                TmpPosition.Y = pos.Y + OffsetY - 1;
+                                TmpPosition.Y = pos.Y - OffsetY + 1;
                                 IsChange = true;
                             }
                             if (IsFlying)

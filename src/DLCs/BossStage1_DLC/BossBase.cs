@@ -284,9 +284,9 @@ namespace FENNOVEL
                             Collision2D.ObjectRectangle objectBlock = (Collision2D.ObjectRectangle)x;
 
                             distance = position.Y - objectBlock.PosY - (objectBlock.Height / 2 + bodyShape.Height / 2);
-                            if (exPosition.Y < position.Y + distance)
+                            if (exPosition.Y < position.Y - distance)
                             {
-                                exPosition.Y = position.Y + distance - 1;
+                                exPosition.Y = position.Y - distance + 1;
                                 fixeFlag = true;
                             }
                         }

@@ -55,7 +55,7 @@ namespace FENNOVEL
             animationsTextures[(int)animations.LaserAttackLeft] = new RectF[2] { Common.CutTexture(4, 1, 42, 70), Common.CutTexture(5, 1, 42, 70) }; ;
 
             animationsTextures[(int)animations.FlyingAttackRight] = new RectF[2] { new RectF(0, 140, 64, 64), new RectF(64, 140, 64, 64) };
-            animationsTextures[(int)animations.FlyingAttackLeft] = new RectF[2] { new RectF(64, 204, 64, 64), new RectF(64, 204, 64, 64) };
+            animationsTextures[(int)animations.FlyingAttackLeft] = new RectF[2] { new RectF(0, 204, 64, 64), new RectF(64, 204, 64, 64) };
 
             animationsTextures[(int)animations.DamagedRight] = new RectF[1] { Common.CutTexture(4, 2, 42, 70) };
             animationsTextures[(int)animations.DamagedLeft] = new RectF[1] { Common.CutTexture(4, 3, 42, 70) };

@@ -137,6 +137,8 @@ namespace FENNOVEL
         {
             base.OnVanish(reason);
             Effect_Circle.BeVanished();
+            Effect_Laser.BeVanished();
+            Effect_Charge.BeVanished();
         }
 
 

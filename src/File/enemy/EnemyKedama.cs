@@ -358,9 +358,9 @@ namespace FENNOVEL
                         {
                             Collision2D.ObjectRectangle TouchRectangle = (Collision2D.ObjectRectangle)coll;
                             float GapY = BodyPos.Y - ((Collision2D.ObjectRectangle)coll).PosY - (TouchRectangle.Height / 2 + tRectangle.Height / 2);
-                            if (CorrectPos.Y < BodyPos.Y + GapY)
+                            if (CorrectPos.Y < BodyPos.Y - GapY)
                             {
-                                CorrectPos.Y = BodyPos.Y + GapY - 1;
+                                CorrectPos.Y = BodyPos.Y - GapY + 1;
                                 FlagTuuka = true;
                             }
                             if (IsFlying)

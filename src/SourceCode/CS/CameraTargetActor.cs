@@ -22,19 +22,19 @@ namespace FENNOVEL
                 return;
             }
             float Speed = 5;
-            if (IO.GetArrowUp() == KeyState.Push)
+            if (IO.GetArrowUp() == KeyState.Preesed)
             {
                 Position += new Vector2D(0, -Speed);
             }
-            if (IO.GetArrowDown() == KeyState.Push)
+            if (IO.GetArrowDown() == KeyState.Preesed)
             {
                 Position += new Vector2D(0, Speed);
             }
-            if (IO.GetArrowRight() == KeyState.Push)
+            if (IO.GetArrowRight() == KeyState.Preesed)
             {
                 Position += new Vector2D(Speed, 0);
             }
-            if (IO.GetArrowLeft() == KeyState.Push)
+            if (IO.GetArrowLeft() == KeyState.Preesed)
             {
                 Position += new Vector2D(-Speed, 0);
             }

@@ -343,9 +343,9 @@ namespace FENNOVEL
                                     {
                                         ObjectRectangle Object = (ObjectRectangle)LeftObj;
                                         float FixPosXDif = Original.Y - Object.PosY - (Object.Height / 2.0f + rec.Height / 2.0f);
-                                        if (CheckPos.Y < Original.Y + FixPosXDif)
+                                        if (CheckPos.Y < Original.Y - FixPosXDif)
                                         {
-                                            CheckPos.Y = Original.Y +FixPosXDif - 1;
+                                            CheckPos.Y = Original.Y - FixPosXDif + 1;
                                             MoveFlag = true;
                                         }
                                         if (IsFlying)

@@ -843,7 +843,7 @@ private bool TouchToFixed()
                     }
                 }
             }
-            else
+            else if (InvincibleTimer == 0)
             {
                 this.CurrentState = ActionState.Damaged;
                 cTimer = new TimeCouter(2000);

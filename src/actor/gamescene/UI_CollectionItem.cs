@@ -10,6 +10,7 @@ namespace FENNOVEL
 
         public int MyCout;
         UI_GEAR KeyGear;
+        Actor2DSprite back;
         public bool CanAdd;
         int GearAngle;
 
@@ -40,7 +41,7 @@ namespace FENNOVEL
             KeyGear.Angle = 6;
             Scene.AddActor(KeyGear);
 
-            Actor2DSprite back = new Actor2DSprite();
+            back = new Actor2DSprite();
             back.Texture = GraphicsManager.CreateTexture("gfx/ui/UI_CharactorBack.dds");
             back.Color = Color.Black;
             back.Color.A = 0.3f;
@@ -115,6 +116,8 @@ namespace FENNOVEL
         public override void OnVanish(Actor2DReasonForVanished reason)
         {
             text.BeVanished();
+            KeyGear.BeVanished();
+            back.BeVanished();
             base.OnVanish(reason);
         }
 

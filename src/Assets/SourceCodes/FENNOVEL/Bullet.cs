@@ -142,7 +142,7 @@ namespace FENNOVEL
 
 		public override void OnUpdate()
 		{
-			if(CheckAttachToRigidObject() && IsCollisionToRigidObject == true)
+			if(IsCollisionToRigidObject == true && CheckAttachToRigidObject())
 			{
 				if(Time > 60)
 					vanishEffect.Play(Position , true);

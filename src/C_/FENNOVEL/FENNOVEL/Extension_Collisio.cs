@@ -60,7 +60,7 @@ namespace FENNOVEL
                 {
                     List<CollisionObject> rtObjs = new List<CollisionObject>();
                     for (int i = 0; i < count; i++)
-                        if (buffer[i] != collisionObject)
+                        if (buffer[i] != collisionObject && buffer[i].GetBodyActor2D() !=null&& buffer[i].GetBodyActor2D().IsAlive)
                         {
                             rtObjs.Add(buffer[i]);
                         }

@@ -74,7 +74,7 @@ namespace FENNOVEL
 			};
 			this.animationsTextures[3] = new RectF[]
 			{
-				new RectF(64f, 204f, 64f, 64f),
+				new RectF(0f, 204f, 64f, 64f),
 				new RectF(64f, 204f, 64f, 64f)
 			};
 			this.animationsTextures[6] = new RectF[]

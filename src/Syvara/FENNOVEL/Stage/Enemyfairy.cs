@@ -227,9 +227,9 @@ namespace FENNOVEL
                         continue;
                     var r = (ObjectRectangle) roof;
                     float move = V.Y - r.PosY - (r.Height / 2 + Shape.Height / 2);
-                    if (velocity.Y < V.Y + move)
+                    if (velocity.Y < V.Y - move)
                     {
-                        velocity.Y = V.Y + move - 1;
+                        velocity.Y = V.Y - move + 1;
                         FixPos = true;
                     }
                 }

@@ -320,6 +320,8 @@ namespace FENNOVEL
                     return;
                 }
             }
+            ObjectPos.X = AdvancePosition.X;
+            body.SetPosition(ObjectPos);
 
             //    Floor                                  
             HitFloor = GetHitRectangleObjects(ObjectPos + new Vector2D(0, 20),
@@ -388,9 +390,9 @@ namespace FENNOVEL
                     {
                         Collision2D.ObjectRectangle ho = (Collision2D.ObjectRectangle)Other;
                         float position = ObjectPos.Y - ho.PosY - ((ho.Height / 2) + (ShapeRect.Height / 2));
-                        if (AdvancePosition.Y < ObjectPos.Y + position)
+                        if (AdvancePosition.Y < ObjectPos.Y - position)
                         {
-                            AdvancePosition.Y = ObjectPos.Y + position - 1;
+                            AdvancePosition.Y = ObjectPos.Y - position + 1;
                             GetHit = true;
                         }
 

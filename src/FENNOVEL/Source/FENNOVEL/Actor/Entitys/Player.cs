@@ -1206,7 +1206,7 @@ namespace FENNOVEL
                 else
                 {
                     body.EnableGravityEffect(true);
-                    if (IO.GetArrowDown() == KeyState.Preesed || (IO.GetArrowUp() == KeyState.Preesed && CanPlayerControll))
+                    if ((IO.GetArrowDown() == KeyState.Preesed || IO.GetArrowUp() == KeyState.Preesed) && CanPlayerControll)
                     {
                         if (!haveSomeone)
                         {
@@ -1533,9 +1533,9 @@ namespace FENNOVEL
 
                         float distance = nextpos.Y - r.PosY - (r.Height / 2 + rec.Height / 2);
 
-                        if (velocity.Y < nextpos.Y + distance)
+                        if (velocity.Y < nextpos.Y - distance)
                         {
-                            velocity.Y = nextpos.Y + distance - 1;
+                            velocity.Y = nextpos.Y - distance - 1;
                         }
 
                         OnRoof = true;
@@ -1740,9 +1740,9 @@ namespace FENNOVEL
 
                         float distance = nextpos.Y - r.PosY - (r.Height / 2 + rec.Height / 2);
 
-                        if (velocity.Y < nextpos.Y + distance)
+                        if (velocity.Y < nextpos.Y - distance)
                         {
-                            velocity.Y = nextpos.Y + distance - 1;
+                            velocity.Y = nextpos.Y - distance - 1;
                         }
 
                         OnRoof = true;
@@ -1880,9 +1880,9 @@ namespace FENNOVEL
 
                             float distance = nextpos.Y - rr.PosY - (rr.Height / 2 + rec.Height / 2) - 50;
 
-                            if (velo.Y < nextpos.Y + distance)
+                            if (velo.Y < nextpos.Y - distance)
                             {
-                                velo.Y = nextpos.Y + distance - 1;
+                                velo.Y = nextpos.Y - distance - 1;
                             }
                         }
                     }
@@ -2049,9 +2049,9 @@ namespace FENNOVEL
 
                             float distance = nextpos.Y - r.PosY - (r.Height / 2 + rec.Height / 2) - 50;
 
-                            if (velo.Y < nextpos.Y + distance)
+                            if (velo.Y < nextpos.Y - distance)
                             {
-                                velo.Y = nextpos.Y + distance;
+                                velo.Y = nextpos.Y - distance;
                             }
                         }
 
@@ -2085,6 +2085,7 @@ namespace FENNOVEL
                             OnFloor = true;
                         }
                     }
+                    nextpos.Y = velo.Y;
                     body.SetPosition(nextpos);
                 }
             }
