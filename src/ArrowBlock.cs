@@ -37,7 +37,7 @@ namespace FENNOVEL
 			this.actorType = Common.ActorType.BOX;
 			this.CanTake = true;
 			this.IsFlying = false;
-			this.DrawingPriority = (int)Common.DrawingPriority.Box;
+			this.DrawingPriority = (int)Common.DrawingPriority.Object;
 			this.ActorName = "ArrowBox";
 
 			// テクスチャ読み込み

@@ -25,14 +25,14 @@ namespace FENNOVEL
         public override void OnStart()
         {
             world = ((EntityStageScene)Scene).GetWorld();
-            ObjectRectangle sh = world.manager.CreateRectangle(42, 42, (ushort)ObjectType.RECTANGLE, (ushort)979);
+            ObjectRectangle sh = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.RigidObject, (ushort)979);
             sh.PosX = this.Position.X;
             sh.PosY = this.Position.Y;
             sh.IsHit = true;
             body = new Body(sh, this.world);
             body.SetActor(this);
             this.HitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup,
-                                            (ushort)ObjectType.RECTANGLE,
+                                            (ushort)Common.CollisionBits.RigidObject,
                                             Team.ALL,
                                             Team.ALL,
                                             body.GetShape().Group
@@ -132,18 +132,18 @@ namespace FENNOVEL
                 {
                     continue;
                 }
-                if ((i.GetTypeGroup() & (ushort)ObjectType.MOVEAREA) > 0)
+                if ((i.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) > 0)
                 {
                     if (body.GetVelocity().Length() > 1 && OnMovingFloor == false)
                     {
                         GetBodyActor2DFromCollisionObject(i).SensorTouch(this);
                     }
-                    if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)ATTR.BODY_AIR_AREA) > 0)
+                    if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                     {
                         InAir = true;
                         continue;
                     }
-                    if ((i.GetTypeGroup() & (ushort)ObjectType.MOVEAREA) > 0)
+                    if ((i.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) > 0)
                     {
                         continue;
                     }
@@ -223,7 +223,7 @@ namespace FENNOVEL
                                         {
                                             continue;
                                         }
-                                        if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)ATTR.BODY_AIR_AREA) > 0)
+                                        if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                                         {
                                             InAir = true;
                                             continue;
@@ -247,7 +247,7 @@ namespace FENNOVEL
                                         {
                                             continue;
                                         }
-                                        if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)ATTR.BODY_AIR_AREA) > 0)
+                                        if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                                         {
                                             InAir = true;
                                             continue;
@@ -325,13 +325,13 @@ namespace FENNOVEL
                                 continue;
                             }
 
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)ATTR.BODY_AIR_AREA) > 0)
+                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                                 continue;
                             }
 
-                            if ((i.GetTypeGroup() & (ushort)ObjectType.MOVEAREA) > 0)//少し広めに判定とるためのスコープ
+                            if ((i.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) > 0)//少し広めに判定とるためのスコープ
                                 continue;
 
                             if (i.GetType() != typeof(ObjectRectangle))
@@ -383,12 +383,12 @@ namespace FENNOVEL
                                 continue;
                             }
 
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)ATTR.BODY_AIR_AREA) > 0)
+                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                                 continue;
                             }
-                            if ((i.GetTypeGroup() & (ushort)ObjectType.MOVEAREA) > 0)//少し広めに判定とるためのスコープ
+                            if ((i.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) > 0)//少し広めに判定とるためのスコープ
                                 continue;
 
                             if (i.GetType() != typeof(ObjectRectangle))
@@ -447,13 +447,13 @@ namespace FENNOVEL
                                 continue;
                             }
 
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)ATTR.BODY_AIR_AREA) > 0)
+                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                                 continue;
                             }
 
-                            if ((i.GetTypeGroup() & (ushort)ObjectType.MOVEAREA) > 0)//少し広めに判定とるためのスコープ
+                            if ((i.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) > 0)//少し広めに判定とるためのスコープ
                                 continue;
 
                             if (i.GetType() != typeof(ObjectRectangle))
@@ -496,7 +496,7 @@ namespace FENNOVEL
                             if (i == null)
                                 continue;
 
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)ATTR.BODY_AIR_AREA) > 0)
+                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                                 continue;
@@ -506,7 +506,7 @@ namespace FENNOVEL
                                 continue;
                             }
 
-                            if ((i.GetTypeGroup() & (ushort)ObjectType.MOVEAREA) > 0)//少し広めに判定とるためのスコープ
+                            if ((i.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) > 0)//少し広めに判定とるためのスコープ
                                 continue;
 
                             if (i.GetType() != typeof(ObjectRectangle))
@@ -540,11 +540,11 @@ namespace FENNOVEL
                             {
                                 continue;
                             }
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)ATTR.BODY_AIR_AREA) > 0)
+                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                             }
-                            else if ((i.GetTypeGroup() & (ushort)ObjectType.MOVEAREA) == 0)//少し広めに判定とるためのスコープ
+                            else if ((i.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) == 0)//少し広めに判定とるためのスコープ
                             {
                                 if (i.GetType() == typeof(ObjectRectangle))
                                 {
@@ -627,7 +627,7 @@ namespace FENNOVEL
             ObjectAttribute AT = default(ObjectAttribute);
             AT.Team = Team.ALL;
             AT.TeamMask = Team.ALL;
-            AT.TypeGroup = (ushort)ObjectType.RECTANGLE;
+            AT.TypeGroup = (ushort)Common.CollisionBits.RigidObject;
             AT.TypeMask = (ushort)19;
 
             var v = this.GetHitRectangleObjects(this.Position + new Vector2D(0, -19), new Vector2D(38, 4), AT, body.GetShape(), true);

@@ -51,7 +51,7 @@ namespace FENNOVEL
             objectrectangle.IsHit = true;
             body = new Body(objectrectangle,world);
             body.SetActor(this);
-            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 82, Common.TeamNULL, Common.TeamNULL, body.GetShape().Group);
+            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 82, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
 
             IsTaking = false;
             body.SetVelocityZero();
@@ -187,15 +187,15 @@ namespace FENNOVEL
 
             foreach (var item in CollisionObjectList)
             {
-                if ((item.GetTypeGroup() & Common.TypeGroupSENSOR) != 0)
+                if ((item.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
                 {
-                    if ((item.GetAttribute().TypeGroup & Common.TypeGroupJump) != 0)
+                    if ((item.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
                     {
                         InAir = true;
                         continue;
                         
                     }
-                    else if ((item.GetTypeGroup() & Common.TypeGroupSENSOR) != 0)
+                    else if ((item.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
                     {
                         continue;
                     }
@@ -286,7 +286,7 @@ namespace FENNOVEL
                                                 {
                                                     continue;
                                                 }
-                                                if ((CO.GetAttribute().TypeGroup & Common.TypeGroupJump) != 0)
+                                                if ((CO.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
                                                 {
                                                         InAir = true;
                                                         continue;
@@ -312,7 +312,7 @@ namespace FENNOVEL
                                                 {
                                                     continue;
                                                 }
-                                                if ((CO.GetAttribute().TypeGroup & Common.TypeGroupJump) != 0)
+                                                if ((CO.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
                                                 {
                                                         InAir = true;
                                                         continue;
@@ -378,17 +378,17 @@ namespace FENNOVEL
                             {
                                 continue;
                             }
-                            if ((CO.GetAttribute().TypeGroup & Common.TypeGroupJump) != 0)
+                            if ((CO.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
                             {
                                     InAir = true;
                                     continue;
                                 
                             }
-                            if ((CO.GetTypeGroup() & Common.TypeGroupSENSOR) != 0)
+                            if ((CO.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
                             {
                                 continue;
                             }
-                            if ((CO.GetTypeGroup() & Common.TypeGroupADJUST) == 0)
+                            if ((CO.GetTypeGroup() & (ushort)Common.CollisionBits.RigidObject) == 0)
                             {
                                 continue;
                             }
@@ -435,17 +435,17 @@ namespace FENNOVEL
                                 continue;
                             }
 
-                            if ((CO.GetAttribute().TypeGroup & Common.TypeGroupJump) != 0)
+                            if ((CO.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
                             {
                                     InAir = true;
                                     continue;
                                 
                             }
-                            if ((CO.GetTypeGroup() & Common.TypeGroupSENSOR) != 0)
+                            if ((CO.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
                             {
                                 continue;
                             }
-                            if ((CO.GetTypeGroup() & Common.TypeGroupADJUST) == 0)
+                            if ((CO.GetTypeGroup() & (ushort)Common.CollisionBits.RigidObject) == 0)
                             {
                                 continue;
                             }
@@ -496,16 +496,16 @@ namespace FENNOVEL
                             {
                                 continue;
                             }
-                            if ((CO.GetAttribute().TypeGroup & Common.TypeGroupJump) != 0)
+                            if ((CO.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
                             {
                                 InAir = true;
                                 continue;
                             }
-                            if ((CO.GetTypeGroup() & Common.TypeGroupSENSOR) != 0)
+                            if ((CO.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
                             {
                                 continue;
                             }
-                            if ((CO.GetTypeGroup() & Common.TypeGroupADJUST) == 0)
+                            if ((CO.GetTypeGroup() & (ushort)Common.CollisionBits.RigidObject) == 0)
                             {
                                 continue;
                             }
@@ -554,7 +554,7 @@ namespace FENNOVEL
                     {
                         if (CO != null)
                         {
-                            if ((CO.GetAttribute().TypeGroup & Common.TypeGroupJump) != 0)
+                            if ((CO.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
                             {
                                     InAir = true;
                                 
@@ -564,11 +564,11 @@ namespace FENNOVEL
                             {
                                         continue;
                             }
-                            if ((CO.GetTypeGroup() & Common.TypeGroupSENSOR) != 0)
+                            if ((CO.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
                             {
                                 continue;
                             }
-                            if ((CO.GetTypeGroup() & Common.TypeGroupADJUST) == 0)
+                            if ((CO.GetTypeGroup() & (ushort)Common.CollisionBits.RigidObject) == 0)
                             {
                                 continue;
                             }
@@ -611,17 +611,17 @@ namespace FENNOVEL
                                 continue;
                             }
 
-                            if ((CO.GetAttribute().TypeGroup & Common.TypeGroupJump) != 0)
+                            if ((CO.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
                             {
                                     InAir = true;
                                 
                                 continue;
                             }
-                            if ((CO.GetTypeGroup() & Common.TypeGroupSENSOR) != 0)
+                            if ((CO.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
                             {
                                 continue;
                             }
-                            if((CO.GetTypeGroup() & Common.TypeGroupADJUST) == 0)
+                            if((CO.GetTypeGroup() & (ushort)Common.CollisionBits.RigidObject) == 0)
                             {
                                 continue;
                             }
@@ -721,7 +721,7 @@ namespace FENNOVEL
 
         public void CheckHitSensor()
         {
-            Collision2D.ObjectAttribute HitSquare = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, Common.TypeGroupSENSOR, Common.TeamNULL, Common.TeamNULL, body.GetShape().Group);
+            Collision2D.ObjectAttribute HitSquare = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Sensor, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
 
             Collision2D.CollisionObject[] SquareObjList = GetHitRectangleObjects(Position + body.GetVelocity(), new umw.Vector2D(32,32), HitSquare, body.GetShape(), true);
 
@@ -752,7 +752,7 @@ namespace FENNOVEL
 
         public void CheckHitAnotherEnemy()
         {
-            Collision2D.ObjectAttribute HitSquare = new Collision2D.ObjectAttribute(Common.TypeGroupSENSOR, 2, Common.TeamNULL, Common.TeamNULL, body.GetShape().Group);
+            Collision2D.ObjectAttribute HitSquare = new Collision2D.ObjectAttribute((ushort)Common.CollisionBits.Sensor, 2, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
 
             Collision2D.CollisionObject[] SquareObjList = GetHitRectangleObjects(Position + body.GetVelocity(), new umw.Vector2D(32, 32), HitSquare, body.GetShape(), true);
             

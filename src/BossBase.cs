@@ -112,7 +112,7 @@ namespace FENNOVEL
             field.IsHit = true;
             body = new Body(field, world);
             body.SetActor(this);
-            this.HitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)16, Team.MAX, Team.MAX, body.GetShape().Group);
+            this.HitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)16, Team.ALL, Team.ALL, body.GetShape().Group);
 
         }
         
@@ -311,7 +311,7 @@ namespace FENNOVEL
         {
             ObjectAttribute hitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup,
                                                                (ushort)1,
-                                                               Team.MAX, Team.MAX, body.GetShape().Group);
+                                                               Team.ALL, Team.ALL, body.GetShape().Group);
             CollisionObject[] cols;
             cols = GetHitRectangleObjects(this.Position + this.body.GetVelocity(), new Vector2D(5, 5), hitAttribute, body.GetShape());
 

@@ -110,7 +110,7 @@ namespace FENNOVEL
 			HitAttribute = new
 				ObjectAttribute(body.GetShape().GetAttribute().TypeGroup ,
 					16 ,
-					Team.All, Team.All,
+					Team.ALL, Team.ALL,
 					body.GetShape().Group);
 
 			Scene.AddActor( vanishEffect );
@@ -121,7 +121,7 @@ namespace FENNOVEL
 			var attr = new
 				ObjectAttribute(body.GetShape().GetAttribute().TypeGroup ,
 				16 ,
-				Team.All , Team.All,
+				Team.ALL , Team.ALL,
 				body.GetShape().Group);
 
 			var CollisionObjects =

@@ -22,19 +22,19 @@ namespace FENNOVEL
                 return;
             }
             float Speed = 5;
-            if (IO.GetArrowUp() == KeyState.Preesed)
+            if (IO.GetArrowUp() == KeyState.PRESSED)
             {
                 Position += new Vector2D(0, -Speed);
             }
-            if (IO.GetArrowDown() == KeyState.Preesed)
+            if (IO.GetArrowDown() == KeyState.PRESSED)
             {
                 Position += new Vector2D(0, Speed);
             }
-            if (IO.GetArrowRight() == KeyState.Preesed)
+            if (IO.GetArrowRight() == KeyState.PRESSED)
             {
                 Position += new Vector2D(Speed, 0);
             }
-            if (IO.GetArrowLeft() == KeyState.Preesed)
+            if (IO.GetArrowLeft() == KeyState.PRESSED)
             {
                 Position += new Vector2D(-Speed, 0);
             }

@@ -41,7 +41,7 @@ namespace FENNOVEL
         {
             Actor2DSprite TitleBack = new Actor2DSprite();
             TitleBack.Texture = GraphicsManager.CreateTexture("gfx/title/TitleBack.dds");
-            TitleBack.CenterPosition = CenterPosition.UpLeft;
+            TitleBack.CenterPosition = CenterPosition.LeftTop;
             this.AddActor(TitleBack);
 
 
@@ -51,7 +51,7 @@ namespace FENNOVEL
 
             Actor2DSprite UI_Canvas = new Actor2DSprite();
             UI_Canvas.Texture = GraphicsManager.CreateTexture("gfx/StageChose/ui_canvas.dds");
-            UI_Canvas.CenterPosition = CenterPosition.UpLeft;
+            UI_Canvas.CenterPosition = CenterPosition.LeftTop;
             UI_Canvas.Position = new Vector2D(30, 0);
             UI_Canvas.DrawingPriority = 15;
             this.AddActor(UI_Canvas);
@@ -122,14 +122,14 @@ namespace FENNOVEL
                     return;
                 }
             }
-            else if (IO.GetJumpKeyState() == KeyState.Press)
+            else if (IO.GetJumpKeyState() == KeyState.CLICKED)
             {
                 Kettei = true;
                 SE_Kettei.Play();
                 lanletix.IsUpdated = false;
                 return;
             }
-            else if (IO.GetAttackKeyState() == KeyState.Press)
+            else if (IO.GetAttackKeyState() == KeyState.CLICKED)
             {
                 StaticSound SE_Cancel = SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false);
                 SE_Cancel.Play();
@@ -141,7 +141,7 @@ namespace FENNOVEL
             }
 
             // カーソル移動
-            if (IO.GetArrowUp() == KeyState.Press)
+            if (IO.GetArrowUp() == KeyState.CLICKED)
             {
                 do
                 {
@@ -149,7 +149,7 @@ namespace FENNOVEL
                 } while (!plates[CurrentChose].canPlay);
                 SE_Select.Play();
             }
-            if (IO.GetArrowDown() == KeyState.Press)
+            if (IO.GetArrowDown() == KeyState.CLICKED)
             {
                 do
                 {

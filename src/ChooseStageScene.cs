@@ -50,7 +50,7 @@ namespace FENNOVEL
             {
                 Texture = TX_ThisWorld,
                 DrawingPriority = 15,
-                CenterPosition = CenterPosition.TopLeft
+                CenterPosition = CenterPosition.LeftTop
             };
             AddActor(BG);
 
@@ -58,7 +58,7 @@ namespace FENNOVEL
             Actor2DSprite UICanvas = new Actor2DSprite()
             {
                 Texture = GraphicsManager.CreateTexture(@"gfx/StageChose/ui_canvas.dds"),
-                CenterPosition = CenterPosition.TopLeft,
+                CenterPosition = CenterPosition.LeftTop,
                 Position = new Vector2D(30, 0),
                 DrawingPriority = 15
             };
@@ -111,7 +111,7 @@ namespace FENNOVEL
                 return;
             }
 
-            if (IO.GetJumpKeyState() == KeyState.Push)
+            if (IO.GetJumpKeyState() == KeyState.CLICKED)
             {
                 Kettei = true;
                 SE_Kettei.Play();
@@ -119,7 +119,7 @@ namespace FENNOVEL
                 return;
             }
 
-            if (IO.GetAttackKeyState() == KeyState.Push)
+            if (IO.GetAttackKeyState() == KeyState.CLICKED)
             {
                 StaticSound SE_Cancel = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false);
                 SE_Cancel.Play();
@@ -131,7 +131,7 @@ namespace FENNOVEL
                 return;
             }
 
-            if (IO.GetArrowUp() == KeyState.Push)
+            if (IO.GetArrowUp() == KeyState.CLICKED)
             {
                 do
                 {
@@ -140,7 +140,7 @@ namespace FENNOVEL
                 } while (!plates[CurrentChose].canPlay);
                 SE_Select.Play();
             }
-            if (IO.GetArrowDown() == KeyState.Push)
+            if (IO.GetArrowDown() == KeyState.CLICKED)
             {
                 do
                 {
@@ -149,7 +149,7 @@ namespace FENNOVEL
                 } while (!plates[CurrentChose].canPlay);
                 SE_Select.Play();
             }
-            if (IO.GetArrowRight() == KeyState.Push || IO.GetArrowLeft() == KeyState.Push)
+            if (IO.GetArrowRight() == KeyState.CLICKED || IO.GetArrowLeft() == KeyState.CLICKED)
             {
                 plates[CurrentChose].ChangeTAMode();
             }
@@ -451,7 +451,7 @@ namespace FENNOVEL
         }
         public void move(Vector2D tar)
         {
-            AddMover(Actor2DMover.EasePositionTo(tar, EasingStart.Cubic, EasingEnd.Quad), 0, 3);
+            AddMover(Actor2DMover.EasePositionTo(tar, EasingStart.CUBIC, EasingEnd.Quad), 0, 3);
         }
     }
 }

@@ -128,13 +128,13 @@ namespace FENNOVEL
                     Photos[i].Current = false;
                 }
             }
-            if (IO.GetJumpKeyState() == KeyState.JustPush && Time > 10 && !KetteiFlag)
+            if (IO.GetJumpKeyState() == KeyState.CLICKED && Time > 10 && !KetteiFlag)
             {
                 SE_kettei.Play();
                 KetteiFlag = true;
                 return;
             }
-            if (IO.GetAttackKeyState() == KeyState.JustPush && Time > 10)
+            if (IO.GetAttackKeyState() == KeyState.CLICKED && Time > 10)
             {
                 QuestionScene ask = new QuestionScene("タイトルにもどる？", 0, this);
                 Core.AddScene(ask);
@@ -149,16 +149,16 @@ namespace FENNOVEL
         private Common.WorldList GetNext()
         {
             bool UpKey, DownKey, LeftKey, RightKey;
-            if (IO.GetArrowRight() == KeyState.JustPush)
+            if (IO.GetArrowRight() == KeyState.CLICKED)
                 RightKey = true;
             else RightKey = false;
-            if (IO.GetArrowLeft() == KeyState.JustPush)
+            if (IO.GetArrowLeft() == KeyState.CLICKED)
                 LeftKey = true;
             else LeftKey = false;
-            if (IO.GetArrowUp() == KeyState.JustPush)
+            if (IO.GetArrowUp() == KeyState.CLICKED)
                 UpKey = true;
             else UpKey = false;
-            if (IO.GetArrowDown() == KeyState.JustPush)
+            if (IO.GetArrowDown() == KeyState.CLICKED)
                 DownKey = true;
             else DownKey = false;
 

@@ -11,7 +11,7 @@ namespace FENNOVEL
         {
             vel = Vel;
 
-            SetInitData(Common.DrawingPriority.Effetct_Front, Common.ActorType.Gimmick, "Cloud");
+            SetInitData(Common.DrawingPriority.Effect_Front, Common.ActorType.Gimmick, "Cloud");
 
             InitPositon = InitPos;
             Position = InitPos;

@@ -19,7 +19,7 @@ namespace FENNOVEL
             ActorName = "ColorKeyDoor";
             IsOpend = false;
             OldOpend = false;
-            DrawingPriority = (int)Common.DrawingPriority.Block;
+            DrawingPriority = (int)Common.DrawingPriority.Object;
         }
 
         public override void EnterRoom()

@@ -73,7 +73,6 @@ namespace FENNOVEL
         {
             Right,
             Left,
-            LEFT = Left,
         }
         public enum DrawingPriority
         {
@@ -91,14 +90,12 @@ namespace FENNOVEL
             Item = 11,
             Darkness=12,
             Mapchip_Front=13,
-            Effetct_Front=14,
+            Effect_Front=14,
             UI_Back = 15,
             UI_Middle = 16,
             UI_Front = 17,
             YesNo = 18,
-            All_Front = 19,
-            Block = Object, Box = Object, OneTimeSwitch = Gimmick, TSwicth = Gimmick,
-            EffectBack = Effect_Back, EffectFront = Effetct_Front, Character_Back = Enemy,
+            All_Front = 19
         }
         public enum UpdatePriority
         {
@@ -307,20 +304,6 @@ namespace FENNOVEL
             Arm = 128,
             Wind = 256,
             MagicStream=512,
-        }
-        //当たり判定の問い合わせ用。値は問い合わせ先が生成されたビット(マップチップ16、風256、梯子8、スイッチ64)
-        public enum TypeGroup : ushort
-        {
-            MapChip = (ushort)CollisionBits.RigidObject, Entity = (ushort)CollisionBits.RigidObject, Ladder = (ushort)CollisionBits.Gimmick,
-            Wind = (ushort)CollisionBits.Sensor, Player = (ushort)CollisionBits.Wind,
-            PlayerSensor = (ushort)CollisionBits.Arm, CatchedSensor = (ushort)CollisionBits.Sensor,
-        }
-        public enum Team : ushort { Player = (ushort)CollisionBits.Player }
-        public const ushort TypeGroupSENSOR = (ushort)CollisionBits.Sensor, TypeGroupJump = (ushort)CollisionBits.Wind, TypeGroupADJUST = (ushort)CollisionBits.RigidObject;
-        public const Collision2D.Team TeamNULL = Collision2D.Team.NULL, TeamNone = Collision2D.Team.NULL;
-        public static class ObjectAttribute
-        {
-            public enum Type : ushort { GIMMICKS = (ushort)CollisionBits.RigidObject }
         }
         public class StageParams:ICloneable
         {

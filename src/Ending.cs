@@ -19,7 +19,7 @@ namespace FENNOVEL
         {
             Staff = new Actor2DSprite();
             Staff.Texture = GraphicsManager.CreateTexture("gfx/staff.dds");
-            Staff.CenterPosition = CenterPosition.CENTER;
+            Staff.CenterPosition = CenterPosition.Center;
             AddActor(Staff);
 
             Staff.Color.A = 0;

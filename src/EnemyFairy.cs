@@ -411,22 +411,22 @@ namespace FENNOVEL
             if (body.GetVelocity().Y > -2)
                 body.ApplyImpulseForce(new Vector2D(0, -0.3f));
             int velocity = 3;
-            if (IO.GetArrowRight() == KeyState.Push && IO.GetArrowLeft() == KeyState.Non && TouchToRightWall == false&&((EntityStageScene)Scene).player.CanPlayerControll)
+            if (IO.GetArrowRight() == KeyState.CLICKED && IO.GetArrowLeft() == KeyState.NONE && TouchToRightWall == false&&((EntityStageScene)Scene).player.CanPlayerControll)
             {
                 var vel = body.GetVelocity() + new Vector2D(0.5f, 0);
                 if (vel.X > velocity)
                     vel.X = velocity;
                 body.SetVelocity(vel);
             }
-            if (IO.GetArrowLeft() == KeyState.Push && IO.GetArrowRight() == KeyState.Non && TouchToLeftWall == false && ((EntityStageScene)Scene).player.CanPlayerControll)
+            if (IO.GetArrowLeft() == KeyState.CLICKED && IO.GetArrowRight() == KeyState.NONE && TouchToLeftWall == false && ((EntityStageScene)Scene).player.CanPlayerControll)
             {
                 var vel = body.GetVelocity() - new Vector2D(0.5f, 0);
                 if (vel.X < -velocity)
                     vel.X = -velocity;
                 body.SetVelocity(vel);
             }
-            if ((IO.GetArrowRight() == KeyState.Non && IO.GetArrowLeft() == KeyState.Non) ||
-                (IO.GetArrowRight() == KeyState.Push && IO.GetArrowLeft() == KeyState.Push))
+            if ((IO.GetArrowRight() == KeyState.NONE && IO.GetArrowLeft() == KeyState.NONE) ||
+                (IO.GetArrowRight() == KeyState.CLICKED && IO.GetArrowLeft() == KeyState.CLICKED))
             {
                 var vel = body.GetVelocity();
                 vel.X = 0;

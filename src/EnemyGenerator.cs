@@ -21,7 +21,7 @@ namespace FENNOVEL
 			Position = InitPositon;
 
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle Col = world.manager.CreateRectangle(64,64,(ushort)Team.GIMMICK,(ushort)(Team.ENEMY | Team.PLAYERSHOT));
+			ObjectRectangle Col = world.manager.CreateRectangle(64,64,(ushort)Common.CollisionBits.Sensor,(ushort)(Common.CollisionBits.Enemy | Common.CollisionBits.Arm | Common.CollisionBits.Explosion));
 			Col.PosX = Position.X;
 			Col.PosY = Position.Y;
 			Col.IsHit = true;
@@ -127,7 +127,7 @@ namespace FENNOVEL
 		
 		public bool CheckHitRigidObject()
 		{
-			var attr = new ObjectAttribute((ushort)Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup,(ushort)Team.RIGID,Team.NULL,Team.NULL, body.GetShape().Group);
+			var attr = new ObjectAttribute((ushort)Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup,(ushort)Common.CollisionBits.RigidObject,Team.NULL,Team.NULL, body.GetShape().Group);
 			var list = GetHitRectangleObjects(Position,new Vector2D(32,32),attr,body.GetShape(),true);
 			if(list.Length > 0)
 				return true;
@@ -293,7 +293,7 @@ namespace FENNOVEL
 			Position = InitPos;
 			Texture = GraphicsManager.CreateTexture("gfx/char/flan/Leavatein.dds");
 			
-			if(dir == Common.Direction.LEFT)
+			if(dir == Common.Direction.Left)
 			{
 				vel = new Vector2D(15,0);
 				Angle = 0;

@@ -48,13 +48,13 @@ namespace FENNOVEL
 
             Collision2D.ObjectRectangle NewRect = this.world.manager.CreateRectangle(
                                            EnemySize, EnemySize,
-                                             (ushort)Collision2D.TypeGroup.eActor,
-                                             (ushort)Collision2D.Group.ePlayer
-                                                                        | (ushort)Collision2D.Group.eEnemy
-                                                                        | (ushort)Collision2D.Group.eMap
-                                                                        | (ushort)Collision2D.Group.eSensor
-                                                                        | (ushort)Collision2D.Group.eAttackS
-                                                                        | (ushort)Collision2D.Group.eAttackL);
+                                             (ushort)Common.CollisionBits.Enemy,
+                                             (ushort)Common.CollisionBits.Player
+                                                                        | (ushort)Common.CollisionBits.Enemy
+                                                                        | (ushort)Common.CollisionBits.RigidObject
+                                                                        | (ushort)Common.CollisionBits.Sensor
+                                                                        | (ushort)Common.CollisionBits.Arm
+                                                                        | (ushort)Common.CollisionBits.Explosion);
             NewRect.PosX = Position.X;
             NewRect.PosY = Position.Y;
             NewRect.IsHit = true;
@@ -63,7 +63,7 @@ namespace FENNOVEL
             this.body.SetActor(this);
             HitAttribute = new Collision2D.ObjectAttribute(
                                               body.GetShape().GetAttribute().TypeGroup,
-                                              (ushort)Collision2D.Group.eMap,
+                                              (ushort)Common.CollisionBits.RigidObject,
                                               (Collision2D.Team)255, (Collision2D.Team)255,
                                               body.GetShape().Group);
             
@@ -177,7 +177,7 @@ namespace FENNOVEL
         {
             ObjectAttribute HitSense = new ObjectAttribute(
                                               body.GetShape().GetAttribute().TypeGroup,
-                                              (ushort)Collision2D.Group.eSensor,
+                                              (ushort)Common.CollisionBits.Sensor,
                                               (Collision2D.Team)255, (Collision2D.Team)255,
                                               body.GetShape().Group);
             Collision2D.CollisionObject[] co = GetHitRectangleObjects(Position + body.GetVelocity(),
@@ -198,7 +198,7 @@ namespace FENNOVEL
         {
             ObjectAttribute HitEnemy = new ObjectAttribute(
                                                 body.GetShape().GetAttribute().TypeGroup,
-                                                (ushort)Collision2D.Group.eEnemy,
+                                                (ushort)Common.CollisionBits.Enemy,
                                                 (Collision2D.Team)255, (Collision2D.Team)255,
                                                 body.GetShape().Group);
             Collision2D.CollisionObject[] co = GetHitRectangleObjects(Position + body.GetVelocity(),
@@ -223,7 +223,7 @@ namespace FENNOVEL
         {
             ObjectAttribute HitPlayer = new ObjectAttribute(
                                 body.GetShape().GetAttribute().TypeGroup,
-                                (ushort)Collision2D.Group.ePlayer,
+                                (ushort)Common.CollisionBits.Player,
                                 (Collision2D.Team)255, (Collision2D.Team)255,
                                 body.GetShape().Group);
             Collision2D.CollisionObject[] co = GetHitRectangleObjects(Position + body.GetVelocity(),
@@ -459,7 +459,7 @@ namespace FENNOVEL
         {
             ObjectAttribute HitEnemy = new ObjectAttribute(
                                              body.GetShape().GetAttribute().TypeGroup,
-                                             (ushort)Collision2D.Group.eEnemy,
+                                             (ushort)Common.CollisionBits.Enemy,
                                              (Collision2D.Team)255, (Collision2D.Team)255,
                                              body.GetShape().Group);
             Vector2D Margin = new Vector2D(5, 0);
@@ -481,7 +481,7 @@ namespace FENNOVEL
         {
             ObjectAttribute HallCheck = new ObjectAttribute(
                                 body.GetShape().GetAttribute().TypeGroup,
-                                (ushort)Collision2D.Group.eMap,
+                                (ushort)Common.CollisionBits.RigidObject,
                                 (Collision2D.Team)255, (Collision2D.Team)255,
                                 body.GetShape().Group);
             Vector2D Margin = new Vector2D(18, 31);

@@ -879,7 +879,7 @@ namespace FENNOVEL
 
         public override void OnUpdated()
         {
-            if (IO.GetCameraState() == KeyState.Holding && !player.IsPlayerInvinsible() && CanUseCameraMode)
+            if (IO.GetCameraState() == KeyState.PRESSED && !player.IsPlayerInvinsible() && CanUseCameraMode)
             {
                 IsCameraMode = true;
             }
@@ -912,7 +912,7 @@ namespace FENNOVEL
 
             world.Calculate();
 
-            if (IO.GetPauseKeyState() == KeyState.Executed && this.Time > 10 && !PlayerData.IsPlayerDead())
+            if (IO.GetPauseKeyState() == KeyState.CLICKED && this.Time > 10 && !PlayerData.IsPlayerDead())
             {
                 PauseScene PauseScene = new PauseScene(this.ParentStageManager);
                 Core.AddScene(PauseScene);

@@ -36,8 +36,8 @@ namespace FENNOVEL
         {
             ObjectAttribute targetAttr = new ObjectAttribute();
 
-            targetAttr.Team = Team.All;
-            targetAttr.TeamMask = Team.All;
+            targetAttr.Team = Team.ALL;
+            targetAttr.TeamMask = Team.ALL;
             targetAttr.TypeGroup = 0x100;
             targetAttr.TypeMask = 0x010;
             var objs = GetHitRectangleObjects(body.GetPosition() + new Vector2D(0, -32), new Vector2D(64, 10), targetAttr, body.GetShape(), true);
@@ -364,7 +364,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            CenterPosition = CenterPosition.MiddleCenter;
+            CenterPosition = CenterPosition.Center;
             ((EntityStageScene)Scene).CanUseCameraMode = false;
         }
         public override void OnUpdate()
@@ -420,7 +420,7 @@ namespace FENNOVEL
         {
 
             this.Texture = GraphicsManager.CreateTexture("gfx/char/player/blackout.dds");
-            SetInitData(Common.DrawingPriority.Effetct_Front, Common.ActorType.Gimmick, "Black");
+            SetInitData(Common.DrawingPriority.Effect_Front, Common.ActorType.Gimmick, "Black");
             this.min = min;
             this.max = max;
             this.switchID = SwitchID;
@@ -434,7 +434,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            CenterPosition = CenterPosition.MiddleCenter;
+            CenterPosition = CenterPosition.Center;
             ((EntityStageScene)Scene).CanUseCameraMode = false;
         }
         public override void OnUpdate()

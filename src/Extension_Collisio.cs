@@ -22,8 +22,8 @@ namespace FENNOVEL
                 CollisionObject[] buffer = null;
                 Collision2D.ObjectAttribute attr = new Collision2D.ObjectAttribute()
                 {
-                    Team = Collision2D.Team.All,
-                    TeamMask = Collision2D.Team.All,
+                    Team = Collision2D.Team.ALL,
+                    TeamMask = Collision2D.Team.ALL,
                     TypeGroup = rect.GetTypeGroup(),
                     TypeMask = rect.GetTypeMask()
                 };
@@ -50,8 +50,8 @@ namespace FENNOVEL
                 CollisionObject[] buffer = null;
                 Collision2D.ObjectAttribute attr = new Collision2D.ObjectAttribute()
                 {
-                    Team = Collision2D.Team.All,
-                    TeamMask = Collision2D.Team.All,
+                    Team = Collision2D.Team.ALL,
+                    TeamMask = Collision2D.Team.ALL,
                     TypeGroup = circle.GetTypeGroup(),
                     TypeMask = circle.GetTypeMask()
                 };
@@ -83,8 +83,8 @@ namespace FENNOVEL
         {
             return new ObjectAttribute()
             {
-                Team = Team.All,
-                TeamMask = Team.All,
+                Team = Team.ALL,
+                TeamMask = Team.ALL,
                 TypeGroup = co.GetTypeGroup(),
                 TypeMask = co.GetTypeMask()
             };

@@ -486,7 +486,7 @@ namespace FENNOVEL
                 s = new Vector2D(64, 64);
             }
 
-            ObjectAttribute oa = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)ObjectType.ENEMY, Team.ALL, Team.ALL, body.GetShape().Group);
+            ObjectAttribute oa = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.ALL, Team.ALL, body.GetShape().Group);
             CollisionObject[] colObj = this.GetHitRectangleObjects(Position + body.GetVelocity(), s, oa, body.GetShape(), true);
 
             foreach (CollisionObject co in colObj)

@@ -325,7 +325,7 @@ namespace FENNOVEL {
 				Texture = GraphicsManager.CreateTexture("gfx/StageChose/ui_canvas.dds"),
 				CenterPosition = CenterPosition.LeftTop,
 				Position = new Vector2D(30,0),
-				DrawingPriority = (int)Common.DrawingPriority.EffectBack
+				DrawingPriority = (int)Common.DrawingPriority.Effect_Back
 			};
 			Back.Color.A = 0;
 			AddActor(Back);
@@ -333,7 +333,7 @@ namespace FENNOVEL {
 				Position = new Vector2D(100, 90),
 				Font = Common.UzuraFont_mini,
 				CenterPosition = CenterPosition.LeftTop,
-				DrawingPriority = (int)Common.DrawingPriority.EffectFront,
+				DrawingPriority = (int)Common.DrawingPriority.Effect_Front,
 				Text = text,
 				IsShown = false
 			};
@@ -344,7 +344,7 @@ namespace FENNOVEL {
 			if(Back.Color.A < 1) {
 				Back.Color.A += 0.2f;
 			} else {
-				if(IO.GetAttackKeyState() == KeyState.Push || IO.GetJumpKeyState() == KeyState.Push) {
+				if(IO.GetAttackKeyState() == KeyState.CLICKED || IO.GetJumpKeyState() == KeyState.CLICKED) {
 					ESS.IsUpdated = true;
 					BeVanished();
 				} else {

@@ -69,7 +69,7 @@ namespace FENNOVEL
                     Src = Common.CutTexture(2, 0, 64, 84);
                     //プレイヤーが近くにいる&ゴール
                     Vector2D Distance = ((EntityStageScene)Scene).player.Position - Position;
-                    if (Distance.Length() < 20 && IO.GetArrowUp()==KeyState.keyDown && ((EntityStageScene)Scene).IsCameraMode==false)
+                    if (Distance.Length() < 20 && IO.GetArrowUp()==KeyState.CLICKED && ((EntityStageScene)Scene).IsCameraMode==false)
                     {
                         ((EntityStageScene)Scene).StageGoal();
                     }

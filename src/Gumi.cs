@@ -33,7 +33,7 @@ namespace FENNOVEL
         }
         public override void OnStart()
         {
-            base.DrawingPriority = (int)Common.DrawingPriority.Block;
+            base.DrawingPriority = (int)Common.DrawingPriority.Object;
             CanPlayerControlThisActor = false;
             IsFlying = false;
             CanTake = true;
@@ -61,7 +61,7 @@ namespace FENNOVEL
         }
         public override bool Step()
         {
-            if (IO.GetArrowDown() == KeyState.Pressed)
+            if (IO.GetArrowDown() == KeyState.PRESSED)
             {
                 GetPlayer().GetBody().SetVelocity(new Vector2D(0, 0));
             }

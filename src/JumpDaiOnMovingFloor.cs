@@ -110,7 +110,7 @@ namespace FENNOVEL
 			var Attrib =
 				new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup ,
 									19 ,
-									Team.All , Team.All ,
+									Team.ALL , Team.ALL ,
 									body.GetShape().Group);
 			if(RightFlag == true)
 			{

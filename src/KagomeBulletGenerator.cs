@@ -36,7 +36,7 @@ namespace FENNOVEL
 			OldPos = Position;
 			Scale = new Vector2D(0.7f , 0.7f);
 			Texture = GraphicsManager.CreateTexture("effect/Texture/Particle02.dds");
-			AlphaBlend = AlphaBlend.Add;
+			AlphaBlend = AlphaBlend.ADD;
 
 			SetInitData(Common.DrawingPriority.Enemy ,
 				Common.ActorType.Enemy , "KagomeGem");

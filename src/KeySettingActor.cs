@@ -12,7 +12,7 @@ namespace FENNOVEL
 			this.ConstText = text;
 			this.Position = Pos;
 			this.KeyID = KeyID;
-			this.CenterPosition = CenterPosition.Left;
+			this.CenterPosition = CenterPosition.LeftCenter;
 			this.DrawingPriority = 17;
 		}
 

@@ -62,7 +62,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            base.DrawingPriority = (int)Common.DrawingPriority.Block;
+            base.DrawingPriority = (int)Common.DrawingPriority.Object;
             CanPlayerControlThisActor = false;
             IsFlying = false;
             Position = InitPositon;

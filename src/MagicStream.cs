@@ -58,7 +58,7 @@ namespace FENNOVEL
 			body.EnableGravityEffect(false);
 			body.SetActor(this);
 
-			AlphaBlend = AlphaBlend.Add;
+			AlphaBlend = AlphaBlend.ADD;
 
 			switch (magicColor)
 			{

@@ -251,7 +251,7 @@ namespace FENNOVEL
                 }
                 if (cTimer.GetCurrentSate() > 0.8 && !cTimer.TerminalCount())
                 {
-                    ObjectAttribute attr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)TypeAttribute.Player.Player, Team.All, Team.All, body.GetShape().Group);
+                    ObjectAttribute attr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.ALL, Team.ALL, body.GetShape().Group);
                     CollisionObject[] COPs = GetHitRectangleObjects(Position + body.GetVelocity() + new Vector2D(offset, 0), new Vector2D(lazarLen, 5), attr, body.GetShape(), true);
                     foreach (CollisionObject COp in COPs)
                     {

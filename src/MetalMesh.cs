@@ -88,7 +88,7 @@ namespace FENNOVEL
                 roof = true;
             }
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 19, CollisionManager.NONE_TEAM, CollisionManager.NONE_TEAM, body.GetShape().Group);
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 19, Team.NULL, Team.NULL, body.GetShape().Group);
             CollisionObject[] OtherCol;
             if (right)
             {

@@ -34,7 +34,7 @@ namespace FENNOVEL
             this.DrawingPriority = 4;
             this.world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle sh = world.manager.CreateRectangle(10, 10,
-                (ushort)(ObjectType.RECTANGLE), (ushort)18);
+                (ushort)(Common.CollisionBits.RigidObject), (ushort)18);
             sh.PosX = this.Position.X;
             sh.PosY = this.Position.Y;
             sh.IsHit = true;

@@ -10,7 +10,7 @@ namespace FENNOVEL
         public MoyoActorGen(Vector2D Dir)
         {
             this.Dir = Dir;
-            CenterPosition = CenterPosition.TopLeft;
+            CenterPosition = CenterPosition.LeftTop;
         }
         public override void OnStart()
         {

@@ -173,10 +173,10 @@ namespace FENNOVEL {
 
         public override void OnUpdated() {
             nextArrow n_arrow = nextArrow.NA;
-            if (IO.GetArrowDown() == umw.KeyState.Press) n_arrow = nextArrow.D;
-            if (IO.GetArrowUp() == umw.KeyState.Press) n_arrow = nextArrow.U;
-            if (IO.GetArrowRight() == umw.KeyState.Press) n_arrow = nextArrow.R;
-            if (IO.GetArrowLeft() == umw.KeyState.Press) n_arrow = nextArrow.L;
+            if (IO.GetArrowDown() == umw.KeyState.CLICKED) n_arrow = nextArrow.D;
+            if (IO.GetArrowUp() == umw.KeyState.CLICKED) n_arrow = nextArrow.U;
+            if (IO.GetArrowRight() == umw.KeyState.CLICKED) n_arrow = nextArrow.R;
+            if (IO.GetArrowLeft() == umw.KeyState.CLICKED) n_arrow = nextArrow.L;
 
             if (!KeyPadSetting) {
                 CurrentItem = ChangeNextItem(CurrentItem, n_arrow);
@@ -184,7 +184,7 @@ namespace FENNOVEL {
                 Cursole.Position = MenuItemPosition[(int)CurrentItem];
                 NotificationText.Text = NotificationStrings[(int)CurrentItem];
             } else {
-                if (umw.Keyborad.GetState(umw.KeyCode.X) == umw.KeyState.Press) {
+                if (umw.Keyborad.GetState(umw.KeyCode.KEY_X) == umw.KeyState.CLICKED) {
                     KeyPadSetting = false;
                     umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, SEVolume / 100.0f);
                     se.Play(false);
@@ -364,7 +364,7 @@ namespace FENNOVEL {
         void Action() {
             switch (CurrentItem) {
                 case MenuItems.BGM:
-                    if (IO.GetArrowRight() == umw.KeyState.Press) {
+                    if (IO.GetArrowRight() == umw.KeyState.CLICKED) {
                         GC.Collect();
                         BGMVolume += 10;
                         if (BGMVolume > 100) BGMVolume = 100;
@@ -372,7 +372,7 @@ namespace FENNOVEL {
                         BGMVolume = (BGMVolume / 10) * 10;
                         BGMBar.Position = new umw.Vector2D(306 + 170 * BGMVolume / 100.0f, 164);
                     }
-                    if (IO.GetArrowLeft() == umw.KeyState.Press) {
+                    if (IO.GetArrowLeft() == umw.KeyState.CLICKED) {
                         GC.Collect();
                         BGMVolume -= 10;
                         if (BGMVolume < 0) BGMVolume = 0;
@@ -383,14 +383,14 @@ namespace FENNOVEL {
                     break;
                 case MenuItems.SE:
                     GC.Collect();
-                    if (IO.GetArrowRight() == umw.KeyState.Press) {
+                    if (IO.GetArrowRight() == umw.KeyState.CLICKED) {
                         SEVolume += 10;
                         if (SEVolume > 100) SEVolume = 100;
                         SEVolume = (SEVolume / 10) * 10;
                         umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/VolumeSet.wav", 10, SEVolume / 100.0f);
                         se.Play(false);
                     }
-                    if (IO.GetArrowLeft() == umw.KeyState.Press) {
+                    if (IO.GetArrowLeft() == umw.KeyState.CLICKED) {
                         SEVolume -= 10;
                         if (SEVolume < 0) SEVolume = 0;
                         SEVolume = (SEVolume / 10) * 10;
@@ -400,7 +400,7 @@ namespace FENNOVEL {
                     SEBar.Position = new umw.Vector2D(306 + 170 * SEVolume / 100.0f, 195);
                     break;
                 case MenuItems.KeySetting:
-                    if (IO.GetJumpKeyState() == umw.KeyState.Press) {
+                    if (IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
                         if (umw.Joystick.JoystickCount > 0) {
                             CurrentKey = KeyImtes.Jump;
                             KeyPadSetting = true;
@@ -413,7 +413,7 @@ namespace FENNOVEL {
                     }
                     break;
                 case MenuItems.OK:
-                    if (IO.GetJumpKeyState() == umw.KeyState.Press) {
+                    if (IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
                         JID = Option.JoyPadKeySet.JoyStcikID;
                         JK = Option.JoyPadKeySet.JumpKey;
                         AK = Option.JoyPadKeySet.AttackKey;
@@ -430,7 +430,7 @@ namespace FENNOVEL {
                     }
                     break;
                 case MenuItems.Cancel:
-                    if (IO.GetJumpKeyState() == umw.KeyState.Press) {
+                    if (IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
                         GC.Collect();
                         umw.StaticSound cancel = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 4, Option.MaxSEVolume);
                         cancel.Play(false);

@@ -86,14 +86,14 @@ namespace FENNOVEL
 				}
 			}
 
-			if (IO.GetAttackKeyState() == KeyState.Push)
+			if (IO.GetAttackKeyState() == KeyState.CLICKED)
 			{
 				CancelSE.Play();
 				BeVanished();
 				return;
 			}
 
-			if (IO.GetJumpKeyState() == KeyState.Push)
+			if (IO.GetJumpKeyState() == KeyState.CLICKED)
 			{
 				KetteiFlag = true;
 				menu[(int)CurrentMenuItem].Kettei();
@@ -101,12 +101,12 @@ namespace FENNOVEL
 				return;
 			}
 
-			if (IO.GetArrowDown() == KeyState.Push)
+			if (IO.GetArrowDown() == KeyState.CLICKED)
 			{
 				CurrentMenuItem = (MenuItem)(((int)CurrentMenuItem + 1) % 4);
 				cursoleSE.Play();
 			}
-			if (IO.GetArrowUp() == KeyState.Push)
+			if (IO.GetArrowUp() == KeyState.CLICKED)
 			{
 				CurrentMenuItem = (MenuItem)(((int)CurrentMenuItem - 1 + 4) % 4);
 				cursoleSE.Play();

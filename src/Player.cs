@@ -215,7 +215,7 @@ namespace FENNOVEL
             //多分必要
             world = entityStageScene.GetWorld();
 
-            var rec = world.manager.CreateRectangle(42, 64, (ushort)Common.Team.Player, (ushort)122);
+            var rec = world.manager.CreateRectangle(42, 64, (ushort)Common.CollisionBits.Player, (ushort)122);
             rec.PosX = Position.X;
 
             rec.PosY = Position.Y;
@@ -905,7 +905,7 @@ namespace FENNOVEL
                         if (MaxInvincibleTime - InvincibleTimer > 40)
                         {
                             //右ボタンが押された時
-                            if (IO.GetArrowRight() == KeyState.Preesed && CanPlayerControll)
+                            if (IO.GetArrowRight() == KeyState.PRESSED && CanPlayerControll)
                             {
                                 playerData.playerDirection = Common.Direction.Right;
                                 Vector2D nextvel = body.GetVelocity() + new Vector2D(1, 0);
@@ -917,7 +917,7 @@ namespace FENNOVEL
                             }
 
                             //左ボタンが押された時
-                            if (IO.GetArrowLeft() == KeyState.Preesed && CanPlayerControll)
+                            if (IO.GetArrowLeft() == KeyState.PRESSED && CanPlayerControll)
                             {
                                 playerData.playerDirection = Common.Direction.Left;
                                 Vector2D nextvel = body.GetVelocity() - new Vector2D(1, 0);
@@ -933,7 +933,7 @@ namespace FENNOVEL
                     if (MaxInvincibleTime - InvincibleTimer > 40)
                     {
                         //横移動
-                        if ((IO.GetArrowRight() == KeyState.Up && IO.GetArrowLeft() == KeyState.Up) || !CanPlayerControll)
+                        if ((IO.GetArrowRight() == KeyState.NONE && IO.GetArrowLeft() == KeyState.NONE) || !CanPlayerControll)
                         {
                             Vector2D nextvel = body.GetVelocity();
                             nextvel.X = 0;
@@ -941,13 +941,13 @@ namespace FENNOVEL
                         }
 
                         //投げ
-                        if (IO.GetAttackKeyState() == KeyState.PreesedTime && CanPlayerControll && CatchedActor.Throw())
+                        if (IO.GetAttackKeyState() == KeyState.CLICKED && CanPlayerControll && CatchedActor.Throw())
                         {
                             SE_ThrowSide.Play();
                             DropObject();
                         }
 
-                        if (CanPlayerControll && ((IO.GetJumpKeyState() == KeyState.PreesedTime) || (IO.GetArrowDown() == KeyState.Preesed && IO.GetAttackKeyState() == KeyState.PreesedTime)) && body.GetVelocity().Y > -2
+                        if (CanPlayerControll && ((IO.GetJumpKeyState() == KeyState.CLICKED) || (IO.GetArrowDown() == KeyState.PRESSED && IO.GetAttackKeyState() == KeyState.CLICKED)) && body.GetVelocity().Y > -2
                             && CatchedActor.Step())
                         {
                             Vector2D nextvel = new Vector2D(0, -8);
@@ -966,7 +966,7 @@ namespace FENNOVEL
                     if (MaxInvincibleTime - InvincibleTimer > 40)
                     {
                         //ジャンプ
-                        if (IO.GetJumpKeyState() == KeyState.PreesedTime && OnFloor && CanPlayerControll)
+                        if (IO.GetJumpKeyState() == KeyState.CLICKED && OnFloor && CanPlayerControll)
                         {
                             Vector2D nextvel = body.GetVelocity() + new Vector2D(0, -5);
                             body.SetVelocity(nextvel);
@@ -974,7 +974,7 @@ namespace FENNOVEL
                         }
 
                         //ジャンプ
-                        if (IO.GetJumpKeyState() == KeyState.Preesed && CanPlayerControll && JumpButtonTimer < 5)
+                        if (IO.GetJumpKeyState() == KeyState.PRESSED && CanPlayerControll && JumpButtonTimer < 5)
                         {
                             Vector2D nextvel = body.GetVelocity() + new Vector2D(0, -0.45f);
                             body.SetVelocity(nextvel);
@@ -982,13 +982,13 @@ namespace FENNOVEL
                         }
 
                         //空中ジャンプ禁止
-                        if (IO.GetJumpKeyState() == KeyState.Up && CanPlayerControll && !OnFloor)
+                        if (IO.GetJumpKeyState() == KeyState.NONE && CanPlayerControll && !OnFloor)
                         {
                             JumpButtonTimer = 9999;
                         }
 
                         //右ボタンが押された時
-                        if (IO.GetArrowRight() == KeyState.Preesed && CanPlayerControll)
+                        if (IO.GetArrowRight() == KeyState.PRESSED && CanPlayerControll)
                         {
                             playerData.playerDirection = Common.Direction.Right;
                             Vector2D nextvel = body.GetVelocity() + new Vector2D(1, 0);
@@ -999,7 +999,7 @@ namespace FENNOVEL
                             body.SetVelocity(nextvel);
                         }
 
-                        if (IO.GetArrowLeft() == KeyState.Preesed && CanPlayerControll)
+                        if (IO.GetArrowLeft() == KeyState.PRESSED && CanPlayerControll)
                         {
                             playerData.playerDirection = Common.Direction.Left;
                             Vector2D nextvel = body.GetVelocity() - new Vector2D(1, 0);
@@ -1011,7 +1011,7 @@ namespace FENNOVEL
                         }
 
                         //横移動
-                        if ((IO.GetArrowRight() == KeyState.Up && IO.GetArrowLeft() == KeyState.Up) || !CanPlayerControll)
+                        if ((IO.GetArrowRight() == KeyState.NONE && IO.GetArrowLeft() == KeyState.NONE) || !CanPlayerControll)
                         {
                             Vector2D nextvel = body.GetVelocity();
                             nextvel.X = 0;
@@ -1019,13 +1019,13 @@ namespace FENNOVEL
                         }
 
                         //投げ
-                        if (IO.GetAttackKeyState() == KeyState.PreesedTime && CanPlayerControll && CatchedActor.Throw())
+                        if (IO.GetAttackKeyState() == KeyState.CLICKED && CanPlayerControll && CatchedActor.Throw())
                         {
                             SE_ThrowSide.Play();
                             DropObject();
                         }
 
-                        if (CanPlayerControll && ((IO.GetJumpKeyState() == KeyState.PreesedTime) || (IO.GetArrowDown() == KeyState.Preesed && IO.GetAttackKeyState() == KeyState.PreesedTime)) && body.GetVelocity().Y > -2
+                        if (CanPlayerControll && ((IO.GetJumpKeyState() == KeyState.CLICKED) || (IO.GetArrowDown() == KeyState.PRESSED && IO.GetAttackKeyState() == KeyState.CLICKED)) && body.GetVelocity().Y > -2
                             && CatchedActor.Step())
                         {
                             Vector2D nextvel = new Vector2D(0, -8);
@@ -1065,11 +1065,11 @@ namespace FENNOVEL
                             body.ApplyImpulseForce(new Vector2D(0, -0.7f));
                         }
 
-                        if (IO.GetArrowRight() == KeyState.Preesed && CatchingTimer == 0 && CanPlayerControll)
+                        if (IO.GetArrowRight() == KeyState.PRESSED && CatchingTimer == 0 && CanPlayerControll)
                         {
                             playerData.playerDirection = Common.Direction.Right;
                         }
-                        if (IO.GetArrowLeft() == KeyState.Preesed && CatchingTimer == 0 && CanPlayerControll)
+                        if (IO.GetArrowLeft() == KeyState.PRESSED && CatchingTimer == 0 && CanPlayerControll)
                         {
                             playerData.playerDirection = Common.Direction.Left;
                         }
@@ -1081,7 +1081,7 @@ namespace FENNOVEL
 
                     if (MaxInvincibleTime - InvincibleTimer > 40)
                     {
-                        if (IO.GetArrowRight() == KeyState.Preesed && CanPlayerControll)
+                        if (IO.GetArrowRight() == KeyState.PRESSED && CanPlayerControll)
                         {
                             playerData.playerDirection = Common.Direction.Right;
                             Vector2D nextvel = body.GetVelocity() + new Vector2D(1, 0);
@@ -1091,7 +1091,7 @@ namespace FENNOVEL
                             }
                             body.SetVelocity(nextvel);
                         }
-                        if (IO.GetArrowLeft() == KeyState.Preesed && CanPlayerControll)
+                        if (IO.GetArrowLeft() == KeyState.PRESSED && CanPlayerControll)
                         {
                             playerData.playerDirection = Common.Direction.Left;
                             Vector2D nextvel = body.GetVelocity() - new Vector2D(1, 0);
@@ -1104,7 +1104,7 @@ namespace FENNOVEL
                     }
                 }
                 //横移動
-                if ((IO.GetArrowRight() == KeyState.Up && IO.GetArrowLeft() == KeyState.Up) || !CanPlayerControll)
+                if ((IO.GetArrowRight() == KeyState.NONE && IO.GetArrowLeft() == KeyState.NONE) || !CanPlayerControll)
                 {
                     Vector2D nextvel = body.GetVelocity();
                     nextvel.X = 0;
@@ -1112,7 +1112,7 @@ namespace FENNOVEL
                 }
 
                 //キャッチ
-                if (IO.GetAttackKeyState() == KeyState.PreesedTime && CanPlayerControll && CatchingTimer == 0)
+                if (IO.GetAttackKeyState() == KeyState.CLICKED && CanPlayerControll && CatchingTimer == 0)
                 {
                     SE_CatchingArm.Play();
                     CatchingTimer = CathcingTimerMAX;
@@ -1153,7 +1153,7 @@ namespace FENNOVEL
                     else
                     {
                         Vector2D nextvel = new Vector2D();
-                        if (IO.GetArrowUp() == KeyState.Preesed && CanPlayerControll)
+                        if (IO.GetArrowUp() == KeyState.PRESSED && CanPlayerControll)
                         {
                             nextvel.Y = -2;
                             if(OnRoof)
@@ -1161,7 +1161,7 @@ namespace FENNOVEL
                                 nextvel.Y = 0;
                             }
                         }
-                        if (IO.GetArrowDown() == KeyState.Preesed && CanPlayerControll)
+                        if (IO.GetArrowDown() == KeyState.PRESSED && CanPlayerControll)
                         {
                             nextvel.Y = 2;
                             if(OnFloor)
@@ -1170,28 +1170,28 @@ namespace FENNOVEL
                             }
                         }
 
-                        if ((IO.GetArrowUp() == KeyState.Up &&IO.GetArrowDown() == KeyState.Up)||!CanPlayerControll)
+                        if ((IO.GetArrowUp() == KeyState.NONE &&IO.GetArrowDown() == KeyState.NONE)||!CanPlayerControll)
                         {
                             nextvel.Y = 0;
                         }
 
-                        if (IO.GetArrowLeft() == KeyState.Preesed && CanPlayerControll && !TouchToLeftWall)
+                        if (IO.GetArrowLeft() == KeyState.PRESSED && CanPlayerControll && !TouchToLeftWall)
                         {
                             nextvel.X = -3;
                         }
-                        if (IO.GetArrowRight() == KeyState.Preesed && CanPlayerControll && !TouchToRightWall)
+                        if (IO.GetArrowRight() == KeyState.PRESSED && CanPlayerControll && !TouchToRightWall)
                         {
                             nextvel.X = 3;
                         }
 
-                        if ((IO.GetArrowRight() == KeyState.Up && IO.GetArrowLeft() == KeyState.Up)||!CanPlayerControll)
+                        if ((IO.GetArrowRight() == KeyState.NONE && IO.GetArrowLeft() == KeyState.NONE)||!CanPlayerControll)
                         {
                             nextvel.X = 0;
                         }
 
                         body.SetVelocity(nextvel);
 
-                        if (IO.GetJumpKeyState() == KeyState.PreesedTime && !OnRoof && CanPlayerControll)
+                        if (IO.GetJumpKeyState() == KeyState.CLICKED && !OnRoof && CanPlayerControll)
                         {
                             Vector2D nextvelocity = new Vector2D(0, -4);
                             body.SetVelocity(nextvelocity);
@@ -1206,7 +1206,7 @@ namespace FENNOVEL
                 else
                 {
                     body.EnableGravityEffect(true);
-                    if ((IO.GetArrowDown() == KeyState.Preesed || IO.GetArrowUp() == KeyState.Preesed) && CanPlayerControll)
+                    if ((IO.GetArrowDown() == KeyState.PRESSED || IO.GetArrowUp() == KeyState.PRESSED) && CanPlayerControll)
                     {
                         if (!haveSomeone)
                         {
@@ -1226,8 +1226,8 @@ namespace FENNOVEL
                     }
 
                     //右ボタンが押された時
-                    if ((IO.GetArrowRight() == KeyState.Preesed
-                        && IO.GetArrowLeft() == KeyState.Up)
+                    if ((IO.GetArrowRight() == KeyState.PRESSED
+                        && IO.GetArrowLeft() == KeyState.NONE)
                         && CanPlayerControll)
                     {
                         playerData.playerDirection = Common.Direction.Right;
@@ -1242,8 +1242,8 @@ namespace FENNOVEL
                     }
 
                     //左ボタンが押された時
-                    if ((IO.GetArrowLeft() == KeyState.Preesed
-                        && IO.GetArrowRight() == KeyState.Up)
+                    if ((IO.GetArrowLeft() == KeyState.PRESSED
+                        && IO.GetArrowRight() == KeyState.NONE)
                         && CanPlayerControll)
                     {
                         playerData.playerDirection = Common.Direction.Left;
@@ -1256,7 +1256,7 @@ namespace FENNOVEL
                     }
 
                     //横移動
-                    if ((IO.GetArrowRight() == KeyState.Up && IO.GetArrowLeft() == KeyState.Up) || (IO.GetArrowRight() == KeyState.Preesed && IO.GetArrowLeft() == KeyState.Preesed) || !CanPlayerControll)
+                    if ((IO.GetArrowRight() == KeyState.NONE && IO.GetArrowLeft() == KeyState.NONE) || (IO.GetArrowRight() == KeyState.PRESSED && IO.GetArrowLeft() == KeyState.PRESSED) || !CanPlayerControll)
                     {
                         Vector2D nextvel = body.GetVelocity();
                         nextvel.X = 0;
@@ -1265,7 +1265,7 @@ namespace FENNOVEL
 
 
                     //＊ジャンプ判定
-                    if (IO.GetJumpKeyState() == KeyState.PreesedTime && OnFloor && CanPlayerControll)
+                    if (IO.GetJumpKeyState() == KeyState.CLICKED && OnFloor && CanPlayerControll)
                     {
                         Vector2D nextvel = body.GetVelocity() + new Vector2D(0, -5);
                         body.SetVelocity(nextvel);
@@ -1278,7 +1278,7 @@ namespace FENNOVEL
                         body.SetVelocity(new Vector2D(body.GetVelocity().X, -13));
                     }
 
-                    if (IO.GetJumpKeyState() == KeyState.Preesed && CanPlayerControll)
+                    if (IO.GetJumpKeyState() == KeyState.PRESSED && CanPlayerControll)
                     {
                         if (JumpButtonTimer < 5)
                         {
@@ -1315,7 +1315,7 @@ namespace FENNOVEL
                     }
 
                     //滑空中断
-                    if (IO.GetJumpKeyState() == KeyState.Up)
+                    if (IO.GetJumpKeyState() == KeyState.NONE)
                     {
                         if (!OnFloor)
                         {
@@ -1331,7 +1331,7 @@ namespace FENNOVEL
                     if (!haveSomeone)
                     {
                         //キャッチ
-                        if (IO.GetAttackKeyState() == KeyState.PreesedTime && CanPlayerControll && (CatchingTimer == 0) && CatchIntervalTimer == 0)
+                        if (IO.GetAttackKeyState() == KeyState.CLICKED && CanPlayerControll && (CatchingTimer == 0) && CatchIntervalTimer == 0)
                         {
                             CatchingTimer = CathcingTimerMAX;
                             FloatingTimer = MaxFloatTime;
@@ -1344,7 +1344,7 @@ namespace FENNOVEL
                         if (CanPlayerControll)
                         {
                             //下に投げる: jump入力とattack入力（＊１）
-                            if ((IO.GetJumpKeyState() == KeyState.PreesedTime) || (IO.GetArrowDown() == KeyState.Preesed && IO.GetAttackKeyState() == KeyState.PreesedTime))
+                            if ((IO.GetJumpKeyState() == KeyState.CLICKED) || (IO.GetArrowDown() == KeyState.PRESSED && IO.GetAttackKeyState() == KeyState.CLICKED))
                             {
                                 if (!OnFloor && body.GetVelocity().Y > -4 && CatchedActor.Step())
                                 {
@@ -1364,7 +1364,7 @@ namespace FENNOVEL
                             else
                             {
                                 //横に投げる
-                                if (IO.GetAttackKeyState() == KeyState.PreesedTime && CatchedActor.Throw())
+                                if (IO.GetAttackKeyState() == KeyState.CLICKED && CatchedActor.Throw())
                                 {
                                     SE_ThrowSide.Play();
                                     CatchIntervalTimer = 15;
@@ -1494,8 +1494,8 @@ namespace FENNOVEL
 
             attrib.Team = Team.System;
             attrib.TeamMask = Team.System;
-            attrib.TypeGroup = (ushort)Common.TypeGroup.MapChip;
-            attrib.TypeMask = (ushort)(Common.TypeGroup.Entity);
+            attrib.TypeGroup = (ushort)Common.CollisionBits.RigidObject;
+            attrib.TypeMask = (ushort)(Common.CollisionBits.RigidObject);
 
             big_wallobj = GetHitRectangleObjects(nextpos + new Vector2D(19, 0), new Vector2D(4, WallHitCheckSideLong),attrib , exceptionshapearray, true);
 
@@ -1855,8 +1855,8 @@ namespace FENNOVEL
 
             attrib.Team = Team.System;
             attrib.TeamMask = Team.System;
-            attrib.TypeGroup = (ushort)Common.TypeGroup.MapChip;
-            attrib.TypeMask = (ushort)(Common.TypeGroup.Entity);
+            attrib.TypeGroup = (ushort)Common.CollisionBits.RigidObject;
+            attrib.TypeMask = (ushort)(Common.CollisionBits.RigidObject);
 
             var velo = nextpos;
 
@@ -2098,8 +2098,8 @@ namespace FENNOVEL
             ObjectAttribute attrib;
             attrib.Team = Team.System;
             attrib.TeamMask = Team.System;
-            attrib.TypeGroup = (ushort)Common.TypeGroup.Wind;
-            attrib.TypeMask = (ushort)Common.TypeGroup.Player;
+            attrib.TypeGroup = (ushort)Common.CollisionBits.Sensor;
+            attrib.TypeMask = (ushort)Common.CollisionBits.Wind;
             hits = GetHitRectangleObjects(this.body.GetPosition(),new Vector2D(42,64), attrib, body.GetShape(), true);
             if (hits.Length > 0)
             {
@@ -2131,7 +2131,7 @@ namespace FENNOVEL
                 foreach (var w in CollisionObjectList)
                 {
                     CollisionObject c = w;
-                    if (c != null && Expand.GetBodyActor2D(c).IsAlive && c.GetTypeGroup()==(ushort)Common.TypeGroup.Ladder && Expand.GetBodyActor2D(c).GetType() ==typeof(Ladder))
+                    if (c != null && Expand.GetBodyActor2D(c).IsAlive && c.GetTypeGroup()==(ushort)Common.CollisionBits.Gimmick && Expand.GetBodyActor2D(c).GetType() ==typeof(Ladder))
                         TouchToLadder = true;
                 }
             }
@@ -2160,7 +2160,7 @@ namespace FENNOVEL
 
                 attrib.Team = Team.System;
                 attrib.TeamMask = Team.System;
-                attrib.TypeGroup = (ushort)Common.TypeGroup.PlayerSensor;
+                attrib.TypeGroup = (ushort)Common.CollisionBits.Arm;
                 attrib.TypeMask = (ushort)82;
 
                 allobjs = GetHitRectangleObjects(this.body.GetPosition() + new Vector2D(cti, 2),
@@ -2173,7 +2173,7 @@ namespace FENNOVEL
 
                 attrib.Team = Team.System;
                 attrib.TeamMask = Team.System;
-                attrib.TypeGroup = (ushort)Common.TypeGroup.PlayerSensor;
+                attrib.TypeGroup = (ushort)Common.CollisionBits.Arm;
                 attrib.TypeMask = (ushort)82;
 
                 allobjs = GetHitRectangleObjects(this.body.GetPosition() + new Vector2D(-cti, 2),
@@ -2211,7 +2211,7 @@ namespace FENNOVEL
                 }
                 else
                 {
-                    if ((hitObject.GetTypeGroup() & (ushort)(Common.TypeGroup.CatchedSensor)) != 0 && allobjs.Length == 1)
+                    if ((hitObject.GetTypeGroup() & (ushort)(Common.CollisionBits.Sensor)) != 0 && allobjs.Length == 1)
                     {
                         o.SensorTouch(this);
                     }
@@ -2227,8 +2227,8 @@ namespace FENNOVEL
 
             attrib.Team = Team.System;
             attrib.TeamMask = Team.System;
-            attrib.TypeGroup = (ushort)Common.TypeGroup.MapChip;
-            attrib.TypeMask = (ushort)Common.TypeGroup.Entity;
+            attrib.TypeGroup = (ushort)Common.CollisionBits.RigidObject;
+            attrib.TypeMask = (ushort)Common.CollisionBits.RigidObject;
 
             hits = GetHitRectangleObjects(this.body.GetPosition() + new Vector2D(0, -50), new Vector2D(40, 42), attrib, body.GetShape(), true);
 
@@ -2251,8 +2251,8 @@ namespace FENNOVEL
 
             attrib.Team = Team.System;
             attrib.TeamMask = Team.System;
-            attrib.TypeGroup = (ushort)Common.TypeGroup.MapChip;
-            attrib.TypeMask = (ushort)Common.TypeGroup.Entity;
+            attrib.TypeGroup = (ushort)Common.CollisionBits.RigidObject;
+            attrib.TypeMask = (ushort)Common.CollisionBits.RigidObject;
 
             if (this.haveSomeone == true)
             {

@@ -138,11 +138,11 @@ namespace FENNOVEL
             AddActor(m);
             Actor2DSprite s = new Actor2DSprite();
             s.Texture = umw.GraphicsManager.CreateTexture("gfx/title/TitleBack.dds");
-            s.CenterPosition = CenterPosition.TopLeft;
+            s.CenterPosition = CenterPosition.LeftTop;
             AddActor(s);
             Actor2DSprite s2 = new Actor2DSprite();
             s2.Texture = umw.GraphicsManager.CreateTexture("gfx/title/NewTitle2.dds");
-            s2.CenterPosition = CenterPosition.TopLeft;
+            s2.CenterPosition = CenterPosition.LeftTop;
             AddActor(s2);
 
             menu = new MenuActor[4];
@@ -213,7 +213,7 @@ namespace FENNOVEL
             if (NanimoSinaiTimer == 0)
             {
                 ChangeCursol();
-                if (IO.GetJumpKeyState() == KeyState.ON && !IsDisition)
+                if (IO.GetJumpKeyState() == KeyState.CLICKED && !IsDisition)
                 {
                     if (CurrentMenuItem == MenuItem.Continue && Common.CurrentSaveData == null)
                     {
@@ -264,12 +264,12 @@ namespace FENNOVEL
 
         private void ChangeCursol()
         {
-            if (IO.GetArrowUp() == KeyState.ON)
+            if (IO.GetArrowUp() == KeyState.CLICKED)
             {
                 CurrentMenuItem = (MenuItem)(((int)CurrentMenuItem + 3) % 4);
                 SE_ItemChange.Play(false);
             }
-            if (IO.GetArrowDown() == KeyState.ON)
+            if (IO.GetArrowDown() == KeyState.CLICKED)
             {
                 CurrentMenuItem = (MenuItem)(((int)CurrentMenuItem + 1) % 4);
                 SE_ItemChange.Play(false);

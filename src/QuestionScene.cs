@@ -64,13 +64,13 @@ namespace FENNOVEL {
                     }
                     return;
                 }
-                if (IO.GetArrowLeft() == umw.KeyState.Press || IO.GetArrowRight() == umw.KeyState.Press) {
+                if (IO.GetArrowLeft() == umw.KeyState.CLICKED || IO.GetArrowRight() == umw.KeyState.CLICKED) {
                     Flag = !Flag;
                     umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cursor.wav", 10, Option.MaxSEVolume);
                     se.Play(false);
                     AngleAmp = 2;
                 }
-                if(IO.GetJumpKeyState() == umw.KeyState.Press) {
+                if(IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
                     umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, Option.MaxSEVolume);
                     se.Play(false);
                     VanishFlag = true;

@@ -25,7 +25,7 @@ namespace FENNOVEL
             CoversationFilePaht = CoversationFilePath;
 
             Back = new BackGrondChanger();
-            Back.CenterPosition = CenterPosition.UPPER_LEFT;
+            Back.CenterPosition = CenterPosition.LeftTop;
             AddActor(Back);
             if (texture == null)
                 Back.IsShown = false;
@@ -33,13 +33,13 @@ namespace FENNOVEL
                 Back.SetNextTexutre(texture, 30);
 
             Serifback = new SerifBackground();
-            Serifback.CenterPosition = CenterPosition.UPPER_LEFT;
+            Serifback.CenterPosition = CenterPosition.LeftTop;
             Serifback.Position = new Vector2D(30f, 345f);
             AddActor(Serifback);
 
             Serihu = new SerifActor(this);
             Serihu.Font = Common.UzuraFont;
-            Serihu.CenterPosition = CenterPosition.UPPER_LEFT;
+            Serihu.CenterPosition = CenterPosition.LeftTop;
             Serihu.Position = new Vector2D(5, 350);
             Serihu.DrawingPriority = 10;
 
@@ -123,12 +123,12 @@ namespace FENNOVEL
             bool N = false;
             if (index < ConvStringList.Length)
             {
-                if (IO.GetJumpKeyState() == KeyState.DOWN || IO.GetAttackKeyState() == KeyState.PRESSED || index == 0)
+                if (IO.GetJumpKeyState() == KeyState.CLICKED || IO.GetAttackKeyState() == KeyState.PRESSED || index == 0)
                 {
                     N = true;
                 }
             }
-            else if (IO.GetJumpKeyState() == KeyState.DOWN)
+            else if (IO.GetJumpKeyState() == KeyState.CLICKED)
             {
                 this.EndAct();
                 IsUpdated = false;
@@ -197,10 +197,10 @@ namespace FENNOVEL
         public override void OnStart()
         {
             base.OnStart();
-            CenterPosition = CenterPosition.UPPER_LEFT;
+            CenterPosition = CenterPosition.LeftTop;
             NextTextureActor = new Actor2DSprite();
             NextTextureActor.IsShown = false;
-            NextTextureActor.CenterPosition = CenterPosition.UPPER_LEFT;
+            NextTextureActor.CenterPosition = CenterPosition.LeftTop;
             Scene.AddActor(NextTextureActor);
             IsShown = true;
         }

@@ -94,7 +94,7 @@ namespace FENNOVEL
 
             Actor2DSprite actor = new Actor2DSprite();
             actor.Texture = GraphicsManager.CreateTexture("gfx/title/TitleBack.dds");
-            actor.CenterPosition = CenterPosition.Upper_Left;
+            actor.CenterPosition = CenterPosition.LeftTop;
             AddActor(actor);
 
             MoyoActorGen MoyoGen = new MoyoActorGen(new Vector2D(1.0f, -1.0f));
@@ -105,29 +105,29 @@ namespace FENNOVEL
 
             SE = new VolumeSettingActor((Int32)(Option.MaxSEVolume * 100), "SE");
             SE.Position = ItemPosition[1];
-            SE.CenterPosition = CenterPosition.Left_Middle;
+            SE.CenterPosition = CenterPosition.LeftCenter;
             SE.Volume = (Int32)(Option.MaxSEVolume * 100);
             AddActor(SE);
 
             BGM = new VolumeSettingActor((Int32)Option.MaxBGMVolume, "BGM");
             BGM.Position = ItemPosition[0];
             BGM.Volume = (Int32)Option.MaxBGMVolume;
-            BGM.CenterPosition = CenterPosition.Left_Middle;
+            BGM.CenterPosition = CenterPosition.LeftCenter;
             AddActor(BGM);
 
             Actor2DText KeySettingText = new Actor2DText();
             KeySettingText.Font = Common.UzuraFont; ;
             KeySettingText.Text = "Key Config";
-            KeySettingText.CenterPosition = CenterPosition.Left_Middle;
+            KeySettingText.CenterPosition = CenterPosition.LeftCenter;
             KeySettingText.Position = ItemPosition[2];
-            KeySettingText.DrawingPriority = (Int32)Common.DrawingPriority.Character_Back;
+            KeySettingText.DrawingPriority = (Int32)Common.DrawingPriority.Enemy;
             AddActor(KeySettingText);
 
             Actor2DText back = new Actor2DText();
             back.Font = Common.UzuraFont;
             back.Text = "おっけー";
             back.Position = ItemPosition[3];
-            back.DrawingPriority = (Int32)Common.DrawingPriority.Character_Back;
+            back.DrawingPriority = (Int32)Common.DrawingPriority.Enemy;
             AddActor(back);
 
             JA = new KeySettingActor(KeySettingPosition[0], "Jump", Option.JoyPadKeySet.JumpKey);

@@ -67,7 +67,7 @@ namespace FENNOVEL
                 
                     balloon.IsShown = true;
 
-                    if (IO.GetArrowUp() == KeyState.Push)
+                    if (IO.GetArrowUp() == KeyState.CLICKED)
                     {
                         SignScene ss = new SignScene(((EntityStageScene)this.Scene),text);
                         Core.AddScene(ss);

@@ -29,7 +29,7 @@ namespace FENNOVEL
             Position = InitPositon;
             this.Vanish = Vanish;
 
-            DrawingPriority = (Int32)Common.DrawingPriority.OneTimeSwitch;
+            DrawingPriority = (Int32)Common.DrawingPriority.Gimmick;
 
             actorType = Common.ActorType.Item;
 
@@ -173,7 +173,7 @@ namespace FENNOVEL
         {
             SE_Togle = SoundManager.CreateStaticSound("se/switch/switchtogle.wav", 10, Option.MaxSEVolume, false);
 
-            DrawingPriority = (Int32)Common.DrawingPriority.TSwicth;
+            DrawingPriority = (Int32)Common.DrawingPriority.Gimmick;
 
             CanPlayerControlThisActor = false;
 

@@ -46,11 +46,11 @@ namespace FENNOVEL
             AddActor(moyoactor);
             var groundActor = new Actor2DSprite();
             groundActor.Texture = GraphicsManager.CreateTexture("gfx/title/TitleBack.dds");
-            groundActor.CenterPosition = CenterPosition.TopLeft;
+            groundActor.CenterPosition = CenterPosition.LeftTop;
             AddActor(groundActor);
             var cansvas = new Actor2DSprite();
             cansvas.Texture = GraphicsManager.CreateTexture("gfx/StageChose/ui_canvas.dds");
-            cansvas.CenterPosition = CenterPosition.TopLeft;
+            cansvas.CenterPosition = CenterPosition.LeftTop;
             cansvas.Position = new Vector2D(30, 0);
             cansvas.DrawingPriority = 15;
             AddActor(cansvas);
@@ -123,14 +123,14 @@ namespace FENNOVEL
             operation.Font = Common.UzuraFont_mini;
             operation.Position = new Vector2D(320, 460);
             operation.DrawingPriority = 17;
-            operation.CenterPosition = CenterPosition.MiddleCenter;
+            operation.CenterPosition = CenterPosition.Center;
             operation.Text = "カメラキーを押しながら左右で音量調整ができます";
             AddActor(operation);
         }
 
         public override void OnUpdated()
         {
-            if (IO.GetAttackKeyState() == KeyState.Push)
+            if (IO.GetAttackKeyState() == KeyState.CLICKED)
             {
 				Option.MaxBGMVolume = OldVolume;
 				Common.BGM.SetVolume(OldVolume);
@@ -139,17 +139,17 @@ namespace FENNOVEL
                 Core.AddScene(next);
                 Common.sceneManager.CreateSceneChanger(this, next, 30, true);
             }
-            if (IO.GetArrowUp() == KeyState.Push)
+            if (IO.GetArrowUp() == KeyState.CLICKED)
             {
                 currents = (Names)(((int)currents + 13) % 14);
             }
-            if (IO.GetArrowDown() == KeyState.Push)
+            if (IO.GetArrowDown() == KeyState.CLICKED)
             {
                 currents = (Names)(((int)currents + 1) % 14);
             }
-            if (IO.GetCameraState() == KeyState.TuchNow)
+            if (IO.GetCameraState() == KeyState.PRESSED)
             {
-                if (IO.GetArrowRight() == KeyState.Push)
+                if (IO.GetArrowRight() == KeyState.CLICKED)
                 {
                     BGMVolume += 10;
                     if (BGMVolume > 100)
@@ -158,7 +158,7 @@ namespace FENNOVEL
                     Option.MaxBGMVolume = BGMVolume;
                     Common.BGM.SetVolume(BGMVolume);
                 }
-                if (IO.GetArrowLeft() == KeyState.Push)
+                if (IO.GetArrowLeft() == KeyState.CLICKED)
                 {
                     BGMVolume -= 10;
                     if (BGMVolume < 0)
@@ -173,18 +173,18 @@ namespace FENNOVEL
             }
             else
             {
-                if (IO.GetArrowRight() == KeyState.Push)
+                if (IO.GetArrowRight() == KeyState.CLICKED)
                 {
                     currents = (Names)(((int)currents + 5) % 14);
                 }
-                if (IO.GetArrowLeft() == KeyState.Push)
+                if (IO.GetArrowLeft() == KeyState.CLICKED)
                 {
                     currents = (Names)(((int)currents + 9) % 14);
                 }
                 
             }
             cursole.MoveTarget(BGMList[(int)currents].Position);
-            if (IO.GetJumpKeyState() == KeyState.Push)
+            if (IO.GetJumpKeyState() == KeyState.CLICKED)
             {
                 BGMList[(int)currents].Play();
                 Name.Text = "曲名「" + BGMList[(int)currents].Name + "」";

@@ -231,7 +231,7 @@ namespace FENNOVEL
 
 			if(Debugger.IsAttached)
 			{
-				if (Keyborad.GetState(KeyCode.NumPad1) == KeyState.Push)
+				if (Keyborad.GetState(KeyCode.NumPad1) == KeyState.CLICKED)
 				{
 					StageGola();
 				}

@@ -26,7 +26,7 @@ namespace FENNOVEL
         {
             Actor2DSprite UI = new Actor2DSprite();
             UI.Texture = GraphicsManager.CreateTexture("gfx/ui/frame.dds");
-            UI.CenterPosition = CenterPosition.UpperLeft;
+            UI.CenterPosition = CenterPosition.LeftTop;
             UI.DrawingPriority = 1;
             AddActor(UI);
 

@@ -777,7 +777,7 @@ private bool TouchToFixed()
                 DirInt = -1;
             }
 
-            ObjectAttribute Attr = new ObjectAttribute(Extension_Collisio.GetAttribute(this.body.GetShape()).TypeGroup, 3, Collision2D.Team.TEAM_SYSTEM, Collision2D.Team.TEAM_SYSTEM, this.body.GetShape().Group);
+            ObjectAttribute Attr = new ObjectAttribute(Extension_Collisio.GetAttribute(this.body.GetShape()).TypeGroup, 3, Collision2D.Team.System, Collision2D.Team.System, this.body.GetShape().Group);
             CollisionObject[] Hits = GetHitRectangleObjects(Position + new Vector2D((DirInt*(size.X/2)), 0), new Vector2D(size.X, size.Y), Attr, this.body.GetShape(),true);
 
 
@@ -793,7 +793,7 @@ private bool TouchToFixed()
         }
         private void CheckSmashBomb()
         {
-            ObjectAttribute Attr = new ObjectAttribute(64, 2, Collision2D.Team.TEAM_SYSTEM, Collision2D.Team.TEAM_SYSTEM, this.body.GetShape().Group);
+            ObjectAttribute Attr = new ObjectAttribute(64, 2, Collision2D.Team.System, Collision2D.Team.System, this.body.GetShape().Group);
             CollisionObject[] Hits = GetHitRectangleObjects(Position+body.GetVelocity(), new Vector2D(42,122), Attr, this.body.GetShape(),true);
 
             IEnumerable<Bomb> Y = Hits.Where(p => Expand.GetBodyActor2D(p).GetType() == typeof(Bomb)).Select(p => (Bomb)Expand.GetBodyActor2D(p));

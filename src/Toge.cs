@@ -25,7 +25,7 @@ namespace FENNOVEL
 
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle shape = world.manager.CreateRectangle(64, 10,
-                (ushort)Common.ObjectAttribute.Type.GIMMICKS,
+                (ushort)Common.CollisionBits.RigidObject,
                 (ushort)19
                 );
             shape.PosX = Position.X;

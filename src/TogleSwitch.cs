@@ -288,8 +288,8 @@ namespace FENNOVEL
             HashSet<BodyActor2D> Contacted = new HashSet<BodyActor2D>();
 
             Collision2D.ObjectAttribute Attr = new Collision2D.ObjectAttribute();
-            Attr.Team = Team.All;
-            Attr.TeamMask = Team.All;
+            Attr.Team = Team.ALL;
+            Attr.TeamMask = Team.ALL;
             Attr.TypeGroup = 0x0010;
             Attr.TypeMask = 0x0013;
 

@@ -75,8 +75,8 @@ namespace FENNOVEL
         bool CharactorOnThis()
         {
             ObjectAttribute attr;
-            attr.Team = Team.FFFF;
-            attr.TeamMask = Team.FFFF;
+            attr.Team = Team.ALL;
+            attr.TeamMask = Team.ALL;
             attr.TypeGroup = 0x0040;
             attr.TypeMask = 0x13;
             CollisionObject[] OnFloorObjects = GetHitRectangleObjects(Position + new Vector2D(0, -15), new Vector2D(56, 3), attr, body.GetShape());

@@ -29,7 +29,7 @@ namespace FENNOVEL
 
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle shape = world.manager.CreateRectangle(42, 20,
-                (ushort)Common.ObjectAttribute.Type.GIMMICKS, (ushort)531
+                (ushort)Common.CollisionBits.RigidObject, (ushort)531
                 );
 
             shape.PosX = Position.X;

@@ -88,7 +88,7 @@ namespace FENNOVEL
 				{
 					if( ThisScene.IsPlayerWarpOnThisFrame == false)
 					{
-						if( IO.GetArrowUp() == KeyState.Hit)
+						if( IO.GetArrowUp() == KeyState.CLICKED)
 						{
 							if(((EntityStageScene)Scene).IsCameraMode == false)
 							{

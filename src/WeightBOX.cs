@@ -165,18 +165,18 @@ namespace FENNOVEL
 			{
 				if (col != null && col.GetBodyActor2D().IsAlive == true)
 				{
-					if ((col.GetTypeGroup() & ObjectGroup.Sensor) != 0)
+					if ((col.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 					{
 						if (body.GetVelocity().Length() > 1 && OnMovingFloor == false)
 						{
 							GetBodyActor2DFromCollisionObject(col).SensorTouch(this);
 						}
-						if ((col.GetAttribute().TypeGroup & ObjectGroup.Vortex) != 0)
+						if ((col.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 						{
 							InAir = true;
 							continue;
 						}
-						if ((col.GetTypeGroup() & ObjectGroup.Sensor) != 0)
+						if ((col.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 						{
 							continue;
 						}
@@ -253,7 +253,7 @@ namespace FENNOVEL
 												{
 													continue;
 												}
-												if ((obj.GetAttribute().TypeGroup & ObjectGroup.Vortex) != 0)
+												if ((obj.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 												{
 													InAir = true;
 													continue;
@@ -279,7 +279,7 @@ namespace FENNOVEL
 													continue;
 												}
 
-												if ((obj.GetAttribute().TypeGroup & ObjectGroup.Vortex) != 0)
+												if ((obj.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 												{
 													InAir = true;
 													continue;

@@ -40,7 +40,7 @@ namespace FENNOVEL
 			this.Texture = GraphicsManager.CreateTexture("gfx/gimmick/WindmillSwitch.dds");
 			this.Position = InitPositon;
 			this.world = (base.Scene as EntityStageScene).GetWorld();
-            ObjectRectangle shape = world.manager.CreateRectangle(32, 32, ObjectGroup.Sensor, ObjectGroup.Sensor);
+            ObjectRectangle shape = world.manager.CreateRectangle(32, 32, (ushort)Common.CollisionBits.Sensor, (ushort)Common.CollisionBits.Sensor);
 			shape.PosX = Position.X;
             shape.PosY = Position.Y;
             shape.IsHit = true;
@@ -86,8 +86,8 @@ namespace FENNOVEL
 			ObjectAttribute attribute = default(ObjectAttribute);
 			attribute.Team = Team.Team0;
 			attribute.TeamMask = Team.Team0;
-			attribute.TypeGroup = ObjectGroup.Sensor;
-			attribute.TypeMask = ObjectGroup.Vortex;
+			attribute.TypeGroup = (ushort)Common.CollisionBits.Sensor;
+			attribute.TypeMask = (ushort)Common.CollisionBits.Wind;
 
 			HitObjects = this.GetHitRectangleObjects(this.body.GetPosition(), new Vector2D(32, 32), attribute, this.body.GetShape(), true);
 

@@ -17,7 +17,7 @@
 //    asks as 64 to pass a bomb's mask 240; VanishFloor asks as 64 so map chips, mask 787, never count;
 //    the mask bit 128 "Arm" is what makes enemies, boxes and Gumi (64, 128) catchable by the arm).
 // Teams never exclude: shapes are created without a team, so each belongs to every team, and a query
-// with Team.NULL (EnemyGenerator.cs) or TEAM_SYSTEM (Tenko.cs) still finds what it looks for.
+// with Team.NULL (EnemyGenerator.cs) or Team.System (Tenko.cs) still finds what it looks for.
 using System;
 using System.Collections.Generic;
 
@@ -32,45 +32,12 @@ namespace Collision2D
         Team0 = 0x0100,
         LevelGimic = 0x0200,
         System = 0x8000,
-        TEAM_SYSTEM = System,
         ALL = 0xFFFF,
-        All = ALL,
-        TeamAll = ALL,
-        FFFF = ALL,
-        MAX = ALL,
-
-        // Type-group bits (callers cast them to ushort), the game's Common.CollisionBits.
-        PLAYER = 1,
-        ENEMY = 2,
-        ENEMYSHOT = 4,
-        // The game's gimmicks are created with the Sensor bit 64 (TogleSwitch, TimerSwitch: 64/178, JumpDai:
-        // 0x40/1, Gumi: 64/128); boxes (mask 979) accept it, so they press a PushSwitch and stop an
-        // EnemyGenerator (CheckHitRigidObject), which the bit 8, in no rigid shape's mask, would never do.
-        GIMMICK = 64,
-        RIGID = 16,
-        // The player's shots: its catching arm (the catch asks as 128: an EnemyGenerator's CatchActor hands
-        // the player a new enemy) and the explosion of what it throws (Explosion.cs creates group 32).
-        PLAYERSHOT = 128 | 32,
-        // Items (GoalKeyItem, Neji, Hart, ColorKey) create no shape at all; what a player carries onto a
-        // switch is a rigid block (WeightBOX, GrassBox: group 16), so ITEM shares RIGID's bit.
-        ITEM = 16,
     }
 
-    // Cast to ushort as type-group bits (EnemyInaba.cs:50): Inaba's mask ePlayer|...|eAttackL must be
-    // 243 like every other enemy's, so eAttackS is the player's arm (128) and eAttackL explosions (32).
+    // A shape's type-group bits, as the Group that ObjectAttribute takes.
     public enum Group : ushort
     {
-        ePlayer = 1,
-        eEnemy = 2,
-        eMap = 16,
-        eSensor = 64,
-        eAttackS = 128,
-        eAttackL = 32,
-    }
-
-    public enum TypeGroup : ushort
-    {
-        eActor = 2,
     }
 
     public struct ObjectAttribute

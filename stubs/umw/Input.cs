@@ -1,7 +1,6 @@
 // Stand-in for the maker's engine "umw" (absent from this repository): keyboard and pad input.
 // The keyboard is read from the game window's key events (Core's form calls SetKey); no pad is connected
-// unless a test attaches one. The game's files call the four key states by many names: each name is
-// given the value of the state its callers mean (see the comments).
+// unless a test attaches one.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,21 +8,18 @@ namespace umw
 {
     public enum KeyState
     {
-        // not pressed. Up: Player.cs "both arrows Up -> stop", and a released jump key cuts a jump short.
-        NONE = 0, Non = 0, Up = 0,
-        // the first frame down: IO.cs returns CLICKED for a pad button's first frame, Title compares with ON;
-        // the menus (Push, JustPush, Press, ...) move one step for each press.
-        CLICKED = 1, Push = 1, Press = 1, JustPush = 1, ON = 1, DOWN = 1, keyDown = 1, Hit = 1, Executed = 1, PreesedTime = 1,
-        // held after the first frame: IO.cs returns PRESSED for a pad button held longer.
-        PRESSED = 2, Preesed = 2, Holding = 2, TuchNow = 2, Pressed = 2,
-        // the frame it comes up (EntityStageScene leaves camera mode on it).
-        Released = 3,
+        NONE,
+        // the first frame down (IO.cs returns it for a pad button's first frame)
+        CLICKED,
+        // held after the first frame
+        PRESSED,
+        // the frame it comes up (EntityStageScene leaves camera mode on it)
+        Released,
     }
 
     public enum KeyCode
     {
         KEY_Z, KEY_X, KEY_C, KEY_A, KEY_UP, KEY_DOWN, KEY_LEFT, KEY_RIGHT, F7, NumPad1, KeySpace,
-        X = KEY_X,
     }
 
     public static class Keyborad

@@ -13,15 +13,15 @@ namespace umw
 {
     public enum CenterPosition
     {
-        LeftTop, TopLeft = LeftTop, UPPER_LEFT = LeftTop, UpLeft = LeftTop, UpperLeft = LeftTop, Upper_Left = LeftTop,
-        Center, CENTER = Center, MiddleCenter = Center,
-        LeftCenter, Left_Middle = LeftCenter, Left = LeftCenter,
+        LeftTop,
+        Center,
+        LeftCenter,
         BottomRight,
     }
 
-    public enum AlphaBlend { Trans, ADD, Add = ADD, Min, Inverse, NULL }
+    public enum AlphaBlend { Trans, ADD, Min, Inverse, NULL }
 
-    public enum EasingStart { CUBIC, Cubic = CUBIC, BACK, StartRapidly2 }
+    public enum EasingStart { CUBIC, BACK, StartRapidly2 }
 
     public enum EasingEnd { CUBIC, Quad, ELASTIC, EndSlowly2 }
 
