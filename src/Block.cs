@@ -31,7 +31,7 @@ namespace FENNOVEL
             sh.IsHit = true;
             body = new Body(sh, this.world);
             body.SetActor(this);
-            this.HitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup,
+            this.HitAttribute = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup,
                                             (ushort)Common.CollisionBits.RigidObject,
                                             Team.ALL,
                                             Team.ALL,
@@ -138,7 +138,7 @@ namespace FENNOVEL
                     {
                         GetBodyActor2DFromCollisionObject(i).SensorTouch(this);
                     }
-                    if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
+                    if ((Extension_Collision.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                     {
                         InAir = true;
                         continue;
@@ -223,7 +223,7 @@ namespace FENNOVEL
                                         {
                                             continue;
                                         }
-                                        if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
+                                        if ((Extension_Collision.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                                         {
                                             InAir = true;
                                             continue;
@@ -247,7 +247,7 @@ namespace FENNOVEL
                                         {
                                             continue;
                                         }
-                                        if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
+                                        if ((Extension_Collision.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                                         {
                                             InAir = true;
                                             continue;
@@ -325,7 +325,7 @@ namespace FENNOVEL
                                 continue;
                             }
 
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
+                            if ((Extension_Collision.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                                 continue;
@@ -383,7 +383,7 @@ namespace FENNOVEL
                                 continue;
                             }
 
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
+                            if ((Extension_Collision.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                                 continue;
@@ -447,7 +447,7 @@ namespace FENNOVEL
                                 continue;
                             }
 
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
+                            if ((Extension_Collision.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                                 continue;
@@ -496,7 +496,7 @@ namespace FENNOVEL
                             if (i == null)
                                 continue;
 
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
+                            if ((Extension_Collision.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                                 continue;
@@ -540,7 +540,7 @@ namespace FENNOVEL
                             {
                                 continue;
                             }
-                            if ((Extension_Collisio.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
+                            if ((Extension_Collision.GetAttribute(i).TypeGroup & (ushort)Common.CollisionBits.Wind) > 0)
                             {
                                 InAir = true;
                             }

@@ -80,7 +80,7 @@ namespace FENNOVEL
         /// </summary>
         public virtual void CollisionCalculation()
         {
-            CollisionObject[] cols = Extension_Collisio.GetCollisions(world.manager, Shape);
+            CollisionObject[] cols = Extension_Collision.GetCollisions(world.manager, Shape);
 
             if(Actor!=null)
             {

@@ -32,7 +32,7 @@ namespace FENNOVEL
             rectangle.IsHit = true;
             body = new Body(rectangle, world);
             body.SetActor(this);
-            HitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, 16, (Team)255, (Team)255, body.GetShape().Group);
+            HitAttribute = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, 16, (Team)255, (Team)255, body.GetShape().Group);
 
 
             Texture = umw.GraphicsManager.CreateTexture("gfx/gimmick/GrassBlock.dds");

@@ -114,7 +114,7 @@ namespace FENNOVEL
 
             DebugDrawing = true;
             Collision2D.ObjectAttribute attr = new Collision2D.ObjectAttribute(
-                Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup,
+                Extension_Collision.GetAttribute(body.GetShape()).TypeGroup,
                 (ushort)3,
                 Collision2D.Team.ALL,
                 Collision2D.Team.ALL,

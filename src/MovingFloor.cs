@@ -109,7 +109,7 @@ namespace FENNOVEL
             CollisionObject[] Hits;
             if (right)
             {
-                oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
+                oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
                         (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
 
                 Hits = GetHitRectangleObjects(body.GetPosition() + new Vector2D(32, 0), new Vector2D(10, 20),
@@ -123,7 +123,7 @@ namespace FENNOVEL
 
             if (left)
             {
-                oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
+                oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
                         (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
 
                 Hits = GetHitRectangleObjects(body.GetPosition() + new Vector2D(-32, 0), new Vector2D(10, 20),
@@ -138,7 +138,7 @@ namespace FENNOVEL
 
             if (top)
             {
-                oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
+                oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
                         (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
 
                 Hits = GetHitRectangleObjects(body.GetPosition() + new Vector2D(0, 21), new Vector2D(58, 10),

@@ -514,7 +514,7 @@ namespace FENNOVEL
 
         public override void CheckPlayerHit()
         {
-            ObjectAttribute hitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)1, (Team)255, (Team)255, body.GetShape().Group);
+            ObjectAttribute hitAttribute = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)1, (Team)255, (Team)255, body.GetShape().Group);
             CollisionObject[] HitObjects = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D((float)2f,(float) 2f), hitAttribute, body.GetShape(), true);
             foreach (var v in HitObjects)
             {
@@ -899,7 +899,7 @@ namespace FENNOVEL
         bool BodyInRigidObject()
         {
             ObjectAttribute hitAttribute = new ObjectAttribute(
-                Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, 
+                Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, 
                 (ushort)16, 
                 (Team)255, 
                 (Team)255, 

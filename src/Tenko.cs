@@ -777,7 +777,7 @@ private bool TouchToFixed()
                 DirInt = -1;
             }
 
-            ObjectAttribute Attr = new ObjectAttribute(Extension_Collisio.GetAttribute(this.body.GetShape()).TypeGroup, 3, Collision2D.Team.System, Collision2D.Team.System, this.body.GetShape().Group);
+            ObjectAttribute Attr = new ObjectAttribute(Extension_Collision.GetAttribute(this.body.GetShape()).TypeGroup, 3, Collision2D.Team.System, Collision2D.Team.System, this.body.GetShape().Group);
             CollisionObject[] Hits = GetHitRectangleObjects(Position + new Vector2D((DirInt*(size.X/2)), 0), new Vector2D(size.X, size.Y), Attr, this.body.GetShape(),true);
 
 

@@ -5,7 +5,7 @@ using umw;
 
 namespace FENNOVEL
 {
-    static class Extension_Collisio
+    static class Extension_Collision
     {
         public static CollisionObject[] GetCollisions(this Manager manager, CollisionObject collisionObject)
         {
