@@ -338,7 +338,7 @@ namespace FENNOVEL
             {
                 return false;
             }
-            if (sceen.GetStageparams().CollectImtes < 30&&NejiT==0)
+            if (sceen.GetStageparams().CollectItems < 30&&NejiT==0)
             {
                 NejiT = MAXNejiTimer;
                 var nejiMini = new Neji_Mini(sceen.player.Position, sceen,true);

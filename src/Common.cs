@@ -15,9 +15,9 @@ namespace FENNOVEL
         public static SceneManager sceneManager;
         public static SaveData CurrentSaveData = null;
         public static string CurrentSaveFileName;
-        public static RectF CutTexture(int XPositoin, int YPosition, int Width, int Height)
+        public static RectF CutTexture(int XPosition, int YPosition, int Width, int Height)
         {
-            return new RectF(Width * XPositoin, Height * YPosition, Width, Height);
+            return new RectF(Width * XPosition, Height * YPosition, Width, Height);
         }
         public static float Cross(this Vector2D a, Vector2D b)
         {
@@ -183,7 +183,7 @@ namespace FENNOVEL
             Mystia = 106,
 
             //ギミック
-            AirBrowe = 200,
+            AirBlower = 200,
             MovingFloor = 201,
             VanishFloor_mini = 202,
             VanishFloor_big = 203,
@@ -215,7 +215,7 @@ namespace FENNOVEL
             EngineFloorOff = 353,
             EngineFloorOn = 354,
             Conver = 355,
-            YAMIbySwithc = 356,
+            YAMIbySwitch = 356,
 
             ColorKeyRed = 400,
             ColorKeyGreen = 401,
@@ -258,7 +258,7 @@ namespace FENNOVEL
 
             MagicFilter_RED = 627,
             MagicFilter_GREEN = 628,
-            MagicFilter_BLUER = 629,
+            MagicFilter_BLUE = 629,
 
             //特殊ギミック
             YAMI = 800,
@@ -296,7 +296,7 @@ namespace FENNOVEL
             None=0,
             Player = 1,
             Enemy = 2,
-            EnemyAttackt = 4,
+            EnemyAttack = 4,
             Gimmick = 8,
             RigidObject = 16,
             Explosion = 32,
@@ -311,7 +311,7 @@ namespace FENNOVEL
             public bool[] KeyItems;
             public bool[] ColorKey;
             public bool GoalKeyFlag;
-            public int CollectImtes;
+            public int CollectItems;
             public StageParams()
             {
                 KeyItems = new bool[3];
@@ -359,11 +359,11 @@ namespace FENNOVEL
             }
             public void AddCollectItems(int N)
             {
-                CollectImtes += N;
+                CollectItems += N;
             }
             public int GetCollectItemCount()
             {
-                return CollectImtes;
+                return CollectItems;
             }
             public object Clone()
             {

@@ -535,7 +535,7 @@ namespace FENNOVEL
             {
                 return false;
             }
-            if (s.GetStageparams().CollectImtes < 30 && NejiT == 0)
+            if (s.GetStageparams().CollectItems < 30 && NejiT == 0)
             {
                 NejiT = MAXNejiTimer;
                 Neji_Mini n = new Neji_Mini(s.player.Position, s,true);

@@ -63,7 +63,7 @@ namespace FENNOVEL
                 {
                     isActive = false;
                     IsShown = false;
-                    entityStageScene.GetStageparams().CollectImtes += 5;
+                    entityStageScene.GetStageparams().CollectItems += 5;
 					if (entityStageScene.GetStageparams().GetCollectItemCount() < 30)
 					{
 						EffectGet.Play(Position,false);

@@ -84,7 +84,7 @@ namespace FENNOVEL
                 {
                     isActive = false;
                     IsShown =false;
-                    entityStageScene.GetStageparams().CollectImtes++;
+                    entityStageScene.GetStageparams().CollectItems++;
 
                     if (entityStageScene.GetStageparams().GetCollectItemCount() < 30)
                     {

@@ -33,7 +33,7 @@ namespace FENNOVEL
 			Position = InitPositon;
 			
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle Col = world.manager.CreateRectangle(55,16,(ushort)Common.CollisionBits.Sensor,(ushort)(Common.CollisionBits.Player | Common.CollisionBits.EnemyAttackt | Common.CollisionBits.RigidObject));
+			ObjectRectangle Col = world.manager.CreateRectangle(55,16,(ushort)Common.CollisionBits.Sensor,(ushort)(Common.CollisionBits.Player | Common.CollisionBits.EnemyAttack | Common.CollisionBits.RigidObject));
 			Col.PosX = Position.X;
 			Col.PosY = Position.Y;
 			Col.IsHit = false;
@@ -95,7 +95,7 @@ namespace FENNOVEL
 			attr.Team = Team.NULL;
 			attr.TeamMask = Team.NULL;
 			attr.TypeGroup = (ushort)Common.CollisionBits.Sensor;
-			attr.TypeMask = (ushort)(Common.CollisionBits.Player | Common.CollisionBits.EnemyAttackt | Common.CollisionBits.RigidObject);
+			attr.TypeMask = (ushort)(Common.CollisionBits.Player | Common.CollisionBits.EnemyAttack | Common.CollisionBits.RigidObject);
 			var list = GetHitRectangleObjects(Position,new Vector2D(55,16),attr,body.GetShape(),true);
 			if(list.Length > 0)
 				return true;

@@ -18,7 +18,7 @@ namespace FENNOVEL
         public uint GetTimeAttackTime(Common.WorldList world, Common.StageList stage) { return TimeAttackTime[(int)world][(int)stage]; }
 
         public void SetStageClearFlag(int w, int s, bool flag) { ClearFlags[w - 1][s - 1] = flag; }
-        public void SetStageCollectImtes(int w, int s, int n) { CollectItems[w - 1][s - 1] = n; }
+        public void SetStageCollectItems(int w, int s, int n) { CollectItems[w - 1][s - 1] = n; }
         public void SetTimeAttackTime(Common.WorldList world, Common.StageList stage, uint Time) { TimeAttackTime[(int)world][(int)stage] = Time; }
 
         public int GetAllNejiCount()

@@ -284,7 +284,7 @@ namespace FENNOVEL
 			{
 				CI = MaxSceneChangeTime;
 			}
-			Common.CurrentSaveData.SetStageCollectImtes((int)ThisWorld + 1, (int)ThisStage + 1, CI);
+			Common.CurrentSaveData.SetStageCollectItems((int)ThisWorld + 1, (int)ThisStage + 1, CI);
 
 			//タイムアタック
 			uint TAsave = Common.CurrentSaveData.GetTimeAttackTime(ThisWorld, ThisStage);

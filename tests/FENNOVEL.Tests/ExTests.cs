@@ -17,7 +17,7 @@ namespace FENNOVEL.Tests
                 for (int s = 1; s <= 6; s++)
                 {
                     save.SetStageClearFlag(w, s, true);
-                    save.SetStageCollectImtes(w, s, 30);
+                    save.SetStageCollectItems(w, s, 30);
                 }
             }
             SaveDataManager.SaveSaveData(save, "save1.nbs");

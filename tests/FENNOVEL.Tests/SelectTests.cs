@@ -55,10 +55,10 @@ namespace FENNOVEL.Tests
             Play.NewUser();
             SaveData save = SaveDataManager.CreateNewSaveData();
             save.SetStageClearFlag(1, 1, true);
-            save.SetStageCollectImtes(1, 1, 30);
+            save.SetStageCollectItems(1, 1, 30);
             save.SetTimeAttackTime(Common.WorldList.World1, Common.StageList.Stage1, 90);
             save.SetStageClearFlag(1, 2, true);
-            save.SetStageCollectImtes(1, 2, 12);
+            save.SetStageCollectItems(1, 2, 12);
             SaveDataManager.SaveSaveData(save, "save1.nbs");
             Play.Run(StageSelect);
         }
