@@ -5,7 +5,7 @@ namespace FENNOVEL
 {
 	class SceneManager : Scene2D
 	{
-		public delegate void RecetFunc();
+		public delegate void ResetFunc();
 
 
 		public void CreateSceneChanger(Scene2D Current, Scene2D Next, int ChangeTime, bool VanishCurrentScene = true)
@@ -13,9 +13,9 @@ namespace FENNOVEL
 			var actor = new GeneralSceneChanger(Current, Next, ChangeTime, VanishCurrentScene);
 			this.AddActor(actor);
 		}
-		public void CreateSceneChanger(Scene2D Current , Scene2D Next, int ChangeTime, bool VanishCurrentScene, Action RecetFunction)
+		public void CreateSceneChanger(Scene2D Current , Scene2D Next, int ChangeTime, bool VanishCurrentScene, Action ResetFunction)
 		{
-			var actor = new GeneralSceneChanger(Current, Next, ChangeTime, VanishCurrentScene, RecetFunction);
+			var actor = new GeneralSceneChanger(Current, Next, ChangeTime, VanishCurrentScene, ResetFunction);
 			this.AddActor(actor);
 		}
 		public override void OnStart()
@@ -33,9 +33,9 @@ namespace FENNOVEL
 		Action RF;
 		int ChangeTime;
 		bool VanishCurrentScene;
-		public GeneralSceneChanger(Scene2D Current, Scene2D Next, int ChangeTime, bool VanishCurrentScene, Action Recet = null)
+		public GeneralSceneChanger(Scene2D Current, Scene2D Next, int ChangeTime, bool VanishCurrentScene, Action Reset = null)
 		{
-			this.RF = Recet;
+			this.RF = Reset;
 			this.VanishCurrentScene = VanishCurrentScene;
 			this.CurrentScene = Current;
 			this.NextScene = Next;
