@@ -8,7 +8,7 @@ namespace FENNOVEL
 {
     class Player : BodyActor2D
     {
-        const int CathcingTimerMAX = 10;
+        const int CatchingTimerMAX = 10;
 
         const int PlayerDaedMAX = 120;
 
@@ -128,7 +128,7 @@ namespace FENNOVEL
             GC.Collect();
 
             #region サウンド読み込み
-            SE_CatchingArm = SoundManager.CreateStaticSound("se/player/tsukami_motion.wav",CathcingTimerMAX, Option.MaxSEVolume * 0.25f, false);
+            SE_CatchingArm = SoundManager.CreateStaticSound("se/player/tsukami_motion.wav",10, Option.MaxSEVolume * 0.25f, false);
 
             SE_CatchSucesse = SoundManager.CreateStaticSound("se/player/tsukami4.wav",3, Option.MaxSEVolume * 0.5f, false);
 
@@ -142,7 +142,7 @@ namespace FENNOVEL
 
             SE_ThrowDown = SoundManager.CreateStaticSound("se/player/throwdown.wav",2, Option.MaxSEVolume, false);
 
-            SE_CanNotCatch = SoundManager.CreateStaticSound("se/player/cannotcatch.wav",CathcingTimerMAX, Option.MaxSEVolume, false);
+            SE_CanNotCatch = SoundManager.CreateStaticSound("se/player/cannotcatch.wav",10, Option.MaxSEVolume, false);
 
             SE_Float = SoundManager.CreateStaticSound("se/player/float.wav",2, Option.MaxSEVolume, false);
 
@@ -183,11 +183,11 @@ namespace FENNOVEL
 
             DebugDrawing = false;
 
-            DrawingPriority = CathcingTimerMAX;
+            DrawingPriority = (int)Common.DrawingPriority.Player;
 
             ActorName = "Player";
 
-            PlayerWarpWaitTimer = CathcingTimerMAX;
+            PlayerWarpWaitTimer = 10;
         }
 
         //プレイヤーが何か持っているんですか？
@@ -304,7 +304,7 @@ namespace FENNOVEL
             #endregion /// キャッチ時
             #endregion
 
-            Src = animationsTextures[(int)animations.WalkingRight][(Time / CathcingTimerMAX) % 4];
+            Src = animationsTextures[(int)animations.WalkingRight][(Time / 10) % 4];
         }
 
 
@@ -436,7 +436,7 @@ namespace FENNOVEL
 
                 Position = body.GetPosition(); // reset position
 
-                PlayerWarpWaitTimer = CathcingTimerMAX;
+                PlayerWarpWaitTimer = 10;
                 return;
             }
 
@@ -449,7 +449,7 @@ namespace FENNOVEL
                 IsShown = true;
             }
 
-            if (AreaChangeTime >= CathcingTimerMAX)
+            if (AreaChangeTime >= 10)
             {
                 PlayerMove();
             }
@@ -597,7 +597,7 @@ namespace FENNOVEL
             //キャッチ中
             if (CatchingTimer > 0)
             {
-                int CatchCounter = (CathcingTimerMAX - CatchingTimer) / 2;
+                int CatchCounter = (CatchingTimerMAX - CatchingTimer) / 2;
                 if (CatchCounter > 3)
                 {
                     CatchCounter = 3;
@@ -640,11 +640,11 @@ namespace FENNOVEL
                     {
                         if (Expand.abs(body.GetVelocity().X) > 1)
                         {
-                            Src = animationsTextures[(int)animations.CatchingWalkRight][(Time / CathcingTimerMAX) % 4];
+                            Src = animationsTextures[(int)animations.CatchingWalkRight][(Time / 10) % 4];
                         }
                         else
                         {
-                            Src = animationsTextures[(int)animations.CatchingStandRight][(Time / CathcingTimerMAX) % 3];
+                            Src = animationsTextures[(int)animations.CatchingStandRight][(Time / 10) % 3];
                         }
                     }
 
@@ -653,11 +653,11 @@ namespace FENNOVEL
                         if (Expand.abs(body.GetVelocity().X) > 1)
                         {
 
-                            Src = animationsTextures[(int)animations.CatchingWalkLeft][(Time / CathcingTimerMAX) % 4];
+                            Src = animationsTextures[(int)animations.CatchingWalkLeft][(Time / 10) % 4];
                         }
                         else
                         {
-                            Src = animationsTextures[(int)animations.CatchingStandLeft][(Time / CathcingTimerMAX) % 3];
+                            Src = animationsTextures[(int)animations.CatchingStandLeft][(Time / 10) % 3];
                         }
                     }
                 }
@@ -668,11 +668,11 @@ namespace FENNOVEL
                     {
                         if (body.GetVelocity().Y < 0)
                         {
-                            Src = animationsTextures[(int)animations.CatchingJumpRight][(Time / CathcingTimerMAX) % 2];
+                            Src = animationsTextures[(int)animations.CatchingJumpRight][(Time / 10) % 2];
                         }
                         else
                         {
-                            Src = animationsTextures[(int)animations.CatchingJumpRight][(Time / CathcingTimerMAX) % 2];
+                            Src = animationsTextures[(int)animations.CatchingJumpRight][(Time / 10) % 2];
                         }
                     }
 
@@ -680,12 +680,12 @@ namespace FENNOVEL
                     {
                         if (body.GetVelocity().Y < 0)
                         {
-                            Src = animationsTextures[(int)animations.CatchingJumpLeft][(Time / CathcingTimerMAX) % 2];
+                            Src = animationsTextures[(int)animations.CatchingJumpLeft][(Time / 10) % 2];
                         }
                         else
                         {
 
-                            Src = animationsTextures[(int)animations.CatchingJumpLeft][(Time / CathcingTimerMAX) % 2];
+                            Src = animationsTextures[(int)animations.CatchingJumpLeft][(Time / 10) % 2];
                         }
                     }
                 }
@@ -712,23 +712,23 @@ namespace FENNOVEL
                     {
                         if (Expand.abs(body.GetVelocity().Y) > 1)
                         {
-                            LadderNum = (LadderNum + 1) % (CathcingTimerMAX * 2);
-                            Src = animationsTextures[(int)animations.InLadder][LadderNum / CathcingTimerMAX % 2];
+                            LadderNum = (LadderNum + 1) % 20;
+                            Src = animationsTextures[(int)animations.InLadder][LadderNum / 10 % 2];
                         }
                         else
                         {
-                            Src = animationsTextures[(int)animations.InLadder][LadderNum / CathcingTimerMAX % 2];
+                            Src = animationsTextures[(int)animations.InLadder][LadderNum / 10 % 2];
                         }
                     }
                     else if (GetPlayerDirection() == Common.Direction.Right)
                     {
                         if (Expand.abs(body.GetVelocity().X) > 0.1f)
                         {
-                            Src = animationsTextures[(int)animations.WalkingRight][(Time / CathcingTimerMAX) % 4];
+                            Src = animationsTextures[(int)animations.WalkingRight][(Time / 10) % 4];
                         }
                         else
                         {
-                            Src = animationsTextures[(int)animations.StandRight][(Time / CathcingTimerMAX) % 3];
+                            Src = animationsTextures[(int)animations.StandRight][(Time / 10) % 3];
                         }
                     }
 
@@ -737,11 +737,11 @@ namespace FENNOVEL
                         if (Expand.abs(body.GetVelocity().X) > 0.1f)
                         {
 
-                            Src = animationsTextures[(int)animations.WalkingLeft][(Time / CathcingTimerMAX) % 4];
+                            Src = animationsTextures[(int)animations.WalkingLeft][(Time / 10) % 4];
                         }
                         else
                         {
-                            Src = animationsTextures[(int)animations.StandLeft][(Time / CathcingTimerMAX) % 3];
+                            Src = animationsTextures[(int)animations.StandLeft][(Time / 10) % 3];
                         }
                     }
                 }
@@ -752,12 +752,12 @@ namespace FENNOVEL
                     {
                         if (Expand.abs(body.GetVelocity().Y) > 1)
                         {
-                            LadderNum = (LadderNum + 1) % (CathcingTimerMAX * 2);
-                            Src = animationsTextures[(int)animations.InLadder][LadderNum / CathcingTimerMAX % 2];
+                            LadderNum = (LadderNum + 1) % 20;
+                            Src = animationsTextures[(int)animations.InLadder][LadderNum / 10 % 2];
                         }
                         else
                         {
-                            Src = animationsTextures[(int)animations.InLadder][LadderNum / CathcingTimerMAX % 2];
+                            Src = animationsTextures[(int)animations.InLadder][LadderNum / 10 % 2];
                         }
                     }
                     else
@@ -777,11 +777,11 @@ namespace FENNOVEL
                     {
                         if (body.GetVelocity().Y < 0)
                         {
-                            Src = animationsTextures[(int)animations.JumpUpRight][(Time / CathcingTimerMAX) % 2];
+                            Src = animationsTextures[(int)animations.JumpUpRight][(Time / 10) % 2];
                         }
                         else
                         {
-                            Src = animationsTextures[(int)animations.JumpDownRight][(Time / CathcingTimerMAX) % 2];
+                            Src = animationsTextures[(int)animations.JumpDownRight][(Time / 10) % 2];
                         }
                     }
 
@@ -789,11 +789,11 @@ namespace FENNOVEL
                     {
                         if (body.GetVelocity().Y < 0)
                         {
-                            Src = animationsTextures[(int)animations.JumpUpLeft][(Time / CathcingTimerMAX) % 2];
+                            Src = animationsTextures[(int)animations.JumpUpLeft][(Time / 10) % 2];
                         }
                         else
                         {
-                            Src = animationsTextures[(int)animations.JumpDownLeft][(Time / CathcingTimerMAX) % 2];
+                            Src = animationsTextures[(int)animations.JumpDownLeft][(Time / 10) % 2];
                         }
                     }
                 }
@@ -1115,7 +1115,7 @@ namespace FENNOVEL
                 if (IO.GetAttackKeyState() == KeyState.CLICKED && CanPlayerControll && CatchingTimer == 0)
                 {
                     SE_CatchingArm.Play();
-                    CatchingTimer = CathcingTimerMAX;
+                    CatchingTimer = CatchingTimerMAX;
                 }
             }
         }
@@ -1333,7 +1333,7 @@ namespace FENNOVEL
                         //キャッチ
                         if (IO.GetAttackKeyState() == KeyState.CLICKED && CanPlayerControll && (CatchingTimer == 0) && CatchIntervalTimer == 0)
                         {
-                            CatchingTimer = CathcingTimerMAX;
+                            CatchingTimer = CatchingTimerMAX;
                             FloatingTimer = MaxFloatTime;
                             SE_CatchingArm.Play();
                         }
@@ -2144,13 +2144,13 @@ namespace FENNOVEL
         /// </summary>
         public void PlayerCatch()
         {
-            int CatchCounter = (CathcingTimerMAX - CatchingTimer) / 2;
+            int CatchCounter = (CatchingTimerMAX - CatchingTimer) / 2;
 
             if (CatchCounter > 3)
             {
                 CatchCounter = 3;
             }
-            int cti = 20 * CatchCounter - CathcingTimerMAX;
+            int cti = 20 * CatchCounter - 10;
 
             CollisionObject[] allobjs = null;
 
