@@ -879,11 +879,11 @@ namespace FENNOVEL
 
         public override void OnUpdated()
         {
-            if (IO.GetCameraState() == KeyState.PRESSED && !player.IsPlayerInvinsible() && CanUseCameraMode)
+            if (IO.GetCameraState() == KeyState.PRESSED && !player.IsPlayerInvincible() && CanUseCameraMode)
             {
                 IsCameraMode = true;
             }
-            if (IO.GetCameraState() == KeyState.Released || player.IsPlayerInvinsible() || !CanUseCameraMode)
+            if (IO.GetCameraState() == KeyState.Released || player.IsPlayerInvincible() || !CanUseCameraMode)
             {
                 IsCameraMode = false;
             }

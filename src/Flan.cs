@@ -494,7 +494,7 @@ namespace FENNOVEL
                 if (co != null)
                 {
                     //ゆかりんをHPを0にしてゆかりんのDirectionとこのクラスに移せばできるかな
-                    if (!player.IsPlayerInvinsible()&&CurrentState==ActionState.CloseToPlayer)
+                    if (!player.IsPlayerInvincible()&&CurrentState==ActionState.CloseToPlayer)
                     {
                         ((EntityStageScene)Scene).GetPlayerdata().SetHP(0);
                     }

@@ -10,7 +10,7 @@ namespace FENNOVEL
     {
         const int CatchingTimerMAX = 10;
 
-        const int PlayerDaedMAX = 120;
+        const int PlayerDeadMAX = 120;
 
         const int MaxInvincibleTime = 180;
 
@@ -95,7 +95,7 @@ namespace FENNOVEL
         /******* Animation用Index領域 ******/
         RectF[][] animationsTextures = new RectF[Enum.GetValues(typeof(animations)).Length][];
 
-        public bool IsPlayerInvinsible()
+        public bool IsPlayerInvincible()
         {
             if (InvincibleTimer > -1)
             {
@@ -106,7 +106,7 @@ namespace FENNOVEL
 
         #region 効果音関係
         StaticSound SE_CatchingArm;
-        StaticSound SE_CatchSucesse;
+        StaticSound SE_CatchSuccess;
         StaticSound SE_Jump;
         StaticSound SE_Landing;
         StaticSound SE_InAir;
@@ -130,7 +130,7 @@ namespace FENNOVEL
             #region サウンド読み込み
             SE_CatchingArm = SoundManager.CreateStaticSound("se/player/tsukami_motion.wav",10, Option.MaxSEVolume * 0.25f, false);
 
-            SE_CatchSucesse = SoundManager.CreateStaticSound("se/player/tsukami4.wav",3, Option.MaxSEVolume * 0.5f, false);
+            SE_CatchSuccess = SoundManager.CreateStaticSound("se/player/tsukami4.wav",3, Option.MaxSEVolume * 0.5f, false);
 
             SE_Jump = SoundManager.CreateStaticSound("se/player/jump.wav",3, Option.MaxSEVolume, false);
 
@@ -351,7 +351,7 @@ namespace FENNOVEL
 
             ChangeAnimation();
 
-            PlayerDeadTimer = PlayerDaedMAX;
+            PlayerDeadTimer = PlayerDeadMAX;
 
             IsShown = true;
 
@@ -410,7 +410,7 @@ namespace FENNOVEL
                 DropObject();
                 body.GetShape().IsHit = false;
                 //やったあ！こうい演出できた〜！
-                if (PlayerDeadTimer == PlayerDaedMAX)
+                if (PlayerDeadTimer == PlayerDeadMAX)
                 {
                     PCN.Play(Position);
                     SE_Pcn.Play();
@@ -818,7 +818,7 @@ namespace FENNOVEL
 
                 FloatingTimer = -1;
                 //着地したとき
-                if (OldOnFloor == false && AreaChangeTime > MaxFloatTime/2 && PlayerWarpWaitTimer ==0)
+                if (OldOnFloor == false && AreaChangeTime > 30 && PlayerWarpWaitTimer ==0)
                 {
                     SE_Landing.Play();
                 }
@@ -1132,11 +1132,11 @@ namespace FENNOVEL
         /// </summary>
         void PlayerMoveNotInAir()
         {
-            int CanFloatHolisontalStand = 3;
+            int MaxHorizontalSpeed = 3;
 
             if (FloatingTimer > -1 && FloatingTimer < MaxFloatTime)
             {
-                CanFloatHolisontalStand = 1;
+                MaxHorizontalSpeed = 1;
             }
 
             if (MaxInvincibleTime - InvincibleTimer > 40)
@@ -1233,9 +1233,9 @@ namespace FENNOVEL
                         playerData.playerDirection = Common.Direction.Right;
                         Vector2D nextvel = body.GetVelocity() + new Vector2D(1, 0);
 
-                        if (nextvel.X > CanFloatHolisontalStand)
+                        if (nextvel.X > MaxHorizontalSpeed)
                         {
-                            nextvel.X = CanFloatHolisontalStand;
+                            nextvel.X = MaxHorizontalSpeed;
                         }
 
                         body.SetVelocity(nextvel);
@@ -1248,9 +1248,9 @@ namespace FENNOVEL
                     {
                         playerData.playerDirection = Common.Direction.Left;
                         Vector2D nextvel = body.GetVelocity() - new Vector2D(1f, 0);
-                        if (nextvel.X < -CanFloatHolisontalStand)
+                        if (nextvel.X < -MaxHorizontalSpeed)
                         {
-                            nextvel.X = -CanFloatHolisontalStand;
+                            nextvel.X = -MaxHorizontalSpeed;
                         }
                         body.SetVelocity(nextvel);
                     }
@@ -2206,7 +2206,7 @@ namespace FENNOVEL
 
                     haveSomeone = true;
                     CatchingTimer = 0;
-                    SE_CatchSucesse.Play();
+                    SE_CatchSuccess.Play();
                     break;
                 }
                 else
