@@ -380,7 +380,7 @@ namespace FENNOVEL
                 es.GetCamera().SetTarget(nejiCam);
 
             }
-            if (cTimer.GetCurrentSate() > 0.3f && !DeadEffect)
+            if (cTimer.GetCurrentState() > 0.3f && !DeadEffect)
             {
                 DeadEffect = true;
                 Effect_Dead.Play(Position);

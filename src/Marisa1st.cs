@@ -227,17 +227,17 @@ namespace FENNOVEL
         }
         private void LaserAttack()
         {
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 SE_Charge3.Play(false);
             }
-            if (cTimer.GetCurrentSate() < 0.1f)
+            if (cTimer.GetCurrentState() < 0.1f)
             {
                 if (Position.X > player.Position.X) EnemyDirection = Common.Direction.Left;
                 else EnemyDirection = Common.Direction.Right;
 
             }
-            else if (cTimer.GetCurrentSate() > 0.1f && !cTimer.TerminalCount())
+            else if (cTimer.GetCurrentState() > 0.1f && !cTimer.TerminalCount())
             {
                 const float lazarLen = 1000;
                 float offset = lazarLen / 2;
@@ -249,7 +249,7 @@ namespace FENNOVEL
                     else miniLazer.SetRotation(0, 0, 180);
                     miniLazer.Play(Position + new Vector2D(0, 5), false);
                 }
-                if (cTimer.GetCurrentSate() > 0.8 && !cTimer.TerminalCount())
+                if (cTimer.GetCurrentState() > 0.8 && !cTimer.TerminalCount())
                 {
                     ObjectAttribute attr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.ALL, Team.ALL, body.GetShape().Group);
                     CollisionObject[] COPs = GetHitRectangleObjects(Position + body.GetVelocity() + new Vector2D(offset, 0), new Vector2D(lazarLen, 5), attr, body.GetShape(), true);

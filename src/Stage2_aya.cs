@@ -604,7 +604,7 @@ namespace FENNOVEL
             }
 
             IsInvincible = true;
-            if(cTimer.GetCurrentSate() < 0.5f)
+            if(cTimer.GetCurrentState() < 0.5f)
             {
                 body.SetVelocity(AvoidPlayerVelocity);
                 AvoidPlayerVelocity *= 0.9f;
@@ -740,7 +740,7 @@ namespace FENNOVEL
             //弾幕発射前にエフェクト
 
 
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 SE_Charge.Play(false);
                 ChargeG.Play(Position, false);
@@ -794,7 +794,7 @@ namespace FENNOVEL
         void ActionGensouReady()
         {
             IsHitToPlayer = true;
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 //ゲーム場外へ行く
                 if (Common.random.Next() % 2 == 0)
@@ -828,7 +828,7 @@ namespace FENNOVEL
 
         void ActionGensoAttack()
         {
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 float LRHeight = (float)Common.random.NextDouble() * 0.2f + 0.05f;
                 if (GetPositionRate().X > 0.5)
@@ -871,7 +871,7 @@ namespace FENNOVEL
 
         void ActionGensoBack()
         {
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 GensoTarget = new Vector2D(GetMapSize().X*0.5f, GetMapSize().Y * 0.4f);
                 body.SetVelocityZero();

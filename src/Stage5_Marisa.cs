@@ -304,7 +304,7 @@ namespace FENNOVEL
 		
 		private void SummonHormingCircle()
 		{
-			if (this.cTimer.GetInitFlagStateAndSetFlagFlase())
+			if (this.cTimer.GetInitFlagStateAndSetFlagFalse())
 			{
 				this.ChargeY.Play(this.Position, false);
 				this.SE_Charge.Play(false);
@@ -342,7 +342,7 @@ namespace FENNOVEL
 
 		private void ActionWait()
 		{
-			if (this.cTimer.GetInitFlagStateAndSetFlagFlase())
+			if (this.cTimer.GetInitFlagStateAndSetFlagFalse())
 			{
 				this.CheckCollision = true;
 				this.body.SetVelocityZero();
@@ -381,7 +381,7 @@ namespace FENNOVEL
 
 		private void ActionMasterSparkReady()
 		{
-			if (this.cTimer.GetInitFlagStateAndSetFlagFlase())
+			if (this.cTimer.GetInitFlagStateAndSetFlagFalse())
 			{
 				if (this.GetPositionRate().X < 0.5)
 				{
@@ -414,7 +414,7 @@ namespace FENNOVEL
 
 		private void ActionMasterSparkCharge()
 		{
-			if (this.cTimer.GetInitFlagStateAndSetFlagFlase())
+			if (this.cTimer.GetInitFlagStateAndSetFlagFalse())
 			{
 				this.ChargeY.Play(this.Position, false);
 				this.ChargeR.Play(this.Position, false);
@@ -439,7 +439,7 @@ namespace FENNOVEL
 
 		private void ActionMasterSpark()
 		{
-			if (this.cTimer.GetInitFlagStateAndSetFlagFlase())
+			if (this.cTimer.GetInitFlagStateAndSetFlagFalse())
 			{
 				this.SE_Maspa.Play(false);
 				if (this.GetPositionRate().X < 0.5)
@@ -460,17 +460,17 @@ namespace FENNOVEL
 			{
 				Sign = -1f;
 			}
-			if (this.cTimer.GetCurrentSate() > 0.1) {
+			if (this.cTimer.GetCurrentState() > 0.1) {
 				this.Maspa(this.EnemyDirection, new Vector2D(0f, 0f), new Vector2D(400f, 80f));
 			}
-			if (this.cTimer.GetCurrentSate() > 0.15) {
+			if (this.cTimer.GetCurrentState() > 0.15) {
 				this.Maspa(this.EnemyDirection, new Vector2D(Sign * 160f, 0f), new Vector2D(2000f, 170f));
 			}
-			if (this.cTimer.GetCurrentSate() > 0.2) {
+			if (this.cTimer.GetCurrentState() > 0.2) {
 				this.Maspa(this.EnemyDirection, new Vector2D(Sign * 400f, 0f), new Vector2D(2000f, 220f));
 			}
-			if (this.cTimer.GetCurrentSate() > 0.2 && 
-				this.cTimer.GetCurrentSate() < 0.99 && 
+			if (this.cTimer.GetCurrentState() > 0.2 && 
+				this.cTimer.GetCurrentState() < 0.99 && 
 				base.Time % 60 == 0) {
 				this.SpredStarBullet(this.Position, this.player.Position, 11, 36f, 3f, (Bullet.BulletColor)(base.Time / 20 % 4));
 				if (this.HP == 1) {
@@ -502,7 +502,7 @@ namespace FENNOVEL
 		
 		private void ActionFireAttack()
 		{
-			if (this.cTimer.GetInitFlagStateAndSetFlagFlase())
+			if (this.cTimer.GetInitFlagStateAndSetFlagFalse())
 			{
 				this.ChargeR.Play(this.Position, false);
 				this.SE_Charge3.Play(false);
@@ -515,7 +515,7 @@ namespace FENNOVEL
 			{
 				this.EnemyDirection = Common.Direction.Left;
 			}
-			if (this.cTimer.GetCurrentSate() > 0.04f && base.Time % this.interval == 0)
+			if (this.cTimer.GetCurrentState() > 0.04f && base.Time % this.interval == 0)
 			{
 				this.SE_Pan.Play(false);
 				Vector2D VThrow = Expand.GetVectorToTarget(this.Position, this.player.Position, true);
@@ -541,7 +541,7 @@ namespace FENNOVEL
 		
 		private void ActionGranadeReady()
 		{
-			if (this.cTimer.GetInitFlagStateAndSetFlagFlase())
+			if (this.cTimer.GetInitFlagStateAndSetFlagFalse())
 			{
 				this.ChargeR.Play(this.Position, false);
 				this.SE_Charge2.Play(false);
@@ -563,7 +563,7 @@ namespace FENNOVEL
 		
 		private void ActionGranadeThrow()
 		{
-			if (this.cTimer.GetInitFlagStateAndSetFlagFlase())
+			if (this.cTimer.GetInitFlagStateAndSetFlagFalse())
 			{
 				EnemyKedama TKedama = new EnemyKedama(this.Position, true);
 				base.Scene.AddActor(TKedama);

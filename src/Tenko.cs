@@ -557,7 +557,7 @@ private bool TouchToFixed()
 
         private void ActionSummonKanameishi()
         {
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 SE_Charge2.Play(false);
                 body.SetVelocityZero();
@@ -585,7 +585,7 @@ private bool TouchToFixed()
 
         private void ActionHoppingAttack()
         {
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 body.SetVelocityZero();
                 body.EnableGravityEffect(true);
@@ -599,7 +599,7 @@ private bool TouchToFixed()
 
                 if (!IsShaked)
                 {
-                    if (cTimer.GetCurrentSate() > 0.05f)
+                    if (cTimer.GetCurrentState() > 0.05f)
                     {
                         SE_Dosun.Play(false);
                         IsShaked = true;
@@ -662,7 +662,7 @@ private bool TouchToFixed()
         }
         private void ActionSwardNear()
         {
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 if (player.Position.X > Position.X)
                 {
@@ -689,7 +689,7 @@ private bool TouchToFixed()
         }
         private void ActionSwardReady()
         {
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 if (player.Position.X > Position.X)
                 {
@@ -711,7 +711,7 @@ private bool TouchToFixed()
         }
         private void ActionSwardSwing()
         {
-            if (cTimer.GetInitFlagStateAndSetFlagFlase())
+            if (cTimer.GetInitFlagStateAndSetFlagFalse())
             {
                 body.SetVelocityZero();
                 body.EnableGravityEffect(false);

@@ -24,11 +24,11 @@ namespace FENNOVEL
             if (Now >= MAX) return true;
             return false;
         }
-        public float GetCurrentSate()
+        public float GetCurrentState()
         {
             return (float)Now / MAX;
         }
-        public bool GetInitFlagStateAndSetFlagFlase()
+        public bool GetInitFlagStateAndSetFlagFalse()
         {
             if (InitFlag)
             {
