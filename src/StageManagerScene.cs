@@ -280,9 +280,9 @@ namespace FENNOVEL
 			{
 				CI = SCsave;
 			}
-			if(CI > MaxSceneChangeTime)
+			if(CI > 30)
 			{
-				CI = MaxSceneChangeTime;
+				CI = 30;
 			}
 			Common.CurrentSaveData.SetStageCollectItems((int)ThisWorld + 1, (int)ThisStage + 1, CI);
 
