@@ -9,7 +9,7 @@ namespace FENNOVEL
             KeyState state=Keyborad.GetState(KeyCode.KEY_Z);
             if (state==KeyState.NONE)
             {
-                uint jky=JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, Option.JoyPadKeySet.JumpKey);
+                uint jky=JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, Option.JoyPadKeySet.JumpKey);
                 if (jky == 0)
                     return KeyState.NONE;
                 if (jky == 1)
@@ -26,7 +26,7 @@ namespace FENNOVEL
             KeyState state = Keyborad.GetState(KeyCode.KEY_X);
             if (state == KeyState.NONE)
             {
-                uint jky=JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, Option.JoyPadKeySet.AttackKey);
+                uint jky=JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, Option.JoyPadKeySet.AttackKey);
                 if (jky == 0)
                     return KeyState.NONE;
                 if (jky == 1)
@@ -43,7 +43,7 @@ namespace FENNOVEL
             KeyState state = Keyborad.GetState(KeyCode.KEY_C);
             if (state == KeyState.NONE)
             {
-                uint jky=JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, Option.JoyPadKeySet.CameraKey);
+                uint jky=JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, Option.JoyPadKeySet.CameraKey);
                 if (jky == 0)
                     return KeyState.NONE;
                 if (jky == 1)
@@ -60,7 +60,7 @@ namespace FENNOVEL
             KeyState state = Keyborad.GetState(KeyCode.KEY_A);
             if (state == KeyState.NONE)
             {
-                uint jky=JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, Option.JoyPadKeySet.PauseKey);
+                uint jky=JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, Option.JoyPadKeySet.PauseKey);
                 if (jky == 0)
                     return KeyState.NONE;
                 if (jky == 1)
@@ -74,7 +74,7 @@ namespace FENNOVEL
         }
         public static KeyState GetArrowUp()
         {
-            uint jky = JoystickEX.GetArrowUp(Option.JoyPadKeySet.JoyStcikID);
+            uint jky = JoystickEX.GetArrowUp(Option.JoyPadKeySet.JoyStickID);
             if (jky == 1)
                 return KeyState.CLICKED;
             if (jky > 1)
@@ -84,7 +84,7 @@ namespace FENNOVEL
 
         public static KeyState GetArrowDown()
         {
-            uint jky = JoystickEX.GetArrowDown(Option.JoyPadKeySet.JoyStcikID);
+            uint jky = JoystickEX.GetArrowDown(Option.JoyPadKeySet.JoyStickID);
             if (jky == 1)
                 return KeyState.CLICKED;
             if (jky > 1)
@@ -93,7 +93,7 @@ namespace FENNOVEL
         }
         public static KeyState GetArrowLeft()
         {
-            uint jky = JoystickEX.GetArrowLeft(Option.JoyPadKeySet.JoyStcikID);
+            uint jky = JoystickEX.GetArrowLeft(Option.JoyPadKeySet.JoyStickID);
             if (jky == 1)
                 return KeyState.CLICKED;
             if (jky > 1)
@@ -102,7 +102,7 @@ namespace FENNOVEL
         }
         public static KeyState GetArrowRight()
         {
-            uint jky = JoystickEX.GetArrowRight(Option.JoyPadKeySet.JoyStcikID);
+            uint jky = JoystickEX.GetArrowRight(Option.JoyPadKeySet.JoyStickID);
             if (jky == 1)
                 return KeyState.CLICKED;
             if (jky > 1)

@@ -6,10 +6,10 @@ namespace FENNOVEL
         public int AttackKey;
         public int PauseKey;
         public int CameraKey;
-        public int JoyStcikID;
+        public int JoyStickID;
 
         public KeySet() {
-            JoyStcikID = 0;
+            JoyStickID = 0;
             JumpKey = 0;
             AttackKey = 1;
             PauseKey = 2;

@@ -50,7 +50,7 @@ namespace FENNOVEL {
             SEVolume = (int)(Option.MaxSEVolume * 100);
             OldBGM = BGMVolume;
             OldSE = SEVolume;
-            JID = Option.JoyPadKeySet.JoyStcikID;
+            JID = Option.JoyPadKeySet.JoyStickID;
             JK = Option.JoyPadKeySet.JumpKey;
             AK = Option.JoyPadKeySet.AttackKey;
             PK = Option.JoyPadKeySet.PauseKey;
@@ -281,7 +281,7 @@ namespace FENNOVEL {
                     for (int i = 0; i < umw.Joystick.JoystickCount; i++) {
                         for (uint k = 0; k < 32; k++) {
                             if(JoystickEX.GetJoyStickCount(i,(int)k) == 1) {
-                                Option.JoyPadKeySet.JoyStcikID = i;
+                                Option.JoyPadKeySet.JoyStickID = i;
                                 Option.JoyPadKeySet.JumpKey = (int)k;
                                 umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
                                 se.Play(false);
@@ -293,7 +293,7 @@ namespace FENNOVEL {
                     break;
                 case KeyImtes.Attack:
                     for (uint k = 0; k < 32; k++) {
-                        if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, (int)k) == 1) {
+                        if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey) {
                                 umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume);
                                 se.Play(false);
@@ -315,7 +315,7 @@ namespace FENNOVEL {
                     break;
                 case KeyImtes.Camera:
                     for (uint k = 0; k < 32; k++) {
-                        if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, (int)k) == 1) {
+                        if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey || k == Option.JoyPadKeySet.AttackKey) {
                                 umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume);
                                 se.Play(false);
@@ -337,7 +337,7 @@ namespace FENNOVEL {
                     break;
                 case KeyImtes.Pause:
                     for (uint k = 0; k < 32; k++) {
-                        if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, (int)k) == 1) {
+                        if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey || k == Option.JoyPadKeySet.AttackKey || k == Option.JoyPadKeySet.CameraKey) {
                                 umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume);
                                 se.Play(false);
@@ -414,7 +414,7 @@ namespace FENNOVEL {
                     break;
                 case MenuItems.OK:
                     if (IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
-                        JID = Option.JoyPadKeySet.JoyStcikID;
+                        JID = Option.JoyPadKeySet.JoyStickID;
                         JK = Option.JoyPadKeySet.JumpKey;
                         AK = Option.JoyPadKeySet.AttackKey;
                         PK = Option.JoyPadKeySet.PauseKey;
@@ -434,7 +434,7 @@ namespace FENNOVEL {
                         GC.Collect();
                         umw.StaticSound cancel = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 4, Option.MaxSEVolume);
                         cancel.Play(false);
-                        Option.JoyPadKeySet.JoyStcikID = JID;
+                        Option.JoyPadKeySet.JoyStickID = JID;
                         Option.JoyPadKeySet.JumpKey = JK;
                         Option.JoyPadKeySet.AttackKey = AK;
                         Option.JoyPadKeySet.PauseKey = PK;

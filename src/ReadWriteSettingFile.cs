@@ -45,7 +45,7 @@ namespace FENNOVEL
                             case "JoyStickID":
                                 {
                                     int ff = int.Parse(xmlTextReader.ReadString());
-                                    Option.JoyPadKeySet.JoyStcikID = ff;
+                                    Option.JoyPadKeySet.JoyStickID = ff;
                                     break;
                                 }
                             case "JumpKey":
@@ -112,7 +112,7 @@ namespace FENNOVEL
             xtw.WriteStartElement("Setting");
             xtw.WriteElementString("MaxBGM", Option.MaxBGMVolume.ToString());
             xtw.WriteElementString("MaxSE", Option.MaxSEVolume.ToString());
-            xtw.WriteElementString("JoyStickID", Option.JoyPadKeySet.JoyStcikID.ToString());
+            xtw.WriteElementString("JoyStickID", Option.JoyPadKeySet.JoyStickID.ToString());
             xtw.WriteElementString("JumpKey", string.Format("{0}", Option.JoyPadKeySet.JumpKey));
             xtw.WriteElementString("AttackKey", string.Format("{0}", Option.JoyPadKeySet.AttackKey));
             xtw.WriteElementString("PauseKey", string.Format("{0}", Option.JoyPadKeySet.PauseKey));
