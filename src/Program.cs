@@ -115,7 +115,7 @@ namespace FENNOVEL
         private StaticSound SE_ItemChange;
         private StaticSound SE_Kettei;
 
-        private bool IsDisition;
+        private bool IsDecided;
 
         int NanimoSinaiTimer;
 
@@ -212,8 +212,8 @@ namespace FENNOVEL
 
             if (NanimoSinaiTimer == 0)
             {
-                ChangeCursol();
-                if (IO.GetJumpKeyState() == KeyState.CLICKED && !IsDisition)
+                ChangeCursor();
+                if (IO.GetJumpKeyState() == KeyState.CLICKED && !IsDecided)
                 {
                     if (CurrentMenuItem == MenuItem.Continue && Common.CurrentSaveData == null)
                     {
@@ -237,7 +237,7 @@ namespace FENNOVEL
                         SE_Kettei.Play(false);
                         menu[(int)CurrentMenuItem].Kettei();
                         Kettei = true;
-                        IsDisition = true;
+                        IsDecided = true;
                     }
                 }
             }
@@ -257,12 +257,12 @@ namespace FENNOVEL
             {
                 menu[(int)CurrentMenuItem].Kettei();
                 Kettei = true;
-                IsDisition = true;
+                IsDecided = true;
             }
             IsUpdated = true;
         }
 
-        private void ChangeCursol()
+        private void ChangeCursor()
         {
             if (IO.GetArrowUp() == KeyState.CLICKED)
             {
