@@ -389,7 +389,7 @@ namespace FENNOVEL
             if (cTimer.TerminalCount())
             {
                 es = (EntityStageScene)this.Scene;
-                es.ParentStageManager.StageGola();
+                es.ParentStageManager.StageGoal();
                 this.cTimer = new TimeCouter(10 * 1000);
             }
         }

@@ -243,12 +243,12 @@ namespace FENNOVEL
                     AddActor(s5);
                     break;
                 case 95:
-                    FlanSensor flanSencer = new FlanSensor(Pos, new Vector2D(Sub1 * 64, Sub2 * 64));
-                    AddActor(flanSencer);
+                    FlanSensor flanSensor = new FlanSensor(Pos, new Vector2D(Sub1 * 64, Sub2 * 64));
+                    AddActor(flanSensor);
                     break;
                 case 100:
                     ParentStageManager.PlayerPosition = Pos;
-                    ParentStageManager.CurretnSceneIndex = SceneID;
+                    ParentStageManager.CurrentSceneIndex = SceneID;
                     break;
                 case 101:
                     KedamaGenerator kedama = new KedamaGenerator(Pos, false);
@@ -1041,7 +1041,7 @@ namespace FENNOVEL
 
         public void StageGoal()
         {
-            this.ParentStageManager.StageGola();
+            this.ParentStageManager.StageGoal();
             this.IsUpdated = false;
         }
 

@@ -35,7 +35,7 @@ namespace FENNOVEL
 		int ClearTimer = 230;
 
 		EntityStageScene[] ESS;
-		public int CurretnSceneIndex;
+		public int CurrentSceneIndex;
 
 		EntityStageScene CurrentScene;
 
@@ -87,7 +87,7 @@ namespace FENNOVEL
 			EffectAreaChange1.DrawingPriority = 19;
 			AddActor(EffectAreaChange1);
 
-			CurretnSceneIndex = 0;
+			CurrentSceneIndex = 0;
 			ESS = new EntityStageScene[mapData.Length];
 			for (int i = 0; i < mapData.Length; i++)
 			{
@@ -96,7 +96,7 @@ namespace FENNOVEL
 			}
 			TimeAttackTime = 0;
 
-			CurrentScene = ESS[CurretnSceneIndex];
+			CurrentScene = ESS[CurrentSceneIndex];
 			CurrentScene.Initialize();
 			CurrentScene.Start();
 
@@ -212,8 +212,8 @@ namespace FENNOVEL
 					if (SceneChangeTimer == 15)
 					{
 						CurrentScene.IsShown = false;
-						CurretnSceneIndex = NextSceneID;
-						CurrentScene = ESS[CurretnSceneIndex];
+						CurrentSceneIndex = NextSceneID;
+						CurrentScene = ESS[CurrentSceneIndex];
 						CurrentScene.Initialize();
 						CurrentScene.GetPlayerdata().playerDirection = NextDir;
 						CurrentScene.Start();
@@ -233,7 +233,7 @@ namespace FENNOVEL
 			{
 				if (Keyborad.GetState(KeyCode.NumPad1) == KeyState.CLICKED)
 				{
-					StageGola();
+					StageGoal();
 				}
 			}
 
@@ -262,7 +262,7 @@ namespace FENNOVEL
 			Common.sceneManager.CreateSceneChanger(CurrentScene, CurrentScene, 60, false, CurrentScene.Initialize);
 		}
 
-		public void StageGola()
+		public void StageGoal()
 		{
 			CurrentScene.PauseScene();
 			CurrentScene.Stop();
