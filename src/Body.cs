@@ -136,10 +136,10 @@ namespace FENNOVEL
             return new Vector2D(Shape.PosX, Shape.PosY);
         }
 
-        public void SetPosition(Vector2D NewPositon)
+        public void SetPosition(Vector2D NewPosition)
         {
-            Shape.PosX = NewPositon.X;
-            Shape.PosY = NewPositon.Y;
+            Shape.PosX = NewPosition.X;
+            Shape.PosY = NewPosition.Y;
         }
 
         public CollisionObject GetShape()

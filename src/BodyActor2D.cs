@@ -244,7 +244,7 @@ namespace FENNOVEL
         {
             return false;
         }
-        public virtual void PlayerContorl(Player player)
+        public virtual void PlayerControl(Player player)
         {
 
         }
@@ -304,9 +304,9 @@ namespace FENNOVEL
         }
 
         protected List<RectFA> DebugDrawRectangles = new List<RectFA>();
-        public bool OutScreen(Vector2D Pos,Vector2D MapSize, float Margine)
+        public bool OutScreen(Vector2D Pos,Vector2D MapSize, float Margin)
         {
-            if (Pos.X > MapSize.X+ Margine || Pos.X < -Margine || Pos.Y > MapSize.Y+ Margine || Pos.Y < -Margine)
+            if (Pos.X > MapSize.X+ Margin || Pos.X < -Margin || Pos.Y > MapSize.Y+ Margin || Pos.Y < -Margin)
                 return true;
             return false;
         }

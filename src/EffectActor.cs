@@ -20,7 +20,7 @@ namespace FENNOVEL
 
         Vector2D Pos;
 
-        public static int EffectCout;
+        public static int EffectCount;
         bool played = false;
 
         //エフェクトアクター。エフェクトファイルのパスを指定する。
@@ -64,7 +64,7 @@ namespace FENNOVEL
         public override void EnterRoom()
         {
             played = false;
-            EffectCout = 0;
+            EffectCount = 0;
             Stop();
             if (Vanish)
                 BeVanished();
@@ -100,7 +100,7 @@ namespace FENNOVEL
         public void Play(Vector2D Pos, bool Vanish = false)
         {
 
-            if (EffectCout > EffectLimit)
+            if (EffectCount > EffectLimit)
             {
                 if (Vanish)
                     BeVanished();
@@ -114,7 +114,7 @@ namespace FENNOVEL
             Vector2D tmp = Pos;
             handle.SetBaseSRT(Size.X * 6, Size.Y * 6, 10, angleX, angleY, angleZ, tmp.X, -tmp.Y + 24, 0.0f);
             if (!played)
-                EffectCout++;
+                EffectCount++;
             played = true;
         }
 
@@ -127,7 +127,7 @@ namespace FENNOVEL
                 if (played)
                 {
                     played = false;
-                    EffectCout--;
+                    EffectCount--;
                 }
                 if (Vanish)
                     BeVanished();

@@ -485,7 +485,7 @@ namespace FENNOVEL
             VanishFlag = true;
         }
 
-        public override void PlayerContorl(Player player)
+        public override void PlayerControl(Player player)
         {
             Vector2D R = GetBody().GetPosition() + new Vector2D(0, 48) - player.GetBody().GetPosition();
             float V = R.Length();

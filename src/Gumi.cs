@@ -128,7 +128,7 @@ namespace FENNOVEL
             Expand.ToInteger(Position);
 
         }
-        public override void PlayerContorl(Player player)
+        public override void PlayerControl(Player player)
         {
             Vector2D tempPos = GetBody().GetPosition() + new Vector2D(0, 48) - player.GetBody().GetPosition();
             float TempPosLength = tempPos.Length();

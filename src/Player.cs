@@ -482,7 +482,7 @@ namespace FENNOVEL
             //ひっくり返し系
             else
             {
-                CatchedActor.PlayerContorl(this);
+                CatchedActor.PlayerControl(this);
                 CollisionControl();
             }
 

@@ -45,13 +45,13 @@ namespace FENNOVEL
 
         #region Func
         int Counter;
-        Vector2D Strenght;
+        Vector2D Strength;
 
-        public void SetShake(int time,Vector2D strenght)
+        public void SetShake(int time,Vector2D strength)
         {
             Counter = time;
-            Strenght = strenght;
-            ESS.ShakeStrength = strenght;
+            Strength = strength;
+            ESS.ShakeStrength = strength;
             ESS.IsShake = true;
         }
 
