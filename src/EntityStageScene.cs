@@ -58,7 +58,7 @@ namespace FENNOVEL
             IsUpdated = false;
             IsShown = false;
             VirtualScreen = new RectF(0, 0, Common.GameResolution.X, Common.GameResolution.Y);
-            this.Priority = 5;
+            this.Priority = (int)Common.ScenePriority.EntityStage;
         }
 
         private int[,] AutoMapSetter(int[,] Base)

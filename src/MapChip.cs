@@ -11,7 +11,7 @@ namespace FENNOVEL
         {
 
             Texture = texture;
-            DrawingPriority =  3;
+            DrawingPriority = (int)Common.DrawingPriority.Mapchip_Back;
 
             ActorName = "Fixed";
         }

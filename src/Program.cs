@@ -326,7 +326,7 @@ namespace FENNOVEL
         {
             this.cam = cam;
             Texture = texture;
-            DrawingPriority = 0;
+            DrawingPriority = (int)Common.DrawingPriority.BackGround_1;
             CenterPosition = CenterPosition.Center;
             Scale = new Vector2D(1.1f, 1.1f);
             this.MD = MD;

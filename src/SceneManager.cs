@@ -21,7 +21,7 @@ namespace FENNOVEL
 		public override void OnStart()
 		{
 			this.VirtualScreen = new RectF(0, 0, Common.GameResolution.X, Common.GameResolution.Y);
-			this.Priority = 12;
+			this.Priority = (int)Common.ScenePriority.SceneChanger;
 		}
 		public SceneManager() : base(false) { }
 	}
@@ -47,7 +47,7 @@ namespace FENNOVEL
 		{
 			this.Texture = GraphicsManager.CreateTexture("gfx/effect/SceneChangefade.dds");
 			this.CenterPosition = CenterPosition.LeftTop;
-			DrawingPriority = 19;
+			DrawingPriority = (int)Common.DrawingPriority.All_Front;
 			if (CurrentScene != NextScene)
 			{
 				NextScene.IsShown = false;

@@ -55,7 +55,7 @@ namespace FENNOVEL
 			this.mapData = mapData;
 			this.StageName = StageName;
 			VirtualScreen = new RectF(0, 0, Common.GameResolution.X, Common.GameResolution.Y);
-			Priority = 7;
+			Priority = (int)Common.ScenePriority.StageManager;
 		}
 
 		public StageUI GetStageUIScene()
@@ -84,7 +84,7 @@ namespace FENNOVEL
 			EffectAreaChange1.Position = new Vector2D(0, 0);
 			EffectAreaChange1.CenterPosition = CenterPosition.LeftTop;
 			EffectAreaChange1.IsShown = false;
-			EffectAreaChange1.DrawingPriority = 19;
+			EffectAreaChange1.DrawingPriority = (int)Common.DrawingPriority.All_Front;
 			AddActor(EffectAreaChange1);
 
 			CurrentSceneIndex = 0;
