@@ -289,12 +289,12 @@ namespace FENNOVEL
                     AddActor(ab);
                     break;
                 case 201:
-                    MovingFloor fl = new MovingFloor(Pos, Pos + new Vector2D(64.0f * (float)Sub1, 64.0f * (float)Sub2),
+                    MovingFloor fl = new MovingFloor(Pos, Pos + new Vector2D(64.0f * Sub1, 64.0f * Sub2),
                         2.0f, 60, GraphicsManager.CreateTexture("gfx/gimmick/MovingFloor1.dds"));
                     AddActor(fl);
                     break;
                 case 211:
-                    MetalMesh mm = new MetalMesh(Pos, Pos + new Vector2D(64.0f * (float)Sub1, 64.0f * (float)Sub2),
+                    MetalMesh mm = new MetalMesh(Pos, Pos + new Vector2D(64.0f * Sub1, 64.0f * Sub2),
                         2.0f, 60);
                     AddActor(mm);
                     break;
@@ -329,17 +329,17 @@ namespace FENNOVEL
                     AddActor(s);
                     break;
                 case 353:
-                    EngineFloor ef = new EngineFloor(Pos, Pos + new Vector2D(64.0f * (float)Sub2, 64.0f * (float)Sub3),
+                    EngineFloor ef = new EngineFloor(Pos, Pos + new Vector2D(64.0f * Sub2, 64.0f * Sub3),
                         2.0f, 60, (int)Sub1, true);
                     AddActor(ef);
                     break;
                 case 354:
-                    EngineFloor et = new EngineFloor(Pos, Pos + new Vector2D(64.0f * (float)Sub2, 64.0f * (float)Sub3),
+                    EngineFloor et = new EngineFloor(Pos, Pos + new Vector2D(64.0f * Sub2, 64.0f * Sub3),
                         2.0f, 60, (int)Sub1, false);
                     AddActor(et);
                     break;
                 case 212:
-                    JumpDaiOnMovingFloor jdmf = new JumpDaiOnMovingFloor(Pos, Pos + new Vector2D(64.0f * (float)Sub1, 64.0f * (float)Sub2),
+                    JumpDaiOnMovingFloor jdmf = new JumpDaiOnMovingFloor(Pos, Pos + new Vector2D(64.0f * Sub1, 64.0f * Sub2),
                         2.0f, 60, GraphicsManager.CreateTexture("gfx/gimmick/MovingFloor1.dds"));
                     AddActor(jdmf);
                     break;
@@ -1020,14 +1020,14 @@ namespace FENNOVEL
 
         public Vector2D GetMapSizeCount()
         {
-            return new Vector2D((float)this.mapData.Width, (float)this.mapData.Height);
+            return new Vector2D(this.mapData.Width, this.mapData.Height);
         }
 
         public void PlayerDead()
         {
             this.ParentStageManager.GetSavedPlayerData().SetHP(3);
 
-            ((StageUI)this.ParentStageManager.GetStageUIScene()).IsUpdated = false;
+            this.ParentStageManager.GetStageUIScene().IsUpdated = false;
             if (this.ParentStageManager.GetSavedPlayerData().PlayerRest < 0)
             {
                 this.ParentStageManager.GameOver();

@@ -8,7 +8,7 @@ namespace FENNOVEL
     static class Expand
     {
         //floatを拡張し絶対値を返すメソッド
-        public static float abs(this float f) { return (float)Math.Abs(f); }
+        public static float abs(this float f) { return Math.Abs(f); }
         //Actorを拡張しBodyクラスから* Collision2.CollisionObject * をUserDataに使っているので、
         //それを利用して* Collision2.CollisionObject *を取得し、そのCollisionObjectを基にBodyクラスのActorを返す
         public static BodyActor2D GetBodyActor2D(this Collision2D.CollisionObject co)

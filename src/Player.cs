@@ -215,7 +215,7 @@ namespace FENNOVEL
             //多分必要
             world = entityStageScene.GetWorld();
 
-            var rec = world.manager.CreateRectangle(42, 64, (ushort)Common.CollisionBits.Player, (ushort)122);
+            var rec = world.manager.CreateRectangle(42, 64, (ushort)Common.CollisionBits.Player, 122);
             rec.PosX = Position.X;
 
             rec.PosY = Position.Y;
@@ -1570,7 +1570,7 @@ namespace FENNOVEL
 
                         OnFloor = true;
 
-                        bool IsObjectOnFixed = (bool)((Body)f.UserData).GetActor().OnMovingFloor;
+                        bool IsObjectOnFixed = ((Body)f.UserData).GetActor().OnMovingFloor;
 
                         if (IsObjectOnFixed == true)
                         {
@@ -1706,7 +1706,7 @@ namespace FENNOVEL
                             OnFloorOnFixed = true;
                         }
 
-                        bool IsObjectOnFixed = (bool)((Body)f.UserData).GetActor().OnMovingFloor;
+                        bool IsObjectOnFixed = ((Body)f.UserData).GetActor().OnMovingFloor;
 
                         if (IsObjectOnFixed == true)
                         {
@@ -2015,7 +2015,7 @@ namespace FENNOVEL
                             OnFloorOnFixed = true;
                         }
 
-                        bool IsObjectOnFixed = (bool)((Body)f.UserData).GetActor().OnMovingFloor;
+                        bool IsObjectOnFixed = ((Body)f.UserData).GetActor().OnMovingFloor;
 
                         if (IsObjectOnFixed == true)
                         {
@@ -2161,7 +2161,7 @@ namespace FENNOVEL
                 attrib.Team = Team.System;
                 attrib.TeamMask = Team.System;
                 attrib.TypeGroup = (ushort)Common.CollisionBits.Arm;
-                attrib.TypeMask = (ushort)82;
+                attrib.TypeMask = 82;
 
                 allobjs = GetHitRectangleObjects(this.body.GetPosition() + new Vector2D(cti, 2),
                     new Vector2D(14, 30), attrib, body.GetShape(), true);
@@ -2174,7 +2174,7 @@ namespace FENNOVEL
                 attrib.Team = Team.System;
                 attrib.TeamMask = Team.System;
                 attrib.TypeGroup = (ushort)Common.CollisionBits.Arm;
-                attrib.TypeMask = (ushort)82;
+                attrib.TypeMask = 82;
 
                 allobjs = GetHitRectangleObjects(this.body.GetPosition() + new Vector2D(-cti, 2),
                     new Vector2D(14, 30), attrib, body.GetShape(), true);
