@@ -26,7 +26,7 @@ namespace FENNOVEL
                 Target = ((EntityStageScene)Scene).player;
             }
 
-            bool FirstCameraFlag = (Target == ((EntityStageScene)Scene).player) ? true : false;
+            bool FirstCameraFlag = Target == ((EntityStageScene)Scene).player;
 
             Vector2D TargetInterval_Temp = new Vector2D();//動いてからの距離
             Velocity = new Vector2D();//返すベロシティ

@@ -1597,8 +1597,7 @@ namespace FENNOVEL
 
                     foreach (var w in big_wallobj)
                     {
-                        CollisionObject co = w;
-                        float yousa = (Expand.abs(Expand.GetBodyActor2D(co).GetBody().GetPosition().X - nextpos.X));
+                        float yousa = (Expand.abs(Expand.GetBodyActor2D(w).GetBody().GetPosition().X - nextpos.X));
                         if (yousa < offset0)
                         {
                             offset0 = yousa;
@@ -1608,8 +1607,7 @@ namespace FENNOVEL
                     foreach (var w in small_wallobj)
                     {
 
-                        CollisionObject co = w;
-                        float yousa = (Expand.abs(Expand.GetBodyActor2D(co).GetBody().GetPosition().X - nextpos.X));
+                        float yousa = (Expand.abs(Expand.GetBodyActor2D(w).GetBody().GetPosition().X - nextpos.X));
                         if (yousa < offset1)
                         {
                             offset1 = yousa;
@@ -1958,8 +1956,7 @@ namespace FENNOVEL
 
                     foreach (var w in big_wallobj)
                     {
-                        CollisionObject co = w;
-                        float yousa = (Expand.abs(Expand.GetBodyActor2D(co).GetBody().GetPosition().X - nextpos.X));
+                        float yousa = (Expand.abs(Expand.GetBodyActor2D(w).GetBody().GetPosition().X - nextpos.X));
                         if (yousa < offset0)
                         {
                             offset0 = yousa;
@@ -1969,8 +1966,7 @@ namespace FENNOVEL
                     foreach (var w in small_wallobj)
                     {
 
-                        CollisionObject co = w;
-                        float yousa = (Expand.abs(Expand.GetBodyActor2D(co).GetBody().GetPosition().X - nextpos.X));
+                        float yousa = (Expand.abs(Expand.GetBodyActor2D(w).GetBody().GetPosition().X - nextpos.X));
                         if (yousa < offset1)
                         {
                             offset1 = yousa;

@@ -10,13 +10,11 @@ namespace FENNOVEL
 
 		public void CreateSceneChanger(Scene2D Current, Scene2D Next, int ChangeTime, bool VanishCurrentScene = true)
 		{
-			var actor = new GeneralSceneChanger(Current, Next, ChangeTime, VanishCurrentScene);
-			this.AddActor(actor);
+			this.AddActor(new GeneralSceneChanger(Current, Next, ChangeTime, VanishCurrentScene));
 		}
 		public void CreateSceneChanger(Scene2D Current , Scene2D Next, int ChangeTime, bool VanishCurrentScene, Action ResetFunction)
 		{
-			var actor = new GeneralSceneChanger(Current, Next, ChangeTime, VanishCurrentScene, ResetFunction);
-			this.AddActor(actor);
+			this.AddActor(new GeneralSceneChanger(Current, Next, ChangeTime, VanishCurrentScene, ResetFunction));
 		}
 		public override void OnStart()
 		{
@@ -58,8 +56,7 @@ namespace FENNOVEL
 		public override void OnUpdate()
 		{
 			var HalfTime = ChangeTime / 2;
-			var emp = (float)Math.Sin(this.Time / (double)ChangeTime * Math.PI);
-			Color.A = emp;
+			Color.A = (float)Math.Sin(this.Time / (double)ChangeTime * Math.PI);
 			if ( Time < HalfTime)
 			{
 				if (this.CurrentScene != this.NextScene)
