@@ -23,8 +23,8 @@ namespace FENNOVEL
         {
             SettingFileDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\LANLETIX BOX";
             string PlainKey = "SAVE_DATA_PASSWORD_PLACEHOLDER";
-            RijndaelManaged rijndecis = new RijndaelManaged();
-            GenerateKeyFromPassword(PlainKey, rijndecis.KeySize, out key, rijndecis.BlockSize, out IV);
+            RijndaelManaged rijndael = new RijndaelManaged();
+            GenerateKeyFromPassword(PlainKey, rijndael.KeySize, out key, rijndael.BlockSize, out IV);
 
 
         }
@@ -116,7 +116,7 @@ namespace FENNOVEL
         {
             obj.SaveTime = DateTime.Now;
             SymmetricAlgorithm algorithm = new RijndaelManaged();
-            ICryptoTransform decipher = algorithm.CreateEncryptor(key, IV);
+            ICryptoTransform encryptor = algorithm.CreateEncryptor(key, IV);
             try
             {
                 Directory.CreateDirectory(SettingFileDirectory + "/");
@@ -126,7 +126,7 @@ namespace FENNOVEL
             }
             FileStream fileStream = new FileStream(SettingFileDirectory + "/" + name, FileMode.Create, FileAccess.Write);
             BinaryFormatter formatter = new BinaryFormatter();
-            CryptoStream cryptoStream = new CryptoStream(fileStream, decipher, CryptoStreamMode.Write);
+            CryptoStream cryptoStream = new CryptoStream(fileStream, encryptor, CryptoStreamMode.Write);
 
             formatter.Serialize(cryptoStream, obj);
 
