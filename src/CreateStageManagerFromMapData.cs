@@ -80,7 +80,7 @@ namespace FENNOVEL
                             break;
 
                         case "SubParameter":
-                            current.SubParameta = reader.ReadString();
+                            current.SubParameter = reader.ReadString();
                             break;
                     }
                 }
@@ -167,7 +167,7 @@ namespace FENNOVEL
                             break;
 
                         case "SubParameter":
-                            current.SubParameta = reader.ReadString();
+                            current.SubParameter = reader.ReadString();
                             break;
                     }
                 }
@@ -225,7 +225,7 @@ namespace FENNOVEL
         public string BGM;
         public int Width;
         public int Height;
-        public string SubParameta;
+        public string SubParameter;
         public string MapDataFilePath;
         public string ObjectDataFilePath;
     }

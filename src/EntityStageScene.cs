@@ -673,7 +673,7 @@ namespace FENNOVEL
             Vector2D Resolution = Common.GameResolution;
             EffectManager.Set2DProjection(ref Resolution, ref ZNear, 1.0f, 200.0f);
 
-            int Back = int.Parse(mapData.SubParameta);
+            int Back = int.Parse(mapData.SubParameter);
             Texture BackGroundBackg = null;
             Texture BackGroundFrontg = null;
 
@@ -829,7 +829,7 @@ namespace FENNOVEL
             Time = 0;
 
             //雲を生成
-            if (ParentStageManager.ThisWorld == Common.WorldList.World3 || int.Parse(mapData.SubParameta) == 3)
+            if (ParentStageManager.ThisWorld == Common.WorldList.World3 || int.Parse(mapData.SubParameter) == 3)
             {
                 //画面全体にランダムで生成
                 int n = Common.random.Next(4, 7);
@@ -918,7 +918,7 @@ namespace FENNOVEL
                 Core.AddScene(PauseScene);
             }
 
-            if (ParentStageManager.ThisWorld == Common.WorldList.World3 || int.Parse(mapData.SubParameta) == 3)
+            if (ParentStageManager.ThisWorld == Common.WorldList.World3 || int.Parse(mapData.SubParameter) == 3)
             {
                 //ランダムで生成
                 if (Common.random.Next(600) <= 1)
