@@ -78,7 +78,7 @@ namespace FENNOVEL
                     relpos.X += Common.GameResolution.X * 0.5f;
                     relpos.X = Common.GameResolution.X - relpos.X;
                     relpos.Y = (Common.GameResolution.Y * 0.5f) - relpos.Y;
-                    UI_CorrectionItemMover uii = new UI_CorrectionItemMover(
+                    UI_CollectionItemMover uii = new UI_CollectionItemMover(
                             relpos,
                             new Vector2D(260, 455),
                             ((EntityStageScene)Scene).ParentStageManager, true);

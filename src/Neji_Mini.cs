@@ -101,7 +101,7 @@ namespace FENNOVEL
                     cam.X += Common.GameResolution.X/2.0f;
                     cam.X = Common.GameResolution.X - cam.X;
                     cam.Y = Common.GameResolution.Y / 2.0f - cam.Y;
-                    UI_CorrectionItemMover e = new UI_CorrectionItemMover(
+                    UI_CollectionItemMover e = new UI_CollectionItemMover(
                         cam, new Vector2D(260, 455), ((EntityStageScene)Scene).ParentStageManager, false);
                     ((EntityStageScene)Scene).ParentStageManager.GetStageUIScene().AddActor(e);
                 }

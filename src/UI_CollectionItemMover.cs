@@ -3,12 +3,12 @@ using umw;
 
 namespace FENNOVEL
 {
-    class UI_CorrectionItemMover : Actor2DSprite
+    class UI_CollectionItemMover : Actor2DSprite
     {
         Vector2D tarPos;
         StageManagerScene SMS;
         bool big;
-        public UI_CorrectionItemMover(Vector2D InitPos, Vector2D TarPos,StageManagerScene sms,bool big)
+        public UI_CollectionItemMover(Vector2D InitPos, Vector2D TarPos,StageManagerScene sms,bool big)
         {
             Position = InitPos;
             SMS = sms;
