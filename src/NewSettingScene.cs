@@ -8,7 +8,7 @@ namespace FENNOVEL {
             BGM, SE, KeySetting, OK, Cancel
         }
 
-        enum KeyImtes : int {
+        enum KeyItems : int {
             Jump, Attack, Pause, Camera
         }
 
@@ -17,7 +17,7 @@ namespace FENNOVEL {
         }
 
         MenuItems CurrentItem;
-        KeyImtes CurrentKey;
+        KeyItems CurrentKey;
 
         int BGMVolume, SEVolume;
         int OldBGM, OldSE;
@@ -65,11 +65,11 @@ namespace FENNOVEL {
 
             CurrentItem = MenuItems.BGM;
 
-            KeySettingPosition = new umw.Vector2D[Enum.GetValues(typeof(KeyImtes)).Length];
-            KeySettingPosition[(int)KeyImtes.Jump] = new umw.Vector2D(145, 277);
-            KeySettingPosition[(int)KeyImtes.Attack] = new umw.Vector2D(145, 303);
-            KeySettingPosition[(int)KeyImtes.Pause] = new umw.Vector2D(345, 303);
-            KeySettingPosition[(int)KeyImtes.Camera] = new umw.Vector2D(345, 277);
+            KeySettingPosition = new umw.Vector2D[Enum.GetValues(typeof(KeyItems)).Length];
+            KeySettingPosition[(int)KeyItems.Jump] = new umw.Vector2D(145, 277);
+            KeySettingPosition[(int)KeyItems.Attack] = new umw.Vector2D(145, 303);
+            KeySettingPosition[(int)KeyItems.Pause] = new umw.Vector2D(345, 303);
+            KeySettingPosition[(int)KeyItems.Camera] = new umw.Vector2D(345, 277);
 
             NotificationStrings = new string[Enum.GetValues(typeof(MenuItems)).Length];
             NotificationStrings[(int)MenuItems.BGM] = "BGMの音量を調整することができます";
@@ -82,11 +82,11 @@ namespace FENNOVEL {
             NotificationStrings[(int)MenuItems.OK] = "変更を保存して戻ります";
             NotificationStrings[(int)MenuItems.Cancel] = "変更を破棄して戻ります";
 
-            KeySettingStrings = new string[Enum.GetValues(typeof(KeyImtes)).Length];
-            KeySettingStrings[(int)KeyImtes.Jump] = "決定・ジャンプに使うボタン(Xで設定終了可能)";
-            KeySettingStrings[(int)KeyImtes.Attack] = "キャンセル・攻撃に使うボタン(Xで設定終了可能)";
-            KeySettingStrings[(int)KeyImtes.Pause] = "ボーズ画面を呼び出すボタン(Xで設定終了可能)";
-            KeySettingStrings[(int)KeyImtes.Camera] = "カメラ操作ボタン(Xで設定終了可能)";
+            KeySettingStrings = new string[Enum.GetValues(typeof(KeyItems)).Length];
+            KeySettingStrings[(int)KeyItems.Jump] = "決定・ジャンプに使うボタン(Xで設定終了可能)";
+            KeySettingStrings[(int)KeyItems.Attack] = "キャンセル・攻撃に使うボタン(Xで設定終了可能)";
+            KeySettingStrings[(int)KeyItems.Pause] = "ボーズ画面を呼び出すボタン(Xで設定終了可能)";
+            KeySettingStrings[(int)KeyItems.Camera] = "カメラ操作ボタン(Xで設定終了可能)";
 
 
             umw.Actor2DSprite back = new umw.Actor2DSprite();
@@ -277,7 +277,7 @@ namespace FENNOVEL {
 
         void KeySettingAction() {
             switch (CurrentKey) {
-                case KeyImtes.Jump:
+                case KeyItems.Jump:
                     for (int i = 0; i < umw.Joystick.JoystickCount; i++) {
                         for (uint k = 0; k < 32; k++) {
                             if(JoystickEX.GetJoyStickCount(i,(int)k) == 1) {
@@ -285,13 +285,13 @@ namespace FENNOVEL {
                                 Option.JoyPadKeySet.JumpKey = (int)k;
                                 umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
                                 se.Play(false);
-                                CurrentKey = KeyImtes.Attack;
+                                CurrentKey = KeyItems.Attack;
                                 break;
                             }
                         }    
                     }
                     break;
-                case KeyImtes.Attack:
+                case KeyItems.Attack:
                     for (uint k = 0; k < 32; k++) {
                         if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey) {
@@ -305,7 +305,7 @@ namespace FENNOVEL {
                                 return;
                             } else {
                                 Option.JoyPadKeySet.AttackKey = (int)k;
-                                CurrentKey = KeyImtes.Camera;
+                                CurrentKey = KeyItems.Camera;
                                 umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
                                 se.Play(false);
                                 return;
@@ -313,7 +313,7 @@ namespace FENNOVEL {
                         }
                     }
                     break;
-                case KeyImtes.Camera:
+                case KeyItems.Camera:
                     for (uint k = 0; k < 32; k++) {
                         if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey || k == Option.JoyPadKeySet.AttackKey) {
@@ -327,7 +327,7 @@ namespace FENNOVEL {
                                 return;
                             } else {
                                 Option.JoyPadKeySet.CameraKey = (int)k;
-                                CurrentKey = KeyImtes.Pause;
+                                CurrentKey = KeyItems.Pause;
                                 umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
                                 se.Play(false);
                                 return;
@@ -335,7 +335,7 @@ namespace FENNOVEL {
                         }
                     }
                     break;
-                case KeyImtes.Pause:
+                case KeyItems.Pause:
                     for (uint k = 0; k < 32; k++) {
                         if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey || k == Option.JoyPadKeySet.AttackKey || k == Option.JoyPadKeySet.CameraKey) {
@@ -402,7 +402,7 @@ namespace FENNOVEL {
                 case MenuItems.KeySetting:
                     if (IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
                         if (umw.Joystick.JoystickCount > 0) {
-                            CurrentKey = KeyImtes.Jump;
+                            CurrentKey = KeyItems.Jump;
                             KeyPadSetting = true;
                             umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f);
                             se.Play(false);
