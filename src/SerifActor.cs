@@ -18,19 +18,19 @@ namespace FENNOVEL
         SerifBackground Serifback;
         int ShockTimer;
         Vector2D ShockOffest;
-        public BackGrondChanger Back;
+        public BackgroundChanger Back;
         public ConversationScene(string CoversationFilePath, Texture texture = null)
             : base(false)
         {
             CoversationFilePaht = CoversationFilePath;
 
-            Back = new BackGrondChanger();
+            Back = new BackgroundChanger();
             Back.CenterPosition = CenterPosition.LeftTop;
             AddActor(Back);
             if (texture == null)
                 Back.IsShown = false;
             else
-                Back.SetNextTexutre(texture, 30);
+                Back.SetNextTexture(texture, 30);
 
             Serifback = new SerifBackground();
             Serifback.CenterPosition = CenterPosition.LeftTop;
@@ -184,12 +184,12 @@ namespace FENNOVEL
         }
     }
 
-    class BackGrondChanger : Actor2DSprite
+    class BackgroundChanger : Actor2DSprite
     {
         int MaxChangeTime;
         int ChangeTimer;
         Actor2DSprite NextTextureActor;
-        public BackGrondChanger()
+        public BackgroundChanger()
         {
 
         }
@@ -232,7 +232,7 @@ namespace FENNOVEL
             }
         }
 
-        public void SetNextTexutre(Texture NX, int ChangeTime)
+        public void SetNextTexture(Texture NX, int ChangeTime)
         {
             NextTextureActor.Texture = NX;
             NextTextureActor.Color.A = 0;
@@ -284,10 +284,10 @@ namespace FENNOVEL
                     case "LoadTexture":
                         if (v[1] == "null")
                         {
-                            CS.Back.SetNextTexutre(null, 30);
+                            CS.Back.SetNextTexture(null, 30);
                             continue;
                         }
-                        CS.Back.SetNextTexutre(GraphicsManager.CreateTexture(v[1]), 30);
+                        CS.Back.SetNextTexture(GraphicsManager.CreateTexture(v[1]), 30);
                         continue;
                     default:
                         break;
