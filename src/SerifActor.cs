@@ -10,19 +10,19 @@ namespace FENNOVEL
     class ConversationScene : Scene2D
     {
         Action EndAct;
-        readonly string CoversationFilePaht;
+        readonly string ConversationFilePath;
         SerifActor Serihu;
         public List<string>[] ConvStringList;
         int index;
         Random rnd;
         SerifBackground Serifback;
         int ShockTimer;
-        Vector2D ShockOffest;
+        Vector2D ShockOffset;
         public BackgroundChanger Back;
-        public ConversationScene(string CoversationFilePath, Texture texture = null)
+        public ConversationScene(string conversationFilePath, Texture texture = null)
             : base(false)
         {
-            CoversationFilePaht = CoversationFilePath;
+            ConversationFilePath = conversationFilePath;
 
             Back = new BackgroundChanger();
             Back.CenterPosition = CenterPosition.LeftTop;
@@ -61,7 +61,7 @@ namespace FENNOVEL
             List<string> t = new List<string>();
             List<List<string>> tt = new List<List<string>>(); 
 
-            using (TextFieldParser parser = new TextFieldParser(FileManager.OpenRead(CoversationFilePaht), System.Text.Encoding.Default))
+            using (TextFieldParser parser = new TextFieldParser(FileManager.OpenRead(ConversationFilePath), System.Text.Encoding.Default))
             {
                 parser.TextFieldType = FieldType.Delimited;
                 parser.CommentTokens = new[] { "#" };
@@ -157,18 +157,18 @@ namespace FENNOVEL
 
             if (ShockTimer > 0)
             {
-                ShockOffest = new Vector2D(rnd.Next(20) - 10, rnd.Next(20) - 10);
+                ShockOffset = new Vector2D(rnd.Next(20) - 10, rnd.Next(20) - 10);
                 ShockTimer--;
             }
             else
             {
-                ShockOffest = new Vector2D();
+                ShockOffset = new Vector2D();
             }
         }
 
         protected override bool ChangeDrawValues(ref Vector2D position, ref int DrawingPriority, Vector2D size)
         {
-            position = position + ShockOffest;
+            position = position + ShockOffset;
             return base.ChangeDrawValues(ref position, ref DrawingPriority, size);
         }
 
