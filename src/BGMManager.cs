@@ -52,11 +52,11 @@ namespace FENNOVEL
             BGM.Play(-1);
         }
 
-        public void FadeOut(float Secound)
+        public void FadeOut(float Seconds)
         {
             if (BGM!=null&&IsPlaying)
             {
-                BGM.FadeOut(Secound);
+                BGM.FadeOut(Seconds);
                 IsPlaying = false;
             }
         }
