@@ -7,7 +7,7 @@ namespace FENNOVEL
 {
     class ChooseEXStageScene : Scene2DPlus
     {
-        public enum ExChose
+        public enum ExChoice
         {
             Stage1 = 0,
             Stage2 = 1,
@@ -20,17 +20,17 @@ namespace FENNOVEL
         bool Kettei;
         bool DoSave;
         int KetteiTimer = 40;
-        readonly int ChoseCount;
+        readonly int ChoiceCount;
         StagePlateEX[] plates;
-        int CurrentChose;
+        int CurrentChoice;
         StageLanletixActor lanletix;
 
-        public ChooseEXStageScene(int CurrentChose, bool doSave = false)
+        public ChooseEXStageScene(int CurrentChoice, bool doSave = false)
         {
             DoSave = doSave;
             this.VirtualScreen = new umw.RectF(0.0f, 0.0f, Common.GameResolution.X, Common.GameResolution.Y);
-            this.CurrentChose = CurrentChose;
-            ChoseCount = Enum.GetValues(typeof(ExChose)).Length;
+            this.CurrentChoice = CurrentChoice;
+            ChoiceCount = Enum.GetValues(typeof(ExChoice)).Length;
 
             SE_Cancel = SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false);
             SE_Kettei = SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, Option.MaxSEVolume, false);
@@ -57,7 +57,7 @@ namespace FENNOVEL
             this.AddActor(UI_Canvas);
 
 
-            plates = new StagePlateEX[ChoseCount];
+            plates = new StagePlateEX[ChoiceCount];
 
             int AllNejiCount = Common.CurrentSaveData.GetAllNejiCount();
 
@@ -66,18 +66,18 @@ namespace FENNOVEL
             const int PosY = 110;
             const int Speed = 49;
 
-            plates[0] = new StagePlateEX(new Vector2D(PosX, PosY), ExChose.Stage1, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage1));
-            plates[1] = new StagePlateEX(new Vector2D(PosX, PosY + Speed), ExChose.Stage2, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage2));
-            plates[2] = new StagePlateEX(new Vector2D(PosX, PosY + Speed * 2), ExChose.SoundRoom, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage3));
+            plates[0] = new StagePlateEX(new Vector2D(PosX, PosY), ExChoice.Stage1, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage1));
+            plates[1] = new StagePlateEX(new Vector2D(PosX, PosY + Speed), ExChoice.Stage2, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage2));
+            plates[2] = new StagePlateEX(new Vector2D(PosX, PosY + Speed * 2), ExChoice.SoundRoom, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage3));
 
 
-            for (int i = 0; i < ChoseCount; i++)
+            for (int i = 0; i < ChoiceCount; i++)
             {
                 AddActor(plates[i]);
             }
 
             lanletix = new StageLanletixActor();
-            lanletix.Position = plates[CurrentChose].Position;
+            lanletix.Position = plates[CurrentChoice].Position;
             AddActor(lanletix);
 
             Common.BGM.SetBGM("music/map.ogg", 16.5f, 64.5f);
@@ -117,7 +117,7 @@ namespace FENNOVEL
                 }
                 else
                 {
-                    plates[CurrentChose].StartThisStage();
+                    plates[CurrentChoice].StartThisStage();
                     IsUpdated = false;
                     return;
                 }
@@ -145,24 +145,24 @@ namespace FENNOVEL
             {
                 do
                 {
-                    CurrentChose = (CurrentChose + ChoseCount - 1) % ChoseCount;
-                } while (!plates[CurrentChose].canPlay);
+                    CurrentChoice = (CurrentChoice + ChoiceCount - 1) % ChoiceCount;
+                } while (!plates[CurrentChoice].canPlay);
                 SE_Select.Play();
             }
             if (IO.GetArrowDown() == KeyState.CLICKED)
             {
                 do
                 {
-                    CurrentChose = (CurrentChose + 1) % ChoseCount;
-                } while (!plates[CurrentChose].canPlay);
+                    CurrentChoice = (CurrentChoice + 1) % ChoiceCount;
+                } while (!plates[CurrentChoice].canPlay);
                 SE_Select.Play();
             }
 
-            lanletix.move(plates[CurrentChose].Position);
+            lanletix.move(plates[CurrentChoice].Position);
 
-            for (int i = 0; i < ChoseCount; i++)
+            for (int i = 0; i < ChoiceCount; i++)
             {
-                if (i == CurrentChose)
+                if (i == CurrentChoice)
                     plates[i].IsChose = true;
                 else
                     plates[i].IsChose = false;
@@ -180,7 +180,7 @@ namespace FENNOVEL
         Actor2DText text_TimeAttack;
 
         public bool canPlay;
-        ChooseEXStageScene.ExChose exChose;
+        ChooseEXStageScene.ExChoice exChoice;
 
         uint TATime;
         public bool IsChose;
@@ -188,7 +188,7 @@ namespace FENNOVEL
 
         string NoCanPlayText;
 
-        public StagePlateEX(Vector2D Pos, ChooseEXStageScene.ExChose ExChose, int AllNejiCount, uint TimeAttackTime)
+        public StagePlateEX(Vector2D Pos, ChooseEXStageScene.ExChoice ExChoice, int AllNejiCount, uint TimeAttackTime)
         {
             allNejiCount = AllNejiCount;
             TX_TimeAttack = GraphicsManager.CreateTexture("gfx/ui/WoodP2.dds");
@@ -197,7 +197,7 @@ namespace FENNOVEL
             Position = Pos;
             isTimeAttackMode = true;
             TATime = TimeAttackTime;
-            exChose = ExChose;
+            exChoice = ExChoice;
         }
         public override void OnStart()
         {
@@ -214,13 +214,13 @@ namespace FENNOVEL
 
             text_TimeAttack = new Actor2DText();
             text_TimeAttack.Font = Common.UzuraFont_mini;
-            switch (exChose)
+            switch (exChoice)
             {
-                case ChooseEXStageScene.ExChose.Stage1:
+                case ChooseEXStageScene.ExChoice.Stage1:
                     text_StageName.Text = "Stage1";
                     canPlay = true;
                     break;
-                case ChooseEXStageScene.ExChose.Stage2:
+                case ChooseEXStageScene.ExChoice.Stage2:
                     text_StageName.Text = "Stage2";
                     if (allNejiCount >= 450)
                     {
@@ -232,7 +232,7 @@ namespace FENNOVEL
                         NoCanPlayText = String.Format("あとネジが{0,3}コ必要です", 450 - allNejiCount);
                     }
                     break;
-                case ChooseEXStageScene.ExChose.SoundRoom:
+                case ChooseEXStageScene.ExChoice.SoundRoom:
                     text_StageName.Text = "SoundRoom";
                     if (allNejiCount >= 900)
                     {
@@ -272,7 +272,7 @@ namespace FENNOVEL
                 Color = Color.Gray;
             if (canPlay)
             {
-                if (exChose == ChooseEXStageScene.ExChose.SoundRoom)
+                if (exChoice == ChooseEXStageScene.ExChoice.SoundRoom)
                 {
                     text_TimeAttack.IsShown = false;
                     text_Neji.Position = Position + new Vector2D(200, 0);
@@ -295,15 +295,15 @@ namespace FENNOVEL
         public void StartThisStage()
         {
 
-            switch (exChose)
+            switch (exChoice)
             {
-                case ChooseEXStageScene.ExChose.Stage1:
-                case ChooseEXStageScene.ExChose.Stage2:
-                    StageManagerScene sms = CreateStageManagerFromMapData.CreateStageManagerScene(6, (int)exChose + 1, Common.WorldList.EX, (Common.StageList)exChose, isTimeAttackMode);
+                case ChooseEXStageScene.ExChoice.Stage1:
+                case ChooseEXStageScene.ExChoice.Stage2:
+                    StageManagerScene sms = CreateStageManagerFromMapData.CreateStageManagerScene(6, (int)exChoice + 1, Common.WorldList.EX, (Common.StageList)exChoice, isTimeAttackMode);
                     Core.AddScene(sms);
                     Common.sceneManager.CreateSceneChanger(Scene, sms, 30, true);
                     break;
-                case ChooseEXStageScene.ExChose.SoundRoom:
+                case ChooseEXStageScene.ExChoice.SoundRoom:
                     SoundRoom sr = new SoundRoom();
                     Core.AddScene(sr);
                     Common.sceneManager.CreateSceneChanger(Scene, sr, 30, true);

@@ -12,12 +12,12 @@ namespace FENNOVEL
         private bool Kettei = false;
         int KetteiTimer = 40;
         bool DoSave = false;
-        public ChooseStageScene(Common.WorldList wl, int CurrentChose = 0, bool doSave = false)
+        public ChooseStageScene(Common.WorldList wl, int CurrentChoice = 0, bool doSave = false)
         {
             DoSave = doSave;
             ThisWorld = wl;
             VirtualScreen = new RectF(0, 0, Common.GameResolution.X, Common.GameResolution.Y);
-            this.CurrentChose = CurrentChose;
+            this.CurrentChoice = CurrentChoice;
 
             SE_Cancel = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false);
             SE_Kettei = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, Option.MaxSEVolume, false);
@@ -80,7 +80,7 @@ namespace FENNOVEL
 
             //ニトリ
             lanletix = new StageLanletixActor();
-            lanletix.Position = plates[CurrentChose].Position;
+            lanletix.Position = plates[CurrentChoice].Position;
             AddActor(lanletix);
 
             Common.BGM.SetBGM("music/map.ogg", 16.5f, 64.5f);
@@ -93,7 +93,7 @@ namespace FENNOVEL
             }
         }
         StagePlate[] plates;
-        int CurrentChose;
+        int CurrentChoice;
 
         StageLanletixActor lanletix;
         public override void OnUpdated()
@@ -105,7 +105,7 @@ namespace FENNOVEL
                     KetteiTimer--;
                     return;
                 }
-                plates[CurrentChose].StartThisStage();
+                plates[CurrentChoice].StartThisStage();
 
                 IsUpdated = false;
                 return;
@@ -135,30 +135,30 @@ namespace FENNOVEL
             {
                 do
                 {
-                    CurrentChose += 6-1;
-                    CurrentChose %= 6;
-                } while (!plates[CurrentChose].canPlay);
+                    CurrentChoice += 6-1;
+                    CurrentChoice %= 6;
+                } while (!plates[CurrentChoice].canPlay);
                 SE_Select.Play();
             }
             if (IO.GetArrowDown() == KeyState.CLICKED)
             {
                 do
                 {
-                    CurrentChose++;
-                    CurrentChose %= 6;
-                } while (!plates[CurrentChose].canPlay);
+                    CurrentChoice++;
+                    CurrentChoice %= 6;
+                } while (!plates[CurrentChoice].canPlay);
                 SE_Select.Play();
             }
             if (IO.GetArrowRight() == KeyState.CLICKED || IO.GetArrowLeft() == KeyState.CLICKED)
             {
-                plates[CurrentChose].ChangeTAMode();
+                plates[CurrentChoice].ChangeTAMode();
             }
 
-            lanletix.move(plates[CurrentChose].Position);
+            lanletix.move(plates[CurrentChoice].Position);
 
             for (int i = 0; i < 6; i++)
             {
-                if(i==CurrentChose)
+                if(i==CurrentChoice)
                 {
                     plates[i].IsChose = true;
                     continue;
