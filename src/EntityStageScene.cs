@@ -453,21 +453,21 @@ namespace FENNOVEL
                 case 400:
                     Item_ColorKey ir = new Item_ColorKey(Pos, GimmickParams.KeysColor.R);
                     AddActor(ir);
-                    ParentStageManager.GetStageUIScene().ColoKeyExist(GimmickParams.KeysColor.R);
+                    ParentStageManager.GetStageUIScene().ColorKeyExist(GimmickParams.KeysColor.R);
                     break;
                 case 401:
                     Item_ColorKey ig = new Item_ColorKey(Pos, GimmickParams.KeysColor.G);
                     AddActor(ig);
-                    ParentStageManager.GetStageUIScene().ColoKeyExist(GimmickParams.KeysColor.G);
+                    ParentStageManager.GetStageUIScene().ColorKeyExist(GimmickParams.KeysColor.G);
                     break;
                 case 402:
                     Item_ColorKey ib = new Item_ColorKey(Pos, GimmickParams.KeysColor.B);
-                    ParentStageManager.GetStageUIScene().ColoKeyExist(GimmickParams.KeysColor.B);
+                    ParentStageManager.GetStageUIScene().ColorKeyExist(GimmickParams.KeysColor.B);
                     AddActor(ib);
                     break;
                 case 403:
                     Item_ColorKey iy = new Item_ColorKey(Pos, GimmickParams.KeysColor.Y);
-                    ParentStageManager.GetStageUIScene().ColoKeyExist(GimmickParams.KeysColor.Y);
+                    ParentStageManager.GetStageUIScene().ColorKeyExist(GimmickParams.KeysColor.Y);
                     AddActor(iy);
                     break;
                 case 500:

@@ -13,7 +13,7 @@ namespace FENNOVEL
         Actor2DSprite HeartBack;
         Actor2DSprite LanletixFace;
         Camera cam;
-        UI_GEAR HeartGear, MoveGearHorizon,MoveGearVirtical;
+        UI_GEAR HeartGear, MoveGearHorizon,MoveGearVertical;
         private const float UIAlpha = 0.3f;
         public StageUI(StageManagerScene sms) : base(false)
         {
@@ -39,10 +39,10 @@ namespace FENNOVEL
             MoveGearHorizon.SetSpeed(0);
             AddActor(MoveGearHorizon);
 
-            MoveGearVirtical = new UI_GEAR(new Vector2D(0, 480), 0, new Vector2D(0.4f, 0.4f),
+            MoveGearVertical = new UI_GEAR(new Vector2D(0, 480), 0, new Vector2D(0.4f, 0.4f),
                    GraphicsManager.CreateTexture("gfx/ui/Gear1p.dds"));
-            MoveGearVirtical.SetSpeed(0);
-            AddActor(MoveGearVirtical);
+            MoveGearVertical.SetSpeed(0);
+            AddActor(MoveGearVertical);
 
             PlayerHP = new Actor2DSprite[3];
             PlayerHP[1] = new Actor2DSprite();
@@ -110,7 +110,7 @@ namespace FENNOVEL
             
         }
         public UI_CollectionItem UCI;
-        public void ColoKeyExist(GimmickParams.KeysColor col)
+        public void ColorKeyExist(GimmickParams.KeysColor col)
         {
             int ColorID = (int)col;
             ColorKeys[ColorID] = new Actor2DSprite();
@@ -258,32 +258,32 @@ namespace FENNOVEL
 
             if (SPEED.Y > 0)
             {
-                if (MoveGearVirtical.GetSpeed() < SPEED.Y)
+                if (MoveGearVertical.GetSpeed() < SPEED.Y)
                 {
-                    MoveGearVirtical.SetSpeed(SPEED.Y);
+                    MoveGearVertical.SetSpeed(SPEED.Y);
                 }
                 else
                 {
-                    MoveGearVirtical.SetSpeed(MoveGearVirtical.GetSpeed() * 0.96f);
+                    MoveGearVertical.SetSpeed(MoveGearVertical.GetSpeed() * 0.96f);
 
                 }
 
             }
             else if (SPEED.Y < 0)
             {
-                if (MoveGearVirtical.GetSpeed() > SPEED.Y)
+                if (MoveGearVertical.GetSpeed() > SPEED.Y)
                 {
-                    MoveGearVirtical.SetSpeed(SPEED.Y);
+                    MoveGearVertical.SetSpeed(SPEED.Y);
                 }
                 else
                 {
-                    MoveGearVirtical.SetSpeed(MoveGearVirtical.GetSpeed() * 0.96f);
+                    MoveGearVertical.SetSpeed(MoveGearVertical.GetSpeed() * 0.96f);
 
                 }
             }
             else
             {
-                MoveGearVirtical.SetSpeed(MoveGearVirtical.GetSpeed() * 0.96f);
+                MoveGearVertical.SetSpeed(MoveGearVertical.GetSpeed() * 0.96f);
 
             }
 
