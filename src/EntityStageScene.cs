@@ -824,7 +824,7 @@ namespace FENNOVEL
 
             IsCameraMode = false;
 
-            this.ParentStageManager.GetStageUIScene().UCI.MyCout = this.StageParams.CollectImtes;
+            this.ParentStageManager.GetStageUIScene().UCI.MyCount = this.StageParams.CollectImtes;
             this.ParentStageManager.GetStageUIScene().IsUpdated = true;
             Time = 0;
 

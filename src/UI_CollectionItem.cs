@@ -8,7 +8,7 @@ namespace FENNOVEL
         Actor2DText text;
         StageManagerScene SMS;
 
-        public int MyCout;
+        public int MyCount;
         UI_GEAR KeyGear;
         Actor2DSprite back;
         public bool CanAdd;
@@ -56,23 +56,23 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
             
-            if (Time % 4 == 0 && SMS.GetCurrentStageParams().GetCollectItemCount() > MyCout&&CanAdd)
+            if (Time % 4 == 0 && SMS.GetCurrentStageParams().GetCollectItemCount() > MyCount&&CanAdd)
             {
-                MyCout++;
+                MyCount++;
             }
-            if (SMS.GetCurrentStageParams().GetCollectItemCount() == MyCout)
+            if (SMS.GetCurrentStageParams().GetCollectItemCount() == MyCount)
             {
                 CanAdd = false;
             }
-            if (SMS.GetCurrentStageParams().GetCollectItemCount() < MyCout)
+            if (SMS.GetCurrentStageParams().GetCollectItemCount() < MyCount)
             {
-                MyCout = SMS.GetCurrentStageParams().GetCollectItemCount();
+                MyCount = SMS.GetCurrentStageParams().GetCollectItemCount();
             }
 
-            if (MyCout < 30)
+            if (MyCount < 30)
             {
                 text.Color = Color.White;
-                text.Text = String.Format("{0:D2}/30", MyCout);
+                text.Text = String.Format("{0:D2}/30", MyCount);
             }
             else
             {
@@ -80,7 +80,7 @@ namespace FENNOVEL
                 text.Text = String.Format("30/30");
             }
 
-            if (MyCout == 30)
+            if (MyCount == 30)
             {
                 if (!Complete)
                 {
@@ -98,7 +98,7 @@ namespace FENNOVEL
             else
             {
                 Complete = false;
-                GearAngle = MyCout * 12;
+                GearAngle = MyCount * 12;
                 if (GearAngle >= 360)
                     GearAngle = 0;
                 if (KeyGear.Angle < GearAngle)

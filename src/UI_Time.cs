@@ -7,7 +7,7 @@ namespace FENNOVEL
     {
         Actor2DText text;
         StageManagerScene SMS;
-        public int MyCout = 0;
+        public int MyCount = 0;
         UI_GEAR KeyGear;
         public bool CanAdd = false;
 
