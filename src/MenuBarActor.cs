@@ -4,24 +4,24 @@ namespace FENNOVEL
 {
     class MenuBarActor : Actor2DSprite
     {
-        Vector2D Targetpositon;
+        Vector2D TargetPosition;
         public MenuBarActor(Vector2D pos,Texture texture)
             : base()
         {
             Position = pos;
             Texture = texture;
             DrawingPriority = 15;
-            Targetpositon = Position;
+            TargetPosition = Position;
         }
 
         public void SetTarget(Vector2D Pos)
         {
-            Targetpositon = Pos;
+            TargetPosition = Pos;
         }
 
         public override void OnUpdate()
         {
-            Position = Targetpositon;
+            Position = TargetPosition;
         }
     }
 }

@@ -185,13 +185,13 @@ namespace FENNOVEL
 
             world = ((EntityStageScene)this.Scene).GetWorld();
 
-            Collision2D.ObjectRectangle collition = world.manager.CreateRectangle(32, 32, (UInt16)64,
+            Collision2D.ObjectRectangle collision = world.manager.CreateRectangle(32, 32, (UInt16)64,
                 (UInt16)178);
-            collition.PosX = Position.X;
-            collition.PosY = Position.Y;
-            collition.IsHit = true;
+            collision.PosX = Position.X;
+            collision.PosY = Position.Y;
+            collision.IsHit = true;
 
-            body = new Body(collition, world);
+            body = new Body(collision, world);
             body.EnableGravityEffect(false);
             body.SetActor(this);
 

@@ -48,12 +48,12 @@ namespace FENNOVEL
             groundActor.Texture = GraphicsManager.CreateTexture("gfx/title/TitleBack.dds");
             groundActor.CenterPosition = CenterPosition.LeftTop;
             AddActor(groundActor);
-            var cansvas = new Actor2DSprite();
-            cansvas.Texture = GraphicsManager.CreateTexture("gfx/StageChose/ui_canvas.dds");
-            cansvas.CenterPosition = CenterPosition.LeftTop;
-            cansvas.Position = new Vector2D(30, 0);
-            cansvas.DrawingPriority = 15;
-            AddActor(cansvas);
+            var canvas = new Actor2DSprite();
+            canvas.Texture = GraphicsManager.CreateTexture("gfx/StageChose/ui_canvas.dds");
+            canvas.CenterPosition = CenterPosition.LeftTop;
+            canvas.Position = new Vector2D(30, 0);
+            canvas.DrawingPriority = 15;
+            AddActor(canvas);
 
 
             BGMList = new SR_BGM[14];
@@ -188,7 +188,7 @@ namespace FENNOVEL
             {
                 BGMList[(int)currents].Play();
                 Name.Text = "曲名「" + BGMList[(int)currents].Name + "」";
-                OriginalName.Text = "原曲：" + BGMList[(int)currents].OrignalName;
+                OriginalName.Text = "原曲：" + BGMList[(int)currents].OriginalName;
             }
         }
     }
@@ -198,7 +198,7 @@ namespace FENNOVEL
         float StartPoint;
         float EndPoint;
         string UsePoint;
-        public readonly string OrignalName;
+        public readonly string OriginalName;
         public readonly string Name;
         public SR_BGM(string name, string path, float StartPoint, float EndPoint, string usepoint, string Original) : base()
         {
@@ -207,7 +207,7 @@ namespace FENNOVEL
             this.StartPoint = StartPoint;
             this.EndPoint = EndPoint;
             UsePoint = usepoint;
-            OrignalName = Original; Font = Common.UzuraFont_Black;
+            OriginalName = Original; Font = Common.UzuraFont_Black;
             Text = Name;
             DrawingPriority = 15;
             CenterPosition = CenterPosition.LeftCenter;

@@ -11,11 +11,11 @@ namespace FENNOVEL
         Actor2DText textAct;
         public string text;
 
-        public StagePhoto(Vector2D Pos, float BaseAnge, Texture texture)
+        public StagePhoto(Vector2D Pos, float BaseAngle, Texture texture)
         {
             text = "";
             Position = Pos;
-            Angle = BaseAnge;
+            Angle = BaseAngle;
             Texture = texture;
             DrawingPriority = 17;
         }

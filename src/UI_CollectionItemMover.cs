@@ -28,16 +28,16 @@ namespace FENNOVEL
 
         public override void OnUpdate()
         {
-            Vector2D UnitVecc;
+            Vector2D UnitVec;
             if ((tarPos - Position).Length() > 20)
             {
-                UnitVecc = tarPos - Position;
-                UnitVecc.Normalize();
+                UnitVec = tarPos - Position;
+                UnitVec.Normalize();
 
                 if ((tarPos - Position).Length() > 20)
-                    UnitVecc *= 20.0f;
+                    UnitVec *= 20.0f;
 
-                Position += UnitVecc;
+                Position += UnitVec;
 
                 
 

@@ -44,16 +44,16 @@ namespace FENNOVEL
                 BeVanished();
                 return;
             }
-            Vector2D UnitVecc;
+            Vector2D UnitVec;
             if ((tarPos - Position).Length() > 1)
             {
-                UnitVecc = tarPos - Position;
-                UnitVecc.Normalize();
+                UnitVec = tarPos - Position;
+                UnitVec.Normalize();
 
                 if ((tarPos - Position).Length() > 10)
-                    UnitVecc *= 10.0f;
+                    UnitVec *= 10.0f;
 
-                Position += UnitVecc;
+                Position += UnitVec;
                 this.Angle = (Angle + 36) % 360;
 
             }
