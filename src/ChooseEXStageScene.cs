@@ -64,11 +64,11 @@ namespace FENNOVEL
 
             const int PosX = 200;
             const int PosY = 110;
-            const int Speed = 49;
+            const int Spacing = 49;
 
             plates[0] = new StagePlateEX(new Vector2D(PosX, PosY), ExChoice.Stage1, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage1));
-            plates[1] = new StagePlateEX(new Vector2D(PosX, PosY + Speed), ExChoice.Stage2, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage2));
-            plates[2] = new StagePlateEX(new Vector2D(PosX, PosY + Speed * 2), ExChoice.SoundRoom, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage3));
+            plates[1] = new StagePlateEX(new Vector2D(PosX, PosY + Spacing), ExChoice.Stage2, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage2));
+            plates[2] = new StagePlateEX(new Vector2D(PosX, PosY + Spacing * 2), ExChoice.SoundRoom, AllNejiCount, Common.CurrentSaveData.GetTimeAttackTime(Common.WorldList.EX, Common.StageList.Stage3));
 
 
             for (int i = 0; i < ChoiceCount; i++)
@@ -98,12 +98,12 @@ namespace FENNOVEL
             neji.Position = new Vector2D(430, 370);
             AddActor(neji);
 
-            Actor2DText AllNejicount = new Actor2DText();
-            AllNejicount.Text = String.Format("{0,3}/{1}", AllNejiCount, 900);
-            AllNejicount.Font = Common.UzuraFont_mini;
-            AllNejicount.DrawingPriority = 17;
-            AllNejicount.Position = neji.Position + new Vector2D(50, 0);
-            AddActor(AllNejicount);
+            Actor2DText AllNejiCountText = new Actor2DText();
+            AllNejiCountText.Text = String.Format("{0,3}/{1}", AllNejiCount, 900);
+            AllNejiCountText.Font = Common.UzuraFont_mini;
+            AllNejiCountText.DrawingPriority = 17;
+            AllNejiCountText.Position = neji.Position + new Vector2D(50, 0);
+            AddActor(AllNejiCountText);
         }
 
         public override void OnUpdated()

@@ -242,9 +242,9 @@ namespace FENNOVEL
             else
             {
                 uint ScoreInt = (TATime * 100) / 60;
-                int Mils = (int)(ScoreInt / 100 % 60);
+                int Seconds = (int)(ScoreInt / 100 % 60);
                 int Minutes = (int)(ScoreInt / 100 / 60);
-                text_TimeAttack.Text = string.Format("{0:D2}分{1:D2}秒{2:D2}", Minutes, Mils, ScoreInt % 100);
+                text_TimeAttack.Text = string.Format("{0:D2}分{1:D2}秒{2:D2}", Minutes, Seconds, ScoreInt % 100);
             }
             text_TimeAttack.Position = Position + new Vector2D(250, 0);
             Scene.AddActor(text_TimeAttack);

@@ -2,11 +2,11 @@ using System;
 
 namespace FENNOVEL {
     class QuestionScene : Scene2DPlus {
-        Scene2DPlus pare;
+        Scene2DPlus parentScene;
         public QuestionScene(string Question, int ID, Scene2DPlus Parent) {
             Priority = 9;
             VirtualScreen = new umw.RectF(0.0f, 0.0f, Common.GameResolution.X, Common.GameResolution.Y);
-            pare = Parent;
+            parentScene = Parent;
             QuestionActor Qact = new QuestionActor(Question, ID,Parent);
             AddActor(Qact);
 
@@ -14,25 +14,25 @@ namespace FENNOVEL {
         class QuestionActor : umw.Actor2D {
             int QuestionID;
             string text;
-            umw.Actor2DText Que;
+            umw.Actor2DText QuestionText;
             float AngleAmp;
             umw.Actor2DSprite Yes, No;
             bool Flag;
-            Scene2DPlus Pare;
+            Scene2DPlus ParentScene;
             bool VanishFlag;
             int VanishTimer = 30;
             public QuestionActor(string text, int ID, Scene2DPlus Parent) {
-                Pare = Parent;
+                ParentScene = Parent;
                 QuestionID = ID;
                 this.text = text;
             }
             public override void OnStart() {
-                Que = new umw.Actor2DText();
-                Que.Position = new umw.Vector2D(320, 160);
-                Que.Text = text;
-                Que.Font = Common.UzuraFont;
-                Que.DrawingPriority = 18;
-                Scene.AddActor(Que);
+                QuestionText = new umw.Actor2DText();
+                QuestionText.Position = new umw.Vector2D(320, 160);
+                QuestionText.Text = text;
+                QuestionText.Font = Common.UzuraFont;
+                QuestionText.DrawingPriority = 18;
+                Scene.AddActor(QuestionText);
                 Yes = new umw.Actor2DSprite();
                 Yes.Texture = umw.GraphicsManager.CreateTexture("gfx/YesNo/Yes.dds");
                 Yes.Position = new umw.Vector2D(180, 300);
@@ -46,14 +46,14 @@ namespace FENNOVEL {
                 AngleAmp = 2;
             }
             public override void OnUpdate() {
-                if (Pare == null) {
+                if (ParentScene == null) {
                     this.BeVanished();
                     return;
                 }
                 if (VanishFlag) {
                     VanishTimer--;
                     if (VanishTimer == 0) {
-                        Pare.GetQuestionResult(QuestionID, Flag);
+                        ParentScene.GetQuestionResult(QuestionID, Flag);
                         this.BeVanished();
                         Scene.BeVanished();
                     } else {
@@ -97,7 +97,7 @@ namespace FENNOVEL {
                 }
             }
             public override void OnVanish(umw.Actor2DReasonForVanished reason) {
-                Que.BeVanished();
+                QuestionText.BeVanished();
                 Yes.BeVanished();
                 No.BeVanished();
             }
