@@ -11,7 +11,7 @@ namespace FENNOVEL
 		public GameOver(StageManagerScene sms) : base(false)
 		{
 			SMS = sms;
-			Priority = 10;
+			Priority = (int)Common.ScenePriority.GameOver;
 			VirtualScreen = new umw.RectF(0, 0, Common.GameResolution.X, Common.GameResolution.Y);
 		}
 

@@ -34,7 +34,7 @@ namespace FENNOVEL
 			SMS.GetCurrentStageScene().IsUpdated = false;
 			SMS.IsUpdated = false;
 
-			Priority = 8;
+			Priority = (int)Common.ScenePriority.Pause;
 
 			StaticSound PauseSE = SoundManager.CreateStaticSound("se/ui/pause.wav", 5, Option.MaxSEVolume);
 			PauseSE.Play();

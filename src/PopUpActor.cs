@@ -4,7 +4,7 @@ namespace FENNOVEL {
             this.Text = Text;
         }
         public override void OnStart() {
-            DrawingPriority = 19;
+            DrawingPriority = (int)Common.DrawingPriority.All_Front;
             Font = Common.UzuraFont;
             Position = new umw.Vector2D(320, 240);
         }

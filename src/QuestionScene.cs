@@ -4,7 +4,7 @@ namespace FENNOVEL {
     class QuestionScene : Scene2DPlus {
         Scene2DPlus parentScene;
         public QuestionScene(string Question, int ID, Scene2DPlus Parent) {
-            Priority = 9;
+            Priority = (int)Common.ScenePriority.YesNo;
             VirtualScreen = new umw.RectF(0.0f, 0.0f, Common.GameResolution.X, Common.GameResolution.Y);
             parentScene = Parent;
             QuestionActor Qact = new QuestionActor(Question, ID,Parent);
@@ -31,17 +31,17 @@ namespace FENNOVEL {
                 QuestionText.Position = new umw.Vector2D(320, 160);
                 QuestionText.Text = text;
                 QuestionText.Font = Common.UzuraFont;
-                QuestionText.DrawingPriority = 18;
+                QuestionText.DrawingPriority = (int)Common.DrawingPriority.YesNo;
                 Scene.AddActor(QuestionText);
                 Yes = new umw.Actor2DSprite();
                 Yes.Texture = umw.GraphicsManager.CreateTexture("gfx/YesNo/Yes.dds");
                 Yes.Position = new umw.Vector2D(180, 300);
-                Yes.DrawingPriority = 18;
+                Yes.DrawingPriority = (int)Common.DrawingPriority.YesNo;
                 Scene.AddActor(Yes);
                 No = new umw.Actor2DSprite();
                 No.Texture = umw.GraphicsManager.CreateTexture("gfx/YesNo/No.dds");
                 No.Position = new umw.Vector2D(460, 300);
-                No.DrawingPriority = 18;
+                No.DrawingPriority = (int)Common.DrawingPriority.YesNo;
                 Scene.AddActor(No);
                 AngleAmp = 2;
             }

@@ -19,7 +19,7 @@ namespace FENNOVEL
         {
             this.SMS = sms;
             VirtualScreen = new RectF(0, 0, Common.GameResolution.X, Common.GameResolution.Y);
-            Priority = 6;
+            Priority = (int)Common.ScenePriority.StageUI;
         }
 
         public override void OnStart()
@@ -56,7 +56,7 @@ namespace FENNOVEL
             for (int i = 0; i < PlayerHP.Length; i++)
             {
                 PlayerHP[i].Texture = GraphicsManager.CreateTexture("gfx/ui/heart-a.dds");
-                PlayerHP[i].DrawingPriority = 17;
+                PlayerHP[i].DrawingPriority = (int)Common.DrawingPriority.UI_Front;
                 AddActor(PlayerHP[i]);
             }
             Actor2DSprite HB = new Actor2DSprite();
@@ -65,7 +65,7 @@ namespace FENNOVEL
             HB.Color.A = UIAlpha;
             HB.Scale = new Vector2D(0.9f, 0.25f);
             HB.Position = new Vector2D(73, 120);
-            HB.DrawingPriority = 16;
+            HB.DrawingPriority = (int)Common.DrawingPriority.UI_Middle;
             HeartBack = HB;
             AddActor(HB);
 
@@ -90,13 +90,13 @@ namespace FENNOVEL
                 KeyItem[i].Angle = 30;
                 KeyItem[i].Color = Color.Black;
                 KeyItem[i].Color.A = 0.5f;
-                KeyItem[i].DrawingPriority = 17;
+                KeyItem[i].DrawingPriority = (int)Common.DrawingPriority.UI_Front;
                 AddActor(KeyItem[i]);
             }
 
             CA = new Actor2DSprite();
             CA.Texture = GraphicsManager.CreateTexture("gfx/ui/CameraArrow.dds");
-            CA.DrawingPriority = 17;
+            CA.DrawingPriority = (int)Common.DrawingPriority.UI_Front;
             CA.Position = new Vector2D(320, 240);
             CA.IsShown = false;
             AddActor(CA);
@@ -105,7 +105,7 @@ namespace FENNOVEL
             LanletixFace.Texture = GraphicsManager.CreateTexture("gfx/ui/LanletixFace.dds");
             LanletixFace.Src = Common.CutTexture(0, 0, 126, 105);
             LanletixFace.Position = new Vector2D(78, 51);
-            LanletixFace.DrawingPriority = 16;
+            LanletixFace.DrawingPriority = (int)Common.DrawingPriority.UI_Middle;
             AddActor(LanletixFace);
             
         }
@@ -115,7 +115,7 @@ namespace FENNOVEL
             int ColorID = (int)col;
             ColorKeys[ColorID] = new Actor2DSprite();
             ColorKeys[ColorID].Texture = GraphicsManager.CreateTexture("gfx/item/Keys.dds");
-            ColorKeys[ColorID].DrawingPriority = 17;
+            ColorKeys[ColorID].DrawingPriority = (int)Common.DrawingPriority.UI_Front;
             switch (ColorID)
             {
                 case 0: ColorKeys[ColorID].Src = Common.CutTexture(0, 0, 32, 32);

@@ -24,7 +24,7 @@ namespace FENNOVEL
             }
             Color = umw.Color.Yellow;
             CenterOffset = new Vector2D(0, 20);
-            DrawingPriority = 17;
+            DrawingPriority = (int)Common.DrawingPriority.UI_Front;
         }
         public override void OnStart()
         {

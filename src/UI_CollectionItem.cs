@@ -20,7 +20,7 @@ namespace FENNOVEL
         public UI_CollectionItem(StageManagerScene sms)
         {
             SMS = sms;
-            DrawingPriority = 17;
+            DrawingPriority = (int)Common.DrawingPriority.UI_Front;
         }
 
 
@@ -34,7 +34,7 @@ namespace FENNOVEL
             text = new Actor2DText();
             text.Font = Common.UzuraFont_mini;
             text.Position = Position + new Vector2D(40, 0);
-            text.DrawingPriority = 17;
+            text.DrawingPriority = (int)Common.DrawingPriority.UI_Front;
             Scene.AddActor(text);
 
             KeyGear = new UI_GEAR(new Vector2D(580, 490), 0, new Vector2D(0.6f, 0.6f), GraphicsManager.CreateTexture("gfx/ui/WoodGear_50.dds"));
@@ -47,7 +47,7 @@ namespace FENNOVEL
             back.Color.A = 0.3f;
             back.Scale = new Vector2D(0.85f, 0.2f);
             back.Position = new Vector2D(580, 467);
-            back.DrawingPriority = 16;
+            back.DrawingPriority = (int)Common.DrawingPriority.UI_Middle;
             Scene.AddActor(back);
             
 

@@ -23,7 +23,7 @@ namespace FENNOVEL
             else
             Src = Common.CutTexture(1, 0, 32, 32);
 
-            DrawingPriority = 17;
+            DrawingPriority = (int)Common.DrawingPriority.UI_Front;
         }
 
         public override void OnUpdate()

@@ -15,7 +15,7 @@ namespace FENNOVEL
             SMS = sms;
             this.tarPos = TarPos;
             KeyColor = col;
-            DrawingPriority = 17;
+            DrawingPriority = (int)Common.DrawingPriority.UI_Front;
         }
         public override void OnStart()
         {

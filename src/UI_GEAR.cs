@@ -13,7 +13,7 @@ namespace FENNOVEL
             Position = Pos;
             ASP = AngleSpeed;
             Texture = texture;
-            DrawingPriority = 15;
+            DrawingPriority = (int)Common.DrawingPriority.UI_Back;
         }
 
         public override void OnStart()

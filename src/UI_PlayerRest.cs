@@ -9,7 +9,7 @@ namespace FENNOVEL
         public UI_PlayerRest(StageManagerScene sms)
         {
             SMS = sms;
-            DrawingPriority = 17;
+            DrawingPriority = (int)Common.DrawingPriority.UI_Front;
 
         }
         public override void OnStart()
@@ -19,7 +19,7 @@ namespace FENNOVEL
             text = new Actor2DText();
             text.Font = Common.UzuraFont_mini;
             text.Position = Position + new Vector2D(32,-4);
-            text.DrawingPriority = 17;
+            text.DrawingPriority = (int)Common.DrawingPriority.UI_Front;
             Scene.AddActor(text );
 
             Actor2DSprite Back = new Actor2DSprite();
@@ -28,7 +28,7 @@ namespace FENNOVEL
             Back.Color.A = 0.3f;
             Back.Scale = new Vector2D(0.75f, 0.2f);
             Back.Position = new Vector2D(179, 27);
-            Back.DrawingPriority = 16;
+            Back.DrawingPriority = (int)Common.DrawingPriority.UI_Middle;
             Scene.AddActor(Back);
 
         }

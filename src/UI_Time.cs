@@ -17,7 +17,7 @@ namespace FENNOVEL
         {
             SMS = sms;
 
-            this.DrawingPriority = 17;
+            this.DrawingPriority = (int)Common.DrawingPriority.UI_Front;
         }
 
         public override void OnStart()
@@ -33,7 +33,7 @@ namespace FENNOVEL
             text = new Actor2DText();
             text.Font = Common.UzuraFont_mini;
             text.Position = Position + new Vector2D(30, 0);
-            text.DrawingPriority = 17;
+            text.DrawingPriority = (int)Common.DrawingPriority.UI_Front;
             this.Scene.AddActor(text);
 
 
@@ -50,7 +50,7 @@ namespace FENNOVEL
             UI_CharactorBack.Scale = new Vector2D(0.85f, 0.2f);
             UI_CharactorBack.Position = new Vector2D(580, 467);
 
-            UI_CharactorBack.DrawingPriority = 16;
+            UI_CharactorBack.DrawingPriority = (int)Common.DrawingPriority.UI_Middle;
 
 
             this.Scene.AddActor(UI_CharactorBack);
