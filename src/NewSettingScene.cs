@@ -419,7 +419,7 @@ namespace FENNOVEL {
                         AK = Option.JoyPadKeySet.AttackKey;
                         PK = Option.JoyPadKeySet.PauseKey;
                         Option.MaxBGMVolume = BGMVolume;
-                        Option.MaxSEVolume = (float)(SEVolume/100.0f);
+                        Option.MaxSEVolume = SEVolume/100.0f;
                         GC.Collect();
                         umw.StaticSound sou = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f);
                         sou.Play(false);

@@ -210,7 +210,7 @@ namespace FENNOVEL
             if (ChangeTimer > -1)
             {
                 ChangeTimer--;
-                var Ratio = (float)ChangeTimer / (float)MaxChangeTime;
+                var Ratio = (float)ChangeTimer / MaxChangeTime;
 
                 if (ChangeTimer != 0)
                 {

@@ -83,7 +83,7 @@ namespace FENNOVEL
             }
 
 
-            if ((((umw.Actor2D)entityStageScene.player).Position - Position).Length() < 32)
+            if ((entityStageScene.player.Position - Position).Length() < 32)
             {
                 isActive = false;
                 IsShown = false;
@@ -220,7 +220,7 @@ namespace FENNOVEL
                 TimerText.Text = String.Format("{0}",(Int32)(CurrentTime/60.0f)+1);
                 CurrentTime--;
                 SetSwitchState(true);
-                Angle = 360 - 360 * ((Single)CurrentTime / (Single)MaxTime);
+                Angle = 360 - 360 * ((Single)CurrentTime / MaxTime);
             }
 
             if (CurrentTime == 0)

@@ -49,7 +49,7 @@ namespace FENNOVEL
             if (Current)
             {
                 Color = Color.White;
-                Angle = 5*(float)Math.Cos((double)Time / 30.0*Math.PI);
+                Angle = 5*(float)Math.Cos(Time / 30.0*Math.PI);
             }
             else
             {
