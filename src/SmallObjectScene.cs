@@ -185,7 +185,7 @@ namespace FENNOVEL
 
             world = ((EntityStageScene)this.Scene).GetWorld();
 
-            Collision2D.ObjectRectangle collision = world.manager.CreateRectangle(32, 32, (UInt16)64,
+            Collision2D.ObjectRectangle collision = world.manager.CreateRectangle(32, 32, (UInt16)Common.CollisionBits.Sensor,
                 (UInt16)178);
             collision.PosX = Position.X;
             collision.PosY = Position.Y;
