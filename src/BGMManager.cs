@@ -83,8 +83,7 @@ namespace FENNOVEL
         {
             if (BGM!=null)
             {
-                float volume_ = volume/1000;
-                BGM.SetVolume(volume_);
+                BGM.SetVolume(volume/1000);
             }
         }
 

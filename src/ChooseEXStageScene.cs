@@ -131,8 +131,7 @@ namespace FENNOVEL
             }
             else if (IO.GetAttackKeyState() == KeyState.CLICKED)
             {
-                StaticSound SE_Cancel = SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false);
-                SE_Cancel.Play();
+                SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false).Play();
                 ChooseWorldScene Next = new ChooseWorldScene(false);
                 Core.AddScene(Next);
                 Common.sceneManager.CreateSceneChanger(this, Next, 30, true);

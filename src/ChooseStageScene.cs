@@ -121,8 +121,7 @@ namespace FENNOVEL
 
             if (IO.GetAttackKeyState() == KeyState.CLICKED)
             {
-                StaticSound SE_Cancel = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false);
-                SE_Cancel.Play();
+                umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false).Play();
 
                 ChooseWorldScene cws = new ChooseWorldScene(false);
                 Core.AddScene(cws);
@@ -334,13 +333,11 @@ namespace FENNOVEL
                 isTimeAttackMode = !isTimeAttackMode;
                 if(isTimeAttackMode)
                 {
-                    StaticSound SE = umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchON.wav", 5, Option.MaxSEVolume, false);
-                    SE.Play(false);
+                    umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchON.wav", 5, Option.MaxSEVolume, false).Play(false);
                 }
                 else
                 {
-                    StaticSound SE = umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchOFF.wav", 5, Option.MaxSEVolume, false);
-                    SE.Play(false);
+                    umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchOFF.wav", 5, Option.MaxSEVolume, false).Play(false);
                 }
             }
         }

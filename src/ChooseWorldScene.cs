@@ -141,8 +141,7 @@ namespace FENNOVEL
                 IsUpdated = false;
                 Time = 0;
 
-                StaticSound SE = SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false);
-                SE.Play();
+                SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false).Play();
             }
         }
 

@@ -23,8 +23,7 @@ namespace FENNOVEL
 			back.DrawingPriority = 17;
 			AddActor(back);
 
-			StaticSound GameOverSE = SoundManager.CreateStaticSound("se/gameover.wav", 1, Option.MaxSEVolume);
-			GameOverSE.Play();
+			SoundManager.CreateStaticSound("se/gameover.wav", 1, Option.MaxSEVolume).Play();
 		}
 
 		public override void OnUpdated()

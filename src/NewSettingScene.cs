@@ -186,8 +186,7 @@ namespace FENNOVEL {
             } else {
                 if (umw.Keyborad.GetState(umw.KeyCode.KEY_X) == umw.KeyState.CLICKED) {
                     KeyPadSetting = false;
-                    umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, SEVolume / 100.0f);
-                    se.Play(false);
+                    umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, SEVolume / 100.0f).Play(false);
                     CurrentItem = MenuItems.KeySetting;
                     return;
                 }
@@ -269,8 +268,7 @@ namespace FENNOVEL {
             }
             if (next != current) {
                 GC.Collect();
-                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cursor.wav", 10, Option.MaxSEVolume);
-                se.Play(false);
+                umw.SoundManager.CreateStaticSound("se/ui/cursor.wav", 10, Option.MaxSEVolume).Play(false);
             }
             return next;
         }
@@ -283,8 +281,7 @@ namespace FENNOVEL {
                             if(JoystickEX.GetJoyStickCount(i,(int)k) == 1) {
                                 Option.JoyPadKeySet.JoyStcikID = i;
                                 Option.JoyPadKeySet.JumpKey = (int)k;
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume).Play(false);
                                 CurrentKey = KeyItems.Attack;
                                 break;
                             }
@@ -295,8 +292,7 @@ namespace FENNOVEL {
                     for (uint k = 0; k < 32; k++) {
                         if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey) {
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume).Play(false);
                                 if (pop != null && pop.IsAlive) {
                                     return;
                                 }
@@ -306,8 +302,7 @@ namespace FENNOVEL {
                             } else {
                                 Option.JoyPadKeySet.AttackKey = (int)k;
                                 CurrentKey = KeyItems.Camera;
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume).Play(false);
                                 return;
                             }
                         }
@@ -317,8 +312,7 @@ namespace FENNOVEL {
                     for (uint k = 0; k < 32; k++) {
                         if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey || k == Option.JoyPadKeySet.AttackKey) {
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume).Play(false);
                                 if (pop != null && pop.IsAlive) {
                                     return;
                                 }
@@ -328,8 +322,7 @@ namespace FENNOVEL {
                             } else {
                                 Option.JoyPadKeySet.CameraKey = (int)k;
                                 CurrentKey = KeyItems.Pause;
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume).Play(false);
                                 return;
                             }
                         }
@@ -339,8 +332,7 @@ namespace FENNOVEL {
                     for (uint k = 0; k < 32; k++) {
                         if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStcikID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey || k == Option.JoyPadKeySet.AttackKey || k == Option.JoyPadKeySet.CameraKey) {
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume).Play(false);
                                 if (pop != null && pop.IsAlive) {
                                     return;
                                 }
@@ -349,8 +341,7 @@ namespace FENNOVEL {
                                 return;
                             } else {
                                 Option.JoyPadKeySet.PauseKey = (int)k;
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume).Play(false);
                                 KeyPadSetting = false;
                                 return;
                             }
@@ -387,15 +378,13 @@ namespace FENNOVEL {
                         SEVolume += 10;
                         if (SEVolume > 100) SEVolume = 100;
                         SEVolume = (SEVolume / 10) * 10;
-                        umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/VolumeSet.wav", 10, SEVolume / 100.0f);
-                        se.Play(false);
+                        umw.SoundManager.CreateStaticSound("se/ui/VolumeSet.wav", 10, SEVolume / 100.0f).Play(false);
                     }
                     if (IO.GetArrowLeft() == umw.KeyState.CLICKED) {
                         SEVolume -= 10;
                         if (SEVolume < 0) SEVolume = 0;
                         SEVolume = (SEVolume / 10) * 10;
-                        umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/VolumeSet.wav", 10, SEVolume / 100.0f);
-                        se.Play(false);
+                        umw.SoundManager.CreateStaticSound("se/ui/VolumeSet.wav", 10, SEVolume / 100.0f).Play(false);
                     }
                     SEBar.Position = new umw.Vector2D(306 + 170 * SEVolume / 100.0f, 195);
                     break;
@@ -404,11 +393,9 @@ namespace FENNOVEL {
                         if (umw.Joystick.JoystickCount > 0) {
                             CurrentKey = KeyItems.Jump;
                             KeyPadSetting = true;
-                            umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f);
-                            se.Play(false);
+                            umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f).Play(false);
                         } else {
-                            umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, SEVolume / 100.0f);
-                            se.Play(false);
+                            umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, SEVolume / 100.0f).Play(false);
                         }
                     }
                     break;
@@ -421,8 +408,7 @@ namespace FENNOVEL {
                         Option.MaxBGMVolume = BGMVolume;
                         Option.MaxSEVolume = SEVolume/100.0f;
                         GC.Collect();
-                        umw.StaticSound sou = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f);
-                        sou.Play(false);
+                        umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f).Play(false);
                         ReadWriteSettingFile.WriteSetting();
                         Title title = new Title();
                         umw.Core.AddScene(title);
@@ -432,8 +418,7 @@ namespace FENNOVEL {
                 case MenuItems.Cancel:
                     if (IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
                         GC.Collect();
-                        umw.StaticSound cancel = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 4, Option.MaxSEVolume);
-                        cancel.Play(false);
+                        umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 4, Option.MaxSEVolume).Play(false);
                         Option.JoyPadKeySet.JoyStcikID = JID;
                         Option.JoyPadKeySet.JumpKey = JK;
                         Option.JoyPadKeySet.AttackKey = AK;

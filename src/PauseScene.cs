@@ -36,8 +36,7 @@ namespace FENNOVEL
 
 			Priority = (int)Common.ScenePriority.Pause;
 
-			StaticSound PauseSE = SoundManager.CreateStaticSound("se/ui/pause.wav", 5, Option.MaxSEVolume);
-			PauseSE.Play();
+			SoundManager.CreateStaticSound("se/ui/pause.wav", 5, Option.MaxSEVolume).Play();
 
 			cursoleSE = SoundManager.CreateStaticSound("se/ui/cursor.wav", 5, Option.MaxSEVolume);
 			KetteiSE = SoundManager.CreateStaticSound("se/ui/kettei.wav", 5, Option.MaxSEVolume);

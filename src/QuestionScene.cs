@@ -66,13 +66,11 @@ namespace FENNOVEL {
                 }
                 if (IO.GetArrowLeft() == umw.KeyState.CLICKED || IO.GetArrowRight() == umw.KeyState.CLICKED) {
                     Flag = !Flag;
-                    umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cursor.wav", 10, Option.MaxSEVolume);
-                    se.Play(false);
+                    umw.SoundManager.CreateStaticSound("se/ui/cursor.wav", 10, Option.MaxSEVolume).Play(false);
                     AngleAmp = 2;
                 }
                 if(IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
-                    umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, Option.MaxSEVolume);
-                    se.Play(false);
+                    umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, Option.MaxSEVolume).Play(false);
                     VanishFlag = true;
                 }
                 if (Flag) {

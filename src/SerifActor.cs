@@ -275,8 +275,7 @@ namespace FENNOVEL
                         ((ConversationScene)Scene).Shock(30);
                         continue;
                     case "PlaySE":
-                        StaticSound S_explosion = SoundManager.CreateStaticSound(v[1], 1, Option.MaxSEVolume, false);
-                        S_explosion.Play(false);
+                        SoundManager.CreateStaticSound(v[1], 1, Option.MaxSEVolume, false).Play(false);
                         continue;
                     case "PlayBGM":
                         Common.BGM.SetBGM(v[1], float.Parse( v[2]), float.Parse(v[3]), true);
