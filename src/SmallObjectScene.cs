@@ -186,7 +186,7 @@ namespace FENNOVEL
             world = ((EntityStageScene)this.Scene).GetWorld();
 
             Collision2D.ObjectRectangle collision = world.manager.CreateRectangle(32, 32, (UInt16)Common.CollisionBits.Sensor,
-                (UInt16)178);
+                178);
             collision.PosX = Position.X;
             collision.PosY = Position.Y;
             collision.IsHit = true;
