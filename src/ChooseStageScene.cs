@@ -12,12 +12,12 @@ namespace FENNOVEL
         private bool Kettei = false;
         int KetteiTimer = 40;
         bool DoSave = false;
-        public ChooseStageScene(Common.WorldList wl, int CurrentChose = 0, bool doSave = false)
+        public ChooseStageScene(Common.WorldList wl, int CurrentChoice = 0, bool doSave = false)
         {
             DoSave = doSave;
             ThisWorld = wl;
             VirtualScreen = new RectF(0, 0, Common.GameResolution.X, Common.GameResolution.Y);
-            this.CurrentChose = CurrentChose;
+            this.CurrentChoice = CurrentChoice;
 
             SE_Cancel = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false);
             SE_Kettei = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, Option.MaxSEVolume, false);
@@ -80,7 +80,7 @@ namespace FENNOVEL
 
             //ニトリ
             lanletix = new StageLanletixActor();
-            lanletix.Position = plates[CurrentChose].Position;
+            lanletix.Position = plates[CurrentChoice].Position;
             AddActor(lanletix);
 
             Common.BGM.SetBGM("music/map.ogg", 16.5f, 64.5f);
@@ -93,7 +93,7 @@ namespace FENNOVEL
             }
         }
         StagePlate[] plates;
-        int CurrentChose;
+        int CurrentChoice;
 
         StageLanletixActor lanletix;
         public override void OnUpdated()
@@ -105,7 +105,7 @@ namespace FENNOVEL
                     KetteiTimer--;
                     return;
                 }
-                plates[CurrentChose].StartThisStage();
+                plates[CurrentChoice].StartThisStage();
 
                 IsUpdated = false;
                 return;
@@ -121,8 +121,7 @@ namespace FENNOVEL
 
             if (IO.GetAttackKeyState() == KeyState.CLICKED)
             {
-                StaticSound SE_Cancel = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false);
-                SE_Cancel.Play();
+                umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, Option.MaxSEVolume, false).Play();
 
                 ChooseWorldScene cws = new ChooseWorldScene(false);
                 Core.AddScene(cws);
@@ -135,30 +134,30 @@ namespace FENNOVEL
             {
                 do
                 {
-                    CurrentChose += 6-1;
-                    CurrentChose %= 6;
-                } while (!plates[CurrentChose].canPlay);
+                    CurrentChoice += 6-1;
+                    CurrentChoice %= 6;
+                } while (!plates[CurrentChoice].canPlay);
                 SE_Select.Play();
             }
             if (IO.GetArrowDown() == KeyState.CLICKED)
             {
                 do
                 {
-                    CurrentChose++;
-                    CurrentChose %= 6;
-                } while (!plates[CurrentChose].canPlay);
+                    CurrentChoice++;
+                    CurrentChoice %= 6;
+                } while (!plates[CurrentChoice].canPlay);
                 SE_Select.Play();
             }
             if (IO.GetArrowRight() == KeyState.CLICKED || IO.GetArrowLeft() == KeyState.CLICKED)
             {
-                plates[CurrentChose].ChangeTAMode();
+                plates[CurrentChoice].ChangeTAMode();
             }
 
-            lanletix.move(plates[CurrentChose].Position);
+            lanletix.move(plates[CurrentChoice].Position);
 
             for (int i = 0; i < 6; i++)
             {
-                if(i==CurrentChose)
+                if(i==CurrentChoice)
                 {
                     plates[i].IsChose = true;
                     continue;
@@ -242,9 +241,9 @@ namespace FENNOVEL
             else
             {
                 uint ScoreInt = (TATime * 100) / 60;
-                int Mils = (int)(ScoreInt / 100 % 60);
+                int Seconds = (int)(ScoreInt / 100 % 60);
                 int Minutes = (int)(ScoreInt / 100 / 60);
-                text_TimeAttack.Text = string.Format("{0:D2}分{1:D2}秒{2:D2}", Minutes, Mils, ScoreInt % 100);
+                text_TimeAttack.Text = string.Format("{0:D2}分{1:D2}秒{2:D2}", Minutes, Seconds, ScoreInt % 100);
             }
             text_TimeAttack.Position = Position + new Vector2D(250, 0);
             Scene.AddActor(text_TimeAttack);
@@ -334,13 +333,11 @@ namespace FENNOVEL
                 isTimeAttackMode = !isTimeAttackMode;
                 if(isTimeAttackMode)
                 {
-                    StaticSound SE = umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchON.wav", 5, Option.MaxSEVolume, false);
-                    SE.Play(false);
+                    umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchON.wav", 5, Option.MaxSEVolume, false).Play(false);
                 }
                 else
                 {
-                    StaticSound SE = umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchOFF.wav", 5, Option.MaxSEVolume, false);
-                    SE.Play(false);
+                    umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchOFF.wav", 5, Option.MaxSEVolume, false).Play(false);
                 }
             }
         }

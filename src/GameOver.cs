@@ -11,7 +11,7 @@ namespace FENNOVEL
 		public GameOver(StageManagerScene sms) : base(false)
 		{
 			SMS = sms;
-			Priority = 10;
+			Priority = (int)Common.ScenePriority.GameOver;
 			VirtualScreen = new umw.RectF(0, 0, Common.GameResolution.X, Common.GameResolution.Y);
 		}
 
@@ -23,8 +23,7 @@ namespace FENNOVEL
 			back.DrawingPriority = 17;
 			AddActor(back);
 
-			StaticSound GameOverSE = SoundManager.CreateStaticSound("se/gameover.wav", 1, Option.MaxSEVolume);
-			GameOverSE.Play();
+			SoundManager.CreateStaticSound("se/gameover.wav", 1, Option.MaxSEVolume).Play();
 		}
 
 		public override void OnUpdated()

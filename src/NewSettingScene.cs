@@ -8,7 +8,7 @@ namespace FENNOVEL {
             BGM, SE, KeySetting, OK, Cancel
         }
 
-        enum KeyImtes : int {
+        enum KeyItems : int {
             Jump, Attack, Pause, Camera
         }
 
@@ -17,7 +17,7 @@ namespace FENNOVEL {
         }
 
         MenuItems CurrentItem;
-        KeyImtes CurrentKey;
+        KeyItems CurrentKey;
 
         int BGMVolume, SEVolume;
         int OldBGM, OldSE;
@@ -65,11 +65,11 @@ namespace FENNOVEL {
 
             CurrentItem = MenuItems.BGM;
 
-            KeySettingPosition = new umw.Vector2D[Enum.GetValues(typeof(KeyImtes)).Length];
-            KeySettingPosition[(int)KeyImtes.Jump] = new umw.Vector2D(145, 277);
-            KeySettingPosition[(int)KeyImtes.Attack] = new umw.Vector2D(145, 303);
-            KeySettingPosition[(int)KeyImtes.Pause] = new umw.Vector2D(345, 303);
-            KeySettingPosition[(int)KeyImtes.Camera] = new umw.Vector2D(345, 277);
+            KeySettingPosition = new umw.Vector2D[Enum.GetValues(typeof(KeyItems)).Length];
+            KeySettingPosition[(int)KeyItems.Jump] = new umw.Vector2D(145, 277);
+            KeySettingPosition[(int)KeyItems.Attack] = new umw.Vector2D(145, 303);
+            KeySettingPosition[(int)KeyItems.Pause] = new umw.Vector2D(345, 303);
+            KeySettingPosition[(int)KeyItems.Camera] = new umw.Vector2D(345, 277);
 
             NotificationStrings = new string[Enum.GetValues(typeof(MenuItems)).Length];
             NotificationStrings[(int)MenuItems.BGM] = "BGMの音量を調整することができます";
@@ -82,11 +82,11 @@ namespace FENNOVEL {
             NotificationStrings[(int)MenuItems.OK] = "変更を保存して戻ります";
             NotificationStrings[(int)MenuItems.Cancel] = "変更を破棄して戻ります";
 
-            KeySettingStrings = new string[Enum.GetValues(typeof(KeyImtes)).Length];
-            KeySettingStrings[(int)KeyImtes.Jump] = "決定・ジャンプに使うボタン(Xで設定終了可能)";
-            KeySettingStrings[(int)KeyImtes.Attack] = "キャンセル・攻撃に使うボタン(Xで設定終了可能)";
-            KeySettingStrings[(int)KeyImtes.Pause] = "ボーズ画面を呼び出すボタン(Xで設定終了可能)";
-            KeySettingStrings[(int)KeyImtes.Camera] = "カメラ操作ボタン(Xで設定終了可能)";
+            KeySettingStrings = new string[Enum.GetValues(typeof(KeyItems)).Length];
+            KeySettingStrings[(int)KeyItems.Jump] = "決定・ジャンプに使うボタン(Xで設定終了可能)";
+            KeySettingStrings[(int)KeyItems.Attack] = "キャンセル・攻撃に使うボタン(Xで設定終了可能)";
+            KeySettingStrings[(int)KeyItems.Pause] = "ボーズ画面を呼び出すボタン(Xで設定終了可能)";
+            KeySettingStrings[(int)KeyItems.Camera] = "カメラ操作ボタン(Xで設定終了可能)";
 
 
             umw.Actor2DSprite back = new umw.Actor2DSprite();
@@ -186,8 +186,7 @@ namespace FENNOVEL {
             } else {
                 if (umw.Keyborad.GetState(umw.KeyCode.KEY_X) == umw.KeyState.CLICKED) {
                     KeyPadSetting = false;
-                    umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, SEVolume / 100.0f);
-                    se.Play(false);
+                    umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, SEVolume / 100.0f).Play(false);
                     CurrentItem = MenuItems.KeySetting;
                     return;
                 }
@@ -269,34 +268,31 @@ namespace FENNOVEL {
             }
             if (next != current) {
                 GC.Collect();
-                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cursor.wav", 10, Option.MaxSEVolume);
-                se.Play(false);
+                umw.SoundManager.CreateStaticSound("se/ui/cursor.wav", 10, Option.MaxSEVolume).Play(false);
             }
             return next;
         }
 
         void KeySettingAction() {
             switch (CurrentKey) {
-                case KeyImtes.Jump:
+                case KeyItems.Jump:
                     for (int i = 0; i < umw.Joystick.JoystickCount; i++) {
                         for (uint k = 0; k < 32; k++) {
                             if(JoystickEX.GetJoyStickCount(i,(int)k) == 1) {
                                 Option.JoyPadKeySet.JoyStickID = i;
                                 Option.JoyPadKeySet.JumpKey = (int)k;
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
-                                CurrentKey = KeyImtes.Attack;
+                                umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume).Play(false);
+                                CurrentKey = KeyItems.Attack;
                                 break;
                             }
                         }    
                     }
                     break;
-                case KeyImtes.Attack:
+                case KeyItems.Attack:
                     for (uint k = 0; k < 32; k++) {
                         if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey) {
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume).Play(false);
                                 if (pop != null && pop.IsAlive) {
                                     return;
                                 }
@@ -305,20 +301,18 @@ namespace FENNOVEL {
                                 return;
                             } else {
                                 Option.JoyPadKeySet.AttackKey = (int)k;
-                                CurrentKey = KeyImtes.Camera;
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                CurrentKey = KeyItems.Camera;
+                                umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume).Play(false);
                                 return;
                             }
                         }
                     }
                     break;
-                case KeyImtes.Camera:
+                case KeyItems.Camera:
                     for (uint k = 0; k < 32; k++) {
                         if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey || k == Option.JoyPadKeySet.AttackKey) {
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume).Play(false);
                                 if (pop != null && pop.IsAlive) {
                                     return;
                                 }
@@ -327,20 +321,18 @@ namespace FENNOVEL {
                                 return;
                             } else {
                                 Option.JoyPadKeySet.CameraKey = (int)k;
-                                CurrentKey = KeyImtes.Pause;
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                CurrentKey = KeyItems.Pause;
+                                umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume).Play(false);
                                 return;
                             }
                         }
                     }
                     break;
-                case KeyImtes.Pause:
+                case KeyItems.Pause:
                     for (uint k = 0; k < 32; k++) {
                         if (JoystickEX.GetJoyStickCount(Option.JoyPadKeySet.JoyStickID, (int)k) == 1) {
                             if (k == Option.JoyPadKeySet.JumpKey || k == Option.JoyPadKeySet.AttackKey || k == Option.JoyPadKeySet.CameraKey) {
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 30, Option.MaxSEVolume).Play(false);
                                 if (pop != null && pop.IsAlive) {
                                     return;
                                 }
@@ -349,8 +341,7 @@ namespace FENNOVEL {
                                 return;
                             } else {
                                 Option.JoyPadKeySet.PauseKey = (int)k;
-                                umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume);
-                                se.Play(false);
+                                umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 30, Option.MaxSEVolume).Play(false);
                                 KeyPadSetting = false;
                                 return;
                             }
@@ -387,28 +378,24 @@ namespace FENNOVEL {
                         SEVolume += 10;
                         if (SEVolume > 100) SEVolume = 100;
                         SEVolume = (SEVolume / 10) * 10;
-                        umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/VolumeSet.wav", 10, SEVolume / 100.0f);
-                        se.Play(false);
+                        umw.SoundManager.CreateStaticSound("se/ui/VolumeSet.wav", 10, SEVolume / 100.0f).Play(false);
                     }
                     if (IO.GetArrowLeft() == umw.KeyState.CLICKED) {
                         SEVolume -= 10;
                         if (SEVolume < 0) SEVolume = 0;
                         SEVolume = (SEVolume / 10) * 10;
-                        umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/VolumeSet.wav", 10, SEVolume / 100.0f);
-                        se.Play(false);
+                        umw.SoundManager.CreateStaticSound("se/ui/VolumeSet.wav", 10, SEVolume / 100.0f).Play(false);
                     }
                     SEBar.Position = new umw.Vector2D(306 + 170 * SEVolume / 100.0f, 195);
                     break;
                 case MenuItems.KeySetting:
                     if (IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
                         if (umw.Joystick.JoystickCount > 0) {
-                            CurrentKey = KeyImtes.Jump;
+                            CurrentKey = KeyItems.Jump;
                             KeyPadSetting = true;
-                            umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f);
-                            se.Play(false);
+                            umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f).Play(false);
                         } else {
-                            umw.StaticSound se = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, SEVolume / 100.0f);
-                            se.Play(false);
+                            umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 10, SEVolume / 100.0f).Play(false);
                         }
                     }
                     break;
@@ -419,10 +406,9 @@ namespace FENNOVEL {
                         AK = Option.JoyPadKeySet.AttackKey;
                         PK = Option.JoyPadKeySet.PauseKey;
                         Option.MaxBGMVolume = BGMVolume;
-                        Option.MaxSEVolume = (float)(SEVolume/100.0f);
+                        Option.MaxSEVolume = SEVolume/100.0f;
                         GC.Collect();
-                        umw.StaticSound sou = umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f);
-                        sou.Play(false);
+                        umw.SoundManager.CreateStaticSound("se/ui/kettei.wav", 10, SEVolume / 100.0f).Play(false);
                         ReadWriteSettingFile.WriteSetting();
                         Title title = new Title();
                         umw.Core.AddScene(title);
@@ -432,8 +418,7 @@ namespace FENNOVEL {
                 case MenuItems.Cancel:
                     if (IO.GetJumpKeyState() == umw.KeyState.CLICKED) {
                         GC.Collect();
-                        umw.StaticSound cancel = umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 4, Option.MaxSEVolume);
-                        cancel.Play(false);
+                        umw.SoundManager.CreateStaticSound("se/ui/cancel.wav", 4, Option.MaxSEVolume).Play(false);
                         Option.JoyPadKeySet.JoyStickID = JID;
                         Option.JoyPadKeySet.JumpKey = JK;
                         Option.JoyPadKeySet.AttackKey = AK;

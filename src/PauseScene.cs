@@ -34,10 +34,9 @@ namespace FENNOVEL
 			SMS.GetCurrentStageScene().IsUpdated = false;
 			SMS.IsUpdated = false;
 
-			Priority = 8;
+			Priority = (int)Common.ScenePriority.Pause;
 
-			StaticSound PauseSE = SoundManager.CreateStaticSound("se/ui/pause.wav", 5, Option.MaxSEVolume);
-			PauseSE.Play();
+			SoundManager.CreateStaticSound("se/ui/pause.wav", 5, Option.MaxSEVolume).Play();
 
 			cursoleSE = SoundManager.CreateStaticSound("se/ui/cursor.wav", 5, Option.MaxSEVolume);
 			KetteiSE = SoundManager.CreateStaticSound("se/ui/kettei.wav", 5, Option.MaxSEVolume);

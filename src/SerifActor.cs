@@ -10,27 +10,27 @@ namespace FENNOVEL
     class ConversationScene : Scene2D
     {
         Action EndAct;
-        readonly string CoversationFilePaht;
+        readonly string ConversationFilePath;
         SerifActor Serihu;
         public List<string>[] ConvStringList;
         int index;
         Random rnd;
         SerifBackground Serifback;
         int ShockTimer;
-        Vector2D ShockOffest;
-        public BackGrondChanger Back;
-        public ConversationScene(string CoversationFilePath, Texture texture = null)
+        Vector2D ShockOffset;
+        public BackgroundChanger Back;
+        public ConversationScene(string conversationFilePath, Texture texture = null)
             : base(false)
         {
-            CoversationFilePaht = CoversationFilePath;
+            ConversationFilePath = conversationFilePath;
 
-            Back = new BackGrondChanger();
+            Back = new BackgroundChanger();
             Back.CenterPosition = CenterPosition.LeftTop;
             AddActor(Back);
             if (texture == null)
                 Back.IsShown = false;
             else
-                Back.SetNextTexutre(texture, 30);
+                Back.SetNextTexture(texture, 30);
 
             Serifback = new SerifBackground();
             Serifback.CenterPosition = CenterPosition.LeftTop;
@@ -61,7 +61,7 @@ namespace FENNOVEL
             List<string> t = new List<string>();
             List<List<string>> tt = new List<List<string>>(); 
 
-            using (TextFieldParser parser = new TextFieldParser(FileManager.OpenRead(CoversationFilePaht), System.Text.Encoding.Default))
+            using (TextFieldParser parser = new TextFieldParser(FileManager.OpenRead(ConversationFilePath), System.Text.Encoding.Default))
             {
                 parser.TextFieldType = FieldType.Delimited;
                 parser.CommentTokens = new[] { "#" };
@@ -157,18 +157,18 @@ namespace FENNOVEL
 
             if (ShockTimer > 0)
             {
-                ShockOffest = new Vector2D(rnd.Next(20) - 10, rnd.Next(20) - 10);
+                ShockOffset = new Vector2D(rnd.Next(20) - 10, rnd.Next(20) - 10);
                 ShockTimer--;
             }
             else
             {
-                ShockOffest = new Vector2D();
+                ShockOffset = new Vector2D();
             }
         }
 
         protected override bool ChangeDrawValues(ref Vector2D position, ref int DrawingPriority, Vector2D size)
         {
-            position = position + ShockOffest;
+            position = position + ShockOffset;
             return base.ChangeDrawValues(ref position, ref DrawingPriority, size);
         }
 
@@ -184,12 +184,12 @@ namespace FENNOVEL
         }
     }
 
-    class BackGrondChanger : Actor2DSprite
+    class BackgroundChanger : Actor2DSprite
     {
         int MaxChangeTime;
         int ChangeTimer;
         Actor2DSprite NextTextureActor;
-        public BackGrondChanger()
+        public BackgroundChanger()
         {
 
         }
@@ -210,7 +210,7 @@ namespace FENNOVEL
             if (ChangeTimer > -1)
             {
                 ChangeTimer--;
-                var Ratio = (float)ChangeTimer / (float)MaxChangeTime;
+                var Ratio = (float)ChangeTimer / MaxChangeTime;
 
                 if (ChangeTimer != 0)
                 {
@@ -232,7 +232,7 @@ namespace FENNOVEL
             }
         }
 
-        public void SetNextTexutre(Texture NX, int ChangeTime)
+        public void SetNextTexture(Texture NX, int ChangeTime)
         {
             NextTextureActor.Texture = NX;
             NextTextureActor.Color.A = 0;
@@ -275,8 +275,7 @@ namespace FENNOVEL
                         ((ConversationScene)Scene).Shock(30);
                         continue;
                     case "PlaySE":
-                        StaticSound S_explosion = SoundManager.CreateStaticSound(v[1], 1, Option.MaxSEVolume, false);
-                        S_explosion.Play(false);
+                        SoundManager.CreateStaticSound(v[1], 1, Option.MaxSEVolume, false).Play(false);
                         continue;
                     case "PlayBGM":
                         Common.BGM.SetBGM(v[1], float.Parse( v[2]), float.Parse(v[3]), true);
@@ -284,10 +283,10 @@ namespace FENNOVEL
                     case "LoadTexture":
                         if (v[1] == "null")
                         {
-                            CS.Back.SetNextTexutre(null, 30);
+                            CS.Back.SetNextTexture(null, 30);
                             continue;
                         }
-                        CS.Back.SetNextTexutre(GraphicsManager.CreateTexture(v[1]), 30);
+                        CS.Back.SetNextTexture(GraphicsManager.CreateTexture(v[1]), 30);
                         continue;
                     default:
                         break;

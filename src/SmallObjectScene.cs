@@ -83,7 +83,7 @@ namespace FENNOVEL
             }
 
 
-            if ((((umw.Actor2D)entityStageScene.player).Position - Position).Length() < 32)
+            if ((entityStageScene.player.Position - Position).Length() < 32)
             {
                 isActive = false;
                 IsShown = false;
@@ -185,13 +185,13 @@ namespace FENNOVEL
 
             world = ((EntityStageScene)this.Scene).GetWorld();
 
-            Collision2D.ObjectRectangle collition = world.manager.CreateRectangle(32, 32, (UInt16)64,
-                (UInt16)178);
-            collition.PosX = Position.X;
-            collition.PosY = Position.Y;
-            collition.IsHit = true;
+            Collision2D.ObjectRectangle collision = world.manager.CreateRectangle(32, 32, (UInt16)Common.CollisionBits.Sensor,
+                178);
+            collision.PosX = Position.X;
+            collision.PosY = Position.Y;
+            collision.IsHit = true;
 
-            body = new Body(collition, world);
+            body = new Body(collision, world);
             body.EnableGravityEffect(false);
             body.SetActor(this);
 
@@ -220,7 +220,7 @@ namespace FENNOVEL
                 TimerText.Text = String.Format("{0}",(Int32)(CurrentTime/60.0f)+1);
                 CurrentTime--;
                 SetSwitchState(true);
-                Angle = 360 - 360 * ((Single)CurrentTime / (Single)MaxTime);
+                Angle = 360 - 360 * ((Single)CurrentTime / MaxTime);
             }
 
             if (CurrentTime == 0)

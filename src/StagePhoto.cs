@@ -11,11 +11,11 @@ namespace FENNOVEL
         Actor2DText textAct;
         public string text;
 
-        public StagePhoto(Vector2D Pos, float BaseAnge, Texture texture)
+        public StagePhoto(Vector2D Pos, float BaseAngle, Texture texture)
         {
             text = "";
             Position = Pos;
-            Angle = BaseAnge;
+            Angle = BaseAngle;
             Texture = texture;
             DrawingPriority = 17;
         }
@@ -49,7 +49,7 @@ namespace FENNOVEL
             if (Current)
             {
                 Color = Color.White;
-                Angle = 5*(float)Math.Cos((double)Time / 30.0*Math.PI);
+                Angle = 5*(float)Math.Cos(Time / 30.0*Math.PI);
             }
             else
             {

@@ -8,7 +8,7 @@ namespace FENNOVEL
         Actor2DText text;
         StageManagerScene SMS;
 
-        public int MyCout;
+        public int MyCount;
         UI_GEAR KeyGear;
         Actor2DSprite back;
         public bool CanAdd;
@@ -20,7 +20,7 @@ namespace FENNOVEL
         public UI_CollectionItem(StageManagerScene sms)
         {
             SMS = sms;
-            DrawingPriority = 17;
+            DrawingPriority = (int)Common.DrawingPriority.UI_Front;
         }
 
 
@@ -34,7 +34,7 @@ namespace FENNOVEL
             text = new Actor2DText();
             text.Font = Common.UzuraFont_mini;
             text.Position = Position + new Vector2D(40, 0);
-            text.DrawingPriority = 17;
+            text.DrawingPriority = (int)Common.DrawingPriority.UI_Front;
             Scene.AddActor(text);
 
             KeyGear = new UI_GEAR(new Vector2D(580, 490), 0, new Vector2D(0.6f, 0.6f), GraphicsManager.CreateTexture("gfx/ui/WoodGear_50.dds"));
@@ -47,7 +47,7 @@ namespace FENNOVEL
             back.Color.A = 0.3f;
             back.Scale = new Vector2D(0.85f, 0.2f);
             back.Position = new Vector2D(580, 467);
-            back.DrawingPriority = 16;
+            back.DrawingPriority = (int)Common.DrawingPriority.UI_Middle;
             Scene.AddActor(back);
             
 
@@ -56,23 +56,23 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
             
-            if (Time % 4 == 0 && SMS.GetCurrentStageParams().GetCollectItemCount() > MyCout&&CanAdd)
+            if (Time % 4 == 0 && SMS.GetCurrentStageParams().GetCollectItemCount() > MyCount&&CanAdd)
             {
-                MyCout++;
+                MyCount++;
             }
-            if (SMS.GetCurrentStageParams().GetCollectItemCount() == MyCout)
+            if (SMS.GetCurrentStageParams().GetCollectItemCount() == MyCount)
             {
                 CanAdd = false;
             }
-            if (SMS.GetCurrentStageParams().GetCollectItemCount() < MyCout)
+            if (SMS.GetCurrentStageParams().GetCollectItemCount() < MyCount)
             {
-                MyCout = SMS.GetCurrentStageParams().GetCollectItemCount();
+                MyCount = SMS.GetCurrentStageParams().GetCollectItemCount();
             }
 
-            if (MyCout < 30)
+            if (MyCount < 30)
             {
                 text.Color = Color.White;
-                text.Text = String.Format("{0:D2}/30", MyCout);
+                text.Text = String.Format("{0:D2}/30", MyCount);
             }
             else
             {
@@ -80,7 +80,7 @@ namespace FENNOVEL
                 text.Text = String.Format("30/30");
             }
 
-            if (MyCout == 30)
+            if (MyCount == 30)
             {
                 if (!Complete)
                 {
@@ -98,7 +98,7 @@ namespace FENNOVEL
             else
             {
                 Complete = false;
-                GearAngle = MyCout * 12;
+                GearAngle = MyCount * 12;
                 if (GearAngle >= 360)
                     GearAngle = 0;
                 if (KeyGear.Angle < GearAngle)

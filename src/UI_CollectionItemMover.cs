@@ -3,12 +3,12 @@ using umw;
 
 namespace FENNOVEL
 {
-    class UI_CorrectionItemMover : Actor2DSprite
+    class UI_CollectionItemMover : Actor2DSprite
     {
         Vector2D tarPos;
         StageManagerScene SMS;
         bool big;
-        public UI_CorrectionItemMover(Vector2D InitPos, Vector2D TarPos,StageManagerScene sms,bool big)
+        public UI_CollectionItemMover(Vector2D InitPos, Vector2D TarPos,StageManagerScene sms,bool big)
         {
             Position = InitPos;
             SMS = sms;
@@ -23,21 +23,21 @@ namespace FENNOVEL
             else
             Src = Common.CutTexture(1, 0, 32, 32);
 
-            DrawingPriority = 17;
+            DrawingPriority = (int)Common.DrawingPriority.UI_Front;
         }
 
         public override void OnUpdate()
         {
-            Vector2D UnitVecc;
+            Vector2D UnitVec;
             if ((tarPos - Position).Length() > 20)
             {
-                UnitVecc = tarPos - Position;
-                UnitVecc.Normalize();
+                UnitVec = tarPos - Position;
+                UnitVec.Normalize();
 
                 if ((tarPos - Position).Length() > 20)
-                    UnitVecc *= 20.0f;
+                    UnitVec *= 20.0f;
 
-                Position += UnitVecc;
+                Position += UnitVec;
 
                 
 
