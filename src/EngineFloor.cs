@@ -8,7 +8,7 @@ namespace FENNOVEL
 {
     class EngineFloor : BodyActor2D
     {
-        Vector2D TargetPositon;
+        Vector2D TargetPosition;
         float CurrentSpeed;
         float MaxSpeed;
         int Wait;
@@ -21,7 +21,7 @@ namespace FENNOVEL
         {
             this.Reverse = Reverse;
             this.SwitchID = SwitchID;
-            TargetPositon = TargetPosition;
+            this.TargetPosition = TargetPosition;
             InitPositon = InitPosition;
             Position = InitPosition;
             actorType = Common.ActorType.MovingFloor;
@@ -57,7 +57,7 @@ namespace FENNOVEL
             WaitingTime = -1;
             body.SetPosition(InitPositon);
             CurrentSpeed = MaxSpeed;
-            Velocity = TargetPositon - InitPositon;
+            Velocity = TargetPosition - InitPositon;
             Velocity.Normalize();
             
         }
@@ -137,7 +137,7 @@ namespace FENNOVEL
         {
 
 
-            if (InitPositon== TargetPositon)
+            if (InitPositon== TargetPosition)
             {
                 Position = body.GetPosition();
                 return;
@@ -152,10 +152,10 @@ namespace FENNOVEL
             {
                 if (WaitingTime==-1)
                 {
-                    Vector2D Distance = body.GetPosition() - TargetPositon;
+                    Vector2D Distance = body.GetPosition() - TargetPosition;
                     if (Distance.Length() < 2)
                     {
-                        body.SetPosition(TargetPositon);
+                        body.SetPosition(TargetPosition);
                         WaitingTime = Wait;
                         CurrentSpeed = 0;
                     }

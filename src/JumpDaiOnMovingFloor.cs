@@ -8,7 +8,7 @@ namespace FENNOVEL
 {
 	class JumpDaiOnMovingFloor : BodyActor2D
 	{
-		Vector2D TargetPositon;
+		Vector2D TargetPosition;
 		Vector2D Velocity;
 		
 		float CurrentSpeed;
@@ -27,7 +27,7 @@ namespace FENNOVEL
 		public JumpDaiOnMovingFloor(Vector2D InitPosition, Vector2D TargetPosition,
 			float Speed, int Wait, Texture texture)
 		{
-			TargetPositon = TargetPosition;
+			this.TargetPosition = TargetPosition;
 			InitPositon = InitPosition;
 			Position = InitPosition;
 			actorType = Common.ActorType.MovingFloor;
@@ -76,7 +76,7 @@ namespace FENNOVEL
 			body.SetPosition( InitPositon );
 
 			CurrentSpeed = MaxSpeed;
-			Velocity = TargetPositon - InitPositon;
+			Velocity = TargetPosition - InitPositon;
 			Velocity.Normalize();
 		}
 
@@ -149,7 +149,7 @@ namespace FENNOVEL
 			JD.GetBody().SetPosition(body.GetPosition() + Offset +
 			                         body.GetVelocity());
 
-			if(InitPositon == TargetPositon)
+			if(InitPositon == TargetPosition)
 			{
 				Position = body.GetPosition();
 				return;
@@ -165,10 +165,10 @@ namespace FENNOVEL
 			{
 				if (WaitingTime == -1)
 				{
-					Vector2D Dist = body.GetPosition() - TargetPositon;
+					Vector2D Dist = body.GetPosition() - TargetPosition;
 					if(Dist.Length() < 2f)
 					{
-						body.SetPosition( TargetPositon );
+						body.SetPosition( TargetPosition );
 						WaitingTime = Wait;
 						CurrentSpeed = 0;
 					}

@@ -6,7 +6,7 @@ namespace FENNOVEL
 {
     internal class MetalMesh : BodyActor2D
     {
-        private Vector2D TargetPositon;
+        private Vector2D TargetPosition;
         private float CurrentSpeed;
         private float MaxSpeed;
         private int Wait;
@@ -15,7 +15,7 @@ namespace FENNOVEL
         private int WaitingTime = -1;
         public MetalMesh(Vector2D InitPosition, Vector2D TargetPosition, float Speed, int Wait)
         {
-            TargetPositon = TargetPosition + new Vector2D(0, -16);
+            this.TargetPosition = TargetPosition + new Vector2D(0, -16);
             InitPositon = InitPosition + new Vector2D(0, -16);
             Position = InitPosition;
 
@@ -58,7 +58,7 @@ namespace FENNOVEL
             WaitingTime = -1;
             body.SetPosition(InitPositon);
             CurrentSpeed = MaxSpeed;
-            Velocity = TargetPositon - InitPositon;
+            Velocity = TargetPosition - InitPositon;
             Velocity.Normalize();
         }
 
@@ -125,7 +125,7 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
             
-            if (InitPositon == TargetPositon)
+            if (InitPositon == TargetPosition)
             {
                 Position = body.GetPosition();//動かないので自分のPositionを動かして反映させる
                 return;
@@ -140,10 +140,10 @@ namespace FENNOVEL
 
                 if (WaitingTime == -1)
                 {
-                    Vector2D OnFloat = body.GetPosition() - TargetPositon;
+                    Vector2D OnFloat = body.GetPosition() - TargetPosition;
                     if (OnFloat.Length() < 2)
                     {
-                        body.SetPosition(TargetPositon);
+                        body.SetPosition(TargetPosition);
                         WaitingTime = Wait;
                         CurrentSpeed = 0;
                     }

@@ -7,7 +7,7 @@ namespace FENNOVEL
 {
     class MovingFloor : BodyActor2D
     {
-        Vector2D TargetPositon;
+        Vector2D TargetPosition;
         float CurrentSpeed;
         float MaxSpeed;
         int Wait;
@@ -19,7 +19,7 @@ namespace FENNOVEL
 
         public MovingFloor(Vector2D InitPosition,Vector2D TargetPosition,float Speed,int Wait,Texture texture)
         {
-            this.TargetPositon = TargetPosition;
+            this.TargetPosition = TargetPosition;
               this.InitPositon = InitPosition;
 
               Position = InitPosition;
@@ -70,7 +70,7 @@ namespace FENNOVEL
             WaitingTime = -1;
             body.SetPosition(InitPositon);
             CurrentSpeed = MaxSpeed;
-            Velocity = TargetPositon - InitPositon;
+            Velocity = TargetPosition - InitPositon;
             Velocity.Normalize();
           
         }
@@ -155,7 +155,7 @@ namespace FENNOVEL
         }
         public override void OnUpdate()
         {
-            if (InitPositon == TargetPositon)
+            if (InitPositon == TargetPosition)
             {
                Position = body.GetPosition();
 
@@ -173,11 +173,11 @@ namespace FENNOVEL
             {
                 if (WaitingTime == -1)
                 {
-                    Vector2D Distance = body.GetPosition() - TargetPositon;
+                    Vector2D Distance = body.GetPosition() - TargetPosition;
 
                     if (Distance.Length() < 2.0f)
                     {
-                        body.SetPosition(TargetPositon);
+                        body.SetPosition(TargetPosition);
                         WaitingTime = Wait;
                         CurrentSpeed = 0;
                     }
