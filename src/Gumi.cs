@@ -6,27 +6,27 @@ namespace FENNOVEL
 {
     class Gumi : BodyActor2D
     {
-        Vector2D TargetPositoin;
+        Vector2D TargetPosition;
         float Speed;
         int WaitTime, Wait;
-        Vector2D DistanceVecotr;
+        Vector2D DistanceVector;
         bool FixedPlayer;
         bool SBFlag = true;
-        public Gumi(Vector2D InitPositoin , Vector2D TargetPosition , float Speed = 2, int Wait = 60)
+        public Gumi(Vector2D InitPosition , Vector2D TargetPosition , float Speed = 2, int Wait = 60)
         {
-            this.InitPositon = InitPositoin;
-            this.TargetPositoin = TargetPosition;
+            this.InitPositon = InitPosition;
+            this.TargetPosition = TargetPosition;
             this.Speed = Speed;
             this.WaitTime = Wait;
             actorType = Common.ActorType.Gimmick;
             ActorName = "Gumi";
         }
-        public Gumi(Vector2D InitPositoin)
+        public Gumi(Vector2D InitPosition)
         {
             this.Speed = 0;
             this.WaitTime = 0;
-            this.InitPositon = InitPositoin;
-            this.TargetPositoin = InitPositon;
+            this.InitPositon = InitPosition;
+            this.TargetPosition = InitPositon;
             actorType = Common.ActorType.Gimmick;
             ActorName = "Gumi";
 
@@ -83,8 +83,8 @@ namespace FENNOVEL
             IsTaking = false;
             body.SetPosition(InitPositon);
             Position = InitPositon;
-            DistanceVecotr = InitPositon - TargetPositoin;
-            DistanceVecotr.Normalize();
+            DistanceVector = InitPositon - TargetPosition;
+            DistanceVector.Normalize();
             CollisionObjectList = new CollisionObject[0];
         }
 
@@ -95,7 +95,7 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
             Src = Common.CutTexture((base.Time / 4) % 4, 0, 64, 64);
-            if ((InitPositon - TargetPositoin).Length() > 2)
+            if ((InitPositon - TargetPosition).Length() > 2)
             {
                 float TempSpeed = Speed;
                 if (Wait > 0)
@@ -105,17 +105,17 @@ namespace FENNOVEL
                 }
                 if (SBFlag)
                 {
-                    body.SetVelocity(DistanceVecotr * -TempSpeed);
-                    if ((body.GetPosition() - TargetPositoin).Length() < Expand.abs(TempSpeed))
+                    body.SetVelocity(DistanceVector * -TempSpeed);
+                    if ((body.GetPosition() - TargetPosition).Length() < Expand.abs(TempSpeed))
                     {
-                        body.SetPosition(TargetPositoin);
+                        body.SetPosition(TargetPosition);
                         SBFlag = false;
                         Wait = WaitTime;
                     }
                 }
                 else
                 {
-                    body.SetVelocity(DistanceVecotr * TempSpeed);
+                    body.SetVelocity(DistanceVector * TempSpeed);
                     if ((body.GetPosition() - InitPositon).Length() < Expand.abs(TempSpeed))
                     {
                         body.SetPosition(InitPositon);
