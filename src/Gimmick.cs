@@ -9,18 +9,18 @@ namespace FENNOVEL {
 	class Shutter : BodyActor2D {
 		private const int TimerMAX = 30;
 		private readonly bool Reverse;
-		private readonly int SwtichID;
+		private readonly int SwitchID;
 		private int TogleTimer = 0;
 		StaticSound SE_Open;
 		StaticSound SE_Close;
 		bool IsFirstOpen = true;
-		public Shutter(Vector2D pos,int SwtichID,bool Reverse) {
+		public Shutter(Vector2D pos,int SwitchID,bool Reverse) {
 			this.Reverse = !Reverse;
 			InitPositon = pos;
 			Position = InitPositon;
 			DrawingPriority = 2;
 			ActorName = "Shutter";
-			this.SwtichID = SwtichID;
+			this.SwitchID = SwitchID;
 			HaveIgnoreList = true;
 			Priority = (int)Common.UpdatePriority.AdditionalObject;
 		}
@@ -56,7 +56,7 @@ namespace FENNOVEL {
 			CollisionObjectList = new CollisionObject[0];
 		}
 		public bool GetSwitchState() {
-			bool result = ((EntityStageScene)Scene).GetStageparams().SwitchFlag[SwtichID];
+			bool result = ((EntityStageScene)Scene).GetStageparams().SwitchFlag[SwitchID];
 			if(Reverse) return result == false;
 			else return result;
 		}
@@ -129,15 +129,15 @@ namespace FENNOVEL {
 	class TogleBlock : BodyActor2D {
 		private const int TimerMAX = 10;
 		private readonly bool Reverse;
-		private readonly int SwtichID;
+		private readonly int SwitchID;
 		private int TogleTimer = 0;
-		public TogleBlock(Vector2D pos,int SwtichID,bool Reverse) {
+		public TogleBlock(Vector2D pos,int SwitchID,bool Reverse) {
 			this.Reverse = Reverse;
 			InitPositon = pos;
 			Position = InitPositon;
 			DrawingPriority = 3;
 			ActorName = "TogleBlock";
-			this.SwtichID = SwtichID;
+			this.SwitchID = SwitchID;
 			HaveIgnoreList = true;
 			Priority = (int)Common.UpdatePriority.AdditionalObject;
 		}
@@ -169,7 +169,7 @@ namespace FENNOVEL {
 			CollisionObjectList = new CollisionObject[0];
 		}
 		public bool GetSwitchState() {
-			bool result = ((EntityStageScene)Scene).GetStageparams().SwitchFlag[SwtichID];
+			bool result = ((EntityStageScene)Scene).GetStageparams().SwitchFlag[SwitchID];
 			if(Reverse) return result == false;
 			else return result;
 		}
