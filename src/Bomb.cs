@@ -17,7 +17,7 @@ namespace FENNOVEL
 
         private ExplosionBig exp;
 
-        private int IgnorTimer;
+        private int IgnoreTimer;
 
         public Bomb(umw.Vector2D pos,int cnt)
         {
@@ -82,9 +82,9 @@ namespace FENNOVEL
 
         public override void OnUpdate()
         {
-            if (IgnorTimer > 0)
+            if (IgnoreTimer > 0)
             {
-                IgnorTimer--;
+                IgnoreTimer--;
             }
             else
             {

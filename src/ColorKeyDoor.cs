@@ -6,7 +6,7 @@ namespace FENNOVEL
     class ColorKeyDoor : BodyActor2D
     {
         GimmickParams.KeysColor KeyColor;
-        bool IsOpend, OldOpend;
+        bool IsOpened, OldOpened;
         EffectActor OpenEffect;
         StaticSound OpenSE;
         int CheckTime;
@@ -17,14 +17,14 @@ namespace FENNOVEL
             InitPositon = Position;
             DrawingPriority = 3;
             ActorName = "ColorKeyDoor";
-            IsOpend = false;
-            OldOpend = false;
+            IsOpened = false;
+            OldOpened = false;
             DrawingPriority = (int)Common.DrawingPriority.Object;
         }
 
         public override void EnterRoom()
         {
-            IsOpend = OldOpend;
+            IsOpened = OldOpened;
             int KeyColorNumber = 0;
             CheckTime = 0;
             switch (KeyColor)
@@ -44,7 +44,7 @@ namespace FENNOVEL
                 default :
                     break;
             }
-            if (IsOpend)
+            if (IsOpened)
             {
                 Src = Common.CutTexture(KeyColorNumber + 4, 0, 64, 64);
                 body.GetShape().IsHit = false;
@@ -59,7 +59,7 @@ namespace FENNOVEL
 
         public override void ExitRoom()
         {
-            OldOpend = IsOpend;
+            OldOpened = IsOpened;
         }
 
 
@@ -104,13 +104,13 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
             CheckTime++;
-            if (!IsOpend)
+            if (!IsOpened)
             {
                 if (CheckTouchPlayer() && CheckTime > 5)
                 {
                     if (((EntityStageScene)Scene).GetStageparams().ColorKey[(int)KeyColor] == true)
                     {
-                        IsOpend = true;
+                        IsOpened = true;
                         int KeyColorNumber = 0;
                         switch (KeyColor)
                         {

@@ -34,10 +34,10 @@ namespace FENNOVEL
             }
             if (Time % 10 == 0)
             {
-                float radious = 45;
+                float radius = 45;
                 float Radi = 1.0821042f;
-                float x1 = radious * (float)Math.Cos(Radi * count);
-                float y1 = radious * (float)Math.Sin(Radi * count);
+                float x1 = radius * (float)Math.Cos(Radi * count);
+                float y1 = radius * (float)Math.Sin(Radi * count);
                 if (count == 5)
                 {
                     Explosion Ex2 = new Explosion(Position, false);

@@ -25,27 +25,27 @@ namespace FENNOVEL
         {
             Texture = GraphicsManager.CreateTexture("gfx/item/Keys.dds");
 
-            string EffectPass = "";
+            string EffectPath = "";
             switch(KeyColor)
             {
                 case GimmickParams.KeysColor.R:
-                    EffectPass = "effect/GetKeyR.efk";
+                    EffectPath = "effect/GetKeyR.efk";
                     Src = Common.CutTexture(0, 0, 32, 32);
                     break;
                 case GimmickParams.KeysColor.G:
-                    EffectPass = "effect/GetKeyG.efk";
+                    EffectPath = "effect/GetKeyG.efk";
                     Src = Common.CutTexture(3, 0, 32, 32);
                     break;
                 case GimmickParams.KeysColor.B:
-                    EffectPass = "effect/GetKeyB.efk";
+                    EffectPath = "effect/GetKeyB.efk";
                     Src = Common.CutTexture(2, 0, 32, 32);
                     break;
                 case GimmickParams.KeysColor.Y:
-                    EffectPass = "effect/GetKeyY.efk";
+                    EffectPath = "effect/GetKeyY.efk";
                     Src = Common.CutTexture(1, 0, 32, 32);
                     break;
             }
-            GetEffect = new EffectActor(EffectPass);
+            GetEffect = new EffectActor(EffectPath);
             Scene.AddActor(GetEffect);
             SE = SoundManager.CreateStaticSound("se/item/ColorKey/GetColorkey.wav", 2, Option.MaxSEVolume, false);
         }

@@ -45,7 +45,7 @@ namespace FENNOVEL
             {
                 Color.A = 1;
                 body.GetShape().IsHit = true;
-                if (CharactorOnThis())
+                if (CharacterOnThis())
                 {
                     VanishTimer = 28 * 10;
                 }
@@ -72,7 +72,7 @@ namespace FENNOVEL
         }
 
 
-        bool CharactorOnThis()
+        bool CharacterOnThis()
         {
             ObjectAttribute attr;
             attr.Team = Team.ALL;

@@ -56,7 +56,7 @@ namespace FENNOVEL
                 body.GetShape().IsHit = true;
 
                 
-                if (CharactorOnThis())
+                if (CharacterOnThis())
                 {
                     VanishTimer = 150;
                 }
@@ -89,7 +89,7 @@ namespace FENNOVEL
 
         }
 
-        bool CharactorOnThis()
+        bool CharacterOnThis()
         {
             Collision2D.ObjectAttribute attr = new Collision2D.ObjectAttribute();
             attr.Team = Collision2D.Team.ALL;
