@@ -178,7 +178,7 @@ namespace FENNOVEL
                 Vector2D newHitPos = CenterPos;
                 if (CO2.Length > 0)
                 {
-                    bool tplap = false;
+                    bool verticalHit = false;
                     foreach (var i in CO2)
                     {
                         if (i == null)
@@ -192,9 +192,9 @@ namespace FENNOVEL
                         if (i.GetType() == typeof(ObjectRectangle))
                         {
                             ObjectRectangle or = (ObjectRectangle)i;
-                            var HiSbody = (Body)or.UserData;
-                            var OB_MovingDistance = Expand.abs(HiSbody.GetVelocity().X);
-                            if (!(OB_MovingDistance > 0) || HiSbody.GetActor().OnMovingFloor)
+                            var hitBody = (Body)or.UserData;
+                            var OB_MovingDistance = Expand.abs(hitBody.GetVelocity().X);
+                            if (!(OB_MovingDistance > 0) || hitBody.GetActor().OnMovingFloor)
                             {
                                 var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + sharedCO.Height / 2);
                                 if (Expand.abs(Distance) > 21)
@@ -209,9 +209,9 @@ namespace FENNOVEL
                                 OnFloor = true;
                                 IsFlying = false;
 
-                                bool OnMFloor = HiSbody.GetActor().OnMovingFloor;
+                                bool OnMFloor = hitBody.GetActor().OnMovingFloor;
 
-                                tplap = true;
+                                verticalHit = true;
                                 if (OnMFloor)
                                 {
                                     var ob_speed = Expand.GetBodyActor2D(i).GetVelocityForMovingFloor();
@@ -277,7 +277,7 @@ namespace FENNOVEL
                             }
                         }
                     }
-                    if (tplap == true)
+                    if (verticalHit == true)
                     {
                         body.SetPosition(newHitPos);
                     }
@@ -287,7 +287,7 @@ namespace FENNOVEL
 
             //左右
             {
-                bool tplap = false;
+                bool verticalHit = false;
                 float temp1 = 15;
                 float temp2 = 15;
                 float temp3 = 15;
@@ -343,9 +343,9 @@ namespace FENNOVEL
 
                             if (Distance == 0)
                                 Distance = -1;
-                            var HSAOM = ((Body)i.UserData).GetActor().OnMovingFloor;
+                            var isMovingFloor = ((Body)i.UserData).GetActor().OnMovingFloor;
 
-                            if (HSAOM)
+                            if (isMovingFloor)
                             {
                                 sideHit = true;
                                 IsFlying = false;
@@ -353,7 +353,7 @@ namespace FENNOVEL
                                 body.SetVelocityZero();
                             }
 
-                            if (OnFloor == false && HSAOM == false)
+                            if (OnFloor == false && isMovingFloor == false)
                             {
                                 if (newHitPos.X > CenterPos.X + Distance)
                                 {
@@ -401,9 +401,9 @@ namespace FENNOVEL
                             if (Distance == 0)
                                 Distance = -1;
 
-                            var HSAOM = ((Body)i.UserData).GetActor().OnMovingFloor;
+                            var isMovingFloor = ((Body)i.UserData).GetActor().OnMovingFloor;
 
-                            if (HSAOM)
+                            if (isMovingFloor)
                             {
                                 sideHit = true;
                                 IsFlying = false;
@@ -465,15 +465,15 @@ namespace FENNOVEL
                             if (newHitPos.Y > CenterPos.Y + Distance)
                             {
                                 newHitPos.Y = CenterPos.Y + Distance + 1f;
-                                tplap = true;
+                                verticalHit = true;
                             }
 
                             OnFloor = true;
-                            bool HSAOM = ((Body)i.UserData).GetActor().OnMovingFloor;
+                            bool isMovingFloor = ((Body)i.UserData).GetActor().OnMovingFloor;
 
                             IsFlying = false;
                             FixeRightLeftPosition = true;
-                            if (HSAOM)
+                            if (isMovingFloor)
                             {
                                 OnMovingFloor = true;
                                 newHitPos = newHitPos + Expand.GetBodyActor2D(i).GetVelocityForMovingFloor();
@@ -481,7 +481,7 @@ namespace FENNOVEL
                             }
                         }
 
-                        if (tplap)
+                        if (verticalHit)
                         {
                             CenterPos.Y = newHitPos.Y;
                             body.SetPosition(CenterPos);
@@ -520,11 +520,11 @@ namespace FENNOVEL
                             if (newHitPos.Y < CenterPos.Y - Distance)
                             {
                                 newHitPos.Y = CenterPos.Y - Distance - 1f;
-                                tplap = true;
+                                verticalHit = true;
                             }
                             body.SetVelocityZero();
                         }
-                        if (tplap)
+                        if (verticalHit)
                         {
                             CenterPos.Y = newHitPos.Y;
                             body.SetPosition(CenterPos);
@@ -553,7 +553,7 @@ namespace FENNOVEL
                                     if (newHitPos.Y > CenterPos.Y + Distance)
                                     {
                                         newHitPos.Y = CenterPos.Y + Distance;
-                                        tplap = true;
+                                        verticalHit = true;
                                     }
                                     OnFloor = true;
                                     IsFlying = false;
@@ -561,7 +561,7 @@ namespace FENNOVEL
                                 FixeRightLeftPosition = true;
                             }
                         }
-                        if (tplap)
+                        if (verticalHit)
                         {
                             CenterPos.Y = newHitPos.Y;
                             body.SetPosition(CenterPos);

@@ -35,9 +35,9 @@ namespace FENNOVEL
             if (Time % 10 == 0)
             {
                 float radius = 45;
-                float Radi = 1.0821042f;
-                float x1 = radius * (float)Math.Cos(Radi * count);
-                float y1 = radius * (float)Math.Sin(Radi * count);
+                float angleStep = 1.0821042f;
+                float x1 = radius * (float)Math.Cos(angleStep * count);
+                float y1 = radius * (float)Math.Sin(angleStep * count);
                 if (count == 5)
                 {
                     Explosion Ex2 = new Explosion(Position, false);

@@ -125,19 +125,19 @@ namespace FENNOVEL
             OnFloor = false;
             OnRoof = false;
 
-            Collision2D.CollisionObject[] UndeGuardObj;
+            Collision2D.CollisionObject[] UnderObjects;
             HashSet<CollisionObject> CheckTarget = new HashSet<CollisionObject>();
             CheckTarget.Add(body.GetShape());
 
             Vector2D CorrectPos = Position;
             //足元チェック
             OnMovingFloor = false;
-            UndeGuardObj = GetHitRectangleObjects(CorrectPos + new Vector2D(0, 19), new Vector2D(42, 4), HitAttribute, CheckTarget.ToArray(), AllowableDip: true);
+            UnderObjects = GetHitRectangleObjects(CorrectPos + new Vector2D(0, 19), new Vector2D(42, 4), HitAttribute, CheckTarget.ToArray(), AllowableDip: true);
             Vector2D AdditionalPosition = CorrectPos;
-            if (UndeGuardObj.Length > 0)
+            if (UnderObjects.Length > 0)
             {
                 bool hantei = false;
-                foreach (Collision2D.CollisionObject coll in UndeGuardObj)
+                foreach (Collision2D.CollisionObject coll in UnderObjects)
                 {
                     if (coll != null)
                     {
@@ -147,8 +147,8 @@ namespace FENNOVEL
                             {
                                 Collision2D.ObjectRectangle TouchRectangle = (Collision2D.ObjectRectangle)coll;//少し落ち気味なので床が見えなくなるがしょうがない
                                 Body TouchBody = (Body)TouchRectangle.UserData;
-                                float tempileVelocity = Expand.abs(TouchBody.GetVelocity().X);
-                                if (tempileVelocity > 0 && !TouchBody.GetActor().OnMovingFloor)
+                                float speedX = Expand.abs(TouchBody.GetVelocity().X);
+                                if (speedX > 0 && !TouchBody.GetActor().OnMovingFloor)
                                 {
                                     continue;
                                 }//床がX方向に移動していて移動床でない場合は考慮しない

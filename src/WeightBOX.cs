@@ -222,8 +222,8 @@ namespace FENNOVEL
 							{
 								var rect = (ObjectRectangle)obj;
 								var r = ((Body)rect.UserData);
-								var ke = r.GetVelocity().X.abs();
-								if (ke <= 0 || r.GetActor().OnMovingFloor == true)
+								var speedX = r.GetVelocity().X.abs();
+								if (speedX <= 0 || r.GetActor().OnMovingFloor == true)
 								{
 									var floorpos = rect.PosY - currentpos.Y - (rect.Height / 2.0f + shape.Height / 2.0f);
 									if (floorpos.abs() > 21)
@@ -239,9 +239,9 @@ namespace FENNOVEL
 										this.OnFloor = true;
 										IsFlying = false;
 
-										var DE = ((Body)obj.UserData).GetActor().OnMovingFloor;
+										var isMovingFloor = ((Body)obj.UserData).GetActor().OnMovingFloor;
 										f = true;
-										if (DE == true)
+										if (isMovingFloor == true)
 										{
 											var velocitydc = obj.GetBodyActor2D().GetVelocityForMovingFloor();
 											//床が動いていたら

@@ -57,8 +57,8 @@ namespace FENNOVEL
 
             body.SetVelocity(new Vector2D(0, -10));
             Position = body.GetPosition();
-            Vector2D i33 = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
-            if (Position.X > i33.X + 64 || Position.X < -64 || Position.Y > i33.Y + 64 || Position.Y < -64)
+            Vector2D mapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
+            if (Position.X > mapSize.X + 64 || Position.X < -64 || Position.Y > mapSize.Y + 64 || Position.Y < -64)
             {
                 BeVanished();
             }
