@@ -16,7 +16,7 @@ namespace FENNOVEL
             this.actorType = Common.ActorType.BOX;
             CanTake = true;
             IsFlying = false;
-            this.DrawingPriority = 5;
+            this.DrawingPriority = (int)Common.DrawingPriority.Object;
             this.ActorName = "NormalBox";
             this.Texture = GraphicsManager.CreateTexture("gfx/Objects/Blocks.dds");
             this.Src = new umw.RectF(0, 0, 42, 42);

@@ -29,7 +29,7 @@ namespace FENNOVEL
             actorType = Common.ActorType.Enemy;
             CanTake = true;
             IsFlying = false;
-            DrawingPriority = 9;
+            DrawingPriority = (int)Common.DrawingPriority.Enemy;
             ActorName = "Bomb";
 
             Texture = umw.GraphicsManager.CreateTexture("gfx/enemy/ShanghaiDoll/bomb32.dds");

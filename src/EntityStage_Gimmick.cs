@@ -14,7 +14,7 @@ namespace FENNOVEL
 
             actorType = Common.ActorType.Fixed;
             ActorName = "AirBlower";
-            DrawingPriority = 4;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;
         }
 
         public override void OnStart()
@@ -308,7 +308,7 @@ namespace FENNOVEL
             this.dir = dir;
             Position = Pos;
             InitPositon = Pos;
-            DrawingPriority = 9;
+            DrawingPriority = (int)Common.DrawingPriority.Enemy;
             Src = Common.CutTexture(1,2, 42, 42);
             SoundManager.CreateStaticSound("se/explosion/explosion.wav", 60, Option.MaxSEVolume);
         }

@@ -18,7 +18,7 @@ namespace FENNOVEL
             Position = InitPositon;
             actorType = Common.ActorType.Explosion;
             ActorName = "Explosion";
-            DrawingPriority = 14;
+            DrawingPriority = (int)Common.DrawingPriority.Effect_Front;
             SE = SoundManager.CreateStaticSound("se/explosion/explosion.wav", 60, Option.MaxSEVolume * 0.8f);
         }
 

@@ -14,7 +14,7 @@ namespace FENNOVEL
             this.Position = Pos;
             this.actorType = Common.ActorType.Explosion;
             this.ActorName = "Explosion";
-            this.DrawingPriority = 14;
+            this.DrawingPriority = (int)Common.DrawingPriority.Effect_Front;
             this.IsShown = false;
             rnd = new Random();
             count = 5;

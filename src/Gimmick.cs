@@ -18,7 +18,7 @@ namespace FENNOVEL {
 			this.Reverse = !Reverse;
 			InitPositon = pos;
 			Position = InitPositon;
-			DrawingPriority = 2;
+			DrawingPriority = (int)Common.DrawingPriority.Gimmick_Back;
 			ActorName = "Shutter";
 			this.SwitchID = SwitchID;
 			HaveIgnoreList = true;

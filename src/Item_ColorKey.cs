@@ -19,7 +19,7 @@ namespace FENNOVEL
             KeyColor = col;
             ActorName = "Item_ColorKey";
             IsCollected = false;
-            DrawingPriority = 11;
+            DrawingPriority = (int)Common.DrawingPriority.Item;
         }
         public override void OnStart()
         {

@@ -47,7 +47,7 @@ namespace FENNOVEL
 
 		public override void OnStart()
 		{
-			DrawingPriority = 4;
+			DrawingPriority = (int)Common.DrawingPriority.Gimmick;
 
 			world = ((EntityStageScene)Scene).GetWorld();
 			ObjectRectangle rect =

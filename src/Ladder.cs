@@ -10,7 +10,7 @@ namespace FENNOVEL
             Position = Pos;
             actorType = Common.ActorType.Gimmick;
             ActorName = "Ladder";
-            DrawingPriority = 4;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;
         }
         public override void OnStart()
         {

@@ -39,7 +39,7 @@ namespace FENNOVEL
         /// </summary>
         public override void OnStart()
         {
-            DrawingPriority =4;
+            DrawingPriority =(int)Common.DrawingPriority.Gimmick;
             world = GetScene().GetWorld();
 
             ObjectRectangle rect = world.manager.CreateRectangle(64, 32, 16, 19);

@@ -31,7 +31,7 @@ namespace FENNOVEL
                 IsShown = false;
 
             Color.A = 1;
-            this.DrawingPriority = 4;
+            this.DrawingPriority = (int)Common.DrawingPriority.Gimmick;
             this.world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle sh = world.manager.CreateRectangle(10, 10,
                 (ushort)(Common.CollisionBits.RigidObject), (ushort)18);

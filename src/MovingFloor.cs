@@ -40,7 +40,7 @@ namespace FENNOVEL
         }
         public override void OnStart()
         {
-            this.DrawingPriority = 4;
+            this.DrawingPriority = (int)Common.DrawingPriority.Gimmick;
 
             world = ((EntityStageScene)this.Scene).GetWorld();
 

@@ -18,7 +18,7 @@ namespace FENNOVEL
             entityStageScene = ESS;
             InitPositon = Pos;
             Position = InitPositon;
-            this.DrawingPriority = 11;
+            this.DrawingPriority = (int)Common.DrawingPriority.Item;
             this.actorType = Common.ActorType.Item;
             ActorName = "Neji big";
 

@@ -24,7 +24,7 @@ namespace FENNOVEL
             entityStageScene = ESS;
             InitPositon = Pos;
             Position = InitPositon;
-            DrawingPriority = 11;
+            DrawingPriority = (int)Common.DrawingPriority.Item;
             actorType = Common.ActorType.Item;
             ActorName = "Neji mini";
             this.InstantGet = InstantGet;

@@ -25,7 +25,7 @@ namespace FENNOVEL
 			SE_ON = SoundManager.CreateStaticSound("se/gimmick/PushSwitchON.wav",5,Option.MaxSEVolume,false);
 			SE_OFF = SoundManager.CreateStaticSound("se/gimmick/PushSwitchOFF.wav",5,Option.MaxSEVolume,false);
 
-			DrawingPriority = 4;
+			DrawingPriority = (int)Common.DrawingPriority.Gimmick;
 			CanPlayerControlThisActor = false;
 			IsFlying = false;
 			Texture = umw.GraphicsManager.CreateTexture("gfx/gimmick/pushswitch.dds");

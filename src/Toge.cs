@@ -17,7 +17,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            DrawingPriority = 2;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick_Back;
             CanPlayerControlThisActor = false;
             IsFlying = false;
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/Toge.dds");

@@ -39,7 +39,7 @@ namespace FENNOVEL
         {
             SE_Togle = umw.SoundManager.CreateStaticSound("se/switch/switchtogle.wav", 10, Option.MaxSEVolume, false);
 
-            DrawingPriority = 4;//最背面
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;//最背面
 
             CanPlayerControlThisActor = false;//プレイヤーが持ち上げ・投げのできないオブジェクトにフラグ設定
             IsFlying = false;
@@ -192,7 +192,7 @@ namespace FENNOVEL
             SE_ON = umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchON.wav", 5, Option.MaxSEVolume, false);
             SE_OFF = umw.SoundManager.CreateStaticSound("se/gimmick/PushSwitchOFF.wav", 5, Option.MaxSEVolume, false);
 
-            DrawingPriority = 4;//最背面
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;//最背面
 
             CanPlayerControlThisActor = false;//プレイヤーが持ち上げ・投げのできないオブジェクトにフラグ設定
             IsFlying = false;

@@ -21,7 +21,7 @@ namespace FENNOVEL
         public override void OnStart()
         {
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/VanishFloorBig.dds");
-            DrawingPriority = 4;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;
             world = (Scene as EntityStageScene).GetWorld();
 
             ObjectRectangle floor = world.manager.CreateRectangle(64, 30, 0x0010, 0x213);

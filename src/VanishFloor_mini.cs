@@ -25,7 +25,7 @@ namespace FENNOVEL
         public override void OnStart()
         {
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/VanishFloorMini.dds");
-            DrawingPriority = 4;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;
 
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle shape = world.manager.CreateRectangle(42, 20,

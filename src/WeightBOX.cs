@@ -29,7 +29,7 @@ namespace FENNOVEL
 			this.actorType = Common.ActorType.BOX;
 			this.CanTake = false;
 			this.IsFlying = false;
-			this.DrawingPriority = 5;
+			this.DrawingPriority = (int)Common.DrawingPriority.Object;
 			if( IsBigSize == false )
 			{
 				this.ActorName = "WeightBox_mini";

@@ -13,7 +13,7 @@ namespace FENNOVEL
             this.Position = Position;
             actorType = Common.ActorType.Gimmick;
             ActorName = "Wind";
-            DrawingPriority = 4;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;
         }
 
         public override void OnStart()

@@ -34,7 +34,7 @@ namespace FENNOVEL
 		public override void OnStart()
 		{
 			SE_Togle = SoundManager.CreateStaticSound("se/switch/switchtogle.wav", 10, Option.MaxSEVolume, false);
-			DrawingPriority = 4;
+			DrawingPriority = (int)Common.DrawingPriority.Gimmick;
 			CanPlayerControlThisActor = false;
 			IsFlying = false;
 			this.Texture = GraphicsManager.CreateTexture("gfx/gimmick/WindmillSwitch.dds");
