@@ -53,7 +53,7 @@ namespace FENNOVEL
 		{
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle objRight = world.manager.CreateRectangle(42, 42,
-            (ushort)16, (ushort)1011);
+            (ushort)Common.CollisionBits.RigidObject, (ushort)1011);
 			
 			IsActive=true;
             objRight.PosX = Position.X;
@@ -64,7 +64,7 @@ namespace FENNOVEL
             body = new Body(objRight, world);
             body.SetActor(this);
 
-			HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+			HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
         }
 
 		#endregion
@@ -246,20 +246,20 @@ namespace FENNOVEL
 					continue;
 				}
 
-				if ((o.GetTypeGroup() & 64) != 0)
+				if ((o.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 				{
 					if (body.GetVelocity().Length() > 1 && OnMovingFloor == false)
 					{
 						GetBodyActor2DFromCollisionObject(o).SensorTouch(this);
 					}
 
-					if ((o.GetAttribute().TypeGroup & 256) != 0)
+					if ((o.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 					{
 						InAir = true;
 						continue;
 					}
 
-					if ((o.GetTypeGroup() & 64) != 0)
+					if ((o.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 					{
 						continue;
 					}
@@ -347,7 +347,7 @@ namespace FENNOVEL
 								{
 									var otherObj = GetHitRectangleObjects(pos + new umw.Vector2D(19, 0), new umw.Vector2D(4, 30), HitAttribute, ignoreList.ToArray());
 									if(DropTimer > 0 && Expand.GetBodyActor2D(ele) == GetPlayer()) continue;
-									if ((ele.GetAttribute().TypeGroup & 256) != 0)
+									if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 									{
 										InAir = true;
 										continue;
@@ -369,7 +369,7 @@ namespace FENNOVEL
 								{
 									var hitRectangleObjects = GetHitRectangleObjects(pos + new umw.Vector2D(-19, 0), new umw.Vector2D(4, 30), HitAttribute, ignoreList.ToArray());
 									if(DropTimer > 0 && Expand.GetBodyActor2D(ele) == GetPlayer()) continue;
-									if ((ele.GetAttribute().TypeGroup & 256) != 0)
+									if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 									{
 										InAir = true;
 										continue;
@@ -451,13 +451,13 @@ namespace FENNOVEL
 						continue;
 					}
 
-					if ((ele.GetAttribute().TypeGroup & 256) != 0)
+					if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 					{
 						InAir = true;
 						continue;
 					}
 
-					if ((ele.GetTypeGroup() & 64) != 0)
+					if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 					{
 						continue;
 					}
@@ -512,13 +512,13 @@ namespace FENNOVEL
 						continue;
 					}
 
-					if ((ele.GetAttribute().TypeGroup & 256) != 0)
+					if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 					{
 						InAir = true;
 						continue;
 					}
 
-					if ((ele.GetTypeGroup() & 64) != 0)
+					if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 					{
 						continue;
 					}
@@ -579,13 +579,13 @@ namespace FENNOVEL
 							continue;
 						}
 
-						if ((ele.GetAttribute().TypeGroup & 256) != 0)
+						if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 						{
 							InAir = true;
 							continue;
 						}
 
-						if ((ele.GetTypeGroup() & 64) != 0)
+						if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 						{
 							continue;
 						}
@@ -628,7 +628,7 @@ namespace FENNOVEL
                     {
                         if (ele == null) { continue; }
 
-						if ((ele.GetAttribute().TypeGroup & 256) != 0)
+						if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 						{
 							InAir = true;
 							continue;
@@ -639,7 +639,7 @@ namespace FENNOVEL
 							continue;
 						}
 
-						if ((ele.GetTypeGroup() & 64) != 0)
+						if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 						{
 							continue;
 						}
@@ -678,13 +678,13 @@ namespace FENNOVEL
 							continue;
 						}
 
-						if ((ele.GetAttribute().TypeGroup & 256) != 0)
+						if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 						{
 							InAir = true;
 							continue;
 						}
 
-						if ((ele.GetTypeGroup() & 64) != 0)
+						if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 						{
 							continue;
 						}
@@ -807,7 +807,7 @@ namespace FENNOVEL
 			var attr = new Collision2D.ObjectAttribute();
 			attr.Team = (Collision2D.Team)255;
 			attr.TeamMask = (Collision2D.Team)255;
-			attr.TypeGroup = 16;
+			attr.TypeGroup = (ushort)Common.CollisionBits.RigidObject;
 			attr.TypeMask = 19;
 
             Collision2D.CollisionObject[] o = GetHitRectangleObjects(this.Position + new umw.Vector2D(0,  -19), new umw.Vector2D(30, 4), attr, body.GetShape());

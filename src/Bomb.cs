@@ -45,7 +45,7 @@ namespace FENNOVEL
         public override void OnStart()
         {
             world = GetScene().GetWorld();
-            Collision2D.ObjectRectangle objectrectangle = world.manager.CreateRectangle(32, 32, 2, 240);
+            Collision2D.ObjectRectangle objectrectangle = world.manager.CreateRectangle(32, 32, (ushort)Common.CollisionBits.Enemy, 240);
             objectrectangle.PosX = Position.X;
             objectrectangle.PosY = Position.Y;
             objectrectangle.IsHit = true;
@@ -752,7 +752,7 @@ namespace FENNOVEL
 
         public void CheckHitAnotherEnemy()
         {
-            Collision2D.ObjectAttribute HitSquare = new Collision2D.ObjectAttribute((ushort)Common.CollisionBits.Sensor, 2, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
+            Collision2D.ObjectAttribute HitSquare = new Collision2D.ObjectAttribute((ushort)Common.CollisionBits.Sensor, (ushort)Common.CollisionBits.Enemy, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
 
             Collision2D.CollisionObject[] SquareObjList = GetHitRectangleObjects(Position + body.GetVelocity(), new umw.Vector2D(32, 32), HitSquare, body.GetShape(), true);
             

@@ -68,7 +68,7 @@ namespace FENNOVEL
             Position = InitPositon;
             this.Texture = GraphicsManager.CreateTexture("gfx/gimmick/keyDoor.dds");
             world = ((EntityStageScene)Scene).GetWorld();
-            ObjectRectangle rect = world.manager.CreateRectangle(64, 64, 16, 0x0313);
+            ObjectRectangle rect = world.manager.CreateRectangle(64, 64, (ushort)Common.CollisionBits.RigidObject, 0x0313);
             rect.PosX = Position.X;
             rect.PosY = Position.Y;
             rect.IsHit = true;
@@ -148,7 +148,7 @@ namespace FENNOVEL
                     {
                         continue;
                     }
-                    if (BodyObj.GetTypeGroup() == 1)
+                    if (BodyObj.GetTypeGroup() == (ushort)Common.CollisionBits.Player)
                     {
                         return true;
 

@@ -36,7 +36,7 @@ namespace FENNOVEL
 
             world = GetScene().GetWorld();
 
-            ObjectRectangle rect = world.manager.CreateRectangle(42, 42, 32, 91);//空中投げされるので、特殊な条件になる
+            ObjectRectangle rect = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.Explosion, 91);//空中投げされるので、特殊な条件になる
             rect.PosX = Position.X;
             rect.PosY = Position.Y;
             rect.IsHit = true;

@@ -22,7 +22,7 @@ namespace FENNOVEL
             world = ((EntityStageScene)this.Scene).GetWorld();
 
             ObjectRectangle rec = world.manager.CreateRectangle(BodySize.X,BodySize.Y,
-                                                      (ushort)16,
+                                                      (ushort)Common.CollisionBits.RigidObject,
                                                        (ushort)787);
 
             rec.PosX = Position.X;

@@ -31,7 +31,7 @@ namespace FENNOVEL {
 			SE_Close = SoundManager.CreateStaticSound("se/gimmick/ShutterClose.wav", 3, Option.MaxSEVolume * 0.7f, false);
 			Src = Common.CutTexture(0, 0, 64, 64);
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle rect = world.manager.CreateRectangle(48f, 64f, (ushort)16, (ushort)787);
+			ObjectRectangle rect = world.manager.CreateRectangle(48f, 64f, (ushort)Common.CollisionBits.RigidObject, (ushort)787);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 			rect.IsHit = true;
@@ -146,7 +146,7 @@ namespace FENNOVEL {
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/TogleBlock.dds");
 			Src = Common.CutTexture(0, 0, 64, 64);
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle rect = world.manager.CreateRectangle(64f, 64f, (ushort)16, (ushort)787);
+			ObjectRectangle rect = world.manager.CreateRectangle(64f, 64f, (ushort)Common.CollisionBits.RigidObject, (ushort)787);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 			rect.IsHit = true;
@@ -263,7 +263,7 @@ namespace FENNOVEL {
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/OneTimeSwitch.dds");
 			Position = InitPositon;
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle rect = world.manager.CreateRectangle(32, 32, (ushort)64, (ushort)178);
+			ObjectRectangle rect = world.manager.CreateRectangle(32, 32, (ushort)Common.CollisionBits.Sensor, (ushort)178);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 			rect.IsHit = true;
@@ -375,7 +375,7 @@ namespace FENNOVEL {
 		public override void OnStart() {
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/IwaBlock.dds");
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle rect = world.manager.CreateRectangle(64, 64, (ushort)16, (ushort)819);
+			ObjectRectangle rect = world.manager.CreateRectangle(64, 64, (ushort)Common.CollisionBits.RigidObject, (ushort)819);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 			rect.IsHit = true;

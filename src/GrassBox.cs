@@ -26,13 +26,13 @@ namespace FENNOVEL
         {
             world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle rectangle = world.manager.CreateRectangle(42, 42,
-                    16, 467);
+                    (ushort)Common.CollisionBits.RigidObject, 467);
             rectangle.PosX = Position.X;
             rectangle.PosY = Position.Y;
             rectangle.IsHit = true;
             body = new Body(rectangle, world);
             body.SetActor(this);
-            HitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, 16, (Team)255, (Team)255, body.GetShape().Group);
+            HitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Team)255, (Team)255, body.GetShape().Group);
 
 
             Texture = umw.GraphicsManager.CreateTexture("gfx/gimmick/GrassBlock.dds");

@@ -40,7 +40,7 @@ namespace FENNOVEL
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/Gumi.dds");
             Position = InitPositon;
             world = ((EntityStageScene)Scene).GetWorld();
-            ObjectRectangle rect = world.manager.CreateRectangle(42, 42, 64, 128);
+            ObjectRectangle rect = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.Sensor, (ushort)Common.CollisionBits.Arm);
             rect.PosX = Position.X;
             rect.PosY = Position.Y;
             rect.IsHit = true;

@@ -53,7 +53,7 @@ namespace FENNOVEL
 			ObjectRectangle rect =
 				world.manager.CreateRectangle(
 				64f , 32f ,
-				16 , 275);
+				(ushort)Common.CollisionBits.RigidObject , 275);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 

@@ -20,7 +20,7 @@ namespace FENNOVEL
             world = ((EntityStageScene)Scene).GetWorld();
 
             ObjectRectangle shape = world.manager.CreateRectangle(1.0f, 64.0f,
-                8, 1);
+                (ushort)Common.CollisionBits.Gimmick, (ushort)Common.CollisionBits.Player);
             shape.PosX = Position.X; shape.PosY = Position.Y;
             shape.IsHit = true;  
             body = new Body(shape, world);

@@ -67,7 +67,7 @@ namespace FENNOVEL
             IsFlying = false;
             Position = InitPositon;
             world = ((EntityStageScene)Scene).GetWorld();
-            ObjectRectangle rect = world.manager.CreateRectangle(42, 42, 64, 0x0210);
+            ObjectRectangle rect = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.Sensor, 0x0210);
             rect.PosX = Position.X;
             rect.PosY = Position.Y;
             rect.IsHit = true;

@@ -49,7 +49,7 @@ namespace FENNOVEL
 			ObjectRectangle rect =
 				world.manager.CreateRectangle(
 				10f, 10f,
-				512, 80);
+				(ushort)Common.CollisionBits.MagicStream, 80);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 

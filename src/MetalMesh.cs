@@ -42,7 +42,7 @@ namespace FENNOVEL
             DrawingPriority =(int)Common.DrawingPriority.Gimmick;
             world = GetScene().GetWorld();
 
-            ObjectRectangle rect = world.manager.CreateRectangle(64, 32, 16, 19);
+            ObjectRectangle rect = world.manager.CreateRectangle(64, 32, (ushort)Common.CollisionBits.RigidObject, 19);
             rect.PosX = Position.X;
             rect.PosY = Position.Y;
             rect.IsHit = true;

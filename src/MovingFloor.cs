@@ -45,7 +45,7 @@ namespace FENNOVEL
             world = ((EntityStageScene)this.Scene).GetWorld();
 
             ObjectRectangle rec = world.manager.CreateRectangle(64, 32,
-                                                     (ushort)16,
+                                                     (ushort)Common.CollisionBits.RigidObject,
                                                       (ushort)787);
 
             rec.PosX = this.Position.X;

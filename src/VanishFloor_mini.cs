@@ -94,7 +94,7 @@ namespace FENNOVEL
             Collision2D.ObjectAttribute attr = new Collision2D.ObjectAttribute();
             attr.Team = Collision2D.Team.ALL;
             attr.TeamMask = Collision2D.Team.ALL;
-            attr.TypeGroup = 64;
+            attr.TypeGroup = (ushort)Common.CollisionBits.Sensor;
             attr.TypeMask = 19;
 
             Collision2D.CollisionObject[] cols = GetHitRectangleObjects(

@@ -63,7 +63,7 @@ namespace FENNOVEL
 		public override void OnStart()
 		{
 			world = (base.Scene as EntityStageScene).GetWorld();
-			ObjectRectangle shape = (world.manager.CreateRectangle((float)this.BOXSize.X, (float)this.BOXSize.Y, (ushort)16, (ushort)(3 + 16 + 64 + 128 + 256 + 512)) as ObjectRectangle);
+			ObjectRectangle shape = (world.manager.CreateRectangle((float)this.BOXSize.X, (float)this.BOXSize.Y, (ushort)Common.CollisionBits.RigidObject, (ushort)(3 + 16 + 64 + 128 + 256 + 512)) as ObjectRectangle);
 			shape.PosX = this.Position.X;
 			shape.PosY = this.Position.Y;
 			shape.IsHit = true;
@@ -362,7 +362,7 @@ namespace FENNOVEL
 			ObjectAttribute attribute = default(ObjectAttribute);
 			attribute.Team = Team.Team0;
 			attribute.TeamMask = Team.Team0;
-			attribute.TypeGroup = 16;
+			attribute.TypeGroup = (ushort)Common.CollisionBits.RigidObject;
 			attribute.TypeMask = 19;
 
 			CollisionObject[] HitObjects;

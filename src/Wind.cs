@@ -21,7 +21,7 @@ namespace FENNOVEL
             CanTake = false;
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/Wind.dds");
             world = ((EntityStageScene)Scene).GetWorld();
-            ObjectRectangle r = world.manager.CreateRectangle(42, 42, 256, 80);
+            ObjectRectangle r = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.Wind, 80);
             r.PosX = Position.X;
             r.PosY = Position.Y;
             r.IsHit = true;
@@ -47,7 +47,7 @@ namespace FENNOVEL
             {
                 foreach (CollisionObject r in CollisionObjectList)
                 {
-                    if ((r.GetAttribute().TypeGroup & 16) != 0)
+                    if ((r.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.RigidObject) != 0)
                     {
                         BeVanished();
                         return;
