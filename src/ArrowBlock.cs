@@ -124,7 +124,7 @@ namespace FENNOVEL
 			if (IsTaking == true)
 			{
 				body.EnableGravityEffect(false);
-                umw.Vector2D plyPos = ((umw.Actor2D)((EntityStageScene)Scene).player).Position;
+                umw.Vector2D plyPos = ((EntityStageScene)Scene).player.Position;
 				body.SetPosition(plyPos + new umw.Vector2D(0, -64));
 			}
 			else

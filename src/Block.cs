@@ -150,7 +150,7 @@ namespace FENNOVEL
                 }
                 if (Expand.GetBodyActor2D(i).HaveIgnoreList == true)
                 {
-                    var ba2d = (BodyActor2D)Expand.GetBodyActor2D(i);
+                    var ba2d = Expand.GetBodyActor2D(i);
                     foreach (var j in ba2d.HitObjects)
                     {
                         if (j == this)

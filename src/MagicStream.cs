@@ -160,7 +160,7 @@ namespace FENNOVEL
 
 			if(Time < 5)
 			{
-				var scale = (float)(0.5f * Time / 5f);
+				var scale = 0.5f * Time / 5f;
 				Scale = new Vector2D(scale , scale);
 			}
 			else

@@ -110,7 +110,7 @@ namespace FENNOVEL
             if (right)
             {
                 oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
-                        (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                        Team.ALL, Team.ALL, body.GetShape().Group);
 
                 Hits = GetHitRectangleObjects(body.GetPosition() + new Vector2D(32, 0), new Vector2D(10, 20),
                  oc, body.GetShape(), true);
@@ -124,7 +124,7 @@ namespace FENNOVEL
             if (left)
             {
                 oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
-                        (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                        Team.ALL, Team.ALL, body.GetShape().Group);
 
                 Hits = GetHitRectangleObjects(body.GetPosition() + new Vector2D(-32, 0), new Vector2D(10, 20),
                  oc, body.GetShape(), true);
@@ -139,7 +139,7 @@ namespace FENNOVEL
             if (top)
             {
                 oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
-                        (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                        Team.ALL, Team.ALL, body.GetShape().Group);
 
                 Hits = GetHitRectangleObjects(body.GetPosition() + new Vector2D(0, 21), new Vector2D(58, 10),
                  oc, body.GetShape(), true);

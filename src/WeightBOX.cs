@@ -63,7 +63,7 @@ namespace FENNOVEL
 		public override void OnStart()
 		{
 			world = (base.Scene as EntityStageScene).GetWorld();
-			ObjectRectangle shape = (world.manager.CreateRectangle((float)this.BOXSize.X, (float)this.BOXSize.Y, (ushort)Common.CollisionBits.RigidObject, (ushort)(3 + 16 + 64 + 128 + 256 + 512)) as ObjectRectangle);
+			ObjectRectangle shape = world.manager.CreateRectangle(this.BOXSize.X, this.BOXSize.Y, (ushort)Common.CollisionBits.RigidObject, (ushort)(3 + 16 + 64 + 128 + 256 + 512));
 			shape.PosX = this.Position.X;
 			shape.PosY = this.Position.Y;
 			shape.IsHit = true;
