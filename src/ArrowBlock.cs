@@ -726,8 +726,7 @@ namespace FENNOVEL
         /// <returns></returns>
 		public BodyActor2D GetBodyActor2DFromCollisionObject(Collision2D.CollisionObject CO)
 		{
-			Body body = (Body)CO.UserData;
-			return body.GetActor();
+			return ((Body)CO.UserData).GetActor();
 		}
 
 		/// <summary>

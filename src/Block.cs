@@ -575,8 +575,7 @@ namespace FENNOVEL
 
         public BodyActor2D GetBodyActor2DFromCollisionObject(CollisionObject CO)
         {
-            var A = (Body)CO.UserData;
-            return A.GetActor();
+            return ((Body)CO.UserData).GetActor();
         }
 
         public override BodyActor2D CatchActor()

@@ -657,8 +657,7 @@ namespace FENNOVEL
         public BodyActor2D GetBodyActor2DFromCollisionObject(Collision2D.CollisionObject CO)
         {
 
-            Body jiku = (Body)CO.UserData;
-            return jiku.GetActor();
+            return ((Body)CO.UserData).GetActor();
         }
 
         public override BodyActor2D CatchActor()

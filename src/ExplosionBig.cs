@@ -40,8 +40,7 @@ namespace FENNOVEL
                 float y1 = radius * (float)Math.Sin(angleStep * count);
                 if (count == 5)
                 {
-                    Explosion Ex2 = new Explosion(Position, false);
-                    this.Scene.AddActor(Ex2);
+                    this.Scene.AddActor(new Explosion(Position, false));
                 }
                 count--;
                 Explosion Ex = new Explosion(Position + new Vector2D(x1, y1), false);

@@ -319,8 +319,7 @@ namespace FENNOVEL {
 			this.ESS = ESS;
 		}
 		public override void OnStart() {
-			StaticSound SE = SoundManager.CreateStaticSound("se/gimmick/window.wav", 5,Option.MaxSEVolume, false);
-			SE.Play(false);
+			SoundManager.CreateStaticSound("se/gimmick/window.wav", 5,Option.MaxSEVolume, false).Play(false);
 			Back = new Actor2DSprite() {
 				Texture = GraphicsManager.CreateTexture("gfx/StageChose/ui_canvas.dds"),
 				CenterPosition = CenterPosition.LeftTop,

@@ -50,8 +50,7 @@ namespace FENNOVEL
             {
                 if (obj != null)
                 {
-                    BodyActor2D ushiro = Expand.GetBodyActor2D(obj);
-                    ushiro.Damage();
+                    Expand.GetBodyActor2D(obj).Damage();
                 }
             }
         }

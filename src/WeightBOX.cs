@@ -352,8 +352,7 @@ namespace FENNOVEL
 
 		public BodyActor2D GetBodyActor2DFromCollisionObject(CollisionObject CO)
 		{
-			var body = ((Body)(CO.UserData));
-			return body.GetActor();
+			return ((Body)CO.UserData).GetActor();
 		}
 
 		protected override HashSet<BodyActor2D> GetObjectOnThisActor()

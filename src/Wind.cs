@@ -39,8 +39,7 @@ namespace FENNOVEL
             else if (LeafID != -1)
             {
                 IsShown = true;
-                int l2 = LeafID % 3;
-                Src = Common.CutTexture(l2, 0, 64, 32);
+                Src = Common.CutTexture(LeafID % 3, 0, 64, 32);
             }
 
             if (CollisionObjectList.Length > 0)
