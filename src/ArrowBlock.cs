@@ -52,16 +52,16 @@ namespace FENNOVEL
 		public override void OnStart()
 		{
             world = ((EntityStageScene)Scene).GetWorld();
-            Collision2D.ObjectRectangle objRight = world.manager.CreateRectangle(42, 42,
+            Collision2D.ObjectRectangle boxShape = world.manager.CreateRectangle(42, 42,
             (ushort)Common.CollisionBits.RigidObject, (ushort)1011);
 			
 			IsActive=true;
-            objRight.PosX = Position.X;
+            boxShape.PosX = Position.X;
 
-            objRight.PosY = Position.Y;
-            objRight.IsHit = true;
+            boxShape.PosY = Position.Y;
+            boxShape.IsHit = true;
 
-            body = new Body(objRight, world);
+            body = new Body(boxShape, world);
             body.SetActor(this);
 
 			HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
@@ -221,7 +221,7 @@ namespace FENNOVEL
 		public override void CollisionControl()
 		{
 			// 箱を宣言
-			Collision2D.ObjectRectangle objRightBox = (Collision2D.ObjectRectangle)body.GetShape();
+			Collision2D.ObjectRectangle boxShape = (Collision2D.ObjectRectangle)body.GetShape();
 
 			// 判定外とするオブジェクト
 			HashSet<Collision2D.CollisionObject> ignoreList = new HashSet<Collision2D.CollisionObject>();
@@ -322,7 +322,7 @@ namespace FENNOVEL
 							float objVelocityX = Expand.abs(objBody.GetVelocity().X);
 							if (objVelocityX > 0 && objBody.GetActor().OnMovingFloor == false) {continue;}
 							
-							yAdd = rec.PosY - pos.Y - (rec.Height / 2 + objRightBox.Height / 2);
+							yAdd = rec.PosY - pos.Y - (rec.Height / 2 + boxShape.Height / 2);
 							if (Expand.abs(yAdd) > 21)
 							{
 								FixeRightLeftPosition = false;
@@ -466,7 +466,7 @@ namespace FENNOVEL
 					{
 						var rec = (Collision2D.ObjectRectangle)ele;
 
-						float xAdd = rec.PosX - pos.X - (rec.Width / 2 + objRightBox.Width / 2);
+						float xAdd = rec.PosX - pos.X - (rec.Width / 2 + boxShape.Width / 2);
 
 						if (xAdd == 0)
 						{
@@ -527,7 +527,7 @@ namespace FENNOVEL
 					{
 						var rec = (Collision2D.ObjectRectangle)ele;
 
-						float xAdd = pos.X - rec.PosX - (rec.Width / 2 + objRightBox.Width / 2);
+						float xAdd = pos.X - rec.PosX - (rec.Width / 2 + boxShape.Width / 2);
 
 						if (xAdd == 0)
 						{
@@ -594,7 +594,7 @@ namespace FENNOVEL
                         {
                             var rec = (Collision2D.ObjectRectangle)ele;
 							
-                            yAdd = rec.PosY - pos.Y - (rec.Height / 2 + objRightBox.Height / 2);
+                            yAdd = rec.PosY - pos.Y - (rec.Height / 2 + boxShape.Height / 2);
 
                             if (newPos2.Y > pos.Y + yAdd)
                             {
@@ -650,7 +650,7 @@ namespace FENNOVEL
 							IsFlying=false;
 							FixeRightLeftPosition = true;
 
-                            yAdd = pos.Y - rec.PosY - (rec.Height / 2 + objRightBox.Height / 2);
+                            yAdd = pos.Y - rec.PosY - (rec.Height / 2 + boxShape.Height / 2);
                             if (newPos2.Y < pos.Y - yAdd)
                             {
                                 newPos2.Y = pos.Y - yAdd - 1;
@@ -692,7 +692,7 @@ namespace FENNOVEL
 						if (ele.GetType() == typeof(Collision2D.ObjectRectangle))
 						{
 							var rec = (Collision2D.ObjectRectangle)ele;
-							yAdd = rec.PosY - pos.Y - (rec.Height / 2 + objRightBox.Height / 2);
+							yAdd = rec.PosY - pos.Y - (rec.Height / 2 + boxShape.Height / 2);
 
 							if (newPos2.Y > pos.Y + yAdd)
 							{

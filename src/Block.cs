@@ -112,7 +112,7 @@ namespace FENNOVEL
 
         public override void CollisionControl()
         {
-            ObjectRectangle sharedCO = (ObjectRectangle)body.GetShape();
+            ObjectRectangle boxShape = (ObjectRectangle)body.GetShape();
             OnFloor = false;
             OnRoof = false;
             InAir = false;
@@ -196,7 +196,7 @@ namespace FENNOVEL
                             var OB_MovingDistance = Expand.abs(hitBody.GetVelocity().X);
                             if (!(OB_MovingDistance > 0) || hitBody.GetActor().OnMovingFloor)
                             {
-                                var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + sharedCO.Height / 2);
+                                var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + boxShape.Height / 2);
                                 if (Expand.abs(Distance) > 21)
                                 {
                                     FixeRightLeftPosition = false;
@@ -288,29 +288,29 @@ namespace FENNOVEL
             //左右
             {
                 bool verticalHit = false;
-                float temp1 = 15;
-                float temp2 = 15;
-                float temp3 = 15;
-                float temp4 = 15;
+                float DownWidth = 15;
+                float UpWidth = 15;
+                float RightHeight = 15;
+                float LeftHeight = 15;
                 if (IsFlying == true)
                 {
                     if (body.GetVelocity().X > 0 || body.GetVelocity().X < 0)
                     {
-                        temp3 = 42;
-                        temp4 = 42;
+                        RightHeight = 42;
+                        LeftHeight = 42;
                     }
                     else
                     {
-                        temp1 = 40;
-                        temp2 = 40;
+                        DownWidth = 40;
+                        UpWidth = 40;
                     }
 
                 }
 
-                var RockLeft = this.GetHitRectangleObjects(CenterPos + new Vector2D(18, 0), new Vector2D(8, temp3), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
-                var RockRight = this.GetHitRectangleObjects(CenterPos + new Vector2D(-18, 0), new Vector2D(8, temp4), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
-                var Rock2 = this.GetHitRectangleObjects(CenterPos + new Vector2D(0, 20), new Vector2D(temp1, 2), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
-                var Rock1 = this.GetHitRectangleObjects(CenterPos + new Vector2D(0, -20), new Vector2D(temp2, 2), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
+                var RockLeft = this.GetHitRectangleObjects(CenterPos + new Vector2D(18, 0), new Vector2D(8, RightHeight), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
+                var RockRight = this.GetHitRectangleObjects(CenterPos + new Vector2D(-18, 0), new Vector2D(8, LeftHeight), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
+                var Rock2 = this.GetHitRectangleObjects(CenterPos + new Vector2D(0, 20), new Vector2D(DownWidth, 2), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
+                var Rock1 = this.GetHitRectangleObjects(CenterPos + new Vector2D(0, -20), new Vector2D(UpWidth, 2), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
                 {
                     bool sideHit = false;
                     Vector2D newHitPos = CenterPos;
@@ -339,7 +339,7 @@ namespace FENNOVEL
                                 continue;
                             }
                             ObjectRectangle or = (ObjectRectangle)i;
-                            var Distance = (or.PosX - CenterPos.X) - (or.Width / 2 + sharedCO.Width / 2);
+                            var Distance = (or.PosX - CenterPos.X) - (or.Width / 2 + boxShape.Width / 2);
 
                             if (Distance == 0)
                                 Distance = -1;
@@ -396,7 +396,7 @@ namespace FENNOVEL
                                 continue;
                             }
                             ObjectRectangle or = (ObjectRectangle)i;
-                            var Distance = (CenterPos.X - or.PosX) - (or.Width / 2 + sharedCO.Width / 2);
+                            var Distance = (CenterPos.X - or.PosX) - (or.Width / 2 + boxShape.Width / 2);
 
                             if (Distance == 0)
                                 Distance = -1;
@@ -461,7 +461,7 @@ namespace FENNOVEL
                                 continue;
                             }
                             ObjectRectangle or = (ObjectRectangle)i;
-                            var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + sharedCO.Height / 2);
+                            var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + boxShape.Height / 2);
                             if (newHitPos.Y > CenterPos.Y + Distance)
                             {
                                 newHitPos.Y = CenterPos.Y + Distance + 1f;
@@ -516,7 +516,7 @@ namespace FENNOVEL
                             ObjectRectangle or = (ObjectRectangle)i;
                             IsFlying = false;
                             FixeRightLeftPosition = true;
-                            var Distance = (CenterPos.Y - or.PosY) - (or.Height / 2 + sharedCO.Height / 2);
+                            var Distance = (CenterPos.Y - or.PosY) - (or.Height / 2 + boxShape.Height / 2);
                             if (newHitPos.Y < CenterPos.Y - Distance)
                             {
                                 newHitPos.Y = CenterPos.Y - Distance - 1f;
@@ -549,7 +549,7 @@ namespace FENNOVEL
                                 if (i.GetType() == typeof(ObjectRectangle))
                                 {
                                     ObjectRectangle or = (ObjectRectangle)i;
-                                    var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + sharedCO.Height / 2);
+                                    var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + boxShape.Height / 2);
                                     if (newHitPos.Y > CenterPos.Y + Distance)
                                     {
                                         newHitPos.Y = CenterPos.Y + Distance;
