@@ -87,7 +87,7 @@ namespace FENNOVEL
                 Src = Common.CutTexture(0, 0, 64, 32);
             }
 
-            bool IsRight = false,IsLeft = false, IsUp = false;
+            bool IsRight = false,IsLeft = false, IsDown = false;
             Vector2D Distance = Velocity* CurrentSpeed;
             if(Distance.X>0)
             {
@@ -99,7 +99,7 @@ namespace FENNOVEL
             }
             if(Distance.Y>0)
             {
-                IsUp = true;
+                IsDown = true;
             }
             ObjectAttribute att = new ObjectAttribute(
                 body.GetShape().GetAttribute().TypeGroup,
@@ -123,7 +123,7 @@ namespace FENNOVEL
                     return true;
                 }
             }
-            if (IsUp)
+            if (IsDown)
             {
                 coll = GetHitRectangleObjects(body.GetPosition() + new Vector2D(0, 21), new Vector2D(58, 10), att, body.GetShape(), true);
                 if (coll.Length > 0)

@@ -73,7 +73,7 @@ namespace FENNOVEL
         {
             bool right = false;
             bool left = false;
-            bool roof = false;
+            bool down = false;
             Vector2D Vel = Velocity * CurrentSpeed;
             if (Vel.X > 0)
             {
@@ -85,7 +85,7 @@ namespace FENNOVEL
             }
             if (Vel.Y > 0)
             {
-                roof = true;
+                down = true;
             }
             ObjectAttribute attribute =
                 new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 19, Team.NULL, Team.NULL, body.GetShape().Group);
@@ -106,7 +106,7 @@ namespace FENNOVEL
                     return true;
                 }
             }
-            if (roof)
+            if (down)
             {
                 OtherCol = GetHitRectangleObjects(body.GetPosition() +new Vector2D(0, 21), new Vector2D(58, 10), attribute, body.GetShape());
                 if (OtherCol.Length > 0)
@@ -140,8 +140,7 @@ namespace FENNOVEL
 
                 if (WaitingTime == -1)
                 {
-                    Vector2D OnFloat = body.GetPosition() - TargetPosition;
-                    if (OnFloat.Length() < 2)
+                    if ((body.GetPosition() - TargetPosition).Length() < 2)
                     {
                         body.SetPosition(TargetPosition);
                         WaitingTime = Wait;

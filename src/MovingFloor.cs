@@ -87,7 +87,7 @@ namespace FENNOVEL
 
             bool right = false;
             bool left = false;
-            bool top = false;
+            bool down = false;
 
             Vector2D vp = Velocity*CurrentSpeed;
 
@@ -101,7 +101,7 @@ namespace FENNOVEL
              }
              if (vp.Y > 0f)
              {
-                 top = true;
+                 down = true;
              }
 
             ObjectAttribute oc;
@@ -136,7 +136,7 @@ namespace FENNOVEL
             }
 
 
-            if (top)
+            if (down)
             {
                 oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
                         Team.ALL, Team.ALL, body.GetShape().Group);
