@@ -52,19 +52,19 @@ namespace FENNOVEL
 		public override void OnStart()
 		{
             world = ((EntityStageScene)Scene).GetWorld();
-            Collision2D.ObjectRectangle objRight = world.manager.CreateRectangle(42, 42,
-            (ushort)16, (ushort)1011);
+            Collision2D.ObjectRectangle boxShape = world.manager.CreateRectangle(42, 42,
+            (ushort)Common.CollisionBits.RigidObject, (ushort)1011);
 			
 			IsActive=true;
-            objRight.PosX = Position.X;
+            boxShape.PosX = Position.X;
 
-            objRight.PosY = Position.Y;
-            objRight.IsHit = true;
+            boxShape.PosY = Position.Y;
+            boxShape.IsHit = true;
 
-            body = new Body(objRight, world);
+            body = new Body(boxShape, world);
             body.SetActor(this);
 
-			HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+			HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
         }
 
 		#endregion
@@ -124,7 +124,7 @@ namespace FENNOVEL
 			if (IsTaking == true)
 			{
 				body.EnableGravityEffect(false);
-                umw.Vector2D plyPos = ((umw.Actor2D)((EntityStageScene)Scene).player).Position;
+                umw.Vector2D plyPos = ((EntityStageScene)Scene).player.Position;
 				body.SetPosition(plyPos + new umw.Vector2D(0, -64));
 			}
 			else
@@ -221,7 +221,7 @@ namespace FENNOVEL
 		public override void CollisionControl()
 		{
 			// 箱を宣言
-			Collision2D.ObjectRectangle objRightBox = (Collision2D.ObjectRectangle)body.GetShape();
+			Collision2D.ObjectRectangle boxShape = (Collision2D.ObjectRectangle)body.GetShape();
 
 			// 判定外とするオブジェクト
 			HashSet<Collision2D.CollisionObject> ignoreList = new HashSet<Collision2D.CollisionObject>();
@@ -246,20 +246,20 @@ namespace FENNOVEL
 					continue;
 				}
 
-				if ((o.GetTypeGroup() & 64) != 0)
+				if ((o.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 				{
 					if (body.GetVelocity().Length() > 1 && OnMovingFloor == false)
 					{
 						GetBodyActor2DFromCollisionObject(o).SensorTouch(this);
 					}
 
-					if ((o.GetAttribute().TypeGroup & 256) != 0)
+					if ((o.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 					{
 						InAir = true;
 						continue;
 					}
 
-					if ((o.GetTypeGroup() & 64) != 0)
+					if ((o.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 					{
 						continue;
 					}
@@ -322,7 +322,7 @@ namespace FENNOVEL
 							float objVelocityX = Expand.abs(objBody.GetVelocity().X);
 							if (objVelocityX > 0 && objBody.GetActor().OnMovingFloor == false) {continue;}
 							
-							yAdd = rec.PosY - pos.Y - (rec.Height / 2 + objRightBox.Height / 2);
+							yAdd = rec.PosY - pos.Y - (rec.Height / 2 + boxShape.Height / 2);
 							if (Expand.abs(yAdd) > 21)
 							{
 								FixeRightLeftPosition = false;
@@ -347,7 +347,7 @@ namespace FENNOVEL
 								{
 									var otherObj = GetHitRectangleObjects(pos + new umw.Vector2D(19, 0), new umw.Vector2D(4, 30), HitAttribute, ignoreList.ToArray());
 									if(DropTimer > 0 && Expand.GetBodyActor2D(ele) == GetPlayer()) continue;
-									if ((ele.GetAttribute().TypeGroup & 256) != 0)
+									if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 									{
 										InAir = true;
 										continue;
@@ -369,7 +369,7 @@ namespace FENNOVEL
 								{
 									var hitRectangleObjects = GetHitRectangleObjects(pos + new umw.Vector2D(-19, 0), new umw.Vector2D(4, 30), HitAttribute, ignoreList.ToArray());
 									if(DropTimer > 0 && Expand.GetBodyActor2D(ele) == GetPlayer()) continue;
-									if ((ele.GetAttribute().TypeGroup & 256) != 0)
+									if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 									{
 										InAir = true;
 										continue;
@@ -451,13 +451,13 @@ namespace FENNOVEL
 						continue;
 					}
 
-					if ((ele.GetAttribute().TypeGroup & 256) != 0)
+					if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 					{
 						InAir = true;
 						continue;
 					}
 
-					if ((ele.GetTypeGroup() & 64) != 0)
+					if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 					{
 						continue;
 					}
@@ -466,7 +466,7 @@ namespace FENNOVEL
 					{
 						var rec = (Collision2D.ObjectRectangle)ele;
 
-						float xAdd = rec.PosX - pos.X - (rec.Width / 2 + objRightBox.Width / 2);
+						float xAdd = rec.PosX - pos.X - (rec.Width / 2 + boxShape.Width / 2);
 
 						if (xAdd == 0)
 						{
@@ -512,13 +512,13 @@ namespace FENNOVEL
 						continue;
 					}
 
-					if ((ele.GetAttribute().TypeGroup & 256) != 0)
+					if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 					{
 						InAir = true;
 						continue;
 					}
 
-					if ((ele.GetTypeGroup() & 64) != 0)
+					if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 					{
 						continue;
 					}
@@ -527,7 +527,7 @@ namespace FENNOVEL
 					{
 						var rec = (Collision2D.ObjectRectangle)ele;
 
-						float xAdd = pos.X - rec.PosX - (rec.Width / 2 + objRightBox.Width / 2);
+						float xAdd = pos.X - rec.PosX - (rec.Width / 2 + boxShape.Width / 2);
 
 						if (xAdd == 0)
 						{
@@ -579,13 +579,13 @@ namespace FENNOVEL
 							continue;
 						}
 
-						if ((ele.GetAttribute().TypeGroup & 256) != 0)
+						if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 						{
 							InAir = true;
 							continue;
 						}
 
-						if ((ele.GetTypeGroup() & 64) != 0)
+						if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 						{
 							continue;
 						}
@@ -594,7 +594,7 @@ namespace FENNOVEL
                         {
                             var rec = (Collision2D.ObjectRectangle)ele;
 							
-                            yAdd = rec.PosY - pos.Y - (rec.Height / 2 + objRightBox.Height / 2);
+                            yAdd = rec.PosY - pos.Y - (rec.Height / 2 + boxShape.Height / 2);
 
                             if (newPos2.Y > pos.Y + yAdd)
                             {
@@ -628,7 +628,7 @@ namespace FENNOVEL
                     {
                         if (ele == null) { continue; }
 
-						if ((ele.GetAttribute().TypeGroup & 256) != 0)
+						if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 						{
 							InAir = true;
 							continue;
@@ -639,7 +639,7 @@ namespace FENNOVEL
 							continue;
 						}
 
-						if ((ele.GetTypeGroup() & 64) != 0)
+						if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 						{
 							continue;
 						}
@@ -650,7 +650,7 @@ namespace FENNOVEL
 							IsFlying=false;
 							FixeRightLeftPosition = true;
 
-                            yAdd = pos.Y - rec.PosY - (rec.Height / 2 + objRightBox.Height / 2);
+                            yAdd = pos.Y - rec.PosY - (rec.Height / 2 + boxShape.Height / 2);
                             if (newPos2.Y < pos.Y - yAdd)
                             {
                                 newPos2.Y = pos.Y - yAdd - 1;
@@ -678,13 +678,13 @@ namespace FENNOVEL
 							continue;
 						}
 
-						if ((ele.GetAttribute().TypeGroup & 256) != 0)
+						if ((ele.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.Wind) != 0)
 						{
 							InAir = true;
 							continue;
 						}
 
-						if ((ele.GetTypeGroup() & 64) != 0)
+						if ((ele.GetTypeGroup() & (ushort)Common.CollisionBits.Sensor) != 0)
 						{
 							continue;
 						}
@@ -692,7 +692,7 @@ namespace FENNOVEL
 						if (ele.GetType() == typeof(Collision2D.ObjectRectangle))
 						{
 							var rec = (Collision2D.ObjectRectangle)ele;
-							yAdd = rec.PosY - pos.Y - (rec.Height / 2 + objRightBox.Height / 2);
+							yAdd = rec.PosY - pos.Y - (rec.Height / 2 + boxShape.Height / 2);
 
 							if (newPos2.Y > pos.Y + yAdd)
 							{
@@ -726,8 +726,7 @@ namespace FENNOVEL
         /// <returns></returns>
 		public BodyActor2D GetBodyActor2DFromCollisionObject(Collision2D.CollisionObject CO)
 		{
-			Body body = (Body)CO.UserData;
-			return body.GetActor();
+			return ((Body)CO.UserData).GetActor();
 		}
 
 		/// <summary>
@@ -807,7 +806,7 @@ namespace FENNOVEL
 			var attr = new Collision2D.ObjectAttribute();
 			attr.Team = (Collision2D.Team)255;
 			attr.TeamMask = (Collision2D.Team)255;
-			attr.TypeGroup = 16;
+			attr.TypeGroup = (ushort)Common.CollisionBits.RigidObject;
 			attr.TypeMask = 19;
 
             Collision2D.CollisionObject[] o = GetHitRectangleObjects(this.Position + new umw.Vector2D(0,  -19), new umw.Vector2D(30, 4), attr, body.GetShape());

@@ -16,7 +16,7 @@ namespace FENNOVEL
             this.actorType = Common.ActorType.BOX;
             CanTake = true;
             IsFlying = false;
-            this.DrawingPriority = 5;
+            this.DrawingPriority = (int)Common.DrawingPriority.Object;
             this.ActorName = "NormalBox";
             this.Texture = GraphicsManager.CreateTexture("gfx/Objects/Blocks.dds");
             this.Src = new umw.RectF(0, 0, 42, 42);
@@ -112,7 +112,7 @@ namespace FENNOVEL
 
         public override void CollisionControl()
         {
-            ObjectRectangle sharedCO = (ObjectRectangle)body.GetShape();
+            ObjectRectangle boxShape = (ObjectRectangle)body.GetShape();
             OnFloor = false;
             OnRoof = false;
             InAir = false;
@@ -150,7 +150,7 @@ namespace FENNOVEL
                 }
                 if (Expand.GetBodyActor2D(i).HaveIgnoreList == true)
                 {
-                    var ba2d = (BodyActor2D)Expand.GetBodyActor2D(i);
+                    var ba2d = Expand.GetBodyActor2D(i);
                     foreach (var j in ba2d.HitObjects)
                     {
                         if (j == this)
@@ -178,7 +178,7 @@ namespace FENNOVEL
                 Vector2D newHitPos = CenterPos;
                 if (CO2.Length > 0)
                 {
-                    bool tplap = false;
+                    bool verticalHit = false;
                     foreach (var i in CO2)
                     {
                         if (i == null)
@@ -192,11 +192,11 @@ namespace FENNOVEL
                         if (i.GetType() == typeof(ObjectRectangle))
                         {
                             ObjectRectangle or = (ObjectRectangle)i;
-                            var HiSbody = (Body)or.UserData;
-                            var OB_MovingDistance = Expand.abs(HiSbody.GetVelocity().X);
-                            if (!(OB_MovingDistance > 0) || HiSbody.GetActor().OnMovingFloor)
+                            var hitBody = (Body)or.UserData;
+                            var OB_MovingDistance = Expand.abs(hitBody.GetVelocity().X);
+                            if (!(OB_MovingDistance > 0) || hitBody.GetActor().OnMovingFloor)
                             {
-                                var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + sharedCO.Height / 2);
+                                var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + boxShape.Height / 2);
                                 if (Expand.abs(Distance) > 21)
                                 {
                                     FixeRightLeftPosition = false;
@@ -209,9 +209,9 @@ namespace FENNOVEL
                                 OnFloor = true;
                                 IsFlying = false;
 
-                                bool OnMFloor = HiSbody.GetActor().OnMovingFloor;
+                                bool OnMFloor = hitBody.GetActor().OnMovingFloor;
 
-                                tplap = true;
+                                verticalHit = true;
                                 if (OnMFloor)
                                 {
                                     var ob_speed = Expand.GetBodyActor2D(i).GetVelocityForMovingFloor();
@@ -277,7 +277,7 @@ namespace FENNOVEL
                             }
                         }
                     }
-                    if (tplap == true)
+                    if (verticalHit == true)
                     {
                         body.SetPosition(newHitPos);
                     }
@@ -287,30 +287,30 @@ namespace FENNOVEL
 
             //左右
             {
-                bool tplap = false;
-                float temp1 = 15;
-                float temp2 = 15;
-                float temp3 = 15;
-                float temp4 = 15;
+                bool verticalHit = false;
+                float DownWidth = 15;
+                float UpWidth = 15;
+                float RightHeight = 15;
+                float LeftHeight = 15;
                 if (IsFlying == true)
                 {
                     if (body.GetVelocity().X > 0 || body.GetVelocity().X < 0)
                     {
-                        temp3 = 42;
-                        temp4 = 42;
+                        RightHeight = 42;
+                        LeftHeight = 42;
                     }
                     else
                     {
-                        temp1 = 40;
-                        temp2 = 40;
+                        DownWidth = 40;
+                        UpWidth = 40;
                     }
 
                 }
 
-                var RockLeft = this.GetHitRectangleObjects(CenterPos + new Vector2D(18, 0), new Vector2D(8, temp3), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
-                var RockRight = this.GetHitRectangleObjects(CenterPos + new Vector2D(-18, 0), new Vector2D(8, temp4), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
-                var Rock2 = this.GetHitRectangleObjects(CenterPos + new Vector2D(0, 20), new Vector2D(temp1, 2), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
-                var Rock1 = this.GetHitRectangleObjects(CenterPos + new Vector2D(0, -20), new Vector2D(temp2, 2), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
+                var RockLeft = this.GetHitRectangleObjects(CenterPos + new Vector2D(18, 0), new Vector2D(8, RightHeight), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
+                var RockRight = this.GetHitRectangleObjects(CenterPos + new Vector2D(-18, 0), new Vector2D(8, LeftHeight), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
+                var Rock2 = this.GetHitRectangleObjects(CenterPos + new Vector2D(0, 20), new Vector2D(DownWidth, 2), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
+                var Rock1 = this.GetHitRectangleObjects(CenterPos + new Vector2D(0, -20), new Vector2D(UpWidth, 2), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
                 {
                     bool sideHit = false;
                     Vector2D newHitPos = CenterPos;
@@ -339,13 +339,13 @@ namespace FENNOVEL
                                 continue;
                             }
                             ObjectRectangle or = (ObjectRectangle)i;
-                            var Distance = (or.PosX - CenterPos.X) - (or.Width / 2 + sharedCO.Width / 2);
+                            var Distance = (or.PosX - CenterPos.X) - (or.Width / 2 + boxShape.Width / 2);
 
                             if (Distance == 0)
                                 Distance = -1;
-                            var HSAOM = ((Body)i.UserData).GetActor().OnMovingFloor;
+                            var isMovingFloor = ((Body)i.UserData).GetActor().OnMovingFloor;
 
-                            if (HSAOM)
+                            if (isMovingFloor)
                             {
                                 sideHit = true;
                                 IsFlying = false;
@@ -353,7 +353,7 @@ namespace FENNOVEL
                                 body.SetVelocityZero();
                             }
 
-                            if (OnFloor == false && HSAOM == false)
+                            if (OnFloor == false && isMovingFloor == false)
                             {
                                 if (newHitPos.X > CenterPos.X + Distance)
                                 {
@@ -396,14 +396,14 @@ namespace FENNOVEL
                                 continue;
                             }
                             ObjectRectangle or = (ObjectRectangle)i;
-                            var Distance = (CenterPos.X - or.PosX) - (or.Width / 2 + sharedCO.Width / 2);
+                            var Distance = (CenterPos.X - or.PosX) - (or.Width / 2 + boxShape.Width / 2);
 
                             if (Distance == 0)
                                 Distance = -1;
 
-                            var HSAOM = ((Body)i.UserData).GetActor().OnMovingFloor;
+                            var isMovingFloor = ((Body)i.UserData).GetActor().OnMovingFloor;
 
-                            if (HSAOM)
+                            if (isMovingFloor)
                             {
                                 sideHit = true;
                                 IsFlying = false;
@@ -461,19 +461,19 @@ namespace FENNOVEL
                                 continue;
                             }
                             ObjectRectangle or = (ObjectRectangle)i;
-                            var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + sharedCO.Height / 2);
+                            var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + boxShape.Height / 2);
                             if (newHitPos.Y > CenterPos.Y + Distance)
                             {
                                 newHitPos.Y = CenterPos.Y + Distance + 1f;
-                                tplap = true;
+                                verticalHit = true;
                             }
 
                             OnFloor = true;
-                            bool HSAOM = ((Body)i.UserData).GetActor().OnMovingFloor;
+                            bool isMovingFloor = ((Body)i.UserData).GetActor().OnMovingFloor;
 
                             IsFlying = false;
                             FixeRightLeftPosition = true;
-                            if (HSAOM)
+                            if (isMovingFloor)
                             {
                                 OnMovingFloor = true;
                                 newHitPos = newHitPos + Expand.GetBodyActor2D(i).GetVelocityForMovingFloor();
@@ -481,7 +481,7 @@ namespace FENNOVEL
                             }
                         }
 
-                        if (tplap)
+                        if (verticalHit)
                         {
                             CenterPos.Y = newHitPos.Y;
                             body.SetPosition(CenterPos);
@@ -516,15 +516,15 @@ namespace FENNOVEL
                             ObjectRectangle or = (ObjectRectangle)i;
                             IsFlying = false;
                             FixeRightLeftPosition = true;
-                            var Distance = (CenterPos.Y - or.PosY) - (or.Height / 2 + sharedCO.Height / 2);
+                            var Distance = (CenterPos.Y - or.PosY) - (or.Height / 2 + boxShape.Height / 2);
                             if (newHitPos.Y < CenterPos.Y - Distance)
                             {
                                 newHitPos.Y = CenterPos.Y - Distance - 1f;
-                                tplap = true;
+                                verticalHit = true;
                             }
                             body.SetVelocityZero();
                         }
-                        if (tplap)
+                        if (verticalHit)
                         {
                             CenterPos.Y = newHitPos.Y;
                             body.SetPosition(CenterPos);
@@ -549,11 +549,11 @@ namespace FENNOVEL
                                 if (i.GetType() == typeof(ObjectRectangle))
                                 {
                                     ObjectRectangle or = (ObjectRectangle)i;
-                                    var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + sharedCO.Height / 2);
+                                    var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + boxShape.Height / 2);
                                     if (newHitPos.Y > CenterPos.Y + Distance)
                                     {
                                         newHitPos.Y = CenterPos.Y + Distance;
-                                        tplap = true;
+                                        verticalHit = true;
                                     }
                                     OnFloor = true;
                                     IsFlying = false;
@@ -561,7 +561,7 @@ namespace FENNOVEL
                                 FixeRightLeftPosition = true;
                             }
                         }
-                        if (tplap)
+                        if (verticalHit)
                         {
                             CenterPos.Y = newHitPos.Y;
                             body.SetPosition(CenterPos);
@@ -575,8 +575,7 @@ namespace FENNOVEL
 
         public BodyActor2D GetBodyActor2DFromCollisionObject(CollisionObject CO)
         {
-            var A = (Body)CO.UserData;
-            return A.GetActor();
+            return ((Body)CO.UserData).GetActor();
         }
 
         public override BodyActor2D CatchActor()

@@ -17,7 +17,7 @@ namespace FENNOVEL
 
         private ExplosionBig exp;
 
-        private int IgnorTimer;
+        private int IgnoreTimer;
 
         public Bomb(umw.Vector2D pos,int cnt)
         {
@@ -29,7 +29,7 @@ namespace FENNOVEL
             actorType = Common.ActorType.Enemy;
             CanTake = true;
             IsFlying = false;
-            DrawingPriority = 9;
+            DrawingPriority = (int)Common.DrawingPriority.Enemy;
             ActorName = "Bomb";
 
             Texture = umw.GraphicsManager.CreateTexture("gfx/enemy/ShanghaiDoll/bomb32.dds");
@@ -45,7 +45,7 @@ namespace FENNOVEL
         public override void OnStart()
         {
             world = GetScene().GetWorld();
-            Collision2D.ObjectRectangle objectrectangle = world.manager.CreateRectangle(32, 32, 2, 240);
+            Collision2D.ObjectRectangle objectrectangle = world.manager.CreateRectangle(32, 32, (ushort)Common.CollisionBits.Enemy, 240);
             objectrectangle.PosX = Position.X;
             objectrectangle.PosY = Position.Y;
             objectrectangle.IsHit = true;
@@ -82,9 +82,9 @@ namespace FENNOVEL
 
         public override void OnUpdate()
         {
-            if (IgnorTimer > 0)
+            if (IgnoreTimer > 0)
             {
-                IgnorTimer--;
+                IgnoreTimer--;
             }
             else
             {
@@ -657,8 +657,7 @@ namespace FENNOVEL
         public BodyActor2D GetBodyActor2DFromCollisionObject(Collision2D.CollisionObject CO)
         {
 
-            Body jiku = (Body)CO.UserData;
-            return jiku.GetActor();
+            return ((Body)CO.UserData).GetActor();
         }
 
         public override BodyActor2D CatchActor()
@@ -752,7 +751,7 @@ namespace FENNOVEL
 
         public void CheckHitAnotherEnemy()
         {
-            Collision2D.ObjectAttribute HitSquare = new Collision2D.ObjectAttribute((ushort)Common.CollisionBits.Sensor, 2, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
+            Collision2D.ObjectAttribute HitSquare = new Collision2D.ObjectAttribute((ushort)Common.CollisionBits.Sensor, (ushort)Common.CollisionBits.Enemy, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
 
             Collision2D.CollisionObject[] SquareObjList = GetHitRectangleObjects(Position + body.GetVelocity(), new umw.Vector2D(32, 32), HitSquare, body.GetShape(), true);
             

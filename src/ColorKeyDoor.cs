@@ -6,7 +6,7 @@ namespace FENNOVEL
     class ColorKeyDoor : BodyActor2D
     {
         GimmickParams.KeysColor KeyColor;
-        bool IsOpend, OldOpend;
+        bool IsOpened, OldOpened;
         EffectActor OpenEffect;
         StaticSound OpenSE;
         int CheckTime;
@@ -17,14 +17,14 @@ namespace FENNOVEL
             InitPositon = Position;
             DrawingPriority = 3;
             ActorName = "ColorKeyDoor";
-            IsOpend = false;
-            OldOpend = false;
+            IsOpened = false;
+            OldOpened = false;
             DrawingPriority = (int)Common.DrawingPriority.Object;
         }
 
         public override void EnterRoom()
         {
-            IsOpend = OldOpend;
+            IsOpened = OldOpened;
             int KeyColorNumber = 0;
             CheckTime = 0;
             switch (KeyColor)
@@ -44,7 +44,7 @@ namespace FENNOVEL
                 default :
                     break;
             }
-            if (IsOpend)
+            if (IsOpened)
             {
                 Src = Common.CutTexture(KeyColorNumber + 4, 0, 64, 64);
                 body.GetShape().IsHit = false;
@@ -59,7 +59,7 @@ namespace FENNOVEL
 
         public override void ExitRoom()
         {
-            OldOpend = IsOpend;
+            OldOpened = IsOpened;
         }
 
 
@@ -68,7 +68,7 @@ namespace FENNOVEL
             Position = InitPositon;
             this.Texture = GraphicsManager.CreateTexture("gfx/gimmick/keyDoor.dds");
             world = ((EntityStageScene)Scene).GetWorld();
-            ObjectRectangle rect = world.manager.CreateRectangle(64, 64, 16, 0x0313);
+            ObjectRectangle rect = world.manager.CreateRectangle(64, 64, (ushort)Common.CollisionBits.RigidObject, 0x0313);
             rect.PosX = Position.X;
             rect.PosY = Position.Y;
             rect.IsHit = true;
@@ -104,13 +104,13 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
             CheckTime++;
-            if (!IsOpend)
+            if (!IsOpened)
             {
                 if (CheckTouchPlayer() && CheckTime > 5)
                 {
                     if (((EntityStageScene)Scene).GetStageparams().ColorKey[(int)KeyColor] == true)
                     {
-                        IsOpend = true;
+                        IsOpened = true;
                         int KeyColorNumber = 0;
                         switch (KeyColor)
                         {
@@ -148,7 +148,7 @@ namespace FENNOVEL
                     {
                         continue;
                     }
-                    if (BodyObj.GetTypeGroup() == 1)
+                    if (BodyObj.GetTypeGroup() == (ushort)Common.CollisionBits.Player)
                     {
                         return true;
 

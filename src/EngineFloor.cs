@@ -8,7 +8,7 @@ namespace FENNOVEL
 {
     class EngineFloor : BodyActor2D
     {
-        Vector2D TargetPositon;
+        Vector2D TargetPosition;
         float CurrentSpeed;
         float MaxSpeed;
         int Wait;
@@ -21,7 +21,7 @@ namespace FENNOVEL
         {
             this.Reverse = Reverse;
             this.SwitchID = SwitchID;
-            TargetPositon = TargetPosition;
+            this.TargetPosition = TargetPosition;
             InitPositon = InitPosition;
             Position = InitPosition;
             actorType = Common.ActorType.MovingFloor;
@@ -57,7 +57,7 @@ namespace FENNOVEL
             WaitingTime = -1;
             body.SetPosition(InitPositon);
             CurrentSpeed = MaxSpeed;
-            Velocity = TargetPositon - InitPositon;
+            Velocity = TargetPosition - InitPositon;
             Velocity.Normalize();
             
         }
@@ -87,7 +87,7 @@ namespace FENNOVEL
                 Src = Common.CutTexture(0, 0, 64, 32);
             }
 
-            bool IsRight = false,IsLeft = false, IsUp = false;
+            bool IsRight = false,IsLeft = false, IsDown = false;
             Vector2D Distance = Velocity* CurrentSpeed;
             if(Distance.X>0)
             {
@@ -99,7 +99,7 @@ namespace FENNOVEL
             }
             if(Distance.Y>0)
             {
-                IsUp = true;
+                IsDown = true;
             }
             ObjectAttribute att = new ObjectAttribute(
                 body.GetShape().GetAttribute().TypeGroup,
@@ -123,7 +123,7 @@ namespace FENNOVEL
                     return true;
                 }
             }
-            if (IsUp)
+            if (IsDown)
             {
                 coll = GetHitRectangleObjects(body.GetPosition() + new Vector2D(0, 21), new Vector2D(58, 10), att, body.GetShape(), true);
                 if (coll.Length > 0)
@@ -137,7 +137,7 @@ namespace FENNOVEL
         {
 
 
-            if (InitPositon== TargetPositon)
+            if (InitPositon== TargetPosition)
             {
                 Position = body.GetPosition();
                 return;
@@ -152,10 +152,10 @@ namespace FENNOVEL
             {
                 if (WaitingTime==-1)
                 {
-                    Vector2D Distance = body.GetPosition() - TargetPositon;
+                    Vector2D Distance = body.GetPosition() - TargetPosition;
                     if (Distance.Length() < 2)
                     {
-                        body.SetPosition(TargetPositon);
+                        body.SetPosition(TargetPosition);
                         WaitingTime = Wait;
                         CurrentSpeed = 0;
                     }

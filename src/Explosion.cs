@@ -18,7 +18,7 @@ namespace FENNOVEL
             Position = InitPositon;
             actorType = Common.ActorType.Explosion;
             ActorName = "Explosion";
-            DrawingPriority = 14;
+            DrawingPriority = (int)Common.DrawingPriority.Effect_Front;
             SE = SoundManager.CreateStaticSound("se/explosion/explosion.wav", 60, Option.MaxSEVolume * 0.8f);
         }
 
@@ -36,7 +36,7 @@ namespace FENNOVEL
 
             world = GetScene().GetWorld();
 
-            ObjectRectangle rect = world.manager.CreateRectangle(42, 42, 32, 91);//空中投げされるので、特殊な条件になる
+            ObjectRectangle rect = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.Explosion, 91);//空中投げされるので、特殊な条件になる
             rect.PosX = Position.X;
             rect.PosY = Position.Y;
             rect.IsHit = true;

@@ -14,7 +14,7 @@ namespace FENNOVEL
             this.Position = Pos;
             this.actorType = Common.ActorType.Explosion;
             this.ActorName = "Explosion";
-            this.DrawingPriority = 14;
+            this.DrawingPriority = (int)Common.DrawingPriority.Effect_Front;
             this.IsShown = false;
             rnd = new Random();
             count = 5;
@@ -34,14 +34,13 @@ namespace FENNOVEL
             }
             if (Time % 10 == 0)
             {
-                float radious = 45;
-                float Radi = 1.0821042f;
-                float x1 = radious * (float)Math.Cos(Radi * count);
-                float y1 = radious * (float)Math.Sin(Radi * count);
+                float radius = 45;
+                float angleStep = 1.0821042f;
+                float x1 = radius * (float)Math.Cos(angleStep * count);
+                float y1 = radius * (float)Math.Sin(angleStep * count);
                 if (count == 5)
                 {
-                    Explosion Ex2 = new Explosion(Position, false);
-                    this.Scene.AddActor(Ex2);
+                    this.Scene.AddActor(new Explosion(Position, false));
                 }
                 count--;
                 Explosion Ex = new Explosion(Position + new Vector2D(x1, y1), false);

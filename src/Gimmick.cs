@@ -9,18 +9,18 @@ namespace FENNOVEL {
 	class Shutter : BodyActor2D {
 		private const int TimerMAX = 30;
 		private readonly bool Reverse;
-		private readonly int SwtichID;
+		private readonly int SwitchID;
 		private int TogleTimer = 0;
 		StaticSound SE_Open;
 		StaticSound SE_Close;
 		bool IsFirstOpen = true;
-		public Shutter(Vector2D pos,int SwtichID,bool Reverse) {
+		public Shutter(Vector2D pos,int SwitchID,bool Reverse) {
 			this.Reverse = !Reverse;
 			InitPositon = pos;
 			Position = InitPositon;
-			DrawingPriority = 2;
+			DrawingPriority = (int)Common.DrawingPriority.Gimmick_Back;
 			ActorName = "Shutter";
-			this.SwtichID = SwtichID;
+			this.SwitchID = SwitchID;
 			HaveIgnoreList = true;
 			Priority = (int)Common.UpdatePriority.AdditionalObject;
 		}
@@ -31,7 +31,7 @@ namespace FENNOVEL {
 			SE_Close = SoundManager.CreateStaticSound("se/gimmick/ShutterClose.wav", 3, Option.MaxSEVolume * 0.7f, false);
 			Src = Common.CutTexture(0, 0, 64, 64);
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle rect = world.manager.CreateRectangle(48f, 64f, (ushort)16, (ushort)787);
+			ObjectRectangle rect = world.manager.CreateRectangle(48f, 64f, (ushort)Common.CollisionBits.RigidObject, (ushort)787);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 			rect.IsHit = true;
@@ -56,7 +56,7 @@ namespace FENNOVEL {
 			CollisionObjectList = new CollisionObject[0];
 		}
 		public bool GetSwitchState() {
-			bool result = ((EntityStageScene)Scene).GetStageparams().SwitchFlag[SwtichID];
+			bool result = ((EntityStageScene)Scene).GetStageparams().SwitchFlag[SwitchID];
 			if(Reverse) return result == false;
 			else return result;
 		}
@@ -129,15 +129,15 @@ namespace FENNOVEL {
 	class TogleBlock : BodyActor2D {
 		private const int TimerMAX = 10;
 		private readonly bool Reverse;
-		private readonly int SwtichID;
+		private readonly int SwitchID;
 		private int TogleTimer = 0;
-		public TogleBlock(Vector2D pos,int SwtichID,bool Reverse) {
+		public TogleBlock(Vector2D pos,int SwitchID,bool Reverse) {
 			this.Reverse = Reverse;
 			InitPositon = pos;
 			Position = InitPositon;
 			DrawingPriority = 3;
 			ActorName = "TogleBlock";
-			this.SwtichID = SwtichID;
+			this.SwitchID = SwitchID;
 			HaveIgnoreList = true;
 			Priority = (int)Common.UpdatePriority.AdditionalObject;
 		}
@@ -146,7 +146,7 @@ namespace FENNOVEL {
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/TogleBlock.dds");
 			Src = Common.CutTexture(0, 0, 64, 64);
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle rect = world.manager.CreateRectangle(64f, 64f, (ushort)16, (ushort)787);
+			ObjectRectangle rect = world.manager.CreateRectangle(64f, 64f, (ushort)Common.CollisionBits.RigidObject, (ushort)787);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 			rect.IsHit = true;
@@ -169,7 +169,7 @@ namespace FENNOVEL {
 			CollisionObjectList = new CollisionObject[0];
 		}
 		public bool GetSwitchState() {
-			bool result = ((EntityStageScene)Scene).GetStageparams().SwitchFlag[SwtichID];
+			bool result = ((EntityStageScene)Scene).GetStageparams().SwitchFlag[SwitchID];
 			if(Reverse) return result == false;
 			else return result;
 		}
@@ -263,7 +263,7 @@ namespace FENNOVEL {
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/OneTimeSwitch.dds");
 			Position = InitPositon;
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle rect = world.manager.CreateRectangle(32, 32, (ushort)64, (ushort)178);
+			ObjectRectangle rect = world.manager.CreateRectangle(32, 32, (ushort)Common.CollisionBits.Sensor, (ushort)178);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 			rect.IsHit = true;
@@ -319,8 +319,7 @@ namespace FENNOVEL {
 			this.ESS = ESS;
 		}
 		public override void OnStart() {
-			StaticSound SE = SoundManager.CreateStaticSound("se/gimmick/window.wav", 5,Option.MaxSEVolume, false);
-			SE.Play(false);
+			SoundManager.CreateStaticSound("se/gimmick/window.wav", 5,Option.MaxSEVolume, false).Play(false);
 			Back = new Actor2DSprite() {
 				Texture = GraphicsManager.CreateTexture("gfx/StageChose/ui_canvas.dds"),
 				CenterPosition = CenterPosition.LeftTop,
@@ -375,7 +374,7 @@ namespace FENNOVEL {
 		public override void OnStart() {
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/IwaBlock.dds");
 			world = ((EntityStageScene)Scene).GetWorld();
-			ObjectRectangle rect = world.manager.CreateRectangle(64, 64, (ushort)16, (ushort)819);
+			ObjectRectangle rect = world.manager.CreateRectangle(64, 64, (ushort)Common.CollisionBits.RigidObject, (ushort)819);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 			rect.IsHit = true;

@@ -10,7 +10,7 @@ namespace FENNOVEL
             Position = Pos;
             actorType = Common.ActorType.Gimmick;
             ActorName = "Ladder";
-            DrawingPriority = 4;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;
         }
         public override void OnStart()
         {
@@ -20,7 +20,7 @@ namespace FENNOVEL
             world = ((EntityStageScene)Scene).GetWorld();
 
             ObjectRectangle shape = world.manager.CreateRectangle(1.0f, 64.0f,
-                8, 1);
+                (ushort)Common.CollisionBits.Gimmick, (ushort)Common.CollisionBits.Player);
             shape.PosX = Position.X; shape.PosY = Position.Y;
             shape.IsHit = true;  
             body = new Body(shape, world);

@@ -49,7 +49,7 @@ namespace FENNOVEL
 			ObjectRectangle rect =
 				world.manager.CreateRectangle(
 				10f, 10f,
-				512, 80);
+				(ushort)Common.CollisionBits.MagicStream, 80);
 			rect.PosX = Position.X;
 			rect.PosY = Position.Y;
 
@@ -160,7 +160,7 @@ namespace FENNOVEL
 
 			if(Time < 5)
 			{
-				var scale = (float)(0.5f * Time / 5f);
+				var scale = 0.5f * Time / 5f;
 				Scale = new Vector2D(scale , scale);
 			}
 			else

@@ -6,7 +6,7 @@ namespace FENNOVEL
 {
     internal class MetalMesh : BodyActor2D
     {
-        private Vector2D TargetPositon;
+        private Vector2D TargetPosition;
         private float CurrentSpeed;
         private float MaxSpeed;
         private int Wait;
@@ -15,7 +15,7 @@ namespace FENNOVEL
         private int WaitingTime = -1;
         public MetalMesh(Vector2D InitPosition, Vector2D TargetPosition, float Speed, int Wait)
         {
-            TargetPositon = TargetPosition + new Vector2D(0, -16);
+            this.TargetPosition = TargetPosition + new Vector2D(0, -16);
             InitPositon = InitPosition + new Vector2D(0, -16);
             Position = InitPosition;
 
@@ -39,10 +39,10 @@ namespace FENNOVEL
         /// </summary>
         public override void OnStart()
         {
-            DrawingPriority =4;
+            DrawingPriority =(int)Common.DrawingPriority.Gimmick;
             world = GetScene().GetWorld();
 
-            ObjectRectangle rect = world.manager.CreateRectangle(64, 32, 16, 19);
+            ObjectRectangle rect = world.manager.CreateRectangle(64, 32, (ushort)Common.CollisionBits.RigidObject, 19);
             rect.PosX = Position.X;
             rect.PosY = Position.Y;
             rect.IsHit = true;
@@ -58,7 +58,7 @@ namespace FENNOVEL
             WaitingTime = -1;
             body.SetPosition(InitPositon);
             CurrentSpeed = MaxSpeed;
-            Velocity = TargetPositon - InitPositon;
+            Velocity = TargetPosition - InitPositon;
             Velocity.Normalize();
         }
 
@@ -73,7 +73,7 @@ namespace FENNOVEL
         {
             bool right = false;
             bool left = false;
-            bool roof = false;
+            bool down = false;
             Vector2D Vel = Velocity * CurrentSpeed;
             if (Vel.X > 0)
             {
@@ -85,7 +85,7 @@ namespace FENNOVEL
             }
             if (Vel.Y > 0)
             {
-                roof = true;
+                down = true;
             }
             ObjectAttribute attribute =
                 new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 19, Team.NULL, Team.NULL, body.GetShape().Group);
@@ -106,7 +106,7 @@ namespace FENNOVEL
                     return true;
                 }
             }
-            if (roof)
+            if (down)
             {
                 OtherCol = GetHitRectangleObjects(body.GetPosition() +new Vector2D(0, 21), new Vector2D(58, 10), attribute, body.GetShape());
                 if (OtherCol.Length > 0)
@@ -125,7 +125,7 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
             
-            if (InitPositon == TargetPositon)
+            if (InitPositon == TargetPosition)
             {
                 Position = body.GetPosition();//動かないので自分のPositionを動かして反映させる
                 return;
@@ -140,10 +140,9 @@ namespace FENNOVEL
 
                 if (WaitingTime == -1)
                 {
-                    Vector2D OnFloat = body.GetPosition() - TargetPositon;
-                    if (OnFloat.Length() < 2)
+                    if ((body.GetPosition() - TargetPosition).Length() < 2)
                     {
-                        body.SetPosition(TargetPositon);
+                        body.SetPosition(TargetPosition);
                         WaitingTime = Wait;
                         CurrentSpeed = 0;
                     }

@@ -7,7 +7,7 @@ namespace FENNOVEL
 {
     class MovingFloor : BodyActor2D
     {
-        Vector2D TargetPositon;
+        Vector2D TargetPosition;
         float CurrentSpeed;
         float MaxSpeed;
         int Wait;
@@ -19,7 +19,7 @@ namespace FENNOVEL
 
         public MovingFloor(Vector2D InitPosition,Vector2D TargetPosition,float Speed,int Wait,Texture texture)
         {
-            this.TargetPositon = TargetPosition;
+            this.TargetPosition = TargetPosition;
               this.InitPositon = InitPosition;
 
               Position = InitPosition;
@@ -40,12 +40,12 @@ namespace FENNOVEL
         }
         public override void OnStart()
         {
-            this.DrawingPriority = 4;
+            this.DrawingPriority = (int)Common.DrawingPriority.Gimmick;
 
             world = ((EntityStageScene)this.Scene).GetWorld();
 
             ObjectRectangle rec = world.manager.CreateRectangle(64, 32,
-                                                     (ushort)16,
+                                                     (ushort)Common.CollisionBits.RigidObject,
                                                       (ushort)787);
 
             rec.PosX = this.Position.X;
@@ -70,7 +70,7 @@ namespace FENNOVEL
             WaitingTime = -1;
             body.SetPosition(InitPositon);
             CurrentSpeed = MaxSpeed;
-            Velocity = TargetPositon - InitPositon;
+            Velocity = TargetPosition - InitPositon;
             Velocity.Normalize();
           
         }
@@ -87,7 +87,7 @@ namespace FENNOVEL
 
             bool right = false;
             bool left = false;
-            bool top = false;
+            bool down = false;
 
             Vector2D vp = Velocity*CurrentSpeed;
 
@@ -101,7 +101,7 @@ namespace FENNOVEL
              }
              if (vp.Y > 0f)
              {
-                 top = true;
+                 down = true;
              }
 
             ObjectAttribute oc;
@@ -110,7 +110,7 @@ namespace FENNOVEL
             if (right)
             {
                 oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
-                        (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                        Team.ALL, Team.ALL, body.GetShape().Group);
 
                 Hits = GetHitRectangleObjects(body.GetPosition() + new Vector2D(32, 0), new Vector2D(10, 20),
                  oc, body.GetShape(), true);
@@ -124,7 +124,7 @@ namespace FENNOVEL
             if (left)
             {
                 oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
-                        (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                        Team.ALL, Team.ALL, body.GetShape().Group);
 
                 Hits = GetHitRectangleObjects(body.GetPosition() + new Vector2D(-32, 0), new Vector2D(10, 20),
                  oc, body.GetShape(), true);
@@ -136,10 +136,10 @@ namespace FENNOVEL
             }
 
 
-            if (top)
+            if (down)
             {
                 oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)19,
-                        (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                        Team.ALL, Team.ALL, body.GetShape().Group);
 
                 Hits = GetHitRectangleObjects(body.GetPosition() + new Vector2D(0, 21), new Vector2D(58, 10),
                  oc, body.GetShape(), true);
@@ -155,7 +155,7 @@ namespace FENNOVEL
         }
         public override void OnUpdate()
         {
-            if (InitPositon == TargetPositon)
+            if (InitPositon == TargetPosition)
             {
                Position = body.GetPosition();
 
@@ -173,11 +173,11 @@ namespace FENNOVEL
             {
                 if (WaitingTime == -1)
                 {
-                    Vector2D Distance = body.GetPosition() - TargetPositon;
+                    Vector2D Distance = body.GetPosition() - TargetPosition;
 
                     if (Distance.Length() < 2.0f)
                     {
-                        body.SetPosition(TargetPositon);
+                        body.SetPosition(TargetPosition);
                         WaitingTime = Wait;
                         CurrentSpeed = 0;
                     }

@@ -17,7 +17,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            DrawingPriority = 2;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick_Back;
             CanPlayerControlThisActor = false;
             IsFlying = false;
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/Toge.dds");
@@ -50,8 +50,7 @@ namespace FENNOVEL
             {
                 if (obj != null)
                 {
-                    BodyActor2D ushiro = Expand.GetBodyActor2D(obj);
-                    ushiro.Damage();
+                    Expand.GetBodyActor2D(obj).Damage();
                 }
             }
         }

@@ -21,7 +21,7 @@ namespace FENNOVEL
         public override void OnStart()
         {
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/VanishFloorBig.dds");
-            DrawingPriority = 4;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;
             world = (Scene as EntityStageScene).GetWorld();
 
             ObjectRectangle floor = world.manager.CreateRectangle(64, 30, 0x0010, 0x213);
@@ -45,7 +45,7 @@ namespace FENNOVEL
             {
                 Color.A = 1;
                 body.GetShape().IsHit = true;
-                if (CharactorOnThis())
+                if (CharacterOnThis())
                 {
                     VanishTimer = 28 * 10;
                 }
@@ -72,7 +72,7 @@ namespace FENNOVEL
         }
 
 
-        bool CharactorOnThis()
+        bool CharacterOnThis()
         {
             ObjectAttribute attr;
             attr.Team = Team.ALL;

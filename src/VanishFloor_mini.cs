@@ -25,7 +25,7 @@ namespace FENNOVEL
         public override void OnStart()
         {
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/VanishFloorMini.dds");
-            DrawingPriority = 4;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;
 
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle shape = world.manager.CreateRectangle(42, 20,
@@ -56,7 +56,7 @@ namespace FENNOVEL
                 body.GetShape().IsHit = true;
 
                 
-                if (CharactorOnThis())
+                if (CharacterOnThis())
                 {
                     VanishTimer = 150;
                 }
@@ -89,12 +89,12 @@ namespace FENNOVEL
 
         }
 
-        bool CharactorOnThis()
+        bool CharacterOnThis()
         {
             Collision2D.ObjectAttribute attr = new Collision2D.ObjectAttribute();
             attr.Team = Collision2D.Team.ALL;
             attr.TeamMask = Collision2D.Team.ALL;
-            attr.TypeGroup = 64;
+            attr.TypeGroup = (ushort)Common.CollisionBits.Sensor;
             attr.TypeMask = 19;
 
             Collision2D.CollisionObject[] cols = GetHitRectangleObjects(

@@ -29,7 +29,7 @@ namespace FENNOVEL
 			this.actorType = Common.ActorType.BOX;
 			this.CanTake = false;
 			this.IsFlying = false;
-			this.DrawingPriority = 5;
+			this.DrawingPriority = (int)Common.DrawingPriority.Object;
 			if( IsBigSize == false )
 			{
 				this.ActorName = "WeightBox_mini";
@@ -63,7 +63,7 @@ namespace FENNOVEL
 		public override void OnStart()
 		{
 			world = (base.Scene as EntityStageScene).GetWorld();
-			ObjectRectangle shape = (world.manager.CreateRectangle((float)this.BOXSize.X, (float)this.BOXSize.Y, (ushort)16, (ushort)(3 + 16 + 64 + 128 + 256 + 512)) as ObjectRectangle);
+			ObjectRectangle shape = world.manager.CreateRectangle(this.BOXSize.X, this.BOXSize.Y, (ushort)Common.CollisionBits.RigidObject, (ushort)(3 + 16 + 64 + 128 + 256 + 512));
 			shape.PosX = this.Position.X;
 			shape.PosY = this.Position.Y;
 			shape.IsHit = true;
@@ -222,8 +222,8 @@ namespace FENNOVEL
 							{
 								var rect = (ObjectRectangle)obj;
 								var r = ((Body)rect.UserData);
-								var ke = r.GetVelocity().X.abs();
-								if (ke <= 0 || r.GetActor().OnMovingFloor == true)
+								var speedX = r.GetVelocity().X.abs();
+								if (speedX <= 0 || r.GetActor().OnMovingFloor == true)
 								{
 									var floorpos = rect.PosY - currentpos.Y - (rect.Height / 2.0f + shape.Height / 2.0f);
 									if (floorpos.abs() > 21)
@@ -239,9 +239,9 @@ namespace FENNOVEL
 										this.OnFloor = true;
 										IsFlying = false;
 
-										var DE = ((Body)obj.UserData).GetActor().OnMovingFloor;
+										var isMovingFloor = ((Body)obj.UserData).GetActor().OnMovingFloor;
 										f = true;
-										if (DE == true)
+										if (isMovingFloor == true)
 										{
 											var velocitydc = obj.GetBodyActor2D().GetVelocityForMovingFloor();
 											//床が動いていたら
@@ -352,8 +352,7 @@ namespace FENNOVEL
 
 		public BodyActor2D GetBodyActor2DFromCollisionObject(CollisionObject CO)
 		{
-			var body = ((Body)(CO.UserData));
-			return body.GetActor();
+			return ((Body)CO.UserData).GetActor();
 		}
 
 		protected override HashSet<BodyActor2D> GetObjectOnThisActor()
@@ -362,7 +361,7 @@ namespace FENNOVEL
 			ObjectAttribute attribute = default(ObjectAttribute);
 			attribute.Team = Team.Team0;
 			attribute.TeamMask = Team.Team0;
-			attribute.TypeGroup = 16;
+			attribute.TypeGroup = (ushort)Common.CollisionBits.RigidObject;
 			attribute.TypeMask = 19;
 
 			CollisionObject[] HitObjects;

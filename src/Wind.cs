@@ -13,7 +13,7 @@ namespace FENNOVEL
             this.Position = Position;
             actorType = Common.ActorType.Gimmick;
             ActorName = "Wind";
-            DrawingPriority = 4;
+            DrawingPriority = (int)Common.DrawingPriority.Gimmick;
         }
 
         public override void OnStart()
@@ -21,7 +21,7 @@ namespace FENNOVEL
             CanTake = false;
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/Wind.dds");
             world = ((EntityStageScene)Scene).GetWorld();
-            ObjectRectangle r = world.manager.CreateRectangle(42, 42, 256, 80);
+            ObjectRectangle r = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.Wind, 80);
             r.PosX = Position.X;
             r.PosY = Position.Y;
             r.IsHit = true;
@@ -39,15 +39,14 @@ namespace FENNOVEL
             else if (LeafID != -1)
             {
                 IsShown = true;
-                int l2 = LeafID % 3;
-                Src = Common.CutTexture(l2, 0, 64, 32);
+                Src = Common.CutTexture(LeafID % 3, 0, 64, 32);
             }
 
             if (CollisionObjectList.Length > 0)
             {
                 foreach (CollisionObject r in CollisionObjectList)
                 {
-                    if ((r.GetAttribute().TypeGroup & 16) != 0)
+                    if ((r.GetAttribute().TypeGroup & (ushort)Common.CollisionBits.RigidObject) != 0)
                     {
                         BeVanished();
                         return;
@@ -57,8 +56,8 @@ namespace FENNOVEL
 
             body.SetVelocity(new Vector2D(0, -10));
             Position = body.GetPosition();
-            Vector2D i33 = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
-            if (Position.X > i33.X + 64 || Position.X < -64 || Position.Y > i33.Y + 64 || Position.Y < -64)
+            Vector2D mapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
+            if (Position.X > mapSize.X + 64 || Position.X < -64 || Position.Y > mapSize.Y + 64 || Position.Y < -64)
             {
                 BeVanished();
             }
