@@ -4,7 +4,7 @@
 // shapes' overlap at the moment it is asked.
 //
 // Positions are the shape's CENTRE (Body.cs, BodyActor2D.GetHitRectangleObjects "CenterPos", and the
-// push-out code "r.PosY - pos.Y - (r.Height / 2 + rec.Height / 2)" in Player.cs / Enemyfairy.cs).
+// push-out code "r.PosY - pos.Y - (r.Height / 2 + rec.Height / 2)" in Player.cs / EnemyFairy.cs).
 //
 // A shape is found by a query when all of these hold:
 //  - it is not released and its IsHit is true (PushSwitch, VanishFloor, Shutter, a dead player set

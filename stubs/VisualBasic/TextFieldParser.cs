@@ -1,5 +1,5 @@
 // Replacement for Microsoft.VisualBasic.FileIO.TextFieldParser: Debian's Mono has no runtime assembly for
-// Microsoft.VisualBasic. Only the members that src/FENNOVEL/SerifActor.cs calls, parsing for real:
+// Microsoft.VisualBasic. Only the members that src/SerifActor.cs calls, parsing for real:
 // delimited fields, fields in double quotes (which may hold delimiters, "" for a quote, and line breaks),
 // comment lines, and trimming of white space around fields.
 using System;
