@@ -207,7 +207,7 @@ namespace FENNOVEL
 			var se = SoundManager.CreateStaticSound("se/enemy/Impact2.wav",10,Option.MaxSEVolume,false);
 			SoundManager.CreateStaticSound("se/enemy/Ninjin.wav",10,Option.MaxSEVolume * 0.5f,false);
 			new EnemyInaba(Position,0,0);
-			new CarrotBulle(Position,default(Vector2D));
+			new CarrotBullet(Position,default(Vector2D));
 		}
 		
 		protected override void InitGen()

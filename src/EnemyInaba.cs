@@ -38,7 +38,7 @@ namespace FENNOVEL
             VanishEffect = new EffectActor("effect/BreakUnit.efk");
             vanishSE = SoundManager.CreateStaticSound("se/enemy/EnemyRefrect.wav", 10, Option.MaxSEVolume, false);
             HasshSE = SoundManager.CreateStaticSound("se/enemy/Ninjin.wav", 10, Option.MaxSEVolume * 0.5f, false);
-            new CarrotBulle(this.Position, new Vector2D());
+            new CarrotBullet(this.Position, new Vector2D());
         }
 
         public override void OnStart()
@@ -527,7 +527,7 @@ namespace FENNOVEL
                         {
                             Velocity.X = -Velocity.X;
                         }
-                        CarrotBulle NewCarrot = new CarrotBulle(Position, Velocity);
+                        CarrotBullet NewCarrot = new CarrotBullet(Position, Velocity);
                         this.Scene.AddActor(NewCarrot);
                         HasshSE.Play();
                     }

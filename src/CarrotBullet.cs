@@ -1,11 +1,11 @@
 using System.Linq;
 
 namespace FENNOVEL {
-    class CarrotBulle : BodyActor2D {
+    class CarrotBullet : BodyActor2D {
         umw.Vector2D InitVel;
         umw.StaticSound SE;
 
-        public CarrotBulle(umw.Vector2D InitPos, umw.Vector2D Vel) {
+        public CarrotBullet(umw.Vector2D InitPos, umw.Vector2D Vel) {
             SE = umw.SoundManager.CreateStaticSound("se/enemy/Impact2.wav", 10, Option.MaxSEVolume);
             this.Texture = umw.GraphicsManager.CreateTexture("gfx/enemy/CarrotBullet.dds");
             SetInitData(Common.DrawingPriority.Enemy, Common.ActorType.Enemy, "CarrotBullet");
