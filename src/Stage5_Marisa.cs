@@ -176,7 +176,7 @@ namespace FENNOVEL
 				case ActionState.Attack_Laser:
 				case ActionState.MasterSparkCharge:
 				case ActionState.FireAttack:
-				case ActionState.SummonHorming:
+				case ActionState.SummonHoming:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
 						base.Src = this.animationsTextures[4][base.Time / 10 % 2];
@@ -291,8 +291,8 @@ namespace FENNOVEL
 				case ActionState.FireAttack:
 					this.ActionFireAttack();
 					break;
-				case ActionState.SummonHorming:
-					this.SummonHormingCircle();
+				case ActionState.SummonHoming:
+					this.SummonHomingCircle();
 					break;
 				case ActionState.Dead:
 					this.CheckCollision = true;
@@ -302,7 +302,7 @@ namespace FENNOVEL
 			this.ChangeAnimation();
 		}
 		
-		private void SummonHormingCircle()
+		private void SummonHomingCircle()
 		{
 			if (this.cTimer.GetInitFlagStateAndSetFlagFlase())
 			{
@@ -333,7 +333,7 @@ namespace FENNOVEL
 						FirstAngle = 4f;
 						break;
 				}
-				LaserCircleHorming ReflectLaserT = new LaserCircleHorming(PosBuf, FirstAngle);
+				LaserCircleHoming ReflectLaserT = new LaserCircleHoming(PosBuf, FirstAngle);
 				base.Scene.AddActor(ReflectLaserT);
 				this.CurrentState = ActionState.Stand_Wait;
 				this.cTimer = new TimeCouter(2000);
@@ -858,7 +858,7 @@ namespace FENNOVEL
 			this.body.EnableGravityEffect(true);
 			if (this.cTimer.TerminalCount())
 			{
-				this.CurrentState = ActionState.SummonHorming;
+				this.CurrentState = ActionState.SummonHoming;
 				this.cTimer = new TimeCouter(1000);
 				this.IsHitToPlayer = true;
 			}
@@ -949,7 +949,7 @@ namespace FENNOVEL
 			MasterSpark,
 			MasterSparkCharge,
 			FireAttack,
-			SummonHorming,
+			SummonHoming,
 			GranadeReady,
 			GranadeThrow,
 			Damaged,

@@ -4,7 +4,7 @@ using Collision2D;
 
 namespace FENNOVEL
 {
-    class LaserCircleHorming : BodyActor2D
+    class LaserCircleHoming : BodyActor2D
     {
 
         EffectActor Effect_Circle;
@@ -18,7 +18,7 @@ namespace FENNOVEL
         int Ang;
         readonly float Accel;
         int Count;
-        public LaserCircleHorming(Vector2D setpos,float acc)
+        public LaserCircleHoming(Vector2D setpos,float acc)
         {
             this.InitPositon = setpos;
             
@@ -36,9 +36,9 @@ namespace FENNOVEL
 
             SE_Laser = SoundManager.CreateStaticSound("se/Boss/laser.wav", 10,Option.MaxSEVolume, false);
 
-            StaticSound SE_FIrst =  SoundManager.CreateStaticSound("se/Boss/kin.wav", 1, Option.MaxSEVolume, false);
+            StaticSound SE_First =  SoundManager.CreateStaticSound("se/Boss/kin.wav", 1, Option.MaxSEVolume, false);
 
-            SE_FIrst.Play(false);
+            SE_First.Play(false);
         }
         public override void EnterRoom()
         {
