@@ -91,7 +91,7 @@ namespace FENNOVEL
 					else
 					{
 						GenerateTimer = 0;
-						Child = GenarateEnemy();
+						Child = GenerateEnemy();
 						ChildIsAlive = true;
 					}
 				}
@@ -103,11 +103,11 @@ namespace FENNOVEL
 				}
 			}
 
-				ChangeAnimetion();
+				ChangeAnimation();
 			Position = body.GetPosition();
 		}
 		
-		public void ChangeAnimetion()
+		public void ChangeAnimation()
 		{
 			if(!ChildIsAlive)
 			{
@@ -120,7 +120,7 @@ namespace FENNOVEL
 		
 		}
 		
-		public virtual BodyActor2D GenarateEnemy()
+		public virtual BodyActor2D GenerateEnemy()
 		{
 			return null;
 		}
@@ -161,7 +161,7 @@ namespace FENNOVEL
 			new Bomb(Position,0);
 		}
 		
-		public override BodyActor2D GenarateEnemy()
+		public override BodyActor2D GenerateEnemy()
 		{
 			var D = new ShanghaiDoll(InitPositon,Count,this,turn);
 			Scene.AddActor(D);
@@ -180,7 +180,7 @@ namespace FENNOVEL
 			if(ChildIsAlive == false)
 			{
 				ChildIsAlive = true;
-				Child = GenarateEnemy();
+				Child = GenerateEnemy();
 				return Child.CatchActor();
 			}
 			return null;
@@ -196,9 +196,9 @@ namespace FENNOVEL
 	{
         private readonly int WaitCount;
 		private readonly int ShootingCount;
-		public InabaGenerator(Vector2D InitPos,int ShootCout,int WaitCount)
+		public InabaGenerator(Vector2D InitPos,int ShootCount,int WaitCount)
 		{
-			ShootingCount = ShootCout;
+			ShootingCount = ShootCount;
             this.WaitCount = WaitCount;
 			InitPositon = InitPos;
 			actorType = Common.ActorType.Enemy;
@@ -216,7 +216,7 @@ namespace FENNOVEL
 			A_3.BeVanished();
 		}
 		
-		public override BodyActor2D GenarateEnemy()
+		public override BodyActor2D GenerateEnemy()
 		{
 			var I = new EnemyInaba(InitPositon,ShootingCount,WaitCount);
 			Scene.AddActor(I);
@@ -229,7 +229,7 @@ namespace FENNOVEL
 			if(ChildIsAlive == false)
 			{
 				ChildIsAlive = true;
-				Child = GenarateEnemy();
+				Child = GenerateEnemy();
 				return Child.CatchActor();
 			}
 			return null;

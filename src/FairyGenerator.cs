@@ -47,7 +47,7 @@ namespace FENNOVEL
 
 		}
 
-		public override BodyActor2D GenarateEnemy()
+		public override BodyActor2D GenerateEnemy()
 		{
 			var Fairy =
 				new EnemyFairy(InitPositon , TargetPosition ,
@@ -65,7 +65,7 @@ namespace FENNOVEL
 			if(ChildIsAlive == false)
 			{
 				ChildIsAlive = true;
-				Child = GenarateEnemy();
+				Child = GenerateEnemy();
 				return Child.CatchActor();
 			}
 			return null;

@@ -14,7 +14,7 @@ namespace FENNOVEL
             ActorName = "KedamaGenerator";
             EnemyKedamaFlying sample = new EnemyKedamaFlying(Position, Position);
         }
-        public override BodyActor2D GenarateEnemy()
+        public override BodyActor2D GenerateEnemy()
         {
             EnemyKedamaFlying child = new EnemyKedamaFlying(InitPositon, Target);
             this.Scene.AddActor(child);
@@ -26,7 +26,7 @@ namespace FENNOVEL
             if(!ChildIsAlive)
             {
                 ChildIsAlive = true;
-                Child = GenarateEnemy();
+                Child = GenerateEnemy();
                 return Child.CatchActor();
 
             }

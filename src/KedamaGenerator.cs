@@ -23,7 +23,7 @@ namespace FENNOVEL
 
             ek.BeVanished();
         }
-        public override BodyActor2D GenarateEnemy()
+        public override BodyActor2D GenerateEnemy()
         {
             
             EnemyKedama ek = new EnemyKedama(this.InitPositon, this.turn);
@@ -43,7 +43,7 @@ namespace FENNOVEL
             {
                 ChildIsAlive = true;
 
-                Child = GenarateEnemy();
+                Child = GenerateEnemy();
                 return Child.CatchActor();
             }else
             {
