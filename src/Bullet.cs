@@ -11,7 +11,7 @@ namespace FENNOVEL
 		{
 			Red = 0 ,
 			Blue = 1 ,
-			Gree = 2 ,
+			Green = 2 ,
 			Yellow = 3 ,
 		}
 		public enum BulletType : int
@@ -61,7 +61,7 @@ namespace FENNOVEL
 					vanishEffect =
 						new EffectActor("effect/RedBulletVanish.efk");
 					break;
-				case BulletColor.Gree:
+				case BulletColor.Green:
 					vanishEffect =
 						new EffectActor("effect/GreenBulletVanish.efk");
 					break;

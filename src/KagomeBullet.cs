@@ -10,7 +10,7 @@ namespace FENNOVEL
         {
             Red = 0,
             Blue = 1,
-            Gree = 2,
+            Green = 2,
             Yellow = 3
         }
 
@@ -36,7 +36,7 @@ namespace FENNOVEL
             switch (bc)
             {
                 case BulletColor.Red: vanishEffect = new EffectActor("effect/RedBulletVanish.efk"); break;
-                case BulletColor.Gree: vanishEffect = new EffectActor("effect/GreenBulletVanish.efk"); break;
+                case BulletColor.Green: vanishEffect = new EffectActor("effect/GreenBulletVanish.efk"); break;
                 case BulletColor.Blue: vanishEffect = new EffectActor("effect/BlueBulletVanish.efk"); break;
                 case BulletColor.Yellow: vanishEffect = new EffectActor("effect/YellowBulletVanish.efk"); break;
             }

@@ -16,7 +16,7 @@ namespace FENNOVEL
 
         public enum BulletColor
         {
-            Red,Blue,Gree,Yellow
+            Red,Blue,Green,Yellow
         }
 
         public KonohaBullet(Vector2D InitPos, Vector2D InitVelocity,bool CanTake,BulletColor BC,bool isCollisionToRigidObject = true)
@@ -44,7 +44,7 @@ namespace FENNOVEL
                     vanishEffect = new EffectActor("effect/RedBulletVanish.efk");
                     break;
 
-                case BulletColor.Gree:
+                case BulletColor.Green:
 
                     vanishEffect = new EffectActor("effect/GreenBulletVanish.efk");
                     break;

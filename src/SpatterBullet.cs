@@ -30,7 +30,7 @@ namespace FENNOVEL
         { 
             Red=0,
             Blue=1,
-            Gree=2,
+            Green=2,
             Yellow =3,
         }
         #endregion
@@ -64,7 +64,7 @@ namespace FENNOVEL
                 case BulletColor.Red:
 					vanishEffect = new EffectActor("effect/RedBulletVanish.efk");
                     break;
-                case BulletColor.Gree:
+                case BulletColor.Green:
 					vanishEffect = new EffectActor("effect/GreenBulletVanish.efk");
                     break;
                 case BulletColor.Blue:

@@ -6,7 +6,7 @@ namespace FENNOVEL
 {
     class SquamaBullet : BodyActor2D
     {
-        public enum BulletColor { Red = 0, Blue = 1, Gree = 2, Yellow = 3 };
+        public enum BulletColor { Red = 0, Blue = 1, Green = 2, Yellow = 3 };
         Vector2D InitVelocity;
         StaticSound SE_Vanish;
         EffectActor vanishEffect;
@@ -27,7 +27,7 @@ namespace FENNOVEL
                 case BulletColor.Red:
                     vanishEffect = new EffectActor("effect/RedBulletVanish.efk");
                     break;
-                case BulletColor.Gree:
+                case BulletColor.Green:
                     vanishEffect = new EffectActor("effect/GreenBulletVanish.efk");
                     break;
                 case BulletColor.Blue:

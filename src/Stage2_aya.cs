@@ -758,18 +758,18 @@ namespace FENNOVEL
                         break;
                     case 3:
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 6, 8, 3, Bullet.BulletColor.Blue, false);
-                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 0.5f, 6, 8, 4, Bullet.BulletColor.Gree, false);
+                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 0.5f, 6, 8, 4, Bullet.BulletColor.Green, false);
 
                         break;
                     case 2:
 
-                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 4, 8, 4, Bullet.BulletColor.Gree, false);
+                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 4, 8, 4, Bullet.BulletColor.Green, false);
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 2.0f / 3.0f, 4, 8, 5, Bullet.BulletColor.Red, false);
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 4.0f / 3.0f, 4, 8, 3, Bullet.BulletColor.Blue, false);
 
                         break;
                     case 1:
-                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 4, 8, 4, Bullet.BulletColor.Gree, false);
+                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 4, 8, 4, Bullet.BulletColor.Green, false);
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 2.0f / 3.0f, 4, 8, 5, Bullet.BulletColor.Red, false);
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 4.0f / 3.0f, 4, 8, 3, Bullet.BulletColor.Blue, false);
 
