@@ -273,30 +273,30 @@ namespace FENNOVEL
 			BeVanished();
 		}
 
-		public static void SpredStarBullet(Scene2D scene , Vector2D StartPosition ,
-			Vector2D TargetDirection , int BulletCout , float EachAngle ,
+		public static void SpreadStarBullet(Scene2D scene , Vector2D StartPosition ,
+			Vector2D TargetDirection , int BulletCount , float EachAngle ,
 			float BulletSpeed , Bullet.BulletType BT ,
 			Bullet.BulletColor BulletColor)
 		{
 			var Dist = TargetDirection - StartPosition;
 			var angle = -(float)Math.Atan2(Dist.Y , Dist.X);
-			Bullet.SpredStarBullet(scene , StartPosition ,
-				Expand.Rad2Deg(angle) , BulletCout , EachAngle ,
+			Bullet.SpreadStarBullet(scene , StartPosition ,
+				Expand.Rad2Deg(angle) , BulletCount , EachAngle ,
 				BulletSpeed , BT , BulletColor);
 		}
 
-		public static void SpredStarBullet(Scene2D scene , Vector2D StartPosition ,
-			float CenterAngle , int BulletCout , float EachAngle , float BulletSpeed ,
+		public static void SpreadStarBullet(Scene2D scene , Vector2D StartPosition ,
+			float CenterAngle , int BulletCount , float EachAngle , float BulletSpeed ,
 			Bullet.BulletType BT , Bullet.BulletColor BulletColor)
 		{
-			if(BulletCout < 1)
+			if(BulletCount < 1)
 				return;
 
-			if(BulletCout % 2 == 1)
+			if(BulletCount % 2 == 1)
 			{
-				for(int i = 0; i < BulletCout; ++i)
+				for(int i = 0; i < BulletCount; ++i)
 				{
-					int Index = i - (BulletCout / 2);
+					int Index = i - (BulletCount / 2);
 
 					Vector2D dir = new Vector2D();
 					dir.X = (float)Math.Cos( - Expand.Deg2Rad(CenterAngle) +
@@ -312,9 +312,9 @@ namespace FENNOVEL
 			}
 			else
 			{
-				var HalfAngle = Expand.Deg2Rad(EachAngle * ((BulletCout-1)/2f));
+				var HalfAngle = Expand.Deg2Rad(EachAngle * ((BulletCount-1)/2f));
 
-				for(int i = 0; i < BulletCout; ++i)
+				for(int i = 0; i < BulletCount; ++i)
 				{
 					Vector2D dir = new Vector2D();
 					dir.X = (float)Math.Cos(-Expand.Deg2Rad(CenterAngle) +

@@ -431,9 +431,9 @@ namespace FENNOVEL
                         if (GetPositionRate().X > 0 && GetPositionRate().X < 1)
                         {
                             if (Time / 5 % 2 == 0)
-                                SpredStarBullet(Position, player.Position, 11, 36, 3, (Bullet.BulletColor)(Time / 15 % 4));
+                                SpreadStarBullet(Position, player.Position, 11, 36, 3, (Bullet.BulletColor)(Time / 15 % 4));
                             else
-                                SpredStarBullet(Position, player.Position, 10, 36, 3, (Bullet.BulletColor)(Time / 15 % 4));
+                                SpreadStarBullet(Position, player.Position, 10, 36, 3, (Bullet.BulletColor)(Time / 15 % 4));
                             SE_Shoot2.Play(false);
                         }
 
@@ -449,9 +449,9 @@ namespace FENNOVEL
                         if (GetPositionRate().X > 0 && GetPositionRate().X < 1)
                         {
                             if (Time / 5 % 2 == 0)
-                                SpredStarBullet(Position, player.Position, 11, 36, 3, (Bullet.BulletColor)(Time / 15 % 4));
+                                SpreadStarBullet(Position, player.Position, 11, 36, 3, (Bullet.BulletColor)(Time / 15 % 4));
                             else
-                                SpredStarBullet(Position, player.Position, 10, 36, 3, (Bullet.BulletColor)(Time / 15 % 4));
+                                SpreadStarBullet(Position, player.Position, 10, 36, 3, (Bullet.BulletColor)(Time / 15 % 4));
                             SE_Shoot2.Play(false);
                         }
 
@@ -503,21 +503,21 @@ namespace FENNOVEL
             }
         }
 
-        private void SpredStarBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
+        private void SpreadStarBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
         {
             Vector2D posa = TargetDirection - StartPosition;
             float angle = -(float)(Math.Atan2(posa.Y, posa.X));
-            SpredStarBullet(StartPosition, Expand.Rad2Deg(angle), BulletCout, EachAngle, BulletSpeed, BulletColor);
+            SpreadStarBullet(StartPosition, Expand.Rad2Deg(angle), BulletCount, EachAngle, BulletSpeed, BulletColor);
         }
-        private void SpredStarBullet(Vector2D StartPosition, float CenterAngle, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
+        private void SpreadStarBullet(Vector2D StartPosition, float CenterAngle, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
         {
-            if (BulletCout < 1) return;
+            if (BulletCount < 1) return;
 
-            if (BulletCout % 2 == 1)
+            if (BulletCount % 2 == 1)
             {
-                for (int i = 0; i < BulletCout; i++)
+                for (int i = 0; i < BulletCount; i++)
                 {
-                    int step = i - (BulletCout / 2);
+                    int step = i - (BulletCount / 2);
                     Vector2D speed = new Vector2D();
                     speed.X = (float)(Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * step));
                     speed.Y = (float)(Math.Sin(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * step));
@@ -531,8 +531,8 @@ namespace FENNOVEL
             else
             {
 
-                float offset = (float)Expand.Deg2Rad(EachAngle * ((BulletCout - 1) / 2f));
-                for (int i = 0; i < BulletCout; i++)
+                float offset = (float)Expand.Deg2Rad(EachAngle * ((BulletCount - 1) / 2f));
+                for (int i = 0; i < BulletCount; i++)
                 {
                     Vector2D speed = new Vector2D();
                     speed.X = (float)(Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * i - offset));

@@ -918,23 +918,23 @@ namespace FENNOVEL
             return false;
         }
 
-        void SpredBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletType BT, Bullet.BulletColor BulletColor)
+        void SpreadBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletType BT, Bullet.BulletColor BulletColor)
         {
             Vector2D Direction = TargetDirection - StartPosition;
             float CenterAngle = (float)(-Math.Atan2(Direction.Y, Direction.X));
-            SpredBullet(StartPosition, Expand.Rad2Deg(CenterAngle), BulletCout, EachAngle, BulletSpeed, BT, BulletColor);
+            SpreadBullet(StartPosition, Expand.Rad2Deg(CenterAngle), BulletCount, EachAngle, BulletSpeed, BT, BulletColor);
         }
-        void SpredBullet(Vector2D StartPosition, float CenterAngle, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletType BT, Bullet.BulletColor BulletColor)
+        void SpreadBullet(Vector2D StartPosition, float CenterAngle, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletType BT, Bullet.BulletColor BulletColor)
         {
-            if (BulletCout < 1)
+            if (BulletCount < 1)
             {
                 return;
             }
-            if (BulletCout % 2 == 1)
+            if (BulletCount % 2 == 1)
             {
-                for (int i = 0; i < BulletCout; i++)
+                for (int i = 0; i < BulletCount; i++)
                 {
-                    int index = i - BulletCout / 2;
+                    int index = i - BulletCount / 2;
                     Vector2D BulletVelocity = new Vector2D();
                     BulletVelocity.X = (float)Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * index);
                     BulletVelocity.Y = (float)Math.Sin(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * index);
@@ -949,8 +949,8 @@ namespace FENNOVEL
             }
             else
             {
-                float offset_angle = Expand.Deg2Rad(EachAngle * ((float)(BulletCout - 1) / 2.0f));
-                for (int i = 0; i < BulletCout; i++)
+                float offset_angle = Expand.Deg2Rad(EachAngle * ((float)(BulletCount - 1) / 2.0f));
+                for (int i = 0; i < BulletCount; i++)
                 {
                     Vector2D BulletVelocity = new Vector2D();
                     BulletVelocity.X = (float)Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * i - offset_angle);

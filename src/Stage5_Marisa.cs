@@ -472,9 +472,9 @@ namespace FENNOVEL
 			if (this.cTimer.GetCurrentSate() > 0.2 && 
 				this.cTimer.GetCurrentSate() < 0.99 && 
 				base.Time % 60 == 0) {
-				this.SpredStarBullet(this.Position, this.player.Position, 11, 36f, 3f, (Bullet.BulletColor)(base.Time / 20 % 4));
+				this.SpreadStarBullet(this.Position, this.player.Position, 11, 36f, 3f, (Bullet.BulletColor)(base.Time / 20 % 4));
 				if (this.HP == 1) {
-					this.SpredStarBullet(this.Position, this.player.Position, 10, 36f, 3f, (Bullet.BulletColor)((base.Time / 20 + 1) % 4));
+					this.SpreadStarBullet(this.Position, this.player.Position, 10, 36f, 3f, (Bullet.BulletColor)((base.Time / 20 + 1) % 4));
 				}
 			}
 			if (this.cTimer.TerminalCount()) {
@@ -738,16 +738,16 @@ namespace FENNOVEL
 		{
 			if (this.HP == 3)
 			{
-				this.SpredStarBullet(this.Position, this.body.GetPosition() - this.body.GetVelocity(), 1, 0f, -5f, (Bullet.BulletColor)(base.Time / 15 % 4));
+				this.SpreadStarBullet(this.Position, this.body.GetPosition() - this.body.GetVelocity(), 1, 0f, -5f, (Bullet.BulletColor)(base.Time / 15 % 4));
 				return;
 			}
 			if (base.Time / 10 % 2 == 0)
 			{
-				this.SpredStarBullet(this.Position, this.player.Position, 11, 36f, 3f, (Bullet.BulletColor)(base.Time / 15 % 4));
+				this.SpreadStarBullet(this.Position, this.player.Position, 11, 36f, 3f, (Bullet.BulletColor)(base.Time / 15 % 4));
 			}
 			else
 			{
-				this.SpredStarBullet(this.Position, this.player.Position, 10, 36f, 3f, (Bullet.BulletColor)(base.Time / 15 % 4));
+				this.SpreadStarBullet(this.Position, this.player.Position, 10, 36f, 3f, (Bullet.BulletColor)(base.Time / 15 % 4));
 			}
 			this.SE_Shoot2.Play(false);
 		}
@@ -810,24 +810,24 @@ namespace FENNOVEL
 			}
 		}
 		
-		private void SpredStarBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
+		private void SpreadStarBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
 		{
 			Vector2D TargetVector = TargetDirection - StartPosition;
 			float CenterAngle = (float)(-(float)Math.Atan2((double)TargetVector.Y, (double)TargetVector.X));
-			this.SpredStarBullet(StartPosition, (float)Expand.Rad2Deg(CenterAngle), BulletCout, EachAngle, BulletSpeed, BulletColor);
+			this.SpreadStarBullet(StartPosition, (float)Expand.Rad2Deg(CenterAngle), BulletCount, EachAngle, BulletSpeed, BulletColor);
 		}
 		
-		private void SpredStarBullet(Vector2D StartPosition, float CenterAngle, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
+		private void SpreadStarBullet(Vector2D StartPosition, float CenterAngle, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
 		{
-			if (BulletCout < 1)
+			if (BulletCount < 1)
 			{
 				return;
 			}
-			if (BulletCout % 2 == 1)
+			if (BulletCount % 2 == 1)
 			{
-				for (int i = 0; i < BulletCout; i++)
+				for (int i = 0; i < BulletCount; i++)
 				{
-					int k = i - BulletCout / 2;
+					int k = i - BulletCount / 2;
 					Vector2D VBullet = default(Vector2D);
 					VBullet.X = (float)Math.Cos((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)k));
 					VBullet.Y = (float)Math.Sin((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)k));
@@ -838,8 +838,8 @@ namespace FENNOVEL
 				}
 				return;
 			}
-			float OffsetD = Expand.Deg2Rad(EachAngle * (((float)BulletCout - 1f) / 2f));
-			for (int j = 0; j < BulletCout; j++)
+			float OffsetD = Expand.Deg2Rad(EachAngle * (((float)BulletCount - 1f) / 2f));
+			for (int j = 0; j < BulletCount; j++)
 			{
 				Vector2D V = default(Vector2D);
 				V.X = (float)Math.Cos((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)j - OffsetD));
