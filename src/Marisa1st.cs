@@ -11,7 +11,7 @@ namespace FENNOVEL
         {
             Stand_Wait,
             Jump,
-            Attack_Dammaku,
+            Attack_Danmaku,
             Attack_Laser,
             FlyingToOut,
             FlyingAttack,
@@ -30,8 +30,8 @@ namespace FENNOVEL
         Random rnd;
         ActionState CurrentState;
         Player player;
-        int AttackCout;
-        EffectActor BlazigStar, miniLazer;
+        int AttackCount;
+        EffectActor BlazingStar, miniLaser;
         ActionState NextState;
         bool CheckCollision = true;
         List<Bullet> bulletList = new List<Bullet>();
@@ -80,8 +80,8 @@ namespace FENNOVEL
             body.EnableGravityEffect(true);
             Position = body.GetPosition();
             CheckCollision = true;
-            BlazigStar.Stop();
-            miniLazer.Stop();
+            BlazingStar.Stop();
+            miniLaser.Stop();
 
             NextState = ActionState.FlyingToOut;
         }
@@ -89,14 +89,14 @@ namespace FENNOVEL
         {
 
             body.EnableGravityEffect(true);
-            BlazigStar = new EffectActor("effect/BlazingStar.efk");
+            BlazingStar = new EffectActor("effect/BlazingStar.efk");
 
-            BlazigStar.SetSize(new Vector2D(5, 5));
-            Scene.AddActor(BlazigStar);
+            BlazingStar.SetSize(new Vector2D(5, 5));
+            Scene.AddActor(BlazingStar);
 
-            miniLazer = new EffectActor("effect/Marisa_Laser.efk");
-            miniLazer.SetSize(new Vector2D(5, 5));
-            Scene.AddActor(miniLazer);
+            miniLaser = new EffectActor("effect/Marisa_Laser.efk");
+            miniLaser.SetSize(new Vector2D(5, 5));
+            Scene.AddActor(miniLaser);
         }
         protected override void ChangeAnimation()
         {
@@ -239,20 +239,20 @@ namespace FENNOVEL
             }
             else if (cTimer.GetCurrentSate() > 0.1f && !cTimer.TerminalCount())
             {
-                const float lazarLen = 1000;
-                float offset = lazarLen / 2;
+                const float laserLength = 1000;
+                float offset = laserLength / 2;
 
                 if (EnemyDirection == Common.Direction.Left) offset = -offset;
-                if (!miniLazer.IsPlaying())
+                if (!miniLaser.IsPlaying())
                 {
-                    if (EnemyDirection == Common.Direction.Right) miniLazer.SetRotation(0, 0, 0);
-                    else miniLazer.SetRotation(0, 0, 180);
-                    miniLazer.Play(Position + new Vector2D(0, 5), false);
+                    if (EnemyDirection == Common.Direction.Right) miniLaser.SetRotation(0, 0, 0);
+                    else miniLaser.SetRotation(0, 0, 180);
+                    miniLaser.Play(Position + new Vector2D(0, 5), false);
                 }
                 if (cTimer.GetCurrentSate() > 0.8 && !cTimer.TerminalCount())
                 {
                     ObjectAttribute attr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.ALL, Team.ALL, body.GetShape().Group);
-                    CollisionObject[] COPs = GetHitRectangleObjects(Position + body.GetVelocity() + new Vector2D(offset, 0), new Vector2D(lazarLen, 5), attr, body.GetShape(), true);
+                    CollisionObject[] COPs = GetHitRectangleObjects(Position + body.GetVelocity() + new Vector2D(offset, 0), new Vector2D(laserLength, 5), attr, body.GetShape(), true);
                     foreach (CollisionObject COp in COPs)
                     {
                         if (COp != null)
@@ -296,8 +296,8 @@ namespace FENNOVEL
             body.SetVelocityZero();
             Position = body.GetPosition();
             CheckCollision = true;
-            BlazigStar.Stop();
-            miniLazer.Stop();
+            BlazingStar.Stop();
+            miniLaser.Stop();
             IsHitToPlayer = false;
 
             if (Position.X > player.Position.X) EnemyDirection = Common.Direction.Left;
@@ -368,13 +368,13 @@ namespace FENNOVEL
                     switch(HP)
                     {
                         case 3:
-                            AttackCout = 1;
+                            AttackCount = 1;
                             break;
                         case 2:
-                            AttackCout = 3;
+                            AttackCount = 3;
                             break;
                         case 1:
-                            AttackCout = 3;
+                            AttackCount = 3;
                             break;
                     }
                     cTimer = new TimeCouter(3000);
@@ -392,7 +392,7 @@ namespace FENNOVEL
                 else EnemyDirection = Common.Direction.Right;
                 body.EnableGravityEffect(false);
                 body.SetVelocityZero();
-                Vector2D mapcout = (this.Scene as EntityStageScene).GetMapSizeCount() * 64f;
+                Vector2D mapSize = (this.Scene as EntityStageScene).GetMapSizeCount() * 64f;
                 float SetX = 0;
                 if (GetPositionRate().X < 0)
                 {
@@ -400,13 +400,13 @@ namespace FENNOVEL
                 }
                 else
                 {
-                    SetX = mapcout.X + 64f;
+                    SetX = mapSize.X + 64f;
                 }
-                body.SetPosition(new Vector2D(SetX, ((float)rnd.NextDouble() * 0.1f + 0.15f) * mapcout.Y));
+                body.SetPosition(new Vector2D(SetX, ((float)rnd.NextDouble() * 0.1f + 0.15f) * mapSize.Y));
             }
             if (cTimer.TerminalCount())
             {
-                if (--AttackCout <= 0)
+                if (--AttackCount <= 0)
                 {
 
                     CurrentState = ActionState.FlyingBack;
@@ -476,7 +476,7 @@ namespace FENNOVEL
                 if (GetPositionRate().X > 0.5f) EnemyDirection = Common.Direction.Left;
                 else EnemyDirection = Common.Direction.Right;
                 body.EnableGravityEffect(false);
-                Vector2D mapcout = (this.Scene as EntityStageScene).GetMapSizeCount() * 64f;
+                Vector2D mapSize = (this.Scene as EntityStageScene).GetMapSizeCount() * 64f;
                 float SetX = 0;
                 if (GetPositionRate().X < 0)
                 {
@@ -484,11 +484,11 @@ namespace FENNOVEL
                 }
                 else
                 {
-                    SetX = mapcout.X + 64f;
+                    SetX = mapSize.X + 64f;
                 }
                 body.SetPosition(new Vector2D(SetX, body.GetPosition().Y));
 
-                Vector2D targetCenter = mapcout / 2;
+                Vector2D targetCenter = mapSize / 2;
                 Vector2D speed = targetCenter - body.GetPosition();
                 speed.Normalize();
                 body.SetVelocity((float)7 * speed);
@@ -505,8 +505,8 @@ namespace FENNOVEL
 
         private void SpreadStarBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
         {
-            Vector2D posa = TargetDirection - StartPosition;
-            float angle = -(float)(Math.Atan2(posa.Y, posa.X));
+            Vector2D dist = TargetDirection - StartPosition;
+            float angle = -(float)(Math.Atan2(dist.Y, dist.X));
             SpreadStarBullet(StartPosition, Expand.Rad2Deg(angle), BulletCount, EachAngle, BulletSpeed, BulletColor);
         }
         private void SpreadStarBullet(Vector2D StartPosition, float CenterAngle, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)

@@ -13,11 +13,11 @@ namespace FENNOVEL
 		
 		private Player player;
 		
-		private int AttackCout;
+		private int AttackCount;
 		
-		private EffectActor BlazigStar;
+		private EffectActor BlazingStar;
 		
-		private EffectActor Effect_MastaerSpark;
+		private EffectActor Effect_MasterSpark;
 		
 		private EffectActor Effect_Gurd;
 		
@@ -106,7 +106,7 @@ namespace FENNOVEL
 
 		public override void EnterRoom()
 		{
-			this.BlazigStar.Stop();
+			this.BlazingStar.Stop();
 			this.player = ((EntityStageScene)base.Scene).player;
 			this.CurrentState = ActionState.Stand_Wait;
 			this.cTimer = new TimeCouter(4000);
@@ -120,13 +120,13 @@ namespace FENNOVEL
 		
 		protected override void Init()
 		{
-			this.Effect_MastaerSpark = new EffectActor("effect/MasterSpark.efk");
-			this.Effect_MastaerSpark.SetSize(new Vector2D(10f, 10f));
-			base.Scene.AddActor(this.Effect_MastaerSpark);
+			this.Effect_MasterSpark = new EffectActor("effect/MasterSpark.efk");
+			this.Effect_MasterSpark.SetSize(new Vector2D(10f, 10f));
+			base.Scene.AddActor(this.Effect_MasterSpark);
 			this.body.EnableGravityEffect(true);
-			this.BlazigStar = new EffectActor("effect/BlazingStar.efk");
-			this.BlazigStar.SetSize(new Vector2D(5f, 5f));
-			base.Scene.AddActor(this.BlazigStar);
+			this.BlazingStar = new EffectActor("effect/BlazingStar.efk");
+			this.BlazingStar.SetSize(new Vector2D(5f, 5f));
+			base.Scene.AddActor(this.BlazingStar);
 			new EffectActor("effect/Flan_Fire.efk");
 			this.Effect_Gurd = new EffectActor("effect/Tenshi_Guard.efk");
 			this.Effect_Gurd.SetSize(new Vector2D(5f, 5f));
@@ -445,14 +445,14 @@ namespace FENNOVEL
 				if (this.GetPositionRate().X < 0.5)
 				{
 					this.EnemyDirection = Common.Direction.Right;
-					this.Effect_MastaerSpark.SetRotation(0f, 0f, 0f);
-					this.Effect_MastaerSpark.Play(this.Position + new Vector2D(10f, 0f), false);
+					this.Effect_MasterSpark.SetRotation(0f, 0f, 0f);
+					this.Effect_MasterSpark.Play(this.Position + new Vector2D(10f, 0f), false);
 				}
 				else
 				{
-					this.Effect_MastaerSpark.SetRotation(0f, 0f, 180f);
+					this.Effect_MasterSpark.SetRotation(0f, 0f, 180f);
 					this.EnemyDirection = Common.Direction.Left;
-					this.Effect_MastaerSpark.Play(this.Position + new Vector2D(-10f, 0f), false);
+					this.Effect_MasterSpark.Play(this.Position + new Vector2D(-10f, 0f), false);
 				}
 			}
 			float Sign = 1f;
@@ -613,11 +613,11 @@ namespace FENNOVEL
 				this.CurrentState = ActionState.FlyingAttack;
 				if (this.HP != 3)
 				{
-					this.AttackCout = 3;
+					this.AttackCount = 3;
 				}
 				else
 				{
-					this.AttackCout = 7;
+					this.AttackCount = 7;
 				}
 				this.cTimer = new TimeCouter(3000);
 			}
@@ -660,9 +660,9 @@ namespace FENNOVEL
 			}
 			if (this.cTimer.TerminalCount())
 			{
-				this.BlazigStar.Stop();
-				this.AttackCout--;
-				if (this.AttackCout <= 0)
+				this.BlazingStar.Stop();
+				this.AttackCount--;
+				if (this.AttackCount <= 0)
 				{
 					this.CurrentState = ActionState.FlyingBack;
 				}
@@ -696,14 +696,14 @@ namespace FENNOVEL
 					{
 						this.BlazingBullet();
 					}
-					if (this.BlazigStar.IsPlaying())
+					if (this.BlazingStar.IsPlaying())
 					{
-						this.BlazigStar.SetRotation(0f, 0f, 180f);
-						this.BlazigStar.SetBasePosition(this.Position);
+						this.BlazingStar.SetRotation(0f, 0f, 180f);
+						this.BlazingStar.SetBasePosition(this.Position);
 					}
 					else
 					{
-						this.BlazigStar.Play(this.Position, false);
+						this.BlazingStar.Play(this.Position, false);
 					}
 				}
 				else
@@ -722,13 +722,13 @@ namespace FENNOVEL
 					{
 						this.BlazingBullet();
 					}
-					if (this.BlazigStar.IsPlaying())
+					if (this.BlazingStar.IsPlaying())
 					{
-						this.BlazigStar.SetRotation(0f, 0f, 0f);
-						this.BlazigStar.SetBasePosition(this.Position);
+						this.BlazingStar.SetRotation(0f, 0f, 0f);
+						this.BlazingStar.SetBasePosition(this.Position);
 						return;
 					}
-					this.BlazigStar.Play(this.Position, false);
+					this.BlazingStar.Play(this.Position, false);
 				}
 				return;
 			}
@@ -890,7 +890,7 @@ namespace FENNOVEL
 			this.body.SetVelocityZero();
 			this.Position = this.body.GetPosition();
 			this.CheckCollision = true;
-			this.BlazigStar.Stop();
+			this.BlazingStar.Stop();
 			this.IsHitToPlayer = false;
 			if (this.Position.X > this.player.Position.X)
 			{
@@ -940,7 +940,7 @@ namespace FENNOVEL
 		{
 			Stand_Wait,
 			Jump,
-			Attack_Dammaku,
+			Attack_Danmaku,
 			Attack_Laser,
 			FlyingToOut,
 			FlyingAttack,
