@@ -53,7 +53,7 @@ namespace FENNOVEL
 
         Player player;
         EffectActor Effect_flan;//突進中のエフェクト
-        EffectActor Effect_Gurd;//防御されたよ　のエフェクト
+        EffectActor Effect_Guard;//防御されたよ　のエフェクト
 
         int D1Count;
         bool SwitchBack;
@@ -145,9 +145,9 @@ namespace FENNOVEL
             Effect_flan = new EffectActor("effect/RemiliaFlash.efk");
             Effect_flan.SetSize(new Vector2D(2f,2f));
             Scene.AddActor(Effect_flan);
-            Effect_Gurd=new EffectActor("effect/DashWhite.efk");
-            Effect_Gurd.SetSize(new Vector2D(5f,5f));
-            Scene.AddActor(Effect_Gurd);
+            Effect_Guard=new EffectActor("effect/DashWhite.efk");
+            Effect_Guard.SetSize(new Vector2D(5f,5f));
+            Scene.AddActor(Effect_Guard);
         }
 
         protected override void ChangeAnimation()
@@ -511,17 +511,17 @@ namespace FENNOVEL
             {
                 return;
             }
-            if (!Effect_Gurd.IsPlaying())
+            if (!Effect_Guard.IsPlaying())
             {
                 if (body.GetPosition().X > Reason.GetBody().GetPosition().X)
                 {
-                    Effect_Gurd.SetRotation(0, 0, 0);
-                    Effect_Gurd.Play(Reason.Position,false);
+                    Effect_Guard.SetRotation(0, 0, 0);
+                    Effect_Guard.Play(Reason.Position,false);
                 }
                 else
                 {
-                    Effect_Gurd.SetRotation(0, 0, 180);
-                    Effect_Gurd.Play(Reason.Position + new Vector2D(10, 0),false);
+                    Effect_Guard.SetRotation(0, 0, 180);
+                    Effect_Guard.Play(Reason.Position + new Vector2D(10, 0),false);
                 }
             }
         }

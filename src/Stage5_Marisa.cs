@@ -19,11 +19,11 @@ namespace FENNOVEL
 		
 		private EffectActor Effect_MasterSpark;
 		
-		private EffectActor Effect_Gurd;
+		private EffectActor Effect_Guard;
 		
 		private StaticSound SE_Maspa;
 		
-		private StaticSound SE_Gurd;
+		private StaticSound SE_Guard;
 		
 		private int interval;
 		
@@ -38,7 +38,7 @@ namespace FENNOVEL
 			base.MAXNejiTimer = 10;
 			SE_BulletVanish = SoundManager.CreateStaticSound("se/Boss/TamaKieru.wav", 30, Option.MaxSEVolume, false);
 			SE_Maspa = SoundManager.CreateStaticSound("se/Boss/Maspa.wav", 2, Option.MaxSEVolume * 1.5f, false);
-			SE_Gurd = SoundManager.CreateStaticSound("se/Boss/gakin.wav", 5, Option.MaxSEVolume, false);
+			SE_Guard = SoundManager.CreateStaticSound("se/Boss/gakin.wav", 5, Option.MaxSEVolume, false);
 		}
 		
 		protected override void SetTexture()
@@ -128,9 +128,9 @@ namespace FENNOVEL
 			this.BlazingStar.SetSize(new Vector2D(5f, 5f));
 			base.Scene.AddActor(this.BlazingStar);
 			new EffectActor("effect/Flan_Fire.efk");
-			this.Effect_Gurd = new EffectActor("effect/Tenshi_Guard.efk");
-			this.Effect_Gurd.SetSize(new Vector2D(5f, 5f));
-			base.Scene.AddActor(this.Effect_Gurd);
+			this.Effect_Guard = new EffectActor("effect/Tenshi_Guard.efk");
+			this.Effect_Guard.SetSize(new Vector2D(5f, 5f));
+			base.Scene.AddActor(this.Effect_Guard);
 		}
 
 		protected override void ChangeAnimation()
@@ -868,8 +868,8 @@ namespace FENNOVEL
 		{
 			if (this.CurrentState == ActionState.MasterSpark)
 			{
-				this.SE_Gurd.Play(false);
-				this.Effect_Gurd.Play(this.Position, false);
+				this.SE_Guard.Play(false);
+				this.Effect_Guard.Play(this.Position, false);
 				return;
 			}
 			if (this.CurrentState  == ActionState.Damaged)

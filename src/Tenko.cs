@@ -16,14 +16,14 @@ namespace FENNOVEL
 Wait, 
 Damaged, 
 Dead, 
-Gurd, 
+Guard, 
 HoppingAttack, 
 FallAttack_Ready, 
 FallAttack_Fall, 
 FallAttack_Swing, 
-SwardAttack_Near, 
-SwardAttack_Charge, 
-SwardAttack_Swing, 
+SwordAttack_Near, 
+SwordAttack_Charge, 
+SwordAttack_Swing, 
 HangekiReady, 
 HangekiAttack, 
 SummonKaname,
@@ -50,11 +50,11 @@ SummonKaname,
 
         private Player player;
 
-        private readonly Vector2D CenterOffcet2;
+        private readonly Vector2D CenterOffset2;
 
         private bool CheckCollision = true;
 
-private Vector2D offcetPosition;
+private Vector2D offsetPosition;
 
         private BaseActor2D KanameIshi;
 
@@ -70,11 +70,11 @@ private Vector2D offcetPosition;
 
         private ShakeControler Shake;
 
-        EffectActor Effect_Gurd;
+        EffectActor Effect_Guard;
 
         EffectActor Effect_Sword;
 
-        StaticSound SE_Gurd;
+        StaticSound SE_Guard;
 
         private Vector2D FallTarget;
 
@@ -90,9 +90,9 @@ private Vector2D offcetPosition;
             SE_Dosun = SoundManager.CreateStaticSound("se/Boss/Dosun.wav", 10, Option.MaxSEVolume, false);
             Effect_Damage = new EffectActor("effect/Damage2.efk");
             BodySize = new Point2D(42, 94);
-            CenterOffcet2 = new Vector2D(0f, 17f);
+            CenterOffset2 = new Vector2D(0f, 17f);
             MAXNejiTimer = 5;
-            SE_Gurd = SoundManager.CreateStaticSound("se/Boss/gakin.wav", 5, Option.MaxSEVolume, false);
+            SE_Guard = SoundManager.CreateStaticSound("se/Boss/gakin.wav", 5, Option.MaxSEVolume, false);
         }
 
         protected override void SetTexture()
@@ -169,7 +169,7 @@ private Vector2D offcetPosition;
             this.body.EnableGravityEffect(true);
             Position = body.GetPosition();
             Effect_Damage.Stop();
-            Effect_Gurd.Stop();
+            Effect_Guard.Stop();
             CurrentState = ActionState.Wait;
             cTimer = new TimeCouter(2000);
             Shake = ((EntityStageScene)Scene).Shake;
@@ -185,9 +185,9 @@ private Vector2D offcetPosition;
             KanameIshi.CenterOffset =new Vector2D(0f,-27f);
             Scene.AddActor(KanameIshi);
 
-            Effect_Gurd = new EffectActor("effect/Tenshi_Guard.efk");
-            Effect_Gurd.SetSize(new Vector2D(5f, 5f));
-            Scene.AddActor(Effect_Gurd);
+            Effect_Guard = new EffectActor("effect/Tenshi_Guard.efk");
+            Effect_Guard.SetSize(new Vector2D(5f, 5f));
+            Scene.AddActor(Effect_Guard);
             Effect_Sword = new EffectActor("effect/Tenshi_Sword.efk");
             Scene.AddActor(Effect_Sword);
             EffectActor Effect_Hit = new EffectActor("effect/Tenshi_Hit.efk");
@@ -222,7 +222,7 @@ private Vector2D offcetPosition;
                 case ActionState.HoppingAttack:
                 case ActionState.FallAttack_Ready:
                 case ActionState.SummonKaname:
-                    offcetPosition = new Vector2D();
+                    offsetPosition = new Vector2D();
                     if (player.Position.X > Position.X)
                     {
                         EnemyDirection = Common.Direction.Right;
@@ -241,8 +241,8 @@ private Vector2D offcetPosition;
 
                     }
                     break;
-case ActionState.Gurd:
-                    offcetPosition = new Vector2D();
+case ActionState.Guard:
+                    offsetPosition = new Vector2D();
                     if (EnemyDirection == Common.Direction.Right)
                     {
                         this.Src = animationsTextures[(int)animations.StandRight][Time / 10 % 3];
@@ -259,12 +259,12 @@ case ActionState.Gurd:
                     {
                         if (!AnimationSwing)
                         {
-                            offcetPosition = new Vector2D(0f, 32f);
+                            offsetPosition = new Vector2D(0f, 32f);
                             this.Src = animationsTextures[(int)animations.ReadySwingRight][Time / 10 % 3];
                         }
                         else
                         {
-                            offcetPosition = new Vector2D();
+                            offsetPosition = new Vector2D();
                             this.Src = animationsTextures[(int)animations.VerticalSwingRight][0];
                         }
                     }
@@ -272,43 +272,43 @@ case ActionState.Gurd:
                     {
                         if (!AnimationSwing)
                         {
-                            offcetPosition = new Vector2D(0f, 32f);
+                            offsetPosition = new Vector2D(0f, 32f);
                             this.Src = animationsTextures[(int)animations.ReadySwingLeft][Time / 10 % 3];
                         }
                         else
                         {
-                            offcetPosition = new Vector2D();
+                            offsetPosition = new Vector2D();
                             this.Src = animationsTextures[(int)animations.VerticalSwingLeft][0];
                         }
                     }
                     break;
-                case ActionState.SwardAttack_Charge:
+                case ActionState.SwordAttack_Charge:
                     if (EnemyDirection == Common.Direction.Right)
                     {
-                        offcetPosition = new Vector2D(0f, 32f);
+                        offsetPosition = new Vector2D(0f, 32f);
                         this.Src = animationsTextures[(int)animations.ReadySwingRight][Time / 10 % 3];
                     }
                     else
                     {
-                        offcetPosition = new Vector2D(0f, 32f);
+                        offsetPosition = new Vector2D(0f, 32f);
                         this.Src = animationsTextures[(int)animations.ReadySwingLeft][Time / 10 % 3];
                     }
                     break;
-                case ActionState.SwardAttack_Swing:
+                case ActionState.SwordAttack_Swing:
                     if (EnemyDirection == Common.Direction.Right)
                     {
-                        offcetPosition = new Vector2D();
+                        offsetPosition = new Vector2D();
                         this.Src = animationsTextures[(int)animations.VerticalSwingRight][0];
                     }
                     else
                     {
-                        offcetPosition = new Vector2D();
+                        offsetPosition = new Vector2D();
                         this.Src = animationsTextures[(int)animations.VerticalSwingLeft][0];
                     }
                     break;
                 case ActionState.Damaged:
                 case ActionState.Dead:
-                    offcetPosition = new Vector2D();
+                    offsetPosition = new Vector2D();
                     if (EnemyDirection == Common.Direction.Right)
                     {
                         this.Src = animationsTextures[(int)animations.DamageRight][0];
@@ -320,7 +320,7 @@ case ActionState.Gurd:
                     }
                     break;
             }
-            CenterOffset = offcetPosition + CenterOffcet2;
+            CenterOffset = offsetPosition + CenterOffset2;
         }
 
 public override void NewOnUpdate()
@@ -345,7 +345,7 @@ public override void NewOnUpdate()
                     ActionFallReady();
                     break;
                 case ActionState.FallAttack_Fall:
-                    ActionFallaFall();
+                    ActionFallFall();
                     break;
                 case ActionState.FallAttack_Swing:
                     ActionFallSwing();
@@ -353,20 +353,20 @@ public override void NewOnUpdate()
                 case ActionState.HoppingAttack:
                     ActionHoppingAttack();
                     break;
-                case ActionState.SwardAttack_Near:
-                    ActionSwardNear();
+                case ActionState.SwordAttack_Near:
+                    ActionSwordNear();
                     break;
-                case ActionState.SwardAttack_Charge:
-                    ActionSwardReady();
+                case ActionState.SwordAttack_Charge:
+                    ActionSwordReady();
                     break;
-                case ActionState.SwardAttack_Swing:
-                    ActionSwardSwing();
+                case ActionState.SwordAttack_Swing:
+                    ActionSwordSwing();
                     break;
                 case ActionState.SummonKaname:
                     ActionSummonKanameishi();
                     break;
-                case ActionState.Gurd:
-                    ActionGurd();
+                case ActionState.Guard:
+                    ActionGuard();
                     break;
                 case ActionState.Damaged:
                     ActionDamaged();
@@ -386,7 +386,7 @@ public override void NewOnUpdate()
 
             if (HP == 1)
             {
-                MotionBlur MB = new MotionBlur(Position - (offcetPosition + CenterOffcet2), this.Texture, this.Src, 0f, DrawingPriority - 1, Color.Red, 10);
+                MotionBlur MB = new MotionBlur(Position - (offsetPosition + CenterOffset2), this.Texture, this.Src, 0f, DrawingPriority - 1, Color.Red, 10);
                 Scene.AddActor(MB);
             }
         }
@@ -406,12 +406,12 @@ private bool TouchToFixed()
             {
                 if(Expand.LengthLessThanValue(Position,player.Position,70))
                 {
-                    CurrentState = ActionState.SwardAttack_Charge;
+                    CurrentState = ActionState.SwordAttack_Charge;
                     cTimer = new TimeCouter(700);
                 }
                 else if (player.GetPositionRate().Y < 0.5f)
                 {
-                    CurrentState = ActionState.SwardAttack_Near;
+                    CurrentState = ActionState.SwordAttack_Near;
                     cTimer = new TimeCouter(2000);
                     return;
                 }
@@ -455,7 +455,7 @@ private bool TouchToFixed()
                 CheckCollision = true;
             }
         }
-        public void ActionFallaFall()
+        public void ActionFallFall()
         {
 
             if (cTimer.InitFlag)
@@ -525,13 +525,13 @@ private bool TouchToFixed()
                 {
                     if (player.GetPositionRate().Y < 0.5f)
                     {
-                        CurrentState = ActionState.SwardAttack_Near;
+                        CurrentState = ActionState.SwordAttack_Near;
                         cTimer = new TimeCouter(2000);
                         return;
                     }
                     if (Expand.LengthLessThanValue(Position, player.Position, 100))
                     {
-                        CurrentState = ActionState.SwardAttack_Charge;
+                        CurrentState = ActionState.SwordAttack_Charge;
                         cTimer = new TimeCouter(1000);
                         return;
                     }
@@ -630,7 +630,7 @@ private bool TouchToFixed()
                     body.EnableGravityEffect(true);
                     if (player.GetPositionRate().Y < 0.5f)
                     {
-                        CurrentState = ActionState.SwardAttack_Near;
+                        CurrentState = ActionState.SwordAttack_Near;
                         cTimer = new TimeCouter(2000);
                     }
                     else
@@ -660,7 +660,7 @@ private bool TouchToFixed()
             }
 
         }
-        private void ActionSwardNear()
+        private void ActionSwordNear()
         {
             if (cTimer.GetInitFlagStateAndSetFlagFlase())
             {
@@ -683,11 +683,11 @@ private bool TouchToFixed()
             if (Expand.LengthLessThanValue(Position, target, 32)|| cTimer.TerminalCount())
             {
                 body.SetVelocityZero();
-                CurrentState = ActionState.SwardAttack_Charge;
+                CurrentState = ActionState.SwordAttack_Charge;
                 cTimer = new TimeCouter(700);
             }
         }
-        private void ActionSwardReady()
+        private void ActionSwordReady()
         {
             if (cTimer.GetInitFlagStateAndSetFlagFlase())
             {
@@ -705,11 +705,11 @@ private bool TouchToFixed()
             }
             if (cTimer.TerminalCount())
             {
-                CurrentState = ActionState.SwardAttack_Swing;
+                CurrentState = ActionState.SwordAttack_Swing;
                 cTimer = new TimeCouter(250);
             }
         }
-        private void ActionSwardSwing()
+        private void ActionSwordSwing()
         {
             if (cTimer.GetInitFlagStateAndSetFlagFlase())
             {
@@ -727,7 +727,7 @@ private bool TouchToFixed()
                 }
 
             }
-            SwardAttack(EnemyDirection,new Vector2D(130,80));
+            SwordAttack(EnemyDirection,new Vector2D(130,80));
 
             if (cTimer.TerminalCount())
             {
@@ -738,7 +738,7 @@ private bool TouchToFixed()
 
         }
 
-        private void ActionGurd()
+        private void ActionGuard()
         {
             if (cTimer.InitFlag)
             {
@@ -769,7 +769,7 @@ private bool TouchToFixed()
             }
         }
 
-        private void SwardAttack(Common.Direction Dir, Vector2D size)
+        private void SwordAttack(Common.Direction Dir, Vector2D size)
         {
             int DirInt = 1;
             if (Dir == Common.Direction.Left)
@@ -836,10 +836,10 @@ private bool TouchToFixed()
                 }
                 else
                 {
-                    if (!Effect_Gurd.IsPlaying())
+                    if (!Effect_Guard.IsPlaying())
                     {
-                        SE_Gurd.Play(false);
-                        Effect_Gurd.Play(Reason.Position + new Vector2D(10f, 0f), false);
+                        SE_Guard.Play(false);
+                        Effect_Guard.Play(Reason.Position + new Vector2D(10f, 0f), false);
                     }
                 }
             }
