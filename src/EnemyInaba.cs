@@ -11,7 +11,7 @@ namespace FENNOVEL
         readonly int ShootCount;
         readonly int WaitCount;
 
-        StaticSound HasshSE;
+        StaticSound HasshaSE;
         bool IsShooting;
         int WaitingCount;
         int HasshaAnime;
@@ -37,7 +37,7 @@ namespace FENNOVEL
           
             VanishEffect = new EffectActor("effect/BreakUnit.efk");
             vanishSE = SoundManager.CreateStaticSound("se/enemy/EnemyRefrect.wav", 10, Option.MaxSEVolume, false);
-            HasshSE = SoundManager.CreateStaticSound("se/enemy/Ninjin.wav", 10, Option.MaxSEVolume * 0.5f, false);
+            HasshaSE = SoundManager.CreateStaticSound("se/enemy/Ninjin.wav", 10, Option.MaxSEVolume * 0.5f, false);
             new CarrotBullet(this.Position, new Vector2D());
         }
 
@@ -529,7 +529,7 @@ namespace FENNOVEL
                         }
                         CarrotBullet NewCarrot = new CarrotBullet(Position, Velocity);
                         this.Scene.AddActor(NewCarrot);
-                        HasshSE.Play();
+                        HasshaSE.Play();
                     }
                 }
                 else

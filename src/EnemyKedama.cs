@@ -16,11 +16,11 @@ namespace FENNOVEL
         EffectActor VanishEffect;
         StaticSound vanishSE;
 
-        int IgnorTimer = 30; //おいしょで飛ばして数秒、おばけちゃんにぶつからないように
+        int IgnoreTimer = 30; //おいしょで飛ばして数秒、おばけちゃんにぶつからないように
 
-        public EnemyKedama(Vector2D InitPos, bool StopByCriff = false)
+        public EnemyKedama(Vector2D InitPos, bool stopByCliff = false)
         {
-            this.StopByCliff = StopByCriff;
+            this.StopByCliff = stopByCliff;
             InitPositon = InitPos;
             //各基礎データ
             Position = InitPositon;
@@ -73,9 +73,9 @@ namespace FENNOVEL
             //プレイヤーに接触してないか？
             CheckPlayerHit();
             //他の敵に接触してないか?
-            if (IgnorTimer > 0)
+            if (IgnoreTimer > 0)
             {
-                IgnorTimer--;
+                IgnoreTimer--;
             }
             else
             {
@@ -417,7 +417,7 @@ namespace FENNOVEL
         //持たれたとき
         public override BodyActor2D CatchActor()
         {
-            IgnorTimer = 0;
+            IgnoreTimer = 0;
             IsTaking = true;
             return this;
         }
@@ -495,7 +495,7 @@ namespace FENNOVEL
             IsFlying = true;
             body.EnableGravityEffect(false);
             IsTaking = false;
-            IgnorTimer = 120;
+            IgnoreTimer = 120;
             FixeRightLeftPosition = false;
             if (dir == Common.Direction.Right)
             {

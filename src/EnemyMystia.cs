@@ -6,7 +6,7 @@ namespace FENNOVEL
     class EnemyMystia : BodyActor2D
     {
         Common.Direction EnemyDirect;
-        bool IsPralysis;
+        bool IsParalysis;
         public EnemyMystia(Vector2D InitPos)
         {
             InitPositon = InitPos;
@@ -35,7 +35,7 @@ namespace FENNOVEL
         }
         public override void EnterRoom()
         {
-            IsPralysis = false;
+            IsParalysis = false;
         }
 
         public override void ExitRoom()
@@ -44,7 +44,7 @@ namespace FENNOVEL
         }
         public override void OnUpdate()
         {
-            if (IsPralysis)
+            if (IsParalysis)
             {
                 body.GetShape().IsHit = false;
             }
@@ -67,7 +67,7 @@ namespace FENNOVEL
         
         public void CheckPlayerHit()
         {
-            if (IsPralysis )
+            if (IsParalysis )
             {
                 return;
             }
@@ -91,7 +91,7 @@ namespace FENNOVEL
 
         public void ChangeAnimation()
         {
-            if (!IsPralysis)
+            if (!IsParalysis)
             {
                 CenterOffset = new Vector2D(0, 0);
                 if (GetPlayer().Position.X - Position.X > 0)
@@ -126,7 +126,7 @@ namespace FENNOVEL
         }
         public override void Damage()
         {
-            IsPralysis = true;
+            IsParalysis = true;
         }
     }
 }

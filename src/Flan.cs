@@ -31,7 +31,7 @@ namespace FENNOVEL
             CloseToPlayer,
             Kagome,
             ThrowLaevatein_Ready,
-            ThrowLeavatein_Throw,
+            ThrowLaevatein_Throw,
             Danmaku1
         }
 
@@ -199,7 +199,7 @@ namespace FENNOVEL
                         Src = animationsTextures[(int)animations.KamaeLeft][Time / 3 % 3];
                     }
                     break;
-                case ActionState.ThrowLeavatein_Throw:
+                case ActionState.ThrowLaevatein_Throw:
                     if (EnemyDirection == Common.Direction.Right)
                     {
                         CenterOffset = new Vector2D(0, 0);
@@ -256,14 +256,14 @@ namespace FENNOVEL
                 case ActionState.ThrowLaevatein_Ready:
                     ThrowLaevatein_Ready();
                     break;
-                case ActionState.ThrowLeavatein_Throw:
-                    ThrwoLaevatein_Throw();
+                case ActionState.ThrowLaevatein_Throw:
+                    ThrowLaevatein_Throw();
                     break;
                 case ActionState.Kagome:
                     ActionKagome();
                     break;
                 case ActionState.Danmaku1:
-                    Dammmaku1();
+                    Danmaku1();
                     break;
             }
             ChangeAnimation();
@@ -398,13 +398,13 @@ namespace FENNOVEL
             }
             if (cTimer.TerminalCount())
             {
-                CurrentState = ActionState.ThrowLeavatein_Throw;
+                CurrentState = ActionState.ThrowLaevatein_Throw;
                 cTimer = new TimeCouter(100);
             }
         }
 
         //レーヴァテイン投擲
-        private void ThrwoLaevatein_Throw()
+        private void ThrowLaevatein_Throw()
         {
             if (cTimer.InitFlag)
             {
@@ -422,7 +422,7 @@ namespace FENNOVEL
 
       
 
-        private void Dammmaku1()
+        private void Danmaku1()
         {
             int BulletCount = 15;
             float BulletRadian = 360 / BulletCount;

@@ -17,9 +17,9 @@ namespace FENNOVEL
         private int BombCount;
         private ShanghaiDollGenerator Parent;
         private ExplosionBig exp;
-        public ShanghaiDoll(Vector2D InitPos, int BombCount, ShanghaiDollGenerator Parent, bool StopByCriff = false)
+        public ShanghaiDoll(Vector2D InitPos, int BombCount, ShanghaiDollGenerator Parent, bool stopByCliff = false)
         {
-            StopByCliff = StopByCriff;
+            StopByCliff = stopByCliff;
             this.Parent = Parent;
             this.BombCount = BombCount;
             InitPositon = InitPos;
