@@ -105,8 +105,8 @@ namespace FENNOVEL
                 return;
             }
 
-            Vector2D i3 = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
-            if (Position.X > i3.X + 64 || Position.X < -64 || Position.Y > i3.Y + 64 || Position.Y < -64)
+            Vector2D mapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
+            if (Position.X > mapSize.X + 64 || Position.X < -64 || Position.Y > mapSize.Y + 64 || Position.Y < -64)
             {
                 BeVanished();
             }

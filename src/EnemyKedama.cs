@@ -125,8 +125,8 @@ namespace FENNOVEL
             #endregion
             #region 画面外処理
             {
-                Vector2D tRoomC = ((EntityStageScene)Scene).GetMapSizeCount() * 64f;
-                if (Position.X > tRoomC.X + 64f || Position.X < -64f || Position.Y > tRoomC.Y + 64f || Position.Y < -64f) { BeVanished(); }//画面外に行ったら削除
+                Vector2D mapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64f;
+                if (Position.X > mapSize.X + 64f || Position.X < -64f || Position.Y > mapSize.Y + 64f || Position.Y < -64f) { BeVanished(); }//画面外に行ったら削除
             }
             #endregion
             #region 位置整数化

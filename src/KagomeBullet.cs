@@ -160,8 +160,8 @@ namespace FENNOVEL
                 }
             }
             Position = body.GetPosition();
-            Vector2D MapSizeCount = ((EntityStageScene)Scene).GetMapSizeCount() * 64.0f;
-            if (Position.X > MapSizeCount.X + 64.0f || Position.X < -64.0f || Position.Y > MapSizeCount.Y + 64.0f || Position.Y < -64.0f)
+            Vector2D MapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64.0f;
+            if (Position.X > MapSize.X + 64.0f || Position.X < -64.0f || Position.Y > MapSize.Y + 64.0f || Position.Y < -64.0f)
             {
                 BeVanished();
                 return;

@@ -193,8 +193,8 @@ namespace FENNOVEL
             Vector2D CheckPos = Original;
             var Right = GetHitRectangleObjects(Original + new Vector2D( 19,0), new Vector2D(4, 20), HitAttribute, body.GetShape());
                         var Left = GetHitRectangleObjects(Original + new Vector2D(-19,0), new Vector2D(4, 20), HitAttribute, body.GetShape());
-                        var Up = GetHitRectangleObjects(Original + new Vector2D(0,19), new Vector2D(24, 4), HitAttribute, body.GetShape());
-                        var Down = GetHitRectangleObjects(Original +new Vector2D(0, -20), new Vector2D(24, 2), HitAttribute, body.GetShape());
+                        var Down = GetHitRectangleObjects(Original + new Vector2D(0,19), new Vector2D(24, 4), HitAttribute, body.GetShape());
+                        var Up = GetHitRectangleObjects(Original +new Vector2D(0, -20), new Vector2D(24, 2), HitAttribute, body.GetShape());
 
                         bool MoveFlag = false;
                         CheckPos = Original;

@@ -82,11 +82,11 @@ namespace FENNOVEL
             {
                 SetAngleByVelocity();
                 if (CollisionObjectList.Length > 0)
-                    foreach (Collision2D.CollisionObject ccc in CollisionObjectList)
+                    foreach (Collision2D.CollisionObject col in CollisionObjectList)
                     {
-                        if (ccc.GetBodyActor2D().actorType == Common.ActorType.Enemy && ccc.GetBodyActor2D().GetType() != typeof(Bullet))
+                        if (col.GetBodyActor2D().actorType == Common.ActorType.Enemy && col.GetBodyActor2D().GetType() != typeof(Bullet))
                         {
-                            ccc.GetBodyActor2D().Damage(this);
+                            col.GetBodyActor2D().Damage(this);
                             vanishEffect.Play(Position, true);
                             BeVanished();
                             return;
@@ -118,8 +118,8 @@ namespace FENNOVEL
                 }
             }
             Position = body.GetPosition();
-            Vector2D M = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
-            if (Position.X > M.X + 64 || Position.X < -64 || Position.Y > M.Y + 64 || Position.Y < -64)
+            Vector2D MapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
+            if (Position.X > MapSize.X + 64 || Position.X < -64 || Position.Y > MapSize.Y + 64 || Position.Y < -64)
             {
                 BeVanished();
                 return;
