@@ -112,7 +112,7 @@ namespace FENNOVEL
             field.IsHit = true;
             body = new Body(field, world);
             body.SetActor(this);
-            this.HitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)16, Team.ALL, Team.ALL, body.GetShape().Group);
+            this.HitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Team.ALL, Team.ALL, body.GetShape().Group);
 
         }
         
@@ -310,7 +310,7 @@ namespace FENNOVEL
         public virtual void CheckPlayerHit()
         {
             ObjectAttribute hitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup,
-                                                               (ushort)1,
+                                                               (ushort)Common.CollisionBits.Player,
                                                                Team.ALL, Team.ALL, body.GetShape().Group);
             CollisionObject[] cols;
             cols = GetHitRectangleObjects(this.Position + this.body.GetVelocity(), new Vector2D(5, 5), hitAttribute, body.GetShape());

@@ -109,7 +109,7 @@ namespace FENNOVEL
 
 			HitAttribute = new
 				ObjectAttribute(body.GetShape().GetAttribute().TypeGroup ,
-					16 ,
+					(ushort)Common.CollisionBits.RigidObject ,
 					Team.ALL, Team.ALL,
 					body.GetShape().Group);
 
@@ -120,7 +120,7 @@ namespace FENNOVEL
 		{
 			var attr = new
 				ObjectAttribute(body.GetShape().GetAttribute().TypeGroup ,
-				16 ,
+				(ushort)Common.CollisionBits.RigidObject ,
 				Team.ALL , Team.ALL,
 				body.GetShape().Group);
 

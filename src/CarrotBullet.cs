@@ -24,7 +24,7 @@ namespace FENNOVEL {
             body = new Body(HitRect, world);
             body.EnableGravityEffect(false);
             body.SetActor(this);
-            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, Collision2D.Team.ALL, Collision2D.Team.ALL, body.GetShape().Group);
+            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Collision2D.Team.ALL, Collision2D.Team.ALL, body.GetShape().Group);
             body.SetVelocity(InitVel);
             Angle = Expand.Rad2Deg(Expand.GetRadAngle(InitVel)) - 90.0f;
         }
@@ -48,7 +48,7 @@ namespace FENNOVEL {
         }
 
         public bool CheckPlayerHit() {
-            Collision2D.ObjectAttribute HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 1,
+            Collision2D.ObjectAttribute HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player,
            Collision2D.Team.ALL, Collision2D.Team.ALL, body.GetShape().Group);
             Collision2D.CollisionObject[] col = GetHitRectangleObjects(Position + body.GetVelocity(), new umw.Vector2D(5, 5), HitAttribute, body.GetShape(), true);
             foreach (Collision2D.CollisionObject i in col) {

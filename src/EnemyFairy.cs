@@ -58,7 +58,7 @@ namespace FENNOVEL
             body.EnableGravityEffect(false);
             GoToTarget = false;
             HitAttribute =
-                new ObjectAttribute(r.GetAttribute().TypeGroup, 16, Team.Team2, Team.Team2, body.GetShape().Group);
+                new ObjectAttribute(r.GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Team.Team2, Team.Team2, body.GetShape().Group);
             Scene.AddActor(VanishEffect);
             CanPlayerControlThisActor = false;
         }
@@ -115,7 +115,7 @@ namespace FENNOVEL
 
         public void CheckHitSensor()
         {
-            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 64, Team.Team2, Team.Team2,body.GetShape().Group);
+            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Sensor, Team.Team2, Team.Team2,body.GetShape().Group);
             CollisionObject[] rs = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(42, 42), Attribute,body.GetShape());
             foreach (CollisionObject r in rs)
             {
@@ -133,7 +133,7 @@ namespace FENNOVEL
 
         public void CheckHitAnotherEnemy()
         {
-            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 2, Team.Team2, Team.Team2,body.GetShape().Group);
+            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Enemy, Team.Team2, Team.Team2,body.GetShape().Group);
             CollisionObject[] rs = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(42, 42), Attribute,body.GetShape());
             foreach (CollisionObject r in rs)
             {
@@ -151,7 +151,7 @@ namespace FENNOVEL
 
         public void CheckPlayerHit()
         {
-            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 1, Team.Team2, Team.Team2,body.GetShape().Group);
+            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.Team2, Team.Team2,body.GetShape().Group);
             CollisionObject[] rs = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(10, 10), Attribute,body.GetShape());
             foreach (CollisionObject r in rs)
             {

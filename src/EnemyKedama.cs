@@ -51,7 +51,7 @@ namespace FENNOVEL
             HitAttribute = new Collision2D.ObjectAttribute
             (
                 body.GetShape().GetAttribute().TypeGroup,
-                (ushort)(0x10),
+                (ushort)Common.CollisionBits.RigidObject,
                 Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                 Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                 body.GetShape().Group);
@@ -142,7 +142,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x40),
+                    (ushort)Common.CollisionBits.Sensor,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);
@@ -162,7 +162,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x2),
+                    (ushort)Common.CollisionBits.Enemy,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);
@@ -185,7 +185,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x1),
+                    (ushort)Common.CollisionBits.Player,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);
@@ -434,7 +434,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x2),
+                    (ushort)Common.CollisionBits.Enemy,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);
@@ -459,7 +459,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x10),
+                    (ushort)Common.CollisionBits.RigidObject,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);

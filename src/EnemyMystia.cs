@@ -30,7 +30,7 @@ namespace FENNOVEL
             body = new Body(rect, world);
             body.SetActor(this);
             body.EnableGravityEffect(false);
-            this.HitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 0x0010, Team.ALL, Team.ALL, body.GetShape().Group);
+            this.HitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Team.ALL, Team.ALL, body.GetShape().Group);
             Src = Common.CutTexture(0, 0, 42, 64);
         }
         public override void EnterRoom()
@@ -71,7 +71,7 @@ namespace FENNOVEL
             {
                 return;
             }
-            ObjectAttribute attr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 0x0001, Team.ALL, Team.ALL, body.GetShape().Group);
+            ObjectAttribute attr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.ALL, Team.ALL, body.GetShape().Group);
             CollisionObject[] HitObjArray = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(5, 5), attr, body.GetShape(), true);
             foreach (CollisionObject HitObj in HitObjArray)
             {

@@ -57,7 +57,7 @@ namespace FENNOVEL
             body.EnableGravityEffect(false);
             body.SetVelocityZero();
             ObjectAttribute atr = body.GetShape().GetAttribute();
-            HitAttribute = new ObjectAttribute(atr.TypeGroup, 16, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
+            HitAttribute = new ObjectAttribute(atr.TypeGroup, (ushort)Common.CollisionBits.RigidObject, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
 
             Scene.AddActor(vanishEffect);
         }
@@ -186,7 +186,7 @@ namespace FENNOVEL
 
         public bool CheckAttachToRigidObject()
         {
-            ObjectAttribute atr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
+            ObjectAttribute atr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
             CollisionObject[] hit_list = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(5.0f, 5.0f), atr, body.GetShape(), true);
             foreach (var hit_r in hit_list)
             {

@@ -176,7 +176,7 @@ namespace FENNOVEL
         {
             DebugDrawing = true;
 
-            ObjectAttribute oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)1,
+            ObjectAttribute oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.Player,
                       (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
 
             CollisionObject[] Hits = GetHitRectangleObjects(Position + new Vector2D(0, -500), new Vector2D(2, 1000), oc, body.GetShape(), true);

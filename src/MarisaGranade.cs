@@ -48,7 +48,7 @@ namespace FENNOVEL
 
             body.SetVelocityZero();
 
-            this.HitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)16,
+            this.HitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.RigidObject,
                 (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
 
             body.SetVelocity(InitVel);

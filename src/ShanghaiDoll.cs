@@ -52,7 +52,7 @@ namespace FENNOVEL
             body = new Body(rect, world);
             body.SetActor(this);
             HitAttribute =
-            new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, Team.NULL, Team.NULL, body.GetShape().Group);
+            new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Team.NULL, Team.NULL, body.GetShape().Group);
             Scene.AddActor(VanishEffect);
             ChangeAnimation();
         }
@@ -126,7 +126,7 @@ namespace FENNOVEL
         {
 
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 64, Team.NULL, Team.NULL, body.GetShape().Group);
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Sensor, Team.NULL, Team.NULL, body.GetShape().Group);
             CollisionObject[] OtherCol = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(42, 42), attribute, body.GetShape());
             foreach (var obj in OtherCol)
             {
@@ -147,7 +147,7 @@ namespace FENNOVEL
         {
 
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 2, Team.NULL, Team.NULL, body.GetShape().Group);
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Enemy, Team.NULL, Team.NULL, body.GetShape().Group);
             CollisionObject[] OtherCol = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(42, 42), attribute, body.GetShape());
             foreach (var obj in OtherCol)
             {
@@ -167,7 +167,7 @@ namespace FENNOVEL
         {
 
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 1, Team.NULL, Team.NULL, body.GetShape().Group);
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.NULL, Team.NULL, body.GetShape().Group);
             CollisionObject[] OtherCol = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(5, 5), attribute, body.GetShape());
             foreach (var obj in OtherCol)
             {
@@ -425,7 +425,7 @@ namespace FENNOVEL
                 return false;
             }
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 2, Team.NULL, Team.NULL, body.GetShape().Group);
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Enemy, Team.NULL, Team.NULL, body.GetShape().Group);
             Vector2D Pos = new Vector2D(5,0);
             if (!Right)
             {
@@ -444,7 +444,7 @@ namespace FENNOVEL
         public bool CheckHallToMyWay()
         {
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, Team.NULL,
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Team.NULL,
                     Team.NULL, body.GetShape().Group);
             Vector2D Pos = new Vector2D(18, 31);
             if (EnemyDirect == Common.Direction.Left)

@@ -101,7 +101,7 @@ namespace FENNOVEL
 
 			// 初速度設定
 			this.body.SetVelocity(this.InitVelocity);
-			HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+			HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
 
             // 消滅エフェクト登録
 			Scene.AddActor(vanishEffect);
@@ -110,7 +110,7 @@ namespace FENNOVEL
 
 		public bool CheckAttachToRigidObject()
 		{
-			var atr = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+			var atr = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
 			var objects = GetHitRectangleObjects(Position+body.GetVelocity(), new umw.Vector2D(5,5), atr, body.GetShape());
 
 			foreach (var o in objects)

@@ -51,13 +51,13 @@ namespace FENNOVEL
             body = new Body(rect, world);
             body.SetActor(this);
             body.EnableGravityEffect(false);
-            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
             Scene.AddActor(vanishEffect);
         }
         public bool CheckAttachToRigidObject()
         {
 
-            Collision2D.ObjectAttribute Attribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+            Collision2D.ObjectAttribute Attribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
             Collision2D.CollisionObject[] c = GetHitRectangleObjects(this.Position + body.GetVelocity(), new Vector2D(5, 5), Attribute, body.GetShape(), true);
             foreach (Collision2D.CollisionObject ct in c)
             {

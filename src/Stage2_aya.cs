@@ -514,7 +514,7 @@ namespace FENNOVEL
 
         public override void CheckPlayerHit()
         {
-            ObjectAttribute hitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)1, (Team)255, (Team)255, body.GetShape().Group);
+            ObjectAttribute hitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.Player, (Team)255, (Team)255, body.GetShape().Group);
             CollisionObject[] HitObjects = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D((float)2f,(float) 2f), hitAttribute, body.GetShape(), true);
             foreach (var v in HitObjects)
             {
@@ -900,7 +900,7 @@ namespace FENNOVEL
         {
             ObjectAttribute hitAttribute = new ObjectAttribute(
                 Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, 
-                (ushort)16, 
+                (ushort)Common.CollisionBits.RigidObject, 
                 (Team)255, 
                 (Team)255, 
                 body.GetShape().Group);

@@ -488,7 +488,7 @@ namespace FENNOVEL
 			if (Dir == Common.Direction.Left) {
 				Sign = -1;
 			}
-			ObjectAttribute Attribute = new ObjectAttribute(this.body.GetShape().GetAttribute().TypeGroup, 1, Team.ALL, Team.ALL, this.body.GetShape().Group);
+			ObjectAttribute Attribute = new ObjectAttribute(this.body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.ALL, Team.ALL, this.body.GetShape().Group);
 			CollisionObject[] Colls = base.GetHitRectangleObjects(this.Position + Offset + new Vector2D(Sign * size.X / 2f, 0f), new Vector2D(size.X, size.Y), Attribute, this.body.GetShape(), true);
 			CollisionObject[] array = Colls;
 			for (int i = 0; i < array.Length; i++) {
