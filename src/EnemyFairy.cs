@@ -29,7 +29,7 @@ namespace FENNOVEL
             this.TargetPosition = TargetPosition;
             EnemyDirect = Common.Direction.Left;
             this.FlyingTime = FlyingTime;
-            DrawingPriority = 9;
+            DrawingPriority = (int)Common.DrawingPriority.Enemy;
             ActorName = "EnemyFairy";
             vanishSE = SoundManager.CreateStaticSound("se/enemy/EnemyVanish.wav", 10, Option.MaxSEVolume);
             FloatingSE = SoundManager.CreateStaticSound("se/enemy/fairy/FairyFloating.wav", 3, Option.MaxSEVolume);

@@ -34,7 +34,7 @@ namespace FENNOVEL
 			
 			Scale = new Vector2D(1.2f,1.2f);
 			AlphaBlend = umw.AlphaBlend.ADD;
-			DrawingPriority = 9;
+			DrawingPriority = (int)Common.DrawingPriority.Enemy;
 			
 			EnemyGenerateEffect = new EffectActor("effect/AddEnemy.efk");
 			EnemyGenerateEffect.SetSize(new Vector2D(1.5f,1.5f));
@@ -248,7 +248,7 @@ namespace FENNOVEL
 			Position = Pos;
 			actorType = Common.ActorType.Explosion;
 			ActorName = "Explosion";
-			DrawingPriority = 14;
+			DrawingPriority = (int)Common.DrawingPriority.Effect_Front;
 			count = Count;
 			IsShown = false;
 		}

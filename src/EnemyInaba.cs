@@ -31,7 +31,7 @@ namespace FENNOVEL
             this.CanTake = true;
             this.IsFlying = false;
             this.EnemyDirect = Common.Direction.Left;
-            this.DrawingPriority = 9;
+            this.DrawingPriority = (int)Common.DrawingPriority.Enemy;
             this.ActorName = "EnemyInaba";
             this.Texture = GraphicsManager.CreateTexture("gfx/enemy/Inaba/Inaba.dds");
           

@@ -28,7 +28,7 @@ namespace FENNOVEL
             CanTake = true; //持ち上げ可能
             IsFlying = false; //飛んでるか
             EnemyDirect = Common.Direction.Left;//どっち向いてるか
-            DrawingPriority = 9;
+            DrawingPriority = (int)Common.DrawingPriority.Enemy;
             ActorName = "EnemyKedama1";
 
             //体

@@ -15,7 +15,7 @@ namespace FENNOVEL
             CanTake = true;
             IsFlying = false;
             EnemyDirect = Common.Direction.Left;
-            DrawingPriority = 9;
+            DrawingPriority = (int)Common.DrawingPriority.Enemy;
             ActorName = "Mystia";
             Texture = GraphicsManager.CreateTexture("gfx/enemy/Mystia/Mystia.dds");
         }

@@ -30,7 +30,7 @@ namespace FENNOVEL
             EnemyDirect = Common.Direction.Left;
             ActorName = "EnemyKedama1";
             Texture = GraphicsManager.CreateTexture("gfx/enemy/ShanghaiDoll/doll42.dds");
-            DrawingPriority =9;
+            DrawingPriority =(int)Common.DrawingPriority.Enemy;
             exp = new ExplosionBig(Position);
             VanishEffect = new EffectActor("effect/BreakUnit.efk");
             vanishSE = SoundManager.CreateStaticSound("se/enemy/EnemyVanish.wav", 10, Option.MaxSEVolume);
