@@ -103,7 +103,7 @@ namespace FENNOVEL
             animationsTextures[(int)animations.ThrowLeft] = new RectF[] {
                 Common.CutTexture(0,7,84,64),
             };
-            Src = animationsTextures[0][0];
+            Src = animationsTextures[(int)animations.NormalRight][0];
         }
 
         public override void OnUpdate()

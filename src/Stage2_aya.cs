@@ -120,7 +120,7 @@ namespace FENNOVEL
                 Common.CutTexture(3,3,64,64),
             };
 
-            Src = animationsTextures[0][0];
+            Src = animationsTextures[(int)animations.StandLeft][0];
 
         }
 

@@ -45,63 +45,63 @@ namespace FENNOVEL
 		{
 			base.Texture = GraphicsManager.CreateTexture("gfx/char/marisa/marisa.dds");
 			this.animationsTextures = new RectF[Enum.GetValues(typeof(animations)).Length][];
-			this.animationsTextures[0] = new RectF[]
+			this.animationsTextures[(int)animations.StandLeft] = new RectF[]
 			{
 				Common.CutTexture(0, 1, 42, 70),
 				Common.CutTexture(1, 1, 42, 70),
 				Common.CutTexture(2, 1, 42, 70)
 			};
-			this.animationsTextures[1] = new RectF[]
+			this.animationsTextures[(int)animations.StandRight] = new RectF[]
 			{
 				Common.CutTexture(0, 0, 42, 70),
 				Common.CutTexture(1, 0, 42, 70),
 				Common.CutTexture(2, 0, 42, 70)
 			};
-			this.animationsTextures[4] = new RectF[]
+			this.animationsTextures[(int)animations.LaserAttackRight] = new RectF[]
 			{
 				Common.CutTexture(4, 0, 42, 70),
 				Common.CutTexture(5, 0, 42, 70)
 			};
-			this.animationsTextures[5] = new RectF[]
+			this.animationsTextures[(int)animations.LaserAttackLeft] = new RectF[]
 			{
 				Common.CutTexture(4, 1, 42, 70),
 				Common.CutTexture(5, 1, 42, 70)
 			};
-			this.animationsTextures[2] = new RectF[]
+			this.animationsTextures[(int)animations.FlyingAttackRight] = new RectF[]
 			{
 				new RectF(0f, 140f, 64f, 64f),
 				new RectF(64f, 140f, 64f, 64f)
 			};
-			this.animationsTextures[3] = new RectF[]
+			this.animationsTextures[(int)animations.FlyingAttackLeft] = new RectF[]
 			{
 				new RectF(0f, 204f, 64f, 64f),
 				new RectF(64f, 204f, 64f, 64f)
 			};
-			this.animationsTextures[6] = new RectF[]
+			this.animationsTextures[(int)animations.DamagedRight] = new RectF[]
 			{
 				Common.CutTexture(4, 2, 42, 70)
 			};
-			this.animationsTextures[7] = new RectF[]
+			this.animationsTextures[(int)animations.DamagedLeft] = new RectF[]
 			{
 				Common.CutTexture(4, 3, 42, 70)
 			};
-			this.animationsTextures[8] = new RectF[]
+			this.animationsTextures[(int)animations.ThrowReadyLeft] = new RectF[]
 			{
 				Common.CutTexture(6, 2, 42, 70)
 			};
-			this.animationsTextures[11] = new RectF[]
+			this.animationsTextures[(int)animations.ThrowLeft] = new RectF[]
 			{
 				Common.CutTexture(7, 2, 42, 70)
 			};
-			this.animationsTextures[9] = new RectF[]
+			this.animationsTextures[(int)animations.ThrowReadyRight] = new RectF[]
 			{
 				Common.CutTexture(6, 3, 42, 70)
 			};
-			this.animationsTextures[10] = new RectF[]
+			this.animationsTextures[(int)animations.ThrowRight] = new RectF[]
 			{
 				Common.CutTexture(7, 3, 42, 70)
 			};
-			base.Src = this.animationsTextures[0][0];
+			base.Src = this.animationsTextures[(int)animations.StandLeft][0];
 		}
 
 		public override void EnterRoom()
@@ -156,21 +156,21 @@ namespace FENNOVEL
 				case ActionState.Stand_Wait:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[1][base.Time / 10 % 3];
+						base.Src = this.animationsTextures[(int)animations.StandRight][base.Time / 10 % 3];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[0][base.Time / 10 % 3];
+						base.Src = this.animationsTextures[(int)animations.StandLeft][base.Time / 10 % 3];
 					}
 					break;
 				case ActionState.Jump:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[1][base.Time / 10 % 3];
+						base.Src = this.animationsTextures[(int)animations.StandRight][base.Time / 10 % 3];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[0][base.Time / 10 % 3];
+						base.Src = this.animationsTextures[(int)animations.StandLeft][base.Time / 10 % 3];
 					}
 					break;
 				case ActionState.Attack_Laser:
@@ -179,41 +179,41 @@ namespace FENNOVEL
 				case ActionState.SummonHoming:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[4][base.Time / 10 % 2];
+						base.Src = this.animationsTextures[(int)animations.LaserAttackRight][base.Time / 10 % 2];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[5][base.Time / 10 % 2];
+						base.Src = this.animationsTextures[(int)animations.LaserAttackLeft][base.Time / 10 % 2];
 					}
 					break;
 				case ActionState.MasterSpark:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[4][base.Time / 5 % 2];
+						base.Src = this.animationsTextures[(int)animations.LaserAttackRight][base.Time / 5 % 2];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[5][base.Time / 5 % 2];
+						base.Src = this.animationsTextures[(int)animations.LaserAttackLeft][base.Time / 5 % 2];
 					}
 					break;
 				case ActionState.GranadeReady:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[9][0];
+						base.Src = this.animationsTextures[(int)animations.ThrowReadyRight][0];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[8][0];
+						base.Src = this.animationsTextures[(int)animations.ThrowReadyLeft][0];
 					}
 					break;
 				case ActionState.GranadeThrow:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[10][0];
+						base.Src = this.animationsTextures[(int)animations.ThrowRight][0];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[11][0];
+						base.Src = this.animationsTextures[(int)animations.ThrowLeft][0];
 					}
 					break;
 				case ActionState.FlyingToOut:
@@ -222,22 +222,22 @@ namespace FENNOVEL
 				case ActionState.MasterSparkReady:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[2][base.Time / 10 % 2];
+						base.Src = this.animationsTextures[(int)animations.FlyingAttackRight][base.Time / 10 % 2];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[3][base.Time / 10 % 2];
+						base.Src = this.animationsTextures[(int)animations.FlyingAttackLeft][base.Time / 10 % 2];
 					}
 					break;
 				case ActionState.Damaged:
 				case ActionState.Dead:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[6][0];
+						base.Src = this.animationsTextures[(int)animations.DamagedRight][0];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[7][0];
+						base.Src = this.animationsTextures[(int)animations.DamagedLeft][0];
 					}
 					break;
 			}
