@@ -127,7 +127,7 @@ namespace FENNOVEL
 		
 		public bool CheckHitRigidObject()
 		{
-			var attr = new ObjectAttribute((ushort)Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup,(ushort)Common.CollisionBits.RigidObject,Team.NULL,Team.NULL, body.GetShape().Group);
+			var attr = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup,(ushort)Common.CollisionBits.RigidObject,Team.NULL,Team.NULL, body.GetShape().Group);
 			var list = GetHitRectangleObjects(Position,new Vector2D(32,32),attr,body.GetShape(),true);
 			if(list.Length > 0)
 				return true;

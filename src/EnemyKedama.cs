@@ -86,7 +86,7 @@ namespace FENNOVEL
             {
                 //持たれている場合
                 body.EnableGravityEffect(false);
-                Vector2D v = ((Actor2D)((EntityStageScene)Scene).player).Position;
+                Vector2D v = ((EntityStageScene)Scene).player.Position;
                 body.SetPosition(v + new Vector2D(0, -64));
                 IsFlying = false;
             }

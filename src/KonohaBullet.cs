@@ -93,7 +93,7 @@ namespace FENNOVEL
             body.SetVelocity(InitVelocity);
 
             this.HitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.RigidObject,
-                    (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                    Team.ALL, Team.ALL, body.GetShape().Group);
 
 
             this.Scene.AddActor(this.vanishEffect);
@@ -105,7 +105,7 @@ namespace FENNOVEL
         public bool CheckAttachToRigidObject()
         {
             ObjectAttribute oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.RigidObject,
-                    (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                    Team.ALL, Team.ALL, body.GetShape().Group);
 
             CollisionObject[] Hits = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(5.0f,5.0f),
              oc, body.GetShape(), true);

@@ -110,7 +110,7 @@ namespace FENNOVEL
                 }
                 float Rad = Expand.GetRadAngle(body.GetPosition() - player.Position) - (float)(Math.PI / 2);
 
-                float SinRad = (float)Math.Sin((double)Rad);
+                float SinRad = (float)Math.Sin(Rad);
 
                 body.SetVelocity(new Vector2D(Accel * SinRad, 0));
        
@@ -177,7 +177,7 @@ namespace FENNOVEL
             DebugDrawing = true;
 
             ObjectAttribute oc = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.Player,
-                      (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                      Team.ALL, Team.ALL, body.GetShape().Group);
 
             CollisionObject[] Hits = GetHitRectangleObjects(Position + new Vector2D(0, -500), new Vector2D(2, 1000), oc, body.GetShape(), true);
 

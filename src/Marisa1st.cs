@@ -491,7 +491,7 @@ namespace FENNOVEL
                 Vector2D targetCenter = mapSize / 2;
                 Vector2D speed = targetCenter - body.GetPosition();
                 speed.Normalize();
-                body.SetVelocity((float)7 * speed);
+                body.SetVelocity(7 * speed);
 
             }
             if (GetPositionRate().X > 0.4f && GetPositionRate().X < 0.6f)
@@ -531,7 +531,7 @@ namespace FENNOVEL
             else
             {
 
-                float offset = (float)Expand.Deg2Rad(EachAngle * ((BulletCount - 1) / 2f));
+                float offset = Expand.Deg2Rad(EachAngle * ((BulletCount - 1) / 2f));
                 for (int i = 0; i < BulletCount; i++)
                 {
                     Vector2D speed = new Vector2D();

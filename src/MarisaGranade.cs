@@ -49,7 +49,7 @@ namespace FENNOVEL
             body.SetVelocityZero();
 
             this.HitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.RigidObject,
-                (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+                Team.ALL, Team.ALL, body.GetShape().Group);
 
             body.SetVelocity(InitVel);
 

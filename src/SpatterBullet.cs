@@ -161,7 +161,7 @@ namespace FENNOVEL
             else if (IsTaking == true)
             {
 				this.body.EnableGravityEffect(false);
-                umw.Vector2D pos = ((umw.Actor2D)((EntityStageScene)Scene).player).Position;
+                umw.Vector2D pos = ((EntityStageScene)Scene).player.Position;
                 body.SetPosition(pos + new umw.Vector2D(0, -48));
                 IsFlying = false;
             }

@@ -96,7 +96,7 @@ namespace FENNOVEL
             else if (IsTaking)
             {
                 body.EnableGravityEffect(false);
-                Vector2D pos = ((Actor2D)((EntityStageScene)Scene).player).Position;
+                Vector2D pos = ((EntityStageScene)Scene).player.Position;
                 body.SetPosition(pos + new Vector2D(0, -48));
                 IsFlying = false;
             }

@@ -515,7 +515,7 @@ namespace FENNOVEL
         public override void CheckPlayerHit()
         {
             ObjectAttribute hitAttribute = new ObjectAttribute(Extension_Collisio.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.Player, (Team)255, (Team)255, body.GetShape().Group);
-            CollisionObject[] HitObjects = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D((float)2f,(float) 2f), hitAttribute, body.GetShape(), true);
+            CollisionObject[] HitObjects = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(2f, 2f), hitAttribute, body.GetShape(), true);
             foreach (var v in HitObjects)
             {
                 if (v != null)
@@ -661,13 +661,13 @@ namespace FENNOVEL
                 if(HP > 1)
                 {
                     MotionBlur mb = new MotionBlur(Position,
-                    Texture, Src, Angle, (int)DrawingPriority - 1, Color.White, 3);
+                    Texture, Src, Angle, DrawingPriority - 1, Color.White, 3);
                     Scene.AddActor(mb);
                 }
                 else
                 {
                     MotionBlur mb = new MotionBlur(Position,
-                    Texture, Src, Angle, (int)DrawingPriority - 1, Color.Red, 3);
+                    Texture, Src, Angle, DrawingPriority - 1, Color.Red, 3);
                     Scene.AddActor(mb);
                 }
 
@@ -815,7 +815,7 @@ namespace FENNOVEL
                 Vector2D a = Expand.GetVectorToTarget(Position, GensoTarget, true);
                 body.ApplyImpulseForce(a);
                 MotionBlur mb = new MotionBlur(Position,
-                        Texture, Src, Angle, (int)DrawingPriority - 1, Color.Red, 10);
+                        Texture, Src, Angle, DrawingPriority - 1, Color.Red, 10);
                 Scene.AddActor(mb);
                 GensoCount = 12;
                 if (body.GetPosition().LengthLessThanValue(GensoTarget, 150))
@@ -844,7 +844,7 @@ namespace FENNOVEL
             Vector2D a = Expand.GetVectorToTarget(Position, GensoTarget, true);
             body.ApplyImpulseForce(a);
             MotionBlur mb = new MotionBlur(Position,
-                        Texture, Src, Angle, (int)DrawingPriority - 1, Color.Red, 10);
+                        Texture, Src, Angle, DrawingPriority - 1, Color.Red, 10);
             Scene.AddActor(mb);
 
             if ((Time % 5 == 0) && (!OutScreen(Position, MapSize, -64)))
@@ -885,7 +885,7 @@ namespace FENNOVEL
                 Vector2D a = Expand.GetVectorToTarget(Position, GensoTarget, true);
                 body.ApplyImpulseForce(a * 0.1f);
                 MotionBlur mb = new MotionBlur(Position,
-                            Texture, Src, Angle, (int)DrawingPriority - 1, Color.Red, 10);
+                            Texture, Src, Angle, DrawingPriority - 1, Color.Red, 10);
                 Scene.AddActor(mb);
             }
             if (cTimer.TerminalCount())
@@ -949,7 +949,7 @@ namespace FENNOVEL
             }
             else
             {
-                float offset_angle = Expand.Deg2Rad(EachAngle * ((float)(BulletCount - 1) / 2.0f));
+                float offset_angle = Expand.Deg2Rad(EachAngle * ((BulletCount - 1) / 2.0f));
                 for (int i = 0; i < BulletCount; i++)
                 {
                     Vector2D BulletVelocity = new Vector2D();

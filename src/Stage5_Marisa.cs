@@ -150,8 +150,7 @@ namespace FENNOVEL
 			{
 				this.Color.A = 1f;
 			}
-			ActionState currentState = this.CurrentState;
-			switch (currentState)
+			switch (this.CurrentState)
 			{
 				case ActionState.Stand_Wait:
 					if (this.EnemyDirection == Common.Direction.Right)
@@ -813,8 +812,8 @@ namespace FENNOVEL
 		private void SpreadStarBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
 		{
 			Vector2D TargetVector = TargetDirection - StartPosition;
-			float CenterAngle = (float)(-(float)Math.Atan2((double)TargetVector.Y, (double)TargetVector.X));
-			this.SpreadStarBullet(StartPosition, (float)Expand.Rad2Deg(CenterAngle), BulletCount, EachAngle, BulletSpeed, BulletColor);
+			float CenterAngle = -(float)Math.Atan2(TargetVector.Y, TargetVector.X);
+			this.SpreadStarBullet(StartPosition, Expand.Rad2Deg(CenterAngle), BulletCount, EachAngle, BulletSpeed, BulletColor);
 		}
 		
 		private void SpreadStarBullet(Vector2D StartPosition, float CenterAngle, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
@@ -829,8 +828,8 @@ namespace FENNOVEL
 				{
 					int k = i - BulletCount / 2;
 					Vector2D VBullet = default(Vector2D);
-					VBullet.X = (float)Math.Cos((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)k));
-					VBullet.Y = (float)Math.Sin((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)k));
+					VBullet.X = (float)Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * k);
+					VBullet.Y = (float)Math.Sin(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * k);
 					VBullet = BulletSpeed * VBullet;
 					Bullet EnemyBulletT = new Bullet(StartPosition, VBullet, 1f, true, Bullet.BulletType.Star, BulletColor, true);
 					base.Scene.AddActor(EnemyBulletT);
@@ -838,12 +837,12 @@ namespace FENNOVEL
 				}
 				return;
 			}
-			float OffsetD = Expand.Deg2Rad(EachAngle * (((float)BulletCount - 1f) / 2f));
+			float OffsetD = Expand.Deg2Rad(EachAngle * ((BulletCount - 1f) / 2f));
 			for (int j = 0; j < BulletCount; j++)
 			{
 				Vector2D V = default(Vector2D);
-				V.X = (float)Math.Cos((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)j - OffsetD));
-				V.Y = (float)Math.Sin((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)j - OffsetD));
+				V.X = (float)Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * j - OffsetD);
+				V.Y = (float)Math.Sin(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * j - OffsetD);
 				V = BulletSpeed * V;
 				Bullet EnemyBulletT2 = new Bullet(StartPosition, V, 1f, true, Bullet.BulletType.Star, BulletColor, true);
 				base.Scene.AddActor(EnemyBulletT2);
