@@ -37,7 +37,7 @@ namespace FENNOVEL
         protected RectF[][] animationsTextures;
 
         protected bool IsInvincible;
-        protected int NejiT;
+        protected int NejiTimer;
         protected int MAXNejiTimer=5;
 
         public BossBase(Vector2D Pos,int MAXHP):base()
@@ -66,8 +66,8 @@ namespace FENNOVEL
             Init();
             this.YAJIR = new UI_Arrow(this, null, true);
             
-            var sceen = (EntityStageScene)this.Scene;
-            sceen.ParentStageManager.GetStageUIScene().AddActor(this.YAJIR);
+            var scene = (EntityStageScene)this.Scene;
+            scene.ParentStageManager.GetStageUIScene().AddActor(this.YAJIR);
             this.YAJIR.IsEnable = true;
             this.Effect_Damage = new EffectActor("effect/Damage.efk");
             this.Effect_Damage.SetSize(new Vector2D(3, 3));
@@ -96,8 +96,8 @@ namespace FENNOVEL
         {
             base.EnterRoom();
             this.Effect_Damage.Stop();
-            EntityStageScene sceen = (EntityStageScene)this.Scene;
-            var nejiMini = new Neji_Mini(sceen.player.Position, sceen, true);
+            EntityStageScene scene = (EntityStageScene)this.Scene;
+            var nejiMini = new Neji_Mini(scene.player.Position, scene, true);
         }
         protected virtual void Init() { }
         protected virtual void SetTexture() { }
@@ -333,20 +333,20 @@ namespace FENNOVEL
 
         public override bool CanTakeOut()
         {
-            EntityStageScene sceen = (EntityStageScene)this.Scene;
-            if (sceen.ParentStageManager.TimeAttackMode)
+            EntityStageScene scene = (EntityStageScene)this.Scene;
+            if (scene.ParentStageManager.TimeAttackMode)
             {
                 return false;
             }
-            if (sceen.GetStageparams().CollectImtes < 30&&NejiT==0)
+            if (scene.GetStageparams().CollectImtes < 30&&NejiTimer==0)
             {
-                NejiT = MAXNejiTimer;
-                var nejiMini = new Neji_Mini(sceen.player.Position, sceen,true);
+                NejiTimer = MAXNejiTimer;
+                var nejiMini = new Neji_Mini(scene.player.Position, scene,true);
                 this.Scene.AddActor(nejiMini);
             }
-            if (NejiT > 0)
+            if (NejiTimer > 0)
             {
-                NejiT--;
+                NejiTimer--;
             }
 
             return false;

@@ -535,15 +535,15 @@ namespace FENNOVEL
             {
                 return false;
             }
-            if (s.GetStageparams().CollectImtes < 30 && NejiT == 0)
+            if (s.GetStageparams().CollectImtes < 30 && NejiTimer == 0)
             {
-                NejiT = MAXNejiTimer;
+                NejiTimer = MAXNejiTimer;
                 Neji_Mini n = new Neji_Mini(s.player.Position, s,true);
                 Scene.AddActor(n);
             }
-            if (NejiT > 0)
+            if (NejiTimer > 0)
             {
-                NejiT--;
+                NejiTimer--;
             }
             return false;
         }
