@@ -7,14 +7,14 @@ namespace FENNOVEL
 	class FlanSensor : BaseActor2D
 	{
 		Vector2D TarPos;
-		bool IsActived = false;
+		bool IsActivated = false;
 		Flan flan;
 		StaticSound SE_Charge;
 		public FlanSensor(Vector2D InitPos ,Vector2D TarPos)
 		{
 			this.Position = InitPos;
 			this.TarPos = TarPos;
-			IsActived = false;
+			IsActivated = false;
 			SE_Charge = SoundManager.CreateStaticSound("se/Boss/charge.wav", 5, Option.MaxSEVolume, false);
 		}
 
@@ -35,7 +35,7 @@ namespace FENNOVEL
 
 		public override void EnterRoom()
 		{
-			this.IsActived = false;
+			this.IsActivated = false;
 			this.flan.IsUpdated = false;
 			this.flan.IsShown = false;
 		}
@@ -47,11 +47,11 @@ namespace FENNOVEL
 
 			if (this.flan.IsUpdated == true)
 			{
-				IsActived = true;
+				IsActivated = true;
 			}
-			if (Expand.LengthLessThanValue(this.Position, player.Position,64) && IsActived== false)
+			if (Expand.LengthLessThanValue(this.Position, player.Position,64) && IsActivated== false)
 			{
-				IsActived = true;
+				IsActivated = true;
 				Common.BGM.SetBGM("music/knot.ogg", 19.872f, 108.152f, false);
 
 				CameraTargetTimerActor ki;

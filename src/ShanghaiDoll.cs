@@ -84,8 +84,8 @@ namespace FENNOVEL
             if (IsTaking)
             {
                 body.EnableGravityEffect(false);
-                Vector2D player = GetScene().player.Position;
-                body.SetPosition(player + new Vector2D(0, -64));
+                Vector2D playerPos = GetScene().player.Position;
+                body.SetPosition(playerPos + new Vector2D(0, -64));
                 IsFlying = false;
             }
             else

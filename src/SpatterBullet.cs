@@ -88,14 +88,14 @@ namespace FENNOVEL
 			this.Position = InitPositon;
             world = ((EntityStageScene)Scene).GetWorld();
 
-			Collision2D.ObjectRectangle objRight = world.manager.CreateRectangle(32, 32,
+			Collision2D.ObjectRectangle rect = world.manager.CreateRectangle(32, 32,
 				(ushort)2, (ushort)210);
 
-			objRight.PosX = Position.X;
-			objRight.PosY = Position.Y;
-			objRight.IsHit = true;
+			rect.PosX = Position.X;
+			rect.PosY = Position.Y;
+			rect.IsHit = true;
 
-			body = new Body(objRight, world);
+			body = new Body(rect, world);
 			body.SetActor(this);
 			body.EnableGravityEffect(true);
 

@@ -796,8 +796,8 @@ private bool TouchToFixed()
             ObjectAttribute Attr = new ObjectAttribute((ushort)Common.CollisionBits.Sensor, (ushort)Common.CollisionBits.Enemy, Collision2D.Team.System, Collision2D.Team.System, this.body.GetShape().Group);
             CollisionObject[] Hits = GetHitRectangleObjects(Position+body.GetVelocity(), new Vector2D(42,122), Attr, this.body.GetShape(),true);
 
-            IEnumerable<Bomb> Y = Hits.Where(p => Expand.GetBodyActor2D(p).GetType() == typeof(Bomb)).Select(p => (Bomb)Expand.GetBodyActor2D(p));
-            foreach (Bomb bomb in Y)
+            IEnumerable<Bomb> bombs = Hits.Where(p => Expand.GetBodyActor2D(p).GetType() == typeof(Bomb)).Select(p => (Bomb)Expand.GetBodyActor2D(p));
+            foreach (Bomb bomb in bombs)
             {
                 bomb.Explosion();
             }
