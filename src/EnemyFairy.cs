@@ -29,7 +29,7 @@ namespace FENNOVEL
             this.TargetPosition = TargetPosition;
             EnemyDirect = Common.Direction.Left;
             this.FlyingTime = FlyingTime;
-            DrawingPriority = 9;
+            DrawingPriority = (int)Common.DrawingPriority.Enemy;
             ActorName = "EnemyFairy";
             vanishSE = SoundManager.CreateStaticSound("se/enemy/EnemyVanish.wav", 10, Option.MaxSEVolume);
             FloatingSE = SoundManager.CreateStaticSound("se/enemy/fairy/FairyFloating.wav", 3, Option.MaxSEVolume);
@@ -58,7 +58,7 @@ namespace FENNOVEL
             body.EnableGravityEffect(false);
             GoToTarget = false;
             HitAttribute =
-                new ObjectAttribute(r.GetAttribute().TypeGroup, 16, Team.Team2, Team.Team2, body.GetShape().Group);
+                new ObjectAttribute(r.GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Team.Team2, Team.Team2, body.GetShape().Group);
             Scene.AddActor(VanishEffect);
             CanPlayerControlThisActor = false;
         }
@@ -105,8 +105,8 @@ namespace FENNOVEL
                 return;
             }
 
-            Vector2D i3 = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
-            if (Position.X > i3.X + 64 || Position.X < -64 || Position.Y > i3.Y + 64 || Position.Y < -64)
+            Vector2D mapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
+            if (Position.X > mapSize.X + 64 || Position.X < -64 || Position.Y > mapSize.Y + 64 || Position.Y < -64)
             {
                 BeVanished();
             }
@@ -115,7 +115,7 @@ namespace FENNOVEL
 
         public void CheckHitSensor()
         {
-            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 64, Team.Team2, Team.Team2,body.GetShape().Group);
+            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Sensor, Team.Team2, Team.Team2,body.GetShape().Group);
             CollisionObject[] rs = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(42, 42), Attribute,body.GetShape());
             foreach (CollisionObject r in rs)
             {
@@ -133,7 +133,7 @@ namespace FENNOVEL
 
         public void CheckHitAnotherEnemy()
         {
-            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 2, Team.Team2, Team.Team2,body.GetShape().Group);
+            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Enemy, Team.Team2, Team.Team2,body.GetShape().Group);
             CollisionObject[] rs = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(42, 42), Attribute,body.GetShape());
             foreach (CollisionObject r in rs)
             {
@@ -151,7 +151,7 @@ namespace FENNOVEL
 
         public void CheckPlayerHit()
         {
-            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 1, Team.Team2, Team.Team2,body.GetShape().Group);
+            var Attribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.Team2, Team.Team2,body.GetShape().Group);
             CollisionObject[] rs = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(10, 10), Attribute,body.GetShape());
             foreach (CollisionObject r in rs)
             {

@@ -34,7 +34,7 @@ namespace FENNOVEL
 			
 			Scale = new Vector2D(1.2f,1.2f);
 			AlphaBlend = umw.AlphaBlend.ADD;
-			DrawingPriority = 9;
+			DrawingPriority = (int)Common.DrawingPriority.Enemy;
 			
 			EnemyGenerateEffect = new EffectActor("effect/AddEnemy.efk");
 			EnemyGenerateEffect.SetSize(new Vector2D(1.5f,1.5f));
@@ -91,7 +91,7 @@ namespace FENNOVEL
 					else
 					{
 						GenerateTimer = 0;
-						Child = GenarateEnemy();
+						Child = GenerateEnemy();
 						ChildIsAlive = true;
 					}
 				}
@@ -103,11 +103,11 @@ namespace FENNOVEL
 				}
 			}
 
-				ChangeAnimetion();
+				ChangeAnimation();
 			Position = body.GetPosition();
 		}
 		
-		public void ChangeAnimetion()
+		public void ChangeAnimation()
 		{
 			if(!ChildIsAlive)
 			{
@@ -120,14 +120,14 @@ namespace FENNOVEL
 		
 		}
 		
-		public virtual BodyActor2D GenarateEnemy()
+		public virtual BodyActor2D GenerateEnemy()
 		{
 			return null;
 		}
 		
 		public bool CheckHitRigidObject()
 		{
-			var attr = new ObjectAttribute((ushort)Extension_Collision.GetAttribute(body.GetShape()).TypeGroup,(ushort)Common.CollisionBits.RigidObject,Team.NULL,Team.NULL, body.GetShape().Group);
+			var attr = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup,(ushort)Common.CollisionBits.RigidObject,Team.NULL,Team.NULL, body.GetShape().Group);
 			var list = GetHitRectangleObjects(Position,new Vector2D(32,32),attr,body.GetShape(),true);
 			if(list.Length > 0)
 				return true;
@@ -161,7 +161,7 @@ namespace FENNOVEL
 			new Bomb(Position,0);
 		}
 		
-		public override BodyActor2D GenarateEnemy()
+		public override BodyActor2D GenerateEnemy()
 		{
 			var D = new ShanghaiDoll(InitPositon,Count,this,turn);
 			Scene.AddActor(D);
@@ -180,7 +180,7 @@ namespace FENNOVEL
 			if(ChildIsAlive == false)
 			{
 				ChildIsAlive = true;
-				Child = GenarateEnemy();
+				Child = GenerateEnemy();
 				return Child.CatchActor();
 			}
 			return null;
@@ -196,9 +196,9 @@ namespace FENNOVEL
 	{
         private readonly int WaitCount;
 		private readonly int ShootingCount;
-		public InabaGenerator(Vector2D InitPos,int ShootCout,int WaitCount)
+		public InabaGenerator(Vector2D InitPos,int ShootCount,int WaitCount)
 		{
-			ShootingCount = ShootCout;
+			ShootingCount = ShootCount;
             this.WaitCount = WaitCount;
 			InitPositon = InitPos;
 			actorType = Common.ActorType.Enemy;
@@ -207,7 +207,7 @@ namespace FENNOVEL
 			var se = SoundManager.CreateStaticSound("se/enemy/Impact2.wav",10,Option.MaxSEVolume,false);
 			SoundManager.CreateStaticSound("se/enemy/Ninjin.wav",10,Option.MaxSEVolume * 0.5f,false);
 			new EnemyInaba(Position,0,0);
-			new CarrotBulle(Position,default(Vector2D));
+			new CarrotBullet(Position,default(Vector2D));
 		}
 		
 		protected override void InitGen()
@@ -216,7 +216,7 @@ namespace FENNOVEL
 			A_3.BeVanished();
 		}
 		
-		public override BodyActor2D GenarateEnemy()
+		public override BodyActor2D GenerateEnemy()
 		{
 			var I = new EnemyInaba(InitPositon,ShootingCount,WaitCount);
 			Scene.AddActor(I);
@@ -229,7 +229,7 @@ namespace FENNOVEL
 			if(ChildIsAlive == false)
 			{
 				ChildIsAlive = true;
-				Child = GenarateEnemy();
+				Child = GenerateEnemy();
 				return Child.CatchActor();
 			}
 			return null;
@@ -248,7 +248,7 @@ namespace FENNOVEL
 			Position = Pos;
 			actorType = Common.ActorType.Explosion;
 			ActorName = "Explosion";
-			DrawingPriority = 14;
+			DrawingPriority = (int)Common.DrawingPriority.Effect_Front;
 			count = Count;
 			IsShown = false;
 		}

@@ -11,7 +11,7 @@ namespace FENNOVEL
         readonly int ShootCount;
         readonly int WaitCount;
 
-        StaticSound HasshSE;
+        StaticSound HasshaSE;
         bool IsShooting;
         int WaitingCount;
         int HasshaAnime;
@@ -31,14 +31,14 @@ namespace FENNOVEL
             this.CanTake = true;
             this.IsFlying = false;
             this.EnemyDirect = Common.Direction.Left;
-            this.DrawingPriority = 9;
+            this.DrawingPriority = (int)Common.DrawingPriority.Enemy;
             this.ActorName = "EnemyInaba";
             this.Texture = GraphicsManager.CreateTexture("gfx/enemy/Inaba/Inaba.dds");
           
             VanishEffect = new EffectActor("effect/BreakUnit.efk");
             vanishSE = SoundManager.CreateStaticSound("se/enemy/EnemyRefrect.wav", 10, Option.MaxSEVolume, false);
-            HasshSE = SoundManager.CreateStaticSound("se/enemy/Ninjin.wav", 10, Option.MaxSEVolume * 0.5f, false);
-            new CarrotBulle(this.Position, new Vector2D());
+            HasshaSE = SoundManager.CreateStaticSound("se/enemy/Ninjin.wav", 10, Option.MaxSEVolume * 0.5f, false);
+            new CarrotBullet(this.Position, new Vector2D());
         }
 
         public override void OnStart()
@@ -527,9 +527,9 @@ namespace FENNOVEL
                         {
                             Velocity.X = -Velocity.X;
                         }
-                        CarrotBulle NewCarrot = new CarrotBulle(Position, Velocity);
+                        CarrotBullet NewCarrot = new CarrotBullet(Position, Velocity);
                         this.Scene.AddActor(NewCarrot);
-                        HasshSE.Play();
+                        HasshaSE.Play();
                     }
                 }
                 else

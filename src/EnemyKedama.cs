@@ -16,11 +16,11 @@ namespace FENNOVEL
         EffectActor VanishEffect;
         StaticSound vanishSE;
 
-        int IgnorTimer = 30; //おいしょで飛ばして数秒、おばけちゃんにぶつからないように
+        int IgnoreTimer = 30; //おいしょで飛ばして数秒、おばけちゃんにぶつからないように
 
-        public EnemyKedama(Vector2D InitPos, bool StopByCriff = false)
+        public EnemyKedama(Vector2D InitPos, bool stopByCliff = false)
         {
-            this.StopByCliff = StopByCriff;
+            this.StopByCliff = stopByCliff;
             InitPositon = InitPos;
             //各基礎データ
             Position = InitPositon;
@@ -28,7 +28,7 @@ namespace FENNOVEL
             CanTake = true; //持ち上げ可能
             IsFlying = false; //飛んでるか
             EnemyDirect = Common.Direction.Left;//どっち向いてるか
-            DrawingPriority = 9;
+            DrawingPriority = (int)Common.DrawingPriority.Enemy;
             ActorName = "EnemyKedama1";
 
             //体
@@ -51,7 +51,7 @@ namespace FENNOVEL
             HitAttribute = new Collision2D.ObjectAttribute
             (
                 body.GetShape().GetAttribute().TypeGroup,
-                (ushort)(0x10),
+                (ushort)Common.CollisionBits.RigidObject,
                 Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                 Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                 body.GetShape().Group);
@@ -73,9 +73,9 @@ namespace FENNOVEL
             //プレイヤーに接触してないか？
             CheckPlayerHit();
             //他の敵に接触してないか?
-            if (IgnorTimer > 0)
+            if (IgnoreTimer > 0)
             {
-                IgnorTimer--;
+                IgnoreTimer--;
             }
             else
             {
@@ -86,7 +86,7 @@ namespace FENNOVEL
             {
                 //持たれている場合
                 body.EnableGravityEffect(false);
-                Vector2D v = ((Actor2D)((EntityStageScene)Scene).player).Position;
+                Vector2D v = ((EntityStageScene)Scene).player.Position;
                 body.SetPosition(v + new Vector2D(0, -64));
                 IsFlying = false;
             }
@@ -125,8 +125,8 @@ namespace FENNOVEL
             #endregion
             #region 画面外処理
             {
-                Vector2D tRoomC = ((EntityStageScene)Scene).GetMapSizeCount() * 64f;
-                if (Position.X > tRoomC.X + 64f || Position.X < -64f || Position.Y > tRoomC.Y + 64f || Position.Y < -64f) { BeVanished(); }//画面外に行ったら削除
+                Vector2D mapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64f;
+                if (Position.X > mapSize.X + 64f || Position.X < -64f || Position.Y > mapSize.Y + 64f || Position.Y < -64f) { BeVanished(); }//画面外に行ったら削除
             }
             #endregion
             #region 位置整数化
@@ -142,7 +142,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x40),
+                    (ushort)Common.CollisionBits.Sensor,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);
@@ -162,7 +162,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x2),
+                    (ushort)Common.CollisionBits.Enemy,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);
@@ -185,7 +185,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x1),
+                    (ushort)Common.CollisionBits.Player,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);
@@ -417,7 +417,7 @@ namespace FENNOVEL
         //持たれたとき
         public override BodyActor2D CatchActor()
         {
-            IgnorTimer = 0;
+            IgnoreTimer = 0;
             IsTaking = true;
             return this;
         }
@@ -434,7 +434,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x2),
+                    (ushort)Common.CollisionBits.Enemy,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);
@@ -459,7 +459,7 @@ namespace FENNOVEL
             ObjectAttribute att = new Collision2D.ObjectAttribute
                 (
                     body.GetShape().GetAttribute().TypeGroup,
-                    (ushort)(0x10),
+                    (ushort)Common.CollisionBits.RigidObject,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     Collision2D.Team.Team1 | Collision2D.Team.Team2 | Collision2D.Team.Team3 | Collision2D.Team.Team4 | Collision2D.Team.Team5 | Collision2D.Team.Team6 | Collision2D.Team.Team7 | Collision2D.Team.Team8,
                     body.GetShape().Group);
@@ -495,7 +495,7 @@ namespace FENNOVEL
             IsFlying = true;
             body.EnableGravityEffect(false);
             IsTaking = false;
-            IgnorTimer = 120;
+            IgnoreTimer = 120;
             FixeRightLeftPosition = false;
             if (dir == Common.Direction.Right)
             {

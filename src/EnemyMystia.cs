@@ -6,7 +6,7 @@ namespace FENNOVEL
     class EnemyMystia : BodyActor2D
     {
         Common.Direction EnemyDirect;
-        bool IsPralysis;
+        bool IsParalysis;
         public EnemyMystia(Vector2D InitPos)
         {
             InitPositon = InitPos;
@@ -15,7 +15,7 @@ namespace FENNOVEL
             CanTake = true;
             IsFlying = false;
             EnemyDirect = Common.Direction.Left;
-            DrawingPriority = 9;
+            DrawingPriority = (int)Common.DrawingPriority.Enemy;
             ActorName = "Mystia";
             Texture = GraphicsManager.CreateTexture("gfx/enemy/Mystia/Mystia.dds");
         }
@@ -30,12 +30,12 @@ namespace FENNOVEL
             body = new Body(rect, world);
             body.SetActor(this);
             body.EnableGravityEffect(false);
-            this.HitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 0x0010, Team.ALL, Team.ALL, body.GetShape().Group);
+            this.HitAttribute = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Team.ALL, Team.ALL, body.GetShape().Group);
             Src = Common.CutTexture(0, 0, 42, 64);
         }
         public override void EnterRoom()
         {
-            IsPralysis = false;
+            IsParalysis = false;
         }
 
         public override void ExitRoom()
@@ -44,7 +44,7 @@ namespace FENNOVEL
         }
         public override void OnUpdate()
         {
-            if (IsPralysis)
+            if (IsParalysis)
             {
                 body.GetShape().IsHit = false;
             }
@@ -67,11 +67,11 @@ namespace FENNOVEL
         
         public void CheckPlayerHit()
         {
-            if (IsPralysis )
+            if (IsParalysis )
             {
                 return;
             }
-            ObjectAttribute attr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 0x0001, Team.ALL, Team.ALL, body.GetShape().Group);
+            ObjectAttribute attr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.ALL, Team.ALL, body.GetShape().Group);
             CollisionObject[] HitObjArray = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(5, 5), attr, body.GetShape(), true);
             foreach (CollisionObject HitObj in HitObjArray)
             {
@@ -91,7 +91,7 @@ namespace FENNOVEL
 
         public void ChangeAnimation()
         {
-            if (!IsPralysis)
+            if (!IsParalysis)
             {
                 CenterOffset = new Vector2D(0, 0);
                 if (GetPlayer().Position.X - Position.X > 0)
@@ -126,7 +126,7 @@ namespace FENNOVEL
         }
         public override void Damage()
         {
-            IsPralysis = true;
+            IsParalysis = true;
         }
     }
 }

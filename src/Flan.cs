@@ -31,7 +31,7 @@ namespace FENNOVEL
             CloseToPlayer,
             Kagome,
             ThrowLaevatein_Ready,
-            ThrowLeavatein_Throw,
+            ThrowLaevatein_Throw,
             Danmaku1
         }
 
@@ -53,7 +53,7 @@ namespace FENNOVEL
 
         Player player;
         EffectActor Effect_flan;//突進中のエフェクト
-        EffectActor Effect_Gurd;//防御されたよ　のエフェクト
+        EffectActor Effect_Guard;//防御されたよ　のエフェクト
 
         int D1Count;
         bool SwitchBack;
@@ -103,7 +103,7 @@ namespace FENNOVEL
             animationsTextures[(int)animations.ThrowLeft] = new RectF[] {
                 Common.CutTexture(0,7,84,64),
             };
-            Src = animationsTextures[0][0];
+            Src = animationsTextures[(int)animations.NormalRight][0];
         }
 
         public override void OnUpdate()
@@ -145,9 +145,9 @@ namespace FENNOVEL
             Effect_flan = new EffectActor("effect/RemiliaFlash.efk");
             Effect_flan.SetSize(new Vector2D(2f,2f));
             Scene.AddActor(Effect_flan);
-            Effect_Gurd=new EffectActor("effect/DashWhite.efk");
-            Effect_Gurd.SetSize(new Vector2D(5f,5f));
-            Scene.AddActor(Effect_Gurd);
+            Effect_Guard=new EffectActor("effect/DashWhite.efk");
+            Effect_Guard.SetSize(new Vector2D(5f,5f));
+            Scene.AddActor(Effect_Guard);
         }
 
         protected override void ChangeAnimation()
@@ -199,7 +199,7 @@ namespace FENNOVEL
                         Src = animationsTextures[(int)animations.KamaeLeft][Time / 3 % 3];
                     }
                     break;
-                case ActionState.ThrowLeavatein_Throw:
+                case ActionState.ThrowLaevatein_Throw:
                     if (EnemyDirection == Common.Direction.Right)
                     {
                         CenterOffset = new Vector2D(0, 0);
@@ -256,14 +256,14 @@ namespace FENNOVEL
                 case ActionState.ThrowLaevatein_Ready:
                     ThrowLaevatein_Ready();
                     break;
-                case ActionState.ThrowLeavatein_Throw:
-                    ThrwoLaevatein_Throw();
+                case ActionState.ThrowLaevatein_Throw:
+                    ThrowLaevatein_Throw();
                     break;
                 case ActionState.Kagome:
                     ActionKagome();
                     break;
                 case ActionState.Danmaku1:
-                    Dammmaku1();
+                    Danmaku1();
                     break;
             }
             ChangeAnimation();
@@ -398,13 +398,13 @@ namespace FENNOVEL
             }
             if (cTimer.TerminalCount())
             {
-                CurrentState = ActionState.ThrowLeavatein_Throw;
+                CurrentState = ActionState.ThrowLaevatein_Throw;
                 cTimer = new TimeCouter(100);
             }
         }
 
         //レーヴァテイン投擲
-        private void ThrwoLaevatein_Throw()
+        private void ThrowLaevatein_Throw()
         {
             if (cTimer.InitFlag)
             {
@@ -422,7 +422,7 @@ namespace FENNOVEL
 
       
 
-        private void Dammmaku1()
+        private void Danmaku1()
         {
             int BulletCount = 15;
             float BulletRadian = 360 / BulletCount;
@@ -511,17 +511,17 @@ namespace FENNOVEL
             {
                 return;
             }
-            if (!Effect_Gurd.IsPlaying())
+            if (!Effect_Guard.IsPlaying())
             {
                 if (body.GetPosition().X > Reason.GetBody().GetPosition().X)
                 {
-                    Effect_Gurd.SetRotation(0, 0, 0);
-                    Effect_Gurd.Play(Reason.Position,false);
+                    Effect_Guard.SetRotation(0, 0, 0);
+                    Effect_Guard.Play(Reason.Position,false);
                 }
                 else
                 {
-                    Effect_Gurd.SetRotation(0, 0, 180);
-                    Effect_Gurd.Play(Reason.Position + new Vector2D(10, 0),false);
+                    Effect_Guard.SetRotation(0, 0, 180);
+                    Effect_Guard.Play(Reason.Position + new Vector2D(10, 0),false);
                 }
             }
         }
@@ -535,15 +535,15 @@ namespace FENNOVEL
             {
                 return false;
             }
-            if (s.GetStageparams().CollectItems < 30 && NejiT == 0)
+            if (s.GetStageparams().CollectItems < 30 && NejiTimer == 0)
             {
-                NejiT = MAXNejiTimer;
+                NejiTimer = MAXNejiTimer;
                 Neji_Mini n = new Neji_Mini(s.player.Position, s,true);
                 Scene.AddActor(n);
             }
-            if (NejiT > 0)
+            if (NejiTimer > 0)
             {
-                NejiT--;
+                NejiTimer--;
             }
             return false;
         }

@@ -10,7 +10,7 @@ namespace FENNOVEL
         {
             Red = 0,
             Blue = 1,
-            Gree = 2,
+            Green = 2,
             Yellow = 3
         }
 
@@ -36,7 +36,7 @@ namespace FENNOVEL
             switch (bc)
             {
                 case BulletColor.Red: vanishEffect = new EffectActor("effect/RedBulletVanish.efk"); break;
-                case BulletColor.Gree: vanishEffect = new EffectActor("effect/GreenBulletVanish.efk"); break;
+                case BulletColor.Green: vanishEffect = new EffectActor("effect/GreenBulletVanish.efk"); break;
                 case BulletColor.Blue: vanishEffect = new EffectActor("effect/BlueBulletVanish.efk"); break;
                 case BulletColor.Yellow: vanishEffect = new EffectActor("effect/YellowBulletVanish.efk"); break;
             }
@@ -57,7 +57,7 @@ namespace FENNOVEL
             body.EnableGravityEffect(false);
             body.SetVelocityZero();
             ObjectAttribute atr = body.GetShape().GetAttribute();
-            HitAttribute = new ObjectAttribute(atr.TypeGroup, 16, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
+            HitAttribute = new ObjectAttribute(atr.TypeGroup, (ushort)Common.CollisionBits.RigidObject, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
 
             Scene.AddActor(vanishEffect);
         }
@@ -160,8 +160,8 @@ namespace FENNOVEL
                 }
             }
             Position = body.GetPosition();
-            Vector2D MapSizeCount = ((EntityStageScene)Scene).GetMapSizeCount() * 64.0f;
-            if (Position.X > MapSizeCount.X + 64.0f || Position.X < -64.0f || Position.Y > MapSizeCount.Y + 64.0f || Position.Y < -64.0f)
+            Vector2D MapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64.0f;
+            if (Position.X > MapSize.X + 64.0f || Position.X < -64.0f || Position.Y > MapSize.Y + 64.0f || Position.Y < -64.0f)
             {
                 BeVanished();
                 return;
@@ -186,7 +186,7 @@ namespace FENNOVEL
 
         public bool CheckAttachToRigidObject()
         {
-            ObjectAttribute atr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
+            ObjectAttribute atr = new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Collision2D.Team.NULL, Collision2D.Team.NULL, body.GetShape().Group);
             CollisionObject[] hit_list = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(5.0f, 5.0f), atr, body.GetShape(), true);
             foreach (var hit_r in hit_list)
             {

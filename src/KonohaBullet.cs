@@ -16,7 +16,7 @@ namespace FENNOVEL
 
         public enum BulletColor
         {
-            Red,Blue,Gree,Yellow
+            Red,Blue,Green,Yellow
         }
 
         public KonohaBullet(Vector2D InitPos, Vector2D InitVelocity,bool CanTake,BulletColor BC,bool isCollisionToRigidObject = true)
@@ -44,7 +44,7 @@ namespace FENNOVEL
                     vanishEffect = new EffectActor("effect/RedBulletVanish.efk");
                     break;
 
-                case BulletColor.Gree:
+                case BulletColor.Green:
 
                     vanishEffect = new EffectActor("effect/GreenBulletVanish.efk");
                     break;
@@ -92,8 +92,8 @@ namespace FENNOVEL
 
             body.SetVelocity(InitVelocity);
 
-            this.HitAttribute = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)16,
-                    (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+            this.HitAttribute = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.RigidObject,
+                    Team.ALL, Team.ALL, body.GetShape().Group);
 
 
             this.Scene.AddActor(this.vanishEffect);
@@ -104,8 +104,8 @@ namespace FENNOVEL
         
         public bool CheckAttachToRigidObject()
         {
-            ObjectAttribute oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)16,
-                    (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+            ObjectAttribute oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.RigidObject,
+                    Team.ALL, Team.ALL, body.GetShape().Group);
 
             CollisionObject[] Hits = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(5.0f,5.0f),
              oc, body.GetShape(), true);

@@ -48,8 +48,8 @@ namespace FENNOVEL
 
             body.SetVelocityZero();
 
-            this.HitAttribute = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)16,
-                (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+            this.HitAttribute = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.RigidObject,
+                Team.ALL, Team.ALL, body.GetShape().Group);
 
             body.SetVelocity(InitVel);
 

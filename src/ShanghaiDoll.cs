@@ -17,9 +17,9 @@ namespace FENNOVEL
         private int BombCount;
         private ShanghaiDollGenerator Parent;
         private ExplosionBig exp;
-        public ShanghaiDoll(Vector2D InitPos, int BombCount, ShanghaiDollGenerator Parent, bool StopByCriff = false)
+        public ShanghaiDoll(Vector2D InitPos, int BombCount, ShanghaiDollGenerator Parent, bool stopByCliff = false)
         {
-            StopByCliff = StopByCriff;
+            StopByCliff = stopByCliff;
             this.Parent = Parent;
             this.BombCount = BombCount;
             InitPositon = InitPos;
@@ -30,7 +30,7 @@ namespace FENNOVEL
             EnemyDirect = Common.Direction.Left;
             ActorName = "EnemyKedama1";
             Texture = GraphicsManager.CreateTexture("gfx/enemy/ShanghaiDoll/doll42.dds");
-            DrawingPriority =9;
+            DrawingPriority =(int)Common.DrawingPriority.Enemy;
             exp = new ExplosionBig(Position);
             VanishEffect = new EffectActor("effect/BreakUnit.efk");
             vanishSE = SoundManager.CreateStaticSound("se/enemy/EnemyVanish.wav", 10, Option.MaxSEVolume);
@@ -52,7 +52,7 @@ namespace FENNOVEL
             body = new Body(rect, world);
             body.SetActor(this);
             HitAttribute =
-            new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, Team.NULL, Team.NULL, body.GetShape().Group);
+            new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Team.NULL, Team.NULL, body.GetShape().Group);
             Scene.AddActor(VanishEffect);
             ChangeAnimation();
         }
@@ -84,8 +84,8 @@ namespace FENNOVEL
             if (IsTaking)
             {
                 body.EnableGravityEffect(false);
-                Vector2D player = GetScene().player.Position;
-                body.SetPosition(player + new Vector2D(0, -64));
+                Vector2D playerPos = GetScene().player.Position;
+                body.SetPosition(playerPos + new Vector2D(0, -64));
                 IsFlying = false;
             }
             else
@@ -126,7 +126,7 @@ namespace FENNOVEL
         {
 
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 64, Team.NULL, Team.NULL, body.GetShape().Group);
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Sensor, Team.NULL, Team.NULL, body.GetShape().Group);
             CollisionObject[] OtherCol = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(42, 42), attribute, body.GetShape());
             foreach (var obj in OtherCol)
             {
@@ -147,7 +147,7 @@ namespace FENNOVEL
         {
 
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 2, Team.NULL, Team.NULL, body.GetShape().Group);
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Enemy, Team.NULL, Team.NULL, body.GetShape().Group);
             CollisionObject[] OtherCol = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(42, 42), attribute, body.GetShape());
             foreach (var obj in OtherCol)
             {
@@ -167,7 +167,7 @@ namespace FENNOVEL
         {
 
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 1, Team.NULL, Team.NULL, body.GetShape().Group);
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.NULL, Team.NULL, body.GetShape().Group);
             CollisionObject[] OtherCol = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(5, 5), attribute, body.GetShape());
             foreach (var obj in OtherCol)
             {
@@ -193,8 +193,8 @@ namespace FENNOVEL
             Vector2D CheckPos = Original;
             var Right = GetHitRectangleObjects(Original + new Vector2D( 19,0), new Vector2D(4, 20), HitAttribute, body.GetShape());
                         var Left = GetHitRectangleObjects(Original + new Vector2D(-19,0), new Vector2D(4, 20), HitAttribute, body.GetShape());
-                        var Up = GetHitRectangleObjects(Original + new Vector2D(0,19), new Vector2D(24, 4), HitAttribute, body.GetShape());
-                        var Down = GetHitRectangleObjects(Original +new Vector2D(0, -20), new Vector2D(24, 2), HitAttribute, body.GetShape());
+                        var Down = GetHitRectangleObjects(Original + new Vector2D(0,19), new Vector2D(24, 4), HitAttribute, body.GetShape());
+                        var Up = GetHitRectangleObjects(Original +new Vector2D(0, -20), new Vector2D(24, 2), HitAttribute, body.GetShape());
 
                         bool MoveFlag = false;
                         CheckPos = Original;
@@ -425,7 +425,7 @@ namespace FENNOVEL
                 return false;
             }
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 2, Team.NULL, Team.NULL, body.GetShape().Group);
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Enemy, Team.NULL, Team.NULL, body.GetShape().Group);
             Vector2D Pos = new Vector2D(5,0);
             if (!Right)
             {
@@ -444,7 +444,7 @@ namespace FENNOVEL
         public bool CheckHallToMyWay()
         {
             ObjectAttribute attribute =
-                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, Team.NULL,
+                new ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Team.NULL,
                     Team.NULL, body.GetShape().Group);
             Vector2D Pos = new Vector2D(18, 31);
             if (EnemyDirect == Common.Direction.Left)

@@ -30,7 +30,7 @@ namespace FENNOVEL
         { 
             Red=0,
             Blue=1,
-            Gree=2,
+            Green=2,
             Yellow =3,
         }
         #endregion
@@ -64,7 +64,7 @@ namespace FENNOVEL
                 case BulletColor.Red:
 					vanishEffect = new EffectActor("effect/RedBulletVanish.efk");
                     break;
-                case BulletColor.Gree:
+                case BulletColor.Green:
 					vanishEffect = new EffectActor("effect/GreenBulletVanish.efk");
                     break;
                 case BulletColor.Blue:
@@ -88,20 +88,20 @@ namespace FENNOVEL
 			this.Position = InitPositon;
             world = ((EntityStageScene)Scene).GetWorld();
 
-			Collision2D.ObjectRectangle objRight = world.manager.CreateRectangle(32, 32,
+			Collision2D.ObjectRectangle rect = world.manager.CreateRectangle(32, 32,
 				(ushort)2, (ushort)210);
 
-			objRight.PosX = Position.X;
-			objRight.PosY = Position.Y;
-			objRight.IsHit = true;
+			rect.PosX = Position.X;
+			rect.PosY = Position.Y;
+			rect.IsHit = true;
 
-			body = new Body(objRight, world);
+			body = new Body(rect, world);
 			body.SetActor(this);
 			body.EnableGravityEffect(true);
 
 			// 初速度設定
 			this.body.SetVelocity(this.InitVelocity);
-			HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+			HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
 
             // 消滅エフェクト登録
 			Scene.AddActor(vanishEffect);
@@ -110,7 +110,7 @@ namespace FENNOVEL
 
 		public bool CheckAttachToRigidObject()
 		{
-			var atr = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+			var atr = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
 			var objects = GetHitRectangleObjects(Position+body.GetVelocity(), new umw.Vector2D(5,5), atr, body.GetShape());
 
 			foreach (var o in objects)
@@ -161,7 +161,7 @@ namespace FENNOVEL
             else if (IsTaking == true)
             {
 				this.body.EnableGravityEffect(false);
-                umw.Vector2D pos = ((umw.Actor2D)((EntityStageScene)Scene).player).Position;
+                umw.Vector2D pos = ((EntityStageScene)Scene).player.Position;
                 body.SetPosition(pos + new umw.Vector2D(0, -48));
                 IsFlying = false;
             }

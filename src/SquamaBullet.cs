@@ -6,7 +6,7 @@ namespace FENNOVEL
 {
     class SquamaBullet : BodyActor2D
     {
-        public enum BulletColor { Red = 0, Blue = 1, Gree = 2, Yellow = 3 };
+        public enum BulletColor { Red = 0, Blue = 1, Green = 2, Yellow = 3 };
         Vector2D InitVelocity;
         StaticSound SE_Vanish;
         EffectActor vanishEffect;
@@ -27,7 +27,7 @@ namespace FENNOVEL
                 case BulletColor.Red:
                     vanishEffect = new EffectActor("effect/RedBulletVanish.efk");
                     break;
-                case BulletColor.Gree:
+                case BulletColor.Green:
                     vanishEffect = new EffectActor("effect/GreenBulletVanish.efk");
                     break;
                 case BulletColor.Blue:
@@ -51,13 +51,13 @@ namespace FENNOVEL
             body = new Body(rect, world);
             body.SetActor(this);
             body.EnableGravityEffect(false);
-            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
             Scene.AddActor(vanishEffect);
         }
         public bool CheckAttachToRigidObject()
         {
 
-            Collision2D.ObjectAttribute Attribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
+            Collision2D.ObjectAttribute Attribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, (Collision2D.Team)255, (Collision2D.Team)255, body.GetShape().Group);
             Collision2D.CollisionObject[] c = GetHitRectangleObjects(this.Position + body.GetVelocity(), new Vector2D(5, 5), Attribute, body.GetShape(), true);
             foreach (Collision2D.CollisionObject ct in c)
             {
@@ -82,11 +82,11 @@ namespace FENNOVEL
             {
                 SetAngleByVelocity();
                 if (CollisionObjectList.Length > 0)
-                    foreach (Collision2D.CollisionObject ccc in CollisionObjectList)
+                    foreach (Collision2D.CollisionObject col in CollisionObjectList)
                     {
-                        if (ccc.GetBodyActor2D().actorType == Common.ActorType.Enemy && ccc.GetBodyActor2D().GetType() != typeof(Bullet))
+                        if (col.GetBodyActor2D().actorType == Common.ActorType.Enemy && col.GetBodyActor2D().GetType() != typeof(Bullet))
                         {
-                            ccc.GetBodyActor2D().Damage(this);
+                            col.GetBodyActor2D().Damage(this);
                             vanishEffect.Play(Position, true);
                             BeVanished();
                             return;
@@ -96,7 +96,7 @@ namespace FENNOVEL
             else if (IsTaking)
             {
                 body.EnableGravityEffect(false);
-                Vector2D pos = ((Actor2D)((EntityStageScene)Scene).player).Position;
+                Vector2D pos = ((EntityStageScene)Scene).player.Position;
                 body.SetPosition(pos + new Vector2D(0, -48));
                 IsFlying = false;
             }
@@ -118,8 +118,8 @@ namespace FENNOVEL
                 }
             }
             Position = body.GetPosition();
-            Vector2D M = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
-            if (Position.X > M.X + 64 || Position.X < -64 || Position.Y > M.Y + 64 || Position.Y < -64)
+            Vector2D MapSize = ((EntityStageScene)Scene).GetMapSizeCount() * 64;
+            if (Position.X > MapSize.X + 64 || Position.X < -64 || Position.Y > MapSize.Y + 64 || Position.Y < -64)
             {
                 BeVanished();
                 return;

@@ -120,7 +120,7 @@ namespace FENNOVEL
                 Common.CutTexture(3,3,64,64),
             };
 
-            Src = animationsTextures[0][0];
+            Src = animationsTextures[(int)animations.StandLeft][0];
 
         }
 
@@ -514,8 +514,8 @@ namespace FENNOVEL
 
         public override void CheckPlayerHit()
         {
-            ObjectAttribute hitAttribute = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)1, (Team)255, (Team)255, body.GetShape().Group);
-            CollisionObject[] HitObjects = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D((float)2f,(float) 2f), hitAttribute, body.GetShape(), true);
+            ObjectAttribute hitAttribute = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.Player, (Team)255, (Team)255, body.GetShape().Group);
+            CollisionObject[] HitObjects = GetHitRectangleObjects(Position + body.GetVelocity(), new Vector2D(2f, 2f), hitAttribute, body.GetShape(), true);
             foreach (var v in HitObjects)
             {
                 if (v != null)
@@ -661,13 +661,13 @@ namespace FENNOVEL
                 if(HP > 1)
                 {
                     MotionBlur mb = new MotionBlur(Position,
-                    Texture, Src, Angle, (int)DrawingPriority - 1, Color.White, 3);
+                    Texture, Src, Angle, DrawingPriority - 1, Color.White, 3);
                     Scene.AddActor(mb);
                 }
                 else
                 {
                     MotionBlur mb = new MotionBlur(Position,
-                    Texture, Src, Angle, (int)DrawingPriority - 1, Color.Red, 3);
+                    Texture, Src, Angle, DrawingPriority - 1, Color.Red, 3);
                     Scene.AddActor(mb);
                 }
 
@@ -758,18 +758,18 @@ namespace FENNOVEL
                         break;
                     case 3:
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 6, 8, 3, Bullet.BulletColor.Blue, false);
-                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 0.5f, 6, 8, 4, Bullet.BulletColor.Gree, false);
+                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 0.5f, 6, 8, 4, Bullet.BulletColor.Green, false);
 
                         break;
                     case 2:
 
-                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 4, 8, 4, Bullet.BulletColor.Gree, false);
+                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 4, 8, 4, Bullet.BulletColor.Green, false);
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 2.0f / 3.0f, 4, 8, 5, Bullet.BulletColor.Red, false);
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 4.0f / 3.0f, 4, 8, 3, Bullet.BulletColor.Blue, false);
 
                         break;
                     case 1:
-                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 4, 8, 4, Bullet.BulletColor.Gree, false);
+                        SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)), 4, 8, 4, Bullet.BulletColor.Green, false);
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 2.0f / 3.0f, 4, 8, 5, Bullet.BulletColor.Red, false);
                         SpreadPondeRing(Position, Expand.GetRadAngle(Expand.GetVectorToTarget(Position, player.Position, true)) + (float)Math.PI * 4.0f / 3.0f, 4, 8, 3, Bullet.BulletColor.Blue, false);
 
@@ -815,7 +815,7 @@ namespace FENNOVEL
                 Vector2D a = Expand.GetVectorToTarget(Position, GensoTarget, true);
                 body.ApplyImpulseForce(a);
                 MotionBlur mb = new MotionBlur(Position,
-                        Texture, Src, Angle, (int)DrawingPriority - 1, Color.Red, 10);
+                        Texture, Src, Angle, DrawingPriority - 1, Color.Red, 10);
                 Scene.AddActor(mb);
                 GensoCount = 12;
                 if (body.GetPosition().LengthLessThanValue(GensoTarget, 150))
@@ -844,7 +844,7 @@ namespace FENNOVEL
             Vector2D a = Expand.GetVectorToTarget(Position, GensoTarget, true);
             body.ApplyImpulseForce(a);
             MotionBlur mb = new MotionBlur(Position,
-                        Texture, Src, Angle, (int)DrawingPriority - 1, Color.Red, 10);
+                        Texture, Src, Angle, DrawingPriority - 1, Color.Red, 10);
             Scene.AddActor(mb);
 
             if ((Time % 5 == 0) && (!OutScreen(Position, MapSize, -64)))
@@ -885,7 +885,7 @@ namespace FENNOVEL
                 Vector2D a = Expand.GetVectorToTarget(Position, GensoTarget, true);
                 body.ApplyImpulseForce(a * 0.1f);
                 MotionBlur mb = new MotionBlur(Position,
-                            Texture, Src, Angle, (int)DrawingPriority - 1, Color.Red, 10);
+                            Texture, Src, Angle, DrawingPriority - 1, Color.Red, 10);
                 Scene.AddActor(mb);
             }
             if (cTimer.TerminalCount())
@@ -900,7 +900,7 @@ namespace FENNOVEL
         {
             ObjectAttribute hitAttribute = new ObjectAttribute(
                 Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, 
-                (ushort)16, 
+                (ushort)Common.CollisionBits.RigidObject, 
                 (Team)255, 
                 (Team)255, 
                 body.GetShape().Group);
@@ -918,23 +918,23 @@ namespace FENNOVEL
             return false;
         }
 
-        void SpredBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletType BT, Bullet.BulletColor BulletColor)
+        void SpreadBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletType BT, Bullet.BulletColor BulletColor)
         {
             Vector2D Direction = TargetDirection - StartPosition;
             float CenterAngle = (float)(-Math.Atan2(Direction.Y, Direction.X));
-            SpredBullet(StartPosition, Expand.Rad2Deg(CenterAngle), BulletCout, EachAngle, BulletSpeed, BT, BulletColor);
+            SpreadBullet(StartPosition, Expand.Rad2Deg(CenterAngle), BulletCount, EachAngle, BulletSpeed, BT, BulletColor);
         }
-        void SpredBullet(Vector2D StartPosition, float CenterAngle, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletType BT, Bullet.BulletColor BulletColor)
+        void SpreadBullet(Vector2D StartPosition, float CenterAngle, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletType BT, Bullet.BulletColor BulletColor)
         {
-            if (BulletCout < 1)
+            if (BulletCount < 1)
             {
                 return;
             }
-            if (BulletCout % 2 == 1)
+            if (BulletCount % 2 == 1)
             {
-                for (int i = 0; i < BulletCout; i++)
+                for (int i = 0; i < BulletCount; i++)
                 {
-                    int index = i - BulletCout / 2;
+                    int index = i - BulletCount / 2;
                     Vector2D BulletVelocity = new Vector2D();
                     BulletVelocity.X = (float)Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * index);
                     BulletVelocity.Y = (float)Math.Sin(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * index);
@@ -949,8 +949,8 @@ namespace FENNOVEL
             }
             else
             {
-                float offset_angle = Expand.Deg2Rad(EachAngle * ((float)(BulletCout - 1) / 2.0f));
-                for (int i = 0; i < BulletCout; i++)
+                float offset_angle = Expand.Deg2Rad(EachAngle * ((BulletCount - 1) / 2.0f));
+                for (int i = 0; i < BulletCount; i++)
                 {
                     Vector2D BulletVelocity = new Vector2D();
                     BulletVelocity.X = (float)Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * i - offset_angle);

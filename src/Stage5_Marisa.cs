@@ -13,17 +13,17 @@ namespace FENNOVEL
 		
 		private Player player;
 		
-		private int AttackCout;
+		private int AttackCount;
 		
-		private EffectActor BlazigStar;
+		private EffectActor BlazingStar;
 		
-		private EffectActor Effect_MastaerSpark;
+		private EffectActor Effect_MasterSpark;
 		
-		private EffectActor Effect_Gurd;
+		private EffectActor Effect_Guard;
 		
 		private StaticSound SE_Maspa;
 		
-		private StaticSound SE_Gurd;
+		private StaticSound SE_Guard;
 		
 		private int interval;
 		
@@ -38,75 +38,75 @@ namespace FENNOVEL
 			base.MAXNejiTimer = 10;
 			SE_BulletVanish = SoundManager.CreateStaticSound("se/Boss/TamaKieru.wav", 30, Option.MaxSEVolume, false);
 			SE_Maspa = SoundManager.CreateStaticSound("se/Boss/Maspa.wav", 2, Option.MaxSEVolume * 1.5f, false);
-			SE_Gurd = SoundManager.CreateStaticSound("se/Boss/gakin.wav", 5, Option.MaxSEVolume, false);
+			SE_Guard = SoundManager.CreateStaticSound("se/Boss/gakin.wav", 5, Option.MaxSEVolume, false);
 		}
 		
 		protected override void SetTexture()
 		{
 			base.Texture = GraphicsManager.CreateTexture("gfx/char/marisa/marisa.dds");
 			this.animationsTextures = new RectF[Enum.GetValues(typeof(animations)).Length][];
-			this.animationsTextures[0] = new RectF[]
+			this.animationsTextures[(int)animations.StandLeft] = new RectF[]
 			{
 				Common.CutTexture(0, 1, 42, 70),
 				Common.CutTexture(1, 1, 42, 70),
 				Common.CutTexture(2, 1, 42, 70)
 			};
-			this.animationsTextures[1] = new RectF[]
+			this.animationsTextures[(int)animations.StandRight] = new RectF[]
 			{
 				Common.CutTexture(0, 0, 42, 70),
 				Common.CutTexture(1, 0, 42, 70),
 				Common.CutTexture(2, 0, 42, 70)
 			};
-			this.animationsTextures[4] = new RectF[]
+			this.animationsTextures[(int)animations.LaserAttackRight] = new RectF[]
 			{
 				Common.CutTexture(4, 0, 42, 70),
 				Common.CutTexture(5, 0, 42, 70)
 			};
-			this.animationsTextures[5] = new RectF[]
+			this.animationsTextures[(int)animations.LaserAttackLeft] = new RectF[]
 			{
 				Common.CutTexture(4, 1, 42, 70),
 				Common.CutTexture(5, 1, 42, 70)
 			};
-			this.animationsTextures[2] = new RectF[]
+			this.animationsTextures[(int)animations.FlyingAttackRight] = new RectF[]
 			{
 				new RectF(0f, 140f, 64f, 64f),
 				new RectF(64f, 140f, 64f, 64f)
 			};
-			this.animationsTextures[3] = new RectF[]
+			this.animationsTextures[(int)animations.FlyingAttackLeft] = new RectF[]
 			{
 				new RectF(0f, 204f, 64f, 64f),
 				new RectF(64f, 204f, 64f, 64f)
 			};
-			this.animationsTextures[6] = new RectF[]
+			this.animationsTextures[(int)animations.DamagedRight] = new RectF[]
 			{
 				Common.CutTexture(4, 2, 42, 70)
 			};
-			this.animationsTextures[7] = new RectF[]
+			this.animationsTextures[(int)animations.DamagedLeft] = new RectF[]
 			{
 				Common.CutTexture(4, 3, 42, 70)
 			};
-			this.animationsTextures[8] = new RectF[]
+			this.animationsTextures[(int)animations.ThrowReadyLeft] = new RectF[]
 			{
 				Common.CutTexture(6, 2, 42, 70)
 			};
-			this.animationsTextures[11] = new RectF[]
+			this.animationsTextures[(int)animations.ThrowLeft] = new RectF[]
 			{
 				Common.CutTexture(7, 2, 42, 70)
 			};
-			this.animationsTextures[9] = new RectF[]
+			this.animationsTextures[(int)animations.ThrowReadyRight] = new RectF[]
 			{
 				Common.CutTexture(6, 3, 42, 70)
 			};
-			this.animationsTextures[10] = new RectF[]
+			this.animationsTextures[(int)animations.ThrowRight] = new RectF[]
 			{
 				Common.CutTexture(7, 3, 42, 70)
 			};
-			base.Src = this.animationsTextures[0][0];
+			base.Src = this.animationsTextures[(int)animations.StandLeft][0];
 		}
 
 		public override void EnterRoom()
 		{
-			this.BlazigStar.Stop();
+			this.BlazingStar.Stop();
 			this.player = ((EntityStageScene)base.Scene).player;
 			this.CurrentState = ActionState.Stand_Wait;
 			this.cTimer = new TimeCouter(4000);
@@ -120,17 +120,17 @@ namespace FENNOVEL
 		
 		protected override void Init()
 		{
-			this.Effect_MastaerSpark = new EffectActor("effect/MasterSpark.efk");
-			this.Effect_MastaerSpark.SetSize(new Vector2D(10f, 10f));
-			base.Scene.AddActor(this.Effect_MastaerSpark);
+			this.Effect_MasterSpark = new EffectActor("effect/MasterSpark.efk");
+			this.Effect_MasterSpark.SetSize(new Vector2D(10f, 10f));
+			base.Scene.AddActor(this.Effect_MasterSpark);
 			this.body.EnableGravityEffect(true);
-			this.BlazigStar = new EffectActor("effect/BlazingStar.efk");
-			this.BlazigStar.SetSize(new Vector2D(5f, 5f));
-			base.Scene.AddActor(this.BlazigStar);
+			this.BlazingStar = new EffectActor("effect/BlazingStar.efk");
+			this.BlazingStar.SetSize(new Vector2D(5f, 5f));
+			base.Scene.AddActor(this.BlazingStar);
 			new EffectActor("effect/Flan_Fire.efk");
-			this.Effect_Gurd = new EffectActor("effect/Tenshi_Guard.efk");
-			this.Effect_Gurd.SetSize(new Vector2D(5f, 5f));
-			base.Scene.AddActor(this.Effect_Gurd);
+			this.Effect_Guard = new EffectActor("effect/Tenshi_Guard.efk");
+			this.Effect_Guard.SetSize(new Vector2D(5f, 5f));
+			base.Scene.AddActor(this.Effect_Guard);
 		}
 
 		protected override void ChangeAnimation()
@@ -150,70 +150,69 @@ namespace FENNOVEL
 			{
 				this.Color.A = 1f;
 			}
-			ActionState currentState = this.CurrentState;
-			switch (currentState)
+			switch (this.CurrentState)
 			{
 				case ActionState.Stand_Wait:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[1][base.Time / 10 % 3];
+						base.Src = this.animationsTextures[(int)animations.StandRight][base.Time / 10 % 3];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[0][base.Time / 10 % 3];
+						base.Src = this.animationsTextures[(int)animations.StandLeft][base.Time / 10 % 3];
 					}
 					break;
 				case ActionState.Jump:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[1][base.Time / 10 % 3];
+						base.Src = this.animationsTextures[(int)animations.StandRight][base.Time / 10 % 3];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[0][base.Time / 10 % 3];
+						base.Src = this.animationsTextures[(int)animations.StandLeft][base.Time / 10 % 3];
 					}
 					break;
 				case ActionState.Attack_Laser:
 				case ActionState.MasterSparkCharge:
 				case ActionState.FireAttack:
-				case ActionState.SummonHorming:
+				case ActionState.SummonHoming:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[4][base.Time / 10 % 2];
+						base.Src = this.animationsTextures[(int)animations.LaserAttackRight][base.Time / 10 % 2];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[5][base.Time / 10 % 2];
+						base.Src = this.animationsTextures[(int)animations.LaserAttackLeft][base.Time / 10 % 2];
 					}
 					break;
 				case ActionState.MasterSpark:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[4][base.Time / 5 % 2];
+						base.Src = this.animationsTextures[(int)animations.LaserAttackRight][base.Time / 5 % 2];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[5][base.Time / 5 % 2];
+						base.Src = this.animationsTextures[(int)animations.LaserAttackLeft][base.Time / 5 % 2];
 					}
 					break;
 				case ActionState.GranadeReady:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[9][0];
+						base.Src = this.animationsTextures[(int)animations.ThrowReadyRight][0];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[8][0];
+						base.Src = this.animationsTextures[(int)animations.ThrowReadyLeft][0];
 					}
 					break;
 				case ActionState.GranadeThrow:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[10][0];
+						base.Src = this.animationsTextures[(int)animations.ThrowRight][0];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[11][0];
+						base.Src = this.animationsTextures[(int)animations.ThrowLeft][0];
 					}
 					break;
 				case ActionState.FlyingToOut:
@@ -222,22 +221,22 @@ namespace FENNOVEL
 				case ActionState.MasterSparkReady:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[2][base.Time / 10 % 2];
+						base.Src = this.animationsTextures[(int)animations.FlyingAttackRight][base.Time / 10 % 2];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[3][base.Time / 10 % 2];
+						base.Src = this.animationsTextures[(int)animations.FlyingAttackLeft][base.Time / 10 % 2];
 					}
 					break;
 				case ActionState.Damaged:
 				case ActionState.Dead:
 					if (this.EnemyDirection == Common.Direction.Right)
 					{
-						base.Src = this.animationsTextures[6][0];
+						base.Src = this.animationsTextures[(int)animations.DamagedRight][0];
 					}
 					else
 					{
-						base.Src = this.animationsTextures[7][0];
+						base.Src = this.animationsTextures[(int)animations.DamagedLeft][0];
 					}
 					break;
 			}
@@ -291,8 +290,8 @@ namespace FENNOVEL
 				case ActionState.FireAttack:
 					this.ActionFireAttack();
 					break;
-				case ActionState.SummonHorming:
-					this.SummonHormingCircle();
+				case ActionState.SummonHoming:
+					this.SummonHomingCircle();
 					break;
 				case ActionState.Dead:
 					this.CheckCollision = true;
@@ -302,7 +301,7 @@ namespace FENNOVEL
 			this.ChangeAnimation();
 		}
 		
-		private void SummonHormingCircle()
+		private void SummonHomingCircle()
 		{
 			if (this.cTimer.GetInitFlagStateAndSetFlagFalse())
 			{
@@ -333,7 +332,7 @@ namespace FENNOVEL
 						FirstAngle = 4f;
 						break;
 				}
-				LaserCircleHorming ReflectLaserT = new LaserCircleHorming(PosBuf, FirstAngle);
+				LaserCircleHoming ReflectLaserT = new LaserCircleHoming(PosBuf, FirstAngle);
 				base.Scene.AddActor(ReflectLaserT);
 				this.CurrentState = ActionState.Stand_Wait;
 				this.cTimer = new TimeCouter(2000);
@@ -445,14 +444,14 @@ namespace FENNOVEL
 				if (this.GetPositionRate().X < 0.5)
 				{
 					this.EnemyDirection = Common.Direction.Right;
-					this.Effect_MastaerSpark.SetRotation(0f, 0f, 0f);
-					this.Effect_MastaerSpark.Play(this.Position + new Vector2D(10f, 0f), false);
+					this.Effect_MasterSpark.SetRotation(0f, 0f, 0f);
+					this.Effect_MasterSpark.Play(this.Position + new Vector2D(10f, 0f), false);
 				}
 				else
 				{
-					this.Effect_MastaerSpark.SetRotation(0f, 0f, 180f);
+					this.Effect_MasterSpark.SetRotation(0f, 0f, 180f);
 					this.EnemyDirection = Common.Direction.Left;
-					this.Effect_MastaerSpark.Play(this.Position + new Vector2D(-10f, 0f), false);
+					this.Effect_MasterSpark.Play(this.Position + new Vector2D(-10f, 0f), false);
 				}
 			}
 			float Sign = 1f;
@@ -472,9 +471,9 @@ namespace FENNOVEL
 			if (this.cTimer.GetCurrentState() > 0.2 && 
 				this.cTimer.GetCurrentState() < 0.99 && 
 				base.Time % 60 == 0) {
-				this.SpredStarBullet(this.Position, this.player.Position, 11, 36f, 3f, (Bullet.BulletColor)(base.Time / 20 % 4));
+				this.SpreadStarBullet(this.Position, this.player.Position, 11, 36f, 3f, (Bullet.BulletColor)(base.Time / 20 % 4));
 				if (this.HP == 1) {
-					this.SpredStarBullet(this.Position, this.player.Position, 10, 36f, 3f, (Bullet.BulletColor)((base.Time / 20 + 1) % 4));
+					this.SpreadStarBullet(this.Position, this.player.Position, 10, 36f, 3f, (Bullet.BulletColor)((base.Time / 20 + 1) % 4));
 				}
 			}
 			if (this.cTimer.TerminalCount()) {
@@ -488,7 +487,7 @@ namespace FENNOVEL
 			if (Dir == Common.Direction.Left) {
 				Sign = -1;
 			}
-			ObjectAttribute Attribute = new ObjectAttribute(this.body.GetShape().GetAttribute().TypeGroup, 1, Team.ALL, Team.ALL, this.body.GetShape().Group);
+			ObjectAttribute Attribute = new ObjectAttribute(this.body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player, Team.ALL, Team.ALL, this.body.GetShape().Group);
 			CollisionObject[] Colls = base.GetHitRectangleObjects(this.Position + Offset + new Vector2D(Sign * size.X / 2f, 0f), new Vector2D(size.X, size.Y), Attribute, this.body.GetShape(), true);
 			CollisionObject[] array = Colls;
 			for (int i = 0; i < array.Length; i++) {
@@ -613,11 +612,11 @@ namespace FENNOVEL
 				this.CurrentState = ActionState.FlyingAttack;
 				if (this.HP != 3)
 				{
-					this.AttackCout = 3;
+					this.AttackCount = 3;
 				}
 				else
 				{
-					this.AttackCout = 7;
+					this.AttackCount = 7;
 				}
 				this.cTimer = new TimeCouter(3000);
 			}
@@ -660,9 +659,9 @@ namespace FENNOVEL
 			}
 			if (this.cTimer.TerminalCount())
 			{
-				this.BlazigStar.Stop();
-				this.AttackCout--;
-				if (this.AttackCout <= 0)
+				this.BlazingStar.Stop();
+				this.AttackCount--;
+				if (this.AttackCount <= 0)
 				{
 					this.CurrentState = ActionState.FlyingBack;
 				}
@@ -696,14 +695,14 @@ namespace FENNOVEL
 					{
 						this.BlazingBullet();
 					}
-					if (this.BlazigStar.IsPlaying())
+					if (this.BlazingStar.IsPlaying())
 					{
-						this.BlazigStar.SetRotation(0f, 0f, 180f);
-						this.BlazigStar.SetBasePosition(this.Position);
+						this.BlazingStar.SetRotation(0f, 0f, 180f);
+						this.BlazingStar.SetBasePosition(this.Position);
 					}
 					else
 					{
-						this.BlazigStar.Play(this.Position, false);
+						this.BlazingStar.Play(this.Position, false);
 					}
 				}
 				else
@@ -722,13 +721,13 @@ namespace FENNOVEL
 					{
 						this.BlazingBullet();
 					}
-					if (this.BlazigStar.IsPlaying())
+					if (this.BlazingStar.IsPlaying())
 					{
-						this.BlazigStar.SetRotation(0f, 0f, 0f);
-						this.BlazigStar.SetBasePosition(this.Position);
+						this.BlazingStar.SetRotation(0f, 0f, 0f);
+						this.BlazingStar.SetBasePosition(this.Position);
 						return;
 					}
-					this.BlazigStar.Play(this.Position, false);
+					this.BlazingStar.Play(this.Position, false);
 				}
 				return;
 			}
@@ -738,16 +737,16 @@ namespace FENNOVEL
 		{
 			if (this.HP == 3)
 			{
-				this.SpredStarBullet(this.Position, this.body.GetPosition() - this.body.GetVelocity(), 1, 0f, -5f, (Bullet.BulletColor)(base.Time / 15 % 4));
+				this.SpreadStarBullet(this.Position, this.body.GetPosition() - this.body.GetVelocity(), 1, 0f, -5f, (Bullet.BulletColor)(base.Time / 15 % 4));
 				return;
 			}
 			if (base.Time / 10 % 2 == 0)
 			{
-				this.SpredStarBullet(this.Position, this.player.Position, 11, 36f, 3f, (Bullet.BulletColor)(base.Time / 15 % 4));
+				this.SpreadStarBullet(this.Position, this.player.Position, 11, 36f, 3f, (Bullet.BulletColor)(base.Time / 15 % 4));
 			}
 			else
 			{
-				this.SpredStarBullet(this.Position, this.player.Position, 10, 36f, 3f, (Bullet.BulletColor)(base.Time / 15 % 4));
+				this.SpreadStarBullet(this.Position, this.player.Position, 10, 36f, 3f, (Bullet.BulletColor)(base.Time / 15 % 4));
 			}
 			this.SE_Shoot2.Play(false);
 		}
@@ -810,27 +809,27 @@ namespace FENNOVEL
 			}
 		}
 		
-		private void SpredStarBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
+		private void SpreadStarBullet(Vector2D StartPosition, Vector2D TargetDirection, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
 		{
 			Vector2D TargetVector = TargetDirection - StartPosition;
-			float CenterAngle = (float)(-(float)Math.Atan2((double)TargetVector.Y, (double)TargetVector.X));
-			this.SpredStarBullet(StartPosition, (float)Expand.Rad2Deg(CenterAngle), BulletCout, EachAngle, BulletSpeed, BulletColor);
+			float CenterAngle = -(float)Math.Atan2(TargetVector.Y, TargetVector.X);
+			this.SpreadStarBullet(StartPosition, Expand.Rad2Deg(CenterAngle), BulletCount, EachAngle, BulletSpeed, BulletColor);
 		}
 		
-		private void SpredStarBullet(Vector2D StartPosition, float CenterAngle, int BulletCout, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
+		private void SpreadStarBullet(Vector2D StartPosition, float CenterAngle, int BulletCount, float EachAngle, float BulletSpeed, Bullet.BulletColor BulletColor)
 		{
-			if (BulletCout < 1)
+			if (BulletCount < 1)
 			{
 				return;
 			}
-			if (BulletCout % 2 == 1)
+			if (BulletCount % 2 == 1)
 			{
-				for (int i = 0; i < BulletCout; i++)
+				for (int i = 0; i < BulletCount; i++)
 				{
-					int k = i - BulletCout / 2;
+					int k = i - BulletCount / 2;
 					Vector2D VBullet = default(Vector2D);
-					VBullet.X = (float)Math.Cos((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)k));
-					VBullet.Y = (float)Math.Sin((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)k));
+					VBullet.X = (float)Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * k);
+					VBullet.Y = (float)Math.Sin(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * k);
 					VBullet = BulletSpeed * VBullet;
 					Bullet EnemyBulletT = new Bullet(StartPosition, VBullet, 1f, true, Bullet.BulletType.Star, BulletColor, true);
 					base.Scene.AddActor(EnemyBulletT);
@@ -838,12 +837,12 @@ namespace FENNOVEL
 				}
 				return;
 			}
-			float OffsetD = Expand.Deg2Rad(EachAngle * (((float)BulletCout - 1f) / 2f));
-			for (int j = 0; j < BulletCout; j++)
+			float OffsetD = Expand.Deg2Rad(EachAngle * ((BulletCount - 1f) / 2f));
+			for (int j = 0; j < BulletCount; j++)
 			{
 				Vector2D V = default(Vector2D);
-				V.X = (float)Math.Cos((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)j - OffsetD));
-				V.Y = (float)Math.Sin((double)(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * (float)j - OffsetD));
+				V.X = (float)Math.Cos(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * j - OffsetD);
+				V.Y = (float)Math.Sin(-Expand.Deg2Rad(CenterAngle) + Expand.Deg2Rad(EachAngle) * j - OffsetD);
 				V = BulletSpeed * V;
 				Bullet EnemyBulletT2 = new Bullet(StartPosition, V, 1f, true, Bullet.BulletType.Star, BulletColor, true);
 				base.Scene.AddActor(EnemyBulletT2);
@@ -858,7 +857,7 @@ namespace FENNOVEL
 			this.body.EnableGravityEffect(true);
 			if (this.cTimer.TerminalCount())
 			{
-				this.CurrentState = ActionState.SummonHorming;
+				this.CurrentState = ActionState.SummonHoming;
 				this.cTimer = new TimeCouter(1000);
 				this.IsHitToPlayer = true;
 			}
@@ -868,8 +867,8 @@ namespace FENNOVEL
 		{
 			if (this.CurrentState == ActionState.MasterSpark)
 			{
-				this.SE_Gurd.Play(false);
-				this.Effect_Gurd.Play(this.Position, false);
+				this.SE_Guard.Play(false);
+				this.Effect_Guard.Play(this.Position, false);
 				return;
 			}
 			if (this.CurrentState  == ActionState.Damaged)
@@ -890,7 +889,7 @@ namespace FENNOVEL
 			this.body.SetVelocityZero();
 			this.Position = this.body.GetPosition();
 			this.CheckCollision = true;
-			this.BlazigStar.Stop();
+			this.BlazingStar.Stop();
 			this.IsHitToPlayer = false;
 			if (this.Position.X > this.player.Position.X)
 			{
@@ -940,7 +939,7 @@ namespace FENNOVEL
 		{
 			Stand_Wait,
 			Jump,
-			Attack_Dammaku,
+			Attack_Danmaku,
 			Attack_Laser,
 			FlyingToOut,
 			FlyingAttack,
@@ -949,7 +948,7 @@ namespace FENNOVEL
 			MasterSpark,
 			MasterSparkCharge,
 			FireAttack,
-			SummonHorming,
+			SummonHoming,
 			GranadeReady,
 			GranadeThrow,
 			Damaged,

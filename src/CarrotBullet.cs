@@ -1,11 +1,11 @@
 using System.Linq;
 
 namespace FENNOVEL {
-    class CarrotBulle : BodyActor2D {
+    class CarrotBullet : BodyActor2D {
         umw.Vector2D InitVel;
         umw.StaticSound SE;
 
-        public CarrotBulle(umw.Vector2D InitPos, umw.Vector2D Vel) {
+        public CarrotBullet(umw.Vector2D InitPos, umw.Vector2D Vel) {
             SE = umw.SoundManager.CreateStaticSound("se/enemy/Impact2.wav", 10, Option.MaxSEVolume);
             this.Texture = umw.GraphicsManager.CreateTexture("gfx/enemy/CarrotBullet.dds");
             SetInitData(Common.DrawingPriority.Enemy, Common.ActorType.Enemy, "CarrotBullet");
@@ -24,7 +24,7 @@ namespace FENNOVEL {
             body = new Body(HitRect, world);
             body.EnableGravityEffect(false);
             body.SetActor(this);
-            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 16, Collision2D.Team.ALL, Collision2D.Team.ALL, body.GetShape().Group);
+            HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.RigidObject, Collision2D.Team.ALL, Collision2D.Team.ALL, body.GetShape().Group);
             body.SetVelocity(InitVel);
             Angle = Expand.Rad2Deg(Expand.GetRadAngle(InitVel)) - 90.0f;
         }
@@ -48,7 +48,7 @@ namespace FENNOVEL {
         }
 
         public bool CheckPlayerHit() {
-            Collision2D.ObjectAttribute HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, 1,
+            Collision2D.ObjectAttribute HitAttribute = new Collision2D.ObjectAttribute(body.GetShape().GetAttribute().TypeGroup, (ushort)Common.CollisionBits.Player,
            Collision2D.Team.ALL, Collision2D.Team.ALL, body.GetShape().Group);
             Collision2D.CollisionObject[] col = GetHitRectangleObjects(Position + body.GetVelocity(), new umw.Vector2D(5, 5), HitAttribute, body.GetShape(), true);
             foreach (Collision2D.CollisionObject i in col) {

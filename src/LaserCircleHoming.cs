@@ -4,7 +4,7 @@ using Collision2D;
 
 namespace FENNOVEL
 {
-    class LaserCircleHorming : BodyActor2D
+    class LaserCircleHoming : BodyActor2D
     {
 
         EffectActor Effect_Circle;
@@ -18,7 +18,7 @@ namespace FENNOVEL
         int Ang;
         readonly float Accel;
         int Count;
-        public LaserCircleHorming(Vector2D setpos,float acc)
+        public LaserCircleHoming(Vector2D setpos,float acc)
         {
             this.InitPositon = setpos;
             
@@ -36,9 +36,9 @@ namespace FENNOVEL
 
             SE_Laser = SoundManager.CreateStaticSound("se/Boss/laser.wav", 10,Option.MaxSEVolume, false);
 
-            StaticSound SE_FIrst =  SoundManager.CreateStaticSound("se/Boss/kin.wav", 1, Option.MaxSEVolume, false);
+            StaticSound SE_First =  SoundManager.CreateStaticSound("se/Boss/kin.wav", 1, Option.MaxSEVolume, false);
 
-            SE_FIrst.Play(false);
+            SE_First.Play(false);
         }
         public override void EnterRoom()
         {
@@ -110,7 +110,7 @@ namespace FENNOVEL
                 }
                 float Rad = Expand.GetRadAngle(body.GetPosition() - player.Position) - (float)(Math.PI / 2);
 
-                float SinRad = (float)Math.Sin((double)Rad);
+                float SinRad = (float)Math.Sin(Rad);
 
                 body.SetVelocity(new Vector2D(Accel * SinRad, 0));
        
@@ -176,8 +176,8 @@ namespace FENNOVEL
         {
             DebugDrawing = true;
 
-            ObjectAttribute oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)1,
-                      (Team)Team.ALL, (Team)Team.ALL, body.GetShape().Group);
+            ObjectAttribute oc = new ObjectAttribute(Extension_Collision.GetAttribute(body.GetShape()).TypeGroup, (ushort)Common.CollisionBits.Player,
+                      Team.ALL, Team.ALL, body.GetShape().Group);
 
             CollisionObject[] Hits = GetHitRectangleObjects(Position + new Vector2D(0, -500), new Vector2D(2, 1000), oc, body.GetShape(), true);
 
