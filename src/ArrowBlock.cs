@@ -32,7 +32,7 @@ namespace FENNOVEL
 		public ArrowBlock(umw.Vector2D pos, Common.ArrowBOXDirection Dir)
 		{
 			Direction = Dir;
-			this.InitPositon = pos;
+			this.InitPosition = pos;
 			this.Position = pos;
 			this.actorType = Common.ActorType.BOX;
 			this.CanTake = true;
@@ -75,11 +75,11 @@ namespace FENNOVEL
 			this.IsTaking = false;
 			this.IsFlying = false;
             
-			body.SetPosition(InitPositon);
+			body.SetPosition(InitPosition);
 			body.SetVelocityZero();
-			this.Position = InitPositon;
+			this.Position = InitPosition;
 
-			this.FixeRightLeftPosition = true;
+			this.FixRightLeftPosition = true;
 
 			IsActive=true;
 			
@@ -295,7 +295,7 @@ namespace FENNOVEL
 
 			#region Y軸方向の衝突判定
 			// 左右方向の位置を固定する場合は，下方向の衝突のみでいい
-			if (FixeRightLeftPosition == true)
+			if (FixRightLeftPosition == true)
 			{
 				var element = GetHitRectangleObjects(pos + new umw.Vector2D(0, 19), new umw.Vector2D(38, 4), HitAttribute, ignoreList.ToArray());
 
@@ -325,7 +325,7 @@ namespace FENNOVEL
 							yAdd = rec.PosY - pos.Y - (rec.Height / 2 + boxShape.Height / 2);
 							if (Expand.abs(yAdd) > 21)
 							{
-								FixeRightLeftPosition = false;
+								FixRightLeftPosition = false;
 								continue;
 							}
 
@@ -478,7 +478,7 @@ namespace FENNOVEL
 						{
 							xJudge=true;
 							IsFlying=false;
-							FixeRightLeftPosition = true;
+							FixRightLeftPosition = true;
 							body.SetVelocityZero();
 						}
 
@@ -491,7 +491,7 @@ namespace FENNOVEL
 							}
 							IsFlying = false;	
 						}
-						FixeRightLeftPosition = true;
+						FixRightLeftPosition = true;
 					}
 				}
 				if (xJudge == true)
@@ -539,7 +539,7 @@ namespace FENNOVEL
 						{
 							xJudge=true;
 							IsFlying=false;
-							FixeRightLeftPosition = true;
+							FixRightLeftPosition = true;
 							body.SetVelocityZero();
 						}
 
@@ -552,7 +552,7 @@ namespace FENNOVEL
 							}
 						}
 						IsFlying = false;
-						FixeRightLeftPosition = true;
+						FixRightLeftPosition = true;
 					}
 				}
 				if (xJudge == true)
@@ -605,7 +605,7 @@ namespace FENNOVEL
 
 							bool IsMovingFloor = ((Body)ele.UserData).GetActor().OnMovingFloor;
 							IsFlying=false;
-							FixeRightLeftPosition = true;
+							FixRightLeftPosition = true;
 
 							if(IsMovingFloor)
 							{
@@ -648,7 +648,7 @@ namespace FENNOVEL
                         {
                             var rec = (Collision2D.ObjectRectangle)ele;
 							IsFlying=false;
-							FixeRightLeftPosition = true;
+							FixRightLeftPosition = true;
 
                             yAdd = pos.Y - rec.PosY - (rec.Height / 2 + boxShape.Height / 2);
                             if (newPos2.Y < pos.Y - yAdd)
@@ -702,7 +702,7 @@ namespace FENNOVEL
 							OnFloor=true;
 							IsFlying=false;
 						}
-						FixeRightLeftPosition = true;
+						FixRightLeftPosition = true;
 					}
 					if (yJudgeTemp == true)
 					{
@@ -751,7 +751,7 @@ namespace FENNOVEL
 
 			this.IsFlying = true;
 			this.IsTaking = false;
-			this.FixeRightLeftPosition = false;
+			this.FixRightLeftPosition = false;
 
 			// プレイヤーの向きで速度の符合を変える
 			if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
@@ -780,7 +780,7 @@ namespace FENNOVEL
 			this.IsFlying = true;
 			this.IsTaking = false;
 
-            FixeRightLeftPosition = true;
+            FixRightLeftPosition = true;
 
 			GetPlayer().SetPlayerCanFloating();
 			this.body.SetPosition(GetPlayer().Position);

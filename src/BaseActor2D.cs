@@ -10,7 +10,7 @@ namespace FENNOVEL
         /// <summary>アクターの名前です</summary>
         public String ActorName="NoName";
 
-        protected Vector2D InitPositon;
+        protected Vector2D InitPosition;
         public Font font;
 
         public virtual void EnterRoom()

@@ -11,7 +11,7 @@ namespace FENNOVEL
         bool InAir;
         public Block(Vector2D pos)
         {
-            this.InitPositon = pos;
+            this.InitPosition = pos;
             this.Position = pos;
             this.actorType = Common.ActorType.BOX;
             CanTake = true;
@@ -43,10 +43,10 @@ namespace FENNOVEL
         {
             this.IsTaking = false;
             this.IsFlying = false;
-            body.SetPosition(this.InitPositon);
+            body.SetPosition(this.InitPosition);
             body.SetVelocityZero();
-            this.Position = InitPositon;
-            FixeRightLeftPosition = true;
+            this.Position = InitPosition;
+            FixRightLeftPosition = true;
             this.CollisionObjectList = new CollisionObject[0];
             body.EnableGravityEffect(true);
             this.IsShown = true;
@@ -172,7 +172,7 @@ namespace FENNOVEL
             OnMovingFloor = false;
 
             //地面
-            if (FixeRightLeftPosition)
+            if (FixRightLeftPosition)
             {
                 var CO2 = this.GetHitRectangleObjects(CenterPos + new Vector2D(0, 19), new Vector2D(38, 4), this.HitAttribute, IncludingMyselfShape.ToArray(), true);
                 Vector2D newHitPos = CenterPos;
@@ -199,7 +199,7 @@ namespace FENNOVEL
                                 var Distance = (or.PosY - CenterPos.Y) - (or.Height / 2 + boxShape.Height / 2);
                                 if (Expand.abs(Distance) > 21)
                                 {
-                                    FixeRightLeftPosition = false;
+                                    FixRightLeftPosition = false;
                                     continue;
                                 }
                                 if (newHitPos.Y > CenterPos.Y + Distance)
@@ -349,7 +349,7 @@ namespace FENNOVEL
                             {
                                 sideHit = true;
                                 IsFlying = false;
-                                FixeRightLeftPosition = true;
+                                FixRightLeftPosition = true;
                                 body.SetVelocityZero();
                             }
 
@@ -363,7 +363,7 @@ namespace FENNOVEL
                                 IsFlying = false;
                             }
 
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
                         if (sideHit)
                         {
@@ -407,7 +407,7 @@ namespace FENNOVEL
                             {
                                 sideHit = true;
                                 IsFlying = false;
-                                FixeRightLeftPosition = true;
+                                FixRightLeftPosition = true;
                                 body.SetVelocityZero();
                             }
 
@@ -420,7 +420,7 @@ namespace FENNOVEL
                                 }
                             }
                             IsFlying = false;
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
                         if (sideHit)
                         {
@@ -472,7 +472,7 @@ namespace FENNOVEL
                             bool isMovingFloor = ((Body)i.UserData).GetActor().OnMovingFloor;
 
                             IsFlying = false;
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                             if (isMovingFloor)
                             {
                                 OnMovingFloor = true;
@@ -515,7 +515,7 @@ namespace FENNOVEL
                             }
                             ObjectRectangle or = (ObjectRectangle)i;
                             IsFlying = false;
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                             var Distance = (CenterPos.Y - or.PosY) - (or.Height / 2 + boxShape.Height / 2);
                             if (newHitPos.Y < CenterPos.Y - Distance)
                             {
@@ -558,7 +558,7 @@ namespace FENNOVEL
                                     OnFloor = true;
                                     IsFlying = false;
                                 }
-                                FixeRightLeftPosition = true;
+                                FixRightLeftPosition = true;
                             }
                         }
                         if (verticalHit)
@@ -589,7 +589,7 @@ namespace FENNOVEL
             this.DropTimer = 20;
             this.IsFlying = true;
             this.IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
             {
                 body.SetPosition(GetPlayer().Position + new Vector2D(0, -10));
@@ -608,7 +608,7 @@ namespace FENNOVEL
             this.DropTimer = 20;
             this.IsFlying = true;
             this.IsTaking = false;
-            FixeRightLeftPosition = true;
+            FixRightLeftPosition = true;
             GetPlayer().SetPlayerCanFloating();
             body.SetPosition(GetPlayer().Position + new Vector2D(0, 0));
             body.SetVelocity(new Vector2D(0, 7));

@@ -28,7 +28,7 @@ namespace FENNOVEL
         ///<summary>接触判定を行わないオブジェクトのリストを持たせる</summary>
         public bool HaveIgnoreList;
         /// <summary>プレイヤー操作による、向き矯正</summary>
-        public bool FixeRightLeftPosition=false;
+        public bool FixRightLeftPosition=false;
         /// <summary>動く床に乗れるか</summary>
         public bool OnMovingFloor = false;
         /// <summary>自身の接触判定</summary>

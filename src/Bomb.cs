@@ -23,8 +23,8 @@ namespace FENNOVEL
         {
             Count = cnt;
 
-            InitPositon = pos;
-            Position = InitPositon;
+            InitPosition = pos;
+            Position = InitPosition;
 
             actorType = Common.ActorType.Enemy;
             CanTake = true;
@@ -55,9 +55,9 @@ namespace FENNOVEL
 
             IsTaking = false;
             body.SetVelocityZero();
-            Position = InitPositon;
+            Position = InitPosition;
 
-            FixeRightLeftPosition = true;
+            FixRightLeftPosition = true;
 
             CollisionObjectList = new Collision2D.CollisionObject[] { };
 
@@ -221,8 +221,8 @@ namespace FENNOVEL
                 }
             }
 
-            #region "FixeRightLeftPosition"
-            if (FixeRightLeftPosition)
+            #region "FixRightLeftPosition"
+            if (FixRightLeftPosition)
             {
                 Collision2D.CollisionObject[] floors = GetHitRectangleObjects(MyPosition + new umw.Vector2D(0, 14), new umw.Vector2D(28, 4), HitAttribute, ignoreobj.ToArray(), true);
                 umw.Vector2D Penetration = MyPosition;
@@ -260,7 +260,7 @@ namespace FENNOVEL
                                     float diff = obj.PosY - MyPosition.Y - (obj.Height / 2 + MyCollision.Height / 2);
                                     if (Expand.abs(diff) > 21)
                                     {
-                                        FixeRightLeftPosition = false;
+                                        FixRightLeftPosition = false;
                                     }
                                     else
                                     {
@@ -358,7 +358,7 @@ namespace FENNOVEL
                 IsFlying = false;
             }
             #endregion
-            #region "!FixeRightLeftPosition"
+            #region "!FixRightLeftPosition"
             else
             {
                 Collision2D.CollisionObject[] Sleft = GetHitRectangleObjects(MyPosition + new umw.Vector2D(14, 0), new umw.Vector2D(4, 40), HitAttribute, ignoreobj.ToArray(), true);
@@ -408,7 +408,7 @@ namespace FENNOVEL
                                     }
                                     IsFlying = false;
                                 }
-                                FixeRightLeftPosition = true;
+                                FixRightLeftPosition = true;
 
                             }
                         }
@@ -465,7 +465,7 @@ namespace FENNOVEL
                                     }
                                 }
                                 IsFlying = false;
-                                FixeRightLeftPosition = true;
+                                FixRightLeftPosition = true;
 
                             }
                         }
@@ -535,7 +535,7 @@ namespace FENNOVEL
                                     break;
                                 }
                                 IsFlying = false;
-                                FixeRightLeftPosition = true;
+                                FixRightLeftPosition = true;
                             }
                         }
                     }
@@ -576,7 +576,7 @@ namespace FENNOVEL
                             if (CO.GetType() == typeof(Collision2D.ObjectRectangle))
                             {
                                 Collision2D.ObjectRectangle obj = (Collision2D.ObjectRectangle)CO;
-                                FixeRightLeftPosition = true;
+                                FixRightLeftPosition = true;
 
                                 float diff = MyPosition.Y - obj.PosY - (obj.Height / 2 + MyCollision.Height / 2);
                                 if (Penetration.Y < MyPosition.Y - diff)
@@ -638,7 +638,7 @@ namespace FENNOVEL
                                 OnFloor = true;
                                 IsFlying = false;
                             }
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
                     }
                     if (collisionflag)
@@ -671,7 +671,7 @@ namespace FENNOVEL
             DropTimer = 20;
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
 
             if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
             {
@@ -693,7 +693,7 @@ namespace FENNOVEL
             DropTimer = 20;
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = true;
+            FixRightLeftPosition = true;
             GetPlayer().SetPlayerCanFloating();
 
             body.SetPosition(GetPlayer().Position + new umw.Vector2D(0, 0));

@@ -9,7 +9,7 @@ namespace FENNOVEL
         protected int HP = 0;
         protected Point2D BodySize = new Point2D();
 
-        protected TimeCouter cTimer;
+        protected TimeCounter cTimer;
         protected Common.Direction EnemyDirection;
 
         protected bool IsHitToPlayer = true;
@@ -45,7 +45,7 @@ namespace FENNOVEL
             BossMAXHP = MAXHP;
             HP = MAXHP;
             SetInitData(Common.DrawingPriority.Player, Common.ActorType.Enemy, "BOSS");
-            this.InitPositon = Pos;
+            this.InitPosition = Pos;
             this.BodySize = new Point2D(42, 64);
             this.CanTake = false;
             this.IsFlying = false;
@@ -103,7 +103,7 @@ namespace FENNOVEL
         protected virtual void SetTexture() { }
         protected virtual void SetBody()
         {
-            Position = this.InitPositon;
+            Position = this.InitPosition;
             world = ((EntityStageScene)this.Scene).GetWorld();
 
             ObjectRectangle field = world.manager.CreateRectangle(BodySize.X, BodySize.Y, 2, (ushort)243);
@@ -168,7 +168,7 @@ namespace FENNOVEL
                                 wallHitFlag = true;
                                 TouchToRightWall = true;
                             }
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
                     }
                 }
@@ -199,7 +199,7 @@ namespace FENNOVEL
                                 
                             }
 
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
                     }
                 }
@@ -255,7 +255,7 @@ namespace FENNOVEL
                             }
                             else
                             {
-                                FixeRightLeftPosition = true;
+                                FixRightLeftPosition = true;
                             }
                         }
                     }
@@ -273,7 +273,7 @@ namespace FENNOVEL
             //天井
             else if (colN.Length > 0 && colT.Length == 0)
             {
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 foreach (var x in colN)
                 {
                     if (x != null)
@@ -390,7 +390,7 @@ namespace FENNOVEL
             {
                 es = (EntityStageScene)this.Scene;
                 es.ParentStageManager.StageGoal();
-                this.cTimer = new TimeCouter(10 * 1000);
+                this.cTimer = new TimeCounter(10 * 1000);
             }
         }
         private bool DeadEffect;

@@ -37,7 +37,7 @@ namespace FENNOVEL
 
 			this.AngleVelocity = AngleVelocity;
 			this.InitVelocity = InitVelocity;
-			InitPositon = InitPos;
+			InitPosition = InitPos;
 			this.CanTake = CanTake;
 			IsFlying = false;
 			SetInitData(Common.DrawingPriority.Enemy, Common.ActorType.Enemy,
@@ -89,7 +89,7 @@ namespace FENNOVEL
 		
 		public override void OnStart()
 		{
-			Position = InitPositon;
+			Position = InitPosition;
 			world = ((EntityStageScene)Scene).GetWorld();
 			ObjectRectangle attackRect =
 				world.manager.CreateRectangle(
@@ -222,7 +222,7 @@ namespace FENNOVEL
 
 			IsFlying = true;
 			IsTaking = false;
-			FixeRightLeftPosition = false;
+			FixRightLeftPosition = false;
 			if(GetPlayer().GetPlayerDirection() ==
 				Common.Direction.Right)
 			{
@@ -244,7 +244,7 @@ namespace FENNOVEL
 
 			IsFlying = true;
 			IsTaking = false;
-			FixeRightLeftPosition = false;
+			FixRightLeftPosition = false;
 			body.SetPosition(GetPlayer().Position + new Vector2D(0, 32f));
 			body.SetVelocity(new Vector2D(0, 7f));
 			return true;

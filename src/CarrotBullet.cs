@@ -10,12 +10,12 @@ namespace FENNOVEL {
             this.Texture = umw.GraphicsManager.CreateTexture("gfx/enemy/CarrotBullet.dds");
             SetInitData(Common.DrawingPriority.Enemy, Common.ActorType.Enemy, "CarrotBullet");
             InitVel = Vel;
-            InitPositon = InitPos;
+            InitPosition = InitPos;
             Scale = new umw.Vector2D(1.5f, 1.5f);
         }
 
         public override void OnStart() {
-            Position = InitPositon;
+            Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle HitRect = world.manager.CreateRectangle(5, 5, 2, 16);
             HitRect.PosX = Position.X;

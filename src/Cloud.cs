@@ -13,7 +13,7 @@ namespace FENNOVEL
 
             SetInitData(Common.DrawingPriority.Effect_Front, Common.ActorType.Gimmick, "Cloud");
 
-            InitPositon = InitPos;
+            InitPosition = InitPos;
             Position = InitPos;
             CenterPosition = CenterPosition.Center;
 

@@ -14,7 +14,7 @@ namespace FENNOVEL
         {
             KeyColor = col;
             Position = Pos;
-            InitPositon = Position;
+            InitPosition = Position;
             DrawingPriority = 3;
             ActorName = "ColorKeyDoor";
             IsOpened = false;
@@ -65,7 +65,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             this.Texture = GraphicsManager.CreateTexture("gfx/gimmick/keyDoor.dds");
             world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle rect = world.manager.CreateRectangle(64, 64, (ushort)Common.CollisionBits.RigidObject, 0x0313);

@@ -21,8 +21,8 @@ namespace FENNOVEL
 
         public EnemyFairy(Vector2D InitPos, Vector2D TargetPosition, bool IsMaidFairy, int FlyingTime = 150)
         {
-            InitPositon = InitPos;
-            Position = InitPositon;
+            InitPosition = InitPos;
+            Position = InitPosition;
             actorType = Common.ActorType.Enemy;
             CanTake = true;
             IsFlying = false;
@@ -47,7 +47,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle r = world.manager.CreateRectangle(64, 64, 2, 243);
             r.PosX = Position.X;
@@ -195,7 +195,7 @@ namespace FENNOVEL
                     }
                     OnFloor = true;
                     bool IsMovingFloor = ((Body) floor.UserData).GetActor().OnMovingFloor;
-                    FixeRightLeftPosition = true;
+                    FixRightLeftPosition = true;
 
                     if (IsMovingFloor)
                     {
@@ -219,7 +219,7 @@ namespace FENNOVEL
             else if (roofs.Length > 0 && floors.Length == 0)
             {
                 OnRoof = true;
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 IsFlying = false;
                 foreach (CollisionObject roof in roofs)
                 {
@@ -267,7 +267,7 @@ namespace FENNOVEL
                         VanishFlag = true;
                         return;
                     }
-                    FixeRightLeftPosition = true;
+                    FixRightLeftPosition = true;
                 }
                 if (FixPos)
                 {
@@ -298,7 +298,7 @@ namespace FENNOVEL
                         FixPos2 = true;
                         TouchToRightWall = true;
                     }
-                    FixeRightLeftPosition = true;
+                    FixRightLeftPosition = true;
                 }
                 if (IsFlying)
                 {
@@ -326,7 +326,7 @@ namespace FENNOVEL
                         FixPos2 = true;
                         TouchToLeftWall = true;
                     }
-                    FixeRightLeftPosition = true;
+                    FixRightLeftPosition = true;
                 }
                 if (IsFlying)
                 {
@@ -365,9 +365,9 @@ namespace FENNOVEL
 
         public void EnemyMove()
         {
-            if (TargetPosition == InitPositon)
+            if (TargetPosition == InitPosition)
             {
-                Vector2D Diff = Position - InitPositon;
+                Vector2D Diff = Position - InitPosition;
                 if (Diff.Length() > 10)
                     VanishFlag = true;
                 return;
@@ -375,10 +375,10 @@ namespace FENNOVEL
 
             if (GoToTarget)
             {
-                Vector2D Direction = TargetPosition - InitPositon;
+                Vector2D Direction = TargetPosition - InitPosition;
                 Direction.Normalize();
                 body.SetVelocity(Direction);
-                Vector2D Diff = TargetPosition - InitPositon;
+                Vector2D Diff = TargetPosition - InitPosition;
                 if (Diff.Length() < (Position - TargetPosition).Length())
                 {
                     VanishFlag = true;
@@ -392,16 +392,16 @@ namespace FENNOVEL
                 return;
             }
 
-            Vector2D Direction2 = InitPositon - TargetPosition;
+            Vector2D Direction2 = InitPosition - TargetPosition;
             Direction2.Normalize();
             body.SetVelocity(Direction2);
-            Vector2D DirectionL = TargetPosition - InitPositon;
-            if (DirectionL.Length() < (Position - InitPositon).Length())
+            Vector2D DirectionL = TargetPosition - InitPosition;
+            if (DirectionL.Length() < (Position - InitPosition).Length())
             {
                 VanishFlag = true;
                 return;
             }
-            if ((InitPositon - Position).Length() < 10)
+            if ((InitPosition - Position).Length() < 10)
                 GoToTarget = true;
             return;
         }

@@ -18,7 +18,7 @@ namespace FENNOVEL
 		{
 			CanTake = true;
 			Texture = umw.GraphicsManager.CreateTexture("gfx/enemy/EnemyGenerator.dds");
-			Position = InitPositon;
+			Position = InitPosition;
 
 			world = ((EntityStageScene)Scene).GetWorld();
 			ObjectRectangle Col = world.manager.CreateRectangle(64,64,(ushort)Common.CollisionBits.Sensor,(ushort)(Common.CollisionBits.Enemy | Common.CollisionBits.Arm | Common.CollisionBits.Explosion));
@@ -145,7 +145,7 @@ namespace FENNOVEL
 			if(count == 0)
 				count = 3;
 			Count = count;
-			InitPositon = InitPos;
+			InitPosition = InitPos;
 			actorType = Common.ActorType.Enemy;
 			ActorName = "ShanghaiDollGenerator";
 			exp = new Explosion(Position,true);
@@ -163,7 +163,7 @@ namespace FENNOVEL
 		
 		public override BodyActor2D GenerateEnemy()
 		{
-			var D = new ShanghaiDoll(InitPositon,Count,this,turn);
+			var D = new ShanghaiDoll(InitPosition,Count,this,turn);
 			Scene.AddActor(D);
 			GenerateTimer = 0;
 			return D;
@@ -200,7 +200,7 @@ namespace FENNOVEL
 		{
 			ShootingCount = ShootCount;
             this.WaitCount = WaitCount;
-			InitPositon = InitPos;
+			InitPosition = InitPos;
 			actorType = Common.ActorType.Enemy;
 			ActorName = "InabaGenerator";
 			var Texture = GraphicsManager.CreateTexture("gfx/enemy/Inaba/Inaba.dds");
@@ -218,7 +218,7 @@ namespace FENNOVEL
 		
 		public override BodyActor2D GenerateEnemy()
 		{
-			var I = new EnemyInaba(InitPositon,ShootingCount,WaitCount);
+			var I = new EnemyInaba(InitPosition,ShootingCount,WaitCount);
 			Scene.AddActor(I);
 			GenerateTimer = 0;
 			return I;
@@ -244,7 +244,7 @@ namespace FENNOVEL
 		public ExplosionMove(Vector2D Pos,Vector2D Dir,int Count)
 		{
 			this.Dir = Dir;
-			InitPositon = Pos;
+			InitPosition = Pos;
 			Position = Pos;
 			actorType = Common.ActorType.Explosion;
 			ActorName = "Explosion";

@@ -25,8 +25,8 @@ namespace FENNOVEL
         {
             this.WaitCount = WaitCount;
             this.ShootCount = ShootCount + 1;
-            this.InitPositon = InitPos;
-            this.Position = InitPositon;
+            this.InitPosition = InitPos;
+            this.Position = InitPosition;
             this.actorType = Common.ActorType.Enemy;
             this.CanTake = true;
             this.IsFlying = false;
@@ -43,7 +43,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            this.Position = InitPositon;
+            this.Position = InitPosition;
             this.world = ((EntityStageScene)this.Scene).GetWorld();
 
             Collision2D.ObjectRectangle NewRect = this.world.manager.CreateRectangle(
@@ -278,7 +278,7 @@ namespace FENNOVEL
                                 AdvancePosition.X = ObjectPos.X + position - 1;
                             }
                         }
-                        FixeRightLeftPosition = true;
+                        FixRightLeftPosition = true;
                     }
                 }
                 if (IsFlying)
@@ -302,7 +302,7 @@ namespace FENNOVEL
                                 AdvancePosition.X = ObjectPos.X - position + 1;
                             }
                         }
-                        FixeRightLeftPosition = true;
+                        FixRightLeftPosition = true;
                     }
                 }
 
@@ -368,7 +368,7 @@ namespace FENNOVEL
                                 VanishFlag = true;
                                 return;
                             }
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
                     }
                 }
@@ -383,7 +383,7 @@ namespace FENNOVEL
             }
             else if (HitRoof.Length > 0 && HitFloor.Length == 0)
             {
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 foreach (Collision2D.CollisionObject Other in HitRoof)
                 {
                     if (Other != null && Other.GetType() == typeof(Collision2D.ObjectRectangle))
@@ -437,7 +437,7 @@ namespace FENNOVEL
                                 return;
                             }
                         }
-                        FixeRightLeftPosition = true;
+                        FixRightLeftPosition = true;
                     }
                 }
                 if (GetHit)
@@ -602,7 +602,7 @@ namespace FENNOVEL
         {
             this.IsFlying = true;
             this.IsTaking = false;
-            this.FixeRightLeftPosition = false;
+            this.FixRightLeftPosition = false;
             if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
             {
                 this.body.SetPosition(GetPlayer().Position + new Vector2D(42, -10));
@@ -621,7 +621,7 @@ namespace FENNOVEL
         {
             this.IsFlying = true;
             this.IsTaking = false;
-            this.FixeRightLeftPosition = false;
+            this.FixRightLeftPosition = false;
 
             this.body.SetPosition(GetPlayer().Position + new Vector2D(0, 32));
             this.body.SetVelocity(new Vector2D(0, 7));

@@ -21,9 +21,9 @@ namespace FENNOVEL
         public EnemyKedama(Vector2D InitPos, bool stopByCliff = false)
         {
             this.StopByCliff = stopByCliff;
-            InitPositon = InitPos;
+            InitPosition = InitPos;
             //各基礎データ
-            Position = InitPositon;
+            Position = InitPosition;
             actorType = Common.ActorType.Enemy; //アクターのタイプ、当たり判定で使用
             CanTake = true; //持ち上げ可能
             IsFlying = false; //飛んでるか
@@ -40,7 +40,7 @@ namespace FENNOVEL
         }
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle tRectangle = world.manager.CreateRectangle(42, 42, 2, 0x80 | 0x40 | 0x20 | 0x10 | 0x2 | 0x1);
             tRectangle.PosX = Position.X;
@@ -236,7 +236,7 @@ namespace FENNOVEL
                                 Touch = true;
                                 TouchToRightWall = true;
                             }
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
                     }
                 }
@@ -269,7 +269,7 @@ namespace FENNOVEL
                                 Touch = true;
                                 TouchToLeftWall = true;
                             }
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
                     }
 
@@ -334,7 +334,7 @@ namespace FENNOVEL
                                     VanishFlag = true;
                                     return;
                                 }
-                                FixeRightLeftPosition = true;
+                                FixRightLeftPosition = true;
                             }
                         }
                     }
@@ -349,7 +349,7 @@ namespace FENNOVEL
             }
             else if (TopGuardObjs.Length > 0 && BottomGuardObjs.Length == 0)
             {
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 foreach (Collision2D.CollisionObject coll in TopGuardObjs)
                 {//天井にのみ触れている場合
                     if (coll != null)
@@ -402,7 +402,7 @@ namespace FENNOVEL
                                 return;
                             }
                         }
-                        FixeRightLeftPosition = true;
+                        FixRightLeftPosition = true;
                     }
                 }
                 if (FlagTuuka)
@@ -496,7 +496,7 @@ namespace FENNOVEL
             body.EnableGravityEffect(false);
             IsTaking = false;
             IgnoreTimer = 120;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             if (dir == Common.Direction.Right)
             {
                 body.SetPosition(pos + new Vector2D(0, 0));
@@ -575,7 +575,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
             {
                 body.SetPosition(GetPlayer().Position + new Vector2D(42, -10));
@@ -592,7 +592,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             body.SetPosition(GetPlayer().Position + new Vector2D(0, 32));
             body.SetVelocity(new Vector2D(0, 7));
             return true;

@@ -14,8 +14,8 @@ namespace FENNOVEL
         public EnemyKedamaFlying(Vector2D InitPos, Vector2D TargetPos)
         {
             TargetPosition = TargetPos;
-            InitPositon = InitPos;
-            Position = InitPositon;
+            InitPosition = InitPos;
+            Position = InitPosition;
             actorType = Common.ActorType.Enemy;
             CanTake = true;
             IsFlying = false;
@@ -28,7 +28,7 @@ namespace FENNOVEL
         }
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle rect = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.Enemy,
                 (ushort)(Common.CollisionBits.Player | Common.CollisionBits.Enemy | Common.CollisionBits.RigidObject | Common.CollisionBits.Explosion | Common.CollisionBits.Sensor | Common.CollisionBits.Arm));
@@ -195,7 +195,7 @@ namespace FENNOVEL
                                 VanishFlag = true;
                                 return;
                             }
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
                     }
                 }
@@ -208,7 +208,7 @@ namespace FENNOVEL
             }
             else if (up.Length > 0 && down.Length == 0)
             {
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 foreach (CollisionObject a in up)
                 {
                     if (a != null)
@@ -261,7 +261,7 @@ namespace FENNOVEL
                                 return;
                             }
                         }
-                        FixeRightLeftPosition = true;
+                        FixRightLeftPosition = true;
                     }
                 }
                 if (IsChange)
@@ -296,7 +296,7 @@ namespace FENNOVEL
                                 }
                             }
 
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
 
                     }
@@ -332,7 +332,7 @@ namespace FENNOVEL
                                 }
                             }
 
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                         }
 
                     }
@@ -365,9 +365,9 @@ namespace FENNOVEL
         }
         public void EnemyMove()
         {
-            if(TargetPosition==InitPositon)
+            if(TargetPosition==InitPosition)
             {
-                Vector2D HomeDistance = Position - InitPositon;
+                Vector2D HomeDistance = Position - InitPosition;
                 if(HomeDistance.Length()>10)
                 {
                     VanishFlag = true;
@@ -376,11 +376,11 @@ namespace FENNOVEL
             }
             if (GoToTarget)
             {
-                Vector2D Velocity = TargetPosition - InitPositon;
+                Vector2D Velocity = TargetPosition - InitPosition;
                 Velocity.Normalize();
                 body.SetVelocity(Velocity);
 
-                Vector2D Distance = TargetPosition - InitPositon;
+                Vector2D Distance = TargetPosition - InitPosition;
                 if (Distance.Length() < (Position- TargetPosition).Length())
                 {
                     VanishFlag = true;
@@ -394,17 +394,17 @@ namespace FENNOVEL
             }
             else
             {
-                Vector2D Velocity = InitPositon - TargetPosition;
+                Vector2D Velocity = InitPosition - TargetPosition;
                 Velocity.Normalize();
                 body.SetVelocity(Velocity);
 
-                Vector2D Distance = TargetPosition - InitPositon;
-                if (Distance.Length() < (Position - InitPositon).Length())
+                Vector2D Distance = TargetPosition - InitPosition;
+                if (Distance.Length() < (Position - InitPosition).Length())
                 {
                     VanishFlag = true;
                     return;
                 }
-                if((InitPositon - Position).Length()<10)
+                if((InitPosition - Position).Length()<10)
                 {
                     GoToTarget = true;
                 }
@@ -452,7 +452,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
             {
                 body.SetPosition(GetPlayer().Position + new Vector2D(42, -10));
@@ -470,7 +470,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             body.SetPosition(GetPlayer().Position + new Vector2D(0, 32));
             body.SetVelocity(new Vector2D(0, 7));
             return true;

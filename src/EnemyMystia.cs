@@ -9,8 +9,8 @@ namespace FENNOVEL
         bool IsParalysis;
         public EnemyMystia(Vector2D InitPos)
         {
-            InitPositon = InitPos;
-            Position = InitPositon;
+            InitPosition = InitPos;
+            Position = InitPosition;
             actorType = Common.ActorType.Enemy;
             CanTake = true;
             IsFlying = false;
@@ -21,7 +21,7 @@ namespace FENNOVEL
         }
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle rect = world.manager.CreateRectangle(20, 20, 2, 243);
             rect.PosX = Position.X;

@@ -22,7 +22,7 @@ namespace FENNOVEL
             this.Reverse = Reverse;
             this.SwitchID = SwitchID;
             this.TargetPosition = TargetPosition;
-            InitPositon = InitPosition;
+            this.InitPosition = InitPosition;
             Position = InitPosition;
             actorType = Common.ActorType.MovingFloor;
             OnMovingFloor = true;
@@ -55,9 +55,9 @@ namespace FENNOVEL
         {
             SwitchBackFlag = true;
             WaitingTime = -1;
-            body.SetPosition(InitPositon);
+            body.SetPosition(InitPosition);
             CurrentSpeed = MaxSpeed;
-            Velocity = TargetPosition - InitPositon;
+            Velocity = TargetPosition - InitPosition;
             Velocity.Normalize();
             
         }
@@ -137,7 +137,7 @@ namespace FENNOVEL
         {
 
 
-            if (InitPositon== TargetPosition)
+            if (InitPosition== TargetPosition)
             {
                 Position = body.GetPosition();
                 return;
@@ -181,10 +181,10 @@ namespace FENNOVEL
             {
                 if(WaitingTime==-1)
                 {
-                    Vector2D Distance1 = body.GetPosition() - InitPositon;
+                    Vector2D Distance1 = body.GetPosition() - InitPosition;
                     if (Distance1.Length() < 2)
                     {
-                        body.SetPosition(InitPositon);
+                        body.SetPosition(InitPosition);
                         WaitingTime = Wait;
                         CurrentSpeed = 0;
                     }

@@ -10,7 +10,7 @@ namespace FENNOVEL
     {
         public AirBlower(Vector2D InitPos):base()
         {
-            InitPositon = InitPos;
+            InitPosition = InitPos;
 
             actorType = Common.ActorType.Fixed;
             ActorName = "AirBlower";
@@ -19,7 +19,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/AirBlower.dds");
             world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle sh = world.manager.CreateRectangle(64, 64, 0x0010, 0x0213);
@@ -105,13 +105,13 @@ namespace FENNOVEL
         {
 			magicColor = mc;
             SetInitData(Common.DrawingPriority.MagicStreamObject, Common.ActorType.Fixed, "MagicStreamGenerator");
-            InitPositon = Pos;
+            InitPosition = Pos;
             msDirect = direct;
         }
 
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             this.Texture = GraphicsManager.CreateTexture("gfx/gimmick/magicStreamgem.dds");
             Src = (Common.CutTexture((int)magicColor, 0, 66, 66));
             world = ((EntityStageScene)Scene).GetWorld();
@@ -149,7 +149,7 @@ namespace FENNOVEL
         {
             Pos += new Vector2D(0, 10);
             Position = Pos;
-            InitPositon = Pos;
+            InitPosition = Pos;
             SetInitData(Common.DrawingPriority.Gimmick, Common.ActorType.Gimmick, "JumpDai");
         }
 
@@ -307,7 +307,7 @@ namespace FENNOVEL
         {
             this.dir = dir;
             Position = Pos;
-            InitPositon = Pos;
+            InitPosition = Pos;
             DrawingPriority = (int)Common.DrawingPriority.Enemy;
             Src = Common.CutTexture(1,2, 42, 42);
             SoundManager.CreateStaticSound("se/explosion/explosion.wav", 60, Option.MaxSEVolume);

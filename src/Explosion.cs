@@ -14,8 +14,8 @@ namespace FENNOVEL
         public Explosion(Vector2D pos, bool SoundPlay = true)
         {
             this.SoundPlay = SoundPlay;
-            InitPositon = pos;
-            Position = InitPositon;
+            InitPosition = pos;
+            Position = InitPosition;
             actorType = Common.ActorType.Explosion;
             ActorName = "Explosion";
             DrawingPriority = (int)Common.DrawingPriority.Effect_Front;

@@ -10,7 +10,7 @@ namespace FENNOVEL
         StaticSound SE;
         public ExplosionBig(Vector2D Pos)
         {
-            this.InitPositon = Pos;
+            this.InitPosition = Pos;
             this.Position = Pos;
             this.actorType = Common.ActorType.Explosion;
             this.ActorName = "Explosion";

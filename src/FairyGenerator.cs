@@ -21,7 +21,7 @@ namespace FENNOVEL
 				flyingtime = 150;
 
 			TargetPosition = Tar;
-			InitPositon = InitPos;
+			InitPosition = InitPos;
 
 			actorType = Common.ActorType.Enemy;
 			ActorName = "FairyGenerator";
@@ -50,7 +50,7 @@ namespace FENNOVEL
 		public override BodyActor2D GenerateEnemy()
 		{
 			var Fairy =
-				new EnemyFairy(InitPositon , TargetPosition ,
+				new EnemyFairy(InitPosition , TargetPosition ,
 							   IsMaidFairy , flyingtime);
 
 			Scene.AddActor( Fairy );

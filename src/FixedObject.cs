@@ -10,7 +10,7 @@ namespace FENNOVEL
         public FixedObject(Vector2D pos,Vector2D BodySize)
         {
             this.BodySize = BodySize;
-            this.InitPositon = pos;
+            this.InitPosition = pos;
             this.Position = pos;
             this.actorType = Common.ActorType.Fixed;
             this.ReflectTouchToPlayerRoof = true;

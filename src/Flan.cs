@@ -64,7 +64,7 @@ namespace FENNOVEL
         {
             rnd = new System.Random();
             CenterPosition = Pos;
-            InitPositon = Pos;
+            InitPosition = Pos;
 
             SE_Bullet = SoundManager.CreateStaticSound("se/enemy/Bullet.wav", 60, Option.MaxSEVolume, false);
             SE_Leavatein = SoundManager.CreateStaticSound("se/Boss/Leavatein.wav", 2, Option.MaxSEVolume, false);
@@ -127,8 +127,8 @@ namespace FENNOVEL
             HP = -1;
             CurrentState = ActionState.WaitToCloseToPlayer;
             IsFloating = true;
-            body.SetPosition(InitPositon);
-            cTimer = new TimeCouter(3000);
+            body.SetPosition(InitPosition);
+            cTimer = new TimeCounter(3000);
             IsInvincible = false;
             player = ((EntityStageScene)Scene).player;
             body.SetVelocityZero();
@@ -293,7 +293,7 @@ namespace FENNOVEL
             {
                 body.SetVelocityZero();
                 CurrentState = ActionState.WaitToAttack;
-                cTimer = new TimeCouter(2000);
+                cTimer = new TimeCounter(2000);
             }
         }
 
@@ -303,7 +303,7 @@ namespace FENNOVEL
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.CloseToPlayer;
-                cTimer = new TimeCouter(5000);
+                cTimer = new TimeCounter(5000);
             }
         }
 
@@ -316,18 +316,18 @@ namespace FENNOVEL
                 if (Expand.abs(diffY) < 100 && Common.random.Next(0, 100) <= 30)
                 {
                     CurrentState = ActionState.ThrowLaevatein_Ready;
-                    cTimer = new TimeCouter(1500);
+                    cTimer = new TimeCounter(1500);
                 }
                 else if (Expand.LengthLessThanValue(body.GetPosition(), player.GetBody().GetPosition(), 100))
                 {
                     CurrentState = ActionState.Danmaku1;
                     SwitchBack = false;
-                    cTimer = new TimeCouter(500);
+                    cTimer = new TimeCounter(500);
                 }
                 else if (!Expand.LengthLessThanValue(body.GetPosition(), player.GetBody().GetPosition(), 800))
                 {
                     CurrentState = ActionState.Kagome;
-                    cTimer = new TimeCouter(1000);
+                    cTimer = new TimeCounter(1000);
                 }
                 else
                 {
@@ -337,7 +337,7 @@ namespace FENNOVEL
                         case 1:
                         case 2:
                             CurrentState = ActionState.WaitToCloseToPlayer;
-                            cTimer = new TimeCouter(1000);
+                            cTimer = new TimeCounter(1000);
                             break;
                         case 3:
                         case 4:
@@ -346,12 +346,12 @@ namespace FENNOVEL
                         case 7:
                             CurrentState = ActionState.Danmaku1;
                             SwitchBack = false;
-                            cTimer = new TimeCouter(500);
+                            cTimer = new TimeCounter(500);
                             break;
                         case 8:
                         case 9:
                             CurrentState = ActionState.Kagome;
-                            cTimer = new TimeCouter(1000);
+                            cTimer = new TimeCounter(1000);
                             break;
                     }
                 }
@@ -384,7 +384,7 @@ namespace FENNOVEL
                 }
 
                 CurrentState = ActionState.WaitToCloseToPlayer;
-                cTimer = new TimeCouter(10000);
+                cTimer = new TimeCounter(10000);
             }
         }
 
@@ -399,7 +399,7 @@ namespace FENNOVEL
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.ThrowLaevatein_Throw;
-                cTimer = new TimeCouter(100);
+                cTimer = new TimeCounter(100);
             }
         }
 
@@ -416,7 +416,7 @@ namespace FENNOVEL
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.WaitToCloseToPlayer;
-                cTimer = new TimeCouter(2000);
+                cTimer = new TimeCounter(2000);
             }
         }
 
@@ -467,12 +467,12 @@ namespace FENNOVEL
                     {
                         SwitchBack = true;
                         CurrentState = ActionState.Danmaku1;
-                        cTimer = new TimeCouter(500);
+                        cTimer = new TimeCounter(500);
                     }
                     else
                     {
                         CurrentState = ActionState.WaitToCloseToPlayer;
-                        cTimer = new TimeCouter(1000);
+                        cTimer = new TimeCounter(1000);
                     }
                 }
             }

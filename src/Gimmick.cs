@@ -16,8 +16,8 @@ namespace FENNOVEL {
 		bool IsFirstOpen = true;
 		public Shutter(Vector2D pos,int SwitchID,bool Reverse) {
 			this.Reverse = !Reverse;
-			InitPositon = pos;
-			Position = InitPositon;
+			InitPosition = pos;
+			Position = InitPosition;
 			DrawingPriority = (int)Common.DrawingPriority.Gimmick_Back;
 			ActorName = "Shutter";
 			this.SwitchID = SwitchID;
@@ -25,7 +25,7 @@ namespace FENNOVEL {
 			Priority = (int)Common.UpdatePriority.AdditionalObject;
 		}
 		public override void OnStart() {
-			Position = InitPositon;
+			Position = InitPosition;
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/Shutter.dds");
 			SE_Open = SoundManager.CreateStaticSound("se/gimmick/ShutterOpen.wav", 3, Option.MaxSEVolume * 0.7f, false);
 			SE_Close = SoundManager.CreateStaticSound("se/gimmick/ShutterClose.wav", 3, Option.MaxSEVolume * 0.7f, false);
@@ -133,8 +133,8 @@ namespace FENNOVEL {
 		private int TogleTimer = 0;
 		public TogleBlock(Vector2D pos,int SwitchID,bool Reverse) {
 			this.Reverse = Reverse;
-			InitPositon = pos;
-			Position = InitPositon;
+			InitPosition = pos;
+			Position = InitPosition;
 			DrawingPriority = 3;
 			ActorName = "TogleBlock";
 			this.SwitchID = SwitchID;
@@ -142,7 +142,7 @@ namespace FENNOVEL {
 			Priority = (int)Common.UpdatePriority.AdditionalObject;
 		}
 		public override void OnStart() {
-			Position = InitPositon;
+			Position = InitPosition;
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/TogleBlock.dds");
 			Src = Common.CutTexture(0, 0, 64, 64);
 			world = ((EntityStageScene)Scene).GetWorld();
@@ -234,16 +234,16 @@ namespace FENNOVEL {
 		StaticSound SE_Togle;
 		EffectActor ChangeEffect;
 		public OneTimeSwitchSwitch(Vector2D initPoint,int SwitchID) {
-			InitPositon = initPoint;
+			InitPosition = initPoint;
 			this.SwitchID = SwitchID;
-			Position = InitPositon;
+			Position = InitPosition;
 			CanTake = false;
 			OldSwitchState = false;
 			ActorName = "OneTimeSwitch";
 			actorType = Common.ActorType.Switch;
 		}
 		public override void EnterRoom() {
-			Position = InitPositon;
+			Position = InitPosition;
 			SetSwitchState(OldSwitchState);
 			if(OldSwitchState) {
 				Src = Common.CutTexture(1, 0, 32, 32);
@@ -261,7 +261,7 @@ namespace FENNOVEL {
 			CanPlayerControlThisActor = false;
 			IsFlying = false;
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/OneTimeSwitch.dds");
-			Position = InitPositon;
+			Position = InitPosition;
 			world = ((EntityStageScene)Scene).GetWorld();
 			ObjectRectangle rect = world.manager.CreateRectangle(32, 32, (ushort)Common.CollisionBits.Sensor, (ushort)178);
 			rect.PosX = Position.X;
@@ -365,7 +365,7 @@ namespace FENNOVEL {
 		EffectActor Break;
 		StaticSound SE;
 		public IWA(Vector2D Pos) {
-			InitPositon = Pos;
+			InitPosition = Pos;
 			Position = Pos;
 			SetInitData(Common.DrawingPriority.Gimmick, Common.ActorType.Gimmick, "IWA");
 			isActive = true;

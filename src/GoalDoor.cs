@@ -10,7 +10,7 @@ namespace FENNOVEL
         StaticSound OpenSE;
         public GoalDoor(Vector2D Pos)
         {
-            InitPositon = Pos;
+            InitPosition = Pos;
             Position = Pos;
             SetInitData(Common.DrawingPriority.Gimmick, Common.ActorType.Gimmick, "GoalDoor");
             IsOpen = false;

@@ -21,8 +21,8 @@ namespace FENNOVEL
         public GoalKeyItem(Vector2D Pos, EntityStageScene ESS)
         {
             entityStageScene = ESS;
-            InitPositon = Pos;
-            Position = InitPositon;
+            InitPosition = Pos;
+            Position = InitPosition;
             DrawingPriority = (int)Common.DrawingPriority.Item;
             actorType = Common.ActorType.Item;
             ActorName = "KeyItem";
@@ -70,8 +70,8 @@ namespace FENNOVEL
             if(isActive)
             {
                 Vector2D Move;
-                Move.X = InitPositon.X + 3 * (float)(Math.Cos((Time % 77) / 77f * 2 * Math.PI));
-                Move.Y = InitPositon.Y + 3 * (float)(Math.Sin((Time % 133) / 133f * 2 * Math.PI));
+                Move.X = InitPosition.X + 3 * (float)(Math.Cos((Time % 77) / 77f * 2 * Math.PI));
+                Move.Y = InitPosition.Y + 3 * (float)(Math.Sin((Time % 133) / 133f * 2 * Math.PI));
                 Position = Move;
                 IsShown = true;
                 if ((entityStageScene.player.Position - Position).Length() < 32)

@@ -14,7 +14,7 @@ namespace FENNOVEL
         bool SBFlag = true;
         public Gumi(Vector2D InitPosition , Vector2D TargetPosition , float Speed = 2, int Wait = 60)
         {
-            this.InitPositon = InitPosition;
+            this.InitPosition = InitPosition;
             this.TargetPosition = TargetPosition;
             this.Speed = Speed;
             this.WaitTime = Wait;
@@ -25,8 +25,8 @@ namespace FENNOVEL
         {
             this.Speed = 0;
             this.WaitTime = 0;
-            this.InitPositon = InitPosition;
-            this.TargetPosition = InitPositon;
+            this.InitPosition = InitPosition;
+            this.TargetPosition = this.InitPosition;
             actorType = Common.ActorType.Gimmick;
             ActorName = "Gumi";
 
@@ -38,7 +38,7 @@ namespace FENNOVEL
             IsFlying = false;
             CanTake = true;
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/Gumi.dds");
-            Position = InitPositon;
+            Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle rect = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.Sensor, (ushort)Common.CollisionBits.Arm);
             rect.PosX = Position.X;
@@ -81,9 +81,9 @@ namespace FENNOVEL
         {
             SBFlag = true;
             IsTaking = false;
-            body.SetPosition(InitPositon);
-            Position = InitPositon;
-            DistanceVector = InitPositon - TargetPosition;
+            body.SetPosition(InitPosition);
+            Position = InitPosition;
+            DistanceVector = InitPosition - TargetPosition;
             DistanceVector.Normalize();
             CollisionObjectList = new CollisionObject[0];
         }
@@ -95,7 +95,7 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
             Src = Common.CutTexture((base.Time / 4) % 4, 0, 64, 64);
-            if ((InitPositon - TargetPosition).Length() > 2)
+            if ((InitPosition - TargetPosition).Length() > 2)
             {
                 float TempSpeed = Speed;
                 if (Wait > 0)
@@ -116,9 +116,9 @@ namespace FENNOVEL
                 else
                 {
                     body.SetVelocity(DistanceVector * TempSpeed);
-                    if ((body.GetPosition() - InitPositon).Length() < Expand.abs(TempSpeed))
+                    if ((body.GetPosition() - InitPosition).Length() < Expand.abs(TempSpeed))
                     {
-                        body.SetPosition(InitPositon);
+                        body.SetPosition(InitPosition);
                         Wait = WaitTime;
                         SBFlag = true;
                     }

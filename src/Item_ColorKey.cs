@@ -14,7 +14,7 @@ namespace FENNOVEL
 
         public Item_ColorKey(Vector2D Pos, GimmickParams.KeysColor col)
         {
-            InitPositon = Pos;
+            InitPosition = Pos;
             Position = Pos;
             KeyColor = col;
             ActorName = "Item_ColorKey";
@@ -58,7 +58,7 @@ namespace FENNOVEL
             }
             else
             {
-                Position = InitPositon;
+                Position = InitPosition;
                 IsCollected = false;
             }
         }
@@ -85,8 +85,8 @@ namespace FENNOVEL
             }
 
             Vector2D Move;
-            Move.X = InitPositon.X + 3 * (float)(Math.Cos((Time % 77) / 77f * 2 * Math.PI));
-            Move.Y = InitPositon.Y + 3 * (float)(Math.Sin((Time % 133) / 133f * 2 * Math.PI));
+            Move.X = InitPosition.X + 3 * (float)(Math.Cos((Time % 77) / 77f * 2 * Math.PI));
+            Move.Y = InitPosition.Y + 3 * (float)(Math.Sin((Time % 133) / 133f * 2 * Math.PI));
             Angle = 30 * (float)Math.Cos((Time % 180) / 180f * 2 * Math.PI) - 30;
             Position = Move;
         }

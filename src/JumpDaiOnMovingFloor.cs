@@ -28,7 +28,7 @@ namespace FENNOVEL
 			float Speed, int Wait, Texture texture)
 		{
 			this.TargetPosition = TargetPosition;
-			InitPositon = InitPosition;
+			this.InitPosition = InitPosition;
 			Position = InitPosition;
 			actorType = Common.ActorType.MovingFloor;
 			OnMovingFloor = true;
@@ -73,10 +73,10 @@ namespace FENNOVEL
 			SwitchBackFlag = true;
 			WaitingTime = -1;
 
-			body.SetPosition( InitPositon );
+			body.SetPosition( InitPosition );
 
 			CurrentSpeed = MaxSpeed;
-			Velocity = TargetPosition - InitPositon;
+			Velocity = TargetPosition - InitPosition;
 			Velocity.Normalize();
 		}
 
@@ -149,7 +149,7 @@ namespace FENNOVEL
 			JD.GetBody().SetPosition(body.GetPosition() + Offset +
 			                         body.GetVelocity());
 
-			if(InitPositon == TargetPosition)
+			if(InitPosition == TargetPosition)
 			{
 				Position = body.GetPosition();
 				return;
@@ -194,10 +194,10 @@ namespace FENNOVEL
 			{
 				if (WaitingTime == -1)
 				{
-					Vector2D Dist = body.GetPosition() - InitPositon;
+					Vector2D Dist = body.GetPosition() - InitPosition;
 					if(Dist.Length() < 2f)
 					{
-						body.SetPosition( InitPositon );
+						body.SetPosition( InitPosition );
 						WaitingTime = Wait;
 						CurrentSpeed =  0;
 					}

@@ -25,7 +25,7 @@ namespace FENNOVEL
             Vel.X = 2.0f * (float)Math.Cos(Angle);
             Vel.Y = 2.0f * (float)Math.Sin(Angle);
             CountTimer = count;
-            InitPositon = InitPos;
+            InitPosition = InitPos;
             CanTake = true;
             IsFlying = false;
 
@@ -46,7 +46,7 @@ namespace FENNOVEL
 
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle rect = world.manager.CreateRectangle(32.0f, 32.0f, 2, 210);
             rect.PosX = Position.X;
@@ -74,7 +74,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
             {
                 body.SetPosition(GetPlayer().Position + new Vector2D(42.0f, -10.0f));
@@ -94,7 +94,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
 
             body.SetPosition(GetPlayer().Position + new Vector2D(0.0f, 32.0f));
             body.SetVelocity(new Vector2D(0.0f, 7.0f));

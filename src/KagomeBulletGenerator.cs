@@ -27,8 +27,8 @@ namespace FENNOVEL
 		{
 			BC = bc;
 
-			InitPositon = InitPos;
-			Position = InitPositon;
+			InitPosition = InitPos;
+			Position = InitPosition;
 			this.Vel = vel;
 			IntervalLength = Interval;
 			CountTime = count;

@@ -21,9 +21,9 @@ namespace FENNOVEL
         public Kanameishi(Vector2D setpos)
         {
             SE_Dosun = SoundManager.CreateStaticSound("se/Boss/Dosun.wav", 10, Option.MaxSEVolume, false);
-            InitPositon = setpos;
+            InitPosition = setpos;
             SetInitData(Common.DrawingPriority.Gimmick, Common.ActorType.Gimmick, "要石");
-            Position = InitPositon;
+            Position = InitPosition;
             Texture = GraphicsManager.CreateTexture("gfx/char/tenko/KanameIshi.dds");
             CanTake = false;
             IsShaked = false;
@@ -155,7 +155,7 @@ namespace FENNOVEL
                                 float GapY = TouchRectangle.PosY - CorrectPos.Y - (TouchRectangle.Height / 2 + tRectangle.Height / 2);
                                 if (Expand.abs(GapY) > 21)
                                 {
-                                    FixeRightLeftPosition = false;
+                                    FixRightLeftPosition = false;
                                 }
                                 else
                                 {

@@ -9,14 +9,14 @@ namespace FENNOVEL
         public KedamaFlyingGenerator(Vector2D InitPos, Vector2D Tar)
         {
             Target = Tar;
-            InitPositon = InitPos;
+            InitPosition = InitPos;
             actorType = Common.ActorType.Enemy;
             ActorName = "KedamaGenerator";
             EnemyKedamaFlying sample = new EnemyKedamaFlying(Position, Position);
         }
         public override BodyActor2D GenerateEnemy()
         {
-            EnemyKedamaFlying child = new EnemyKedamaFlying(InitPositon, Target);
+            EnemyKedamaFlying child = new EnemyKedamaFlying(InitPosition, Target);
             this.Scene.AddActor(child);
             GenerateTimer = 0; //リセット
             return child;

@@ -9,7 +9,7 @@ namespace FENNOVEL
         public KedamaGenerator(Vector2D InitPos,bool Turn=false)
         {
             this.turn = Turn;
-            InitPositon = InitPos;
+            InitPosition = InitPos;
             actorType = Common.ActorType.Enemy;
             ActorName = "KedamaGenerator";
 
@@ -26,7 +26,7 @@ namespace FENNOVEL
         public override BodyActor2D GenerateEnemy()
         {
             
-            EnemyKedama ek = new EnemyKedama(this.InitPositon, this.turn);
+            EnemyKedama ek = new EnemyKedama(this.InitPosition, this.turn);
 
                Scene.AddActor(ek);
               

@@ -24,7 +24,7 @@ namespace FENNOVEL
             IsCollisionToRigidObject = isCollisionToRigidObject;
 
             this.InitVelocity = InitVelocity; 
-            this.InitPositon = InitPos;
+            this.InitPosition = InitPos;
             this.CanTake = CanTake;
             this.IsFlying = false;
             
@@ -69,7 +69,7 @@ namespace FENNOVEL
         public override void OnStart()
         {
           
-            this.Position = InitPositon;
+            this.Position = InitPosition;
 
             world = ((EntityStageScene)this.Scene).GetWorld();
 
@@ -208,7 +208,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
 
             if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
             {
@@ -227,7 +227,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
 
             this.body.SetPosition(GetPlayer().Position + new Vector2D(0,32));
             this.body.SetVelocity(new Vector2D(0, 7));

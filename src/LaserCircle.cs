@@ -21,8 +21,8 @@ namespace FENNOVEL
 
         public LaserCircle(Vector2D setpos, Vector2D tar)
         {
-            InitPositon = setpos;
-            Position = InitPositon;
+            InitPosition = setpos;
+            Position = InitPosition;
             Target = tar;
             IsArrived = false;
 
@@ -57,7 +57,7 @@ namespace FENNOVEL
             Scene.AddActor(Effect_Charge);
             Effect_Charge.SetSize(new Vector2D(2f, 2f));
             Effect_Charge.SetRotation(80, 0, 0);
-            Position = InitPositon;
+            Position = InitPosition;
 
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle shape = world.manager.CreateRectangle(1, 1,

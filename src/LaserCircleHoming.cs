@@ -20,9 +20,9 @@ namespace FENNOVEL
         int Count;
         public LaserCircleHoming(Vector2D setpos,float acc)
         {
-            this.InitPositon = setpos;
+            this.InitPosition = setpos;
             
-            Position = InitPositon;
+            Position = InitPosition;
 
             Accel = acc;
 
@@ -66,7 +66,7 @@ namespace FENNOVEL
             Effect_Charge.SetSize(new Vector2D(2, 2));
             Effect_Charge.SetRotation(80, 0,0);
 
-            this.Position = InitPositon;
+            this.Position = InitPosition;
 
             world = ((EntityStageScene)this.Scene).GetWorld();
 

@@ -15,15 +15,15 @@ namespace FENNOVEL
         
         public MagicFilter(Vector2D SetPos, MagicColor color)
         {
-            InitPositon = SetPos;
-            Position = InitPositon;
+            InitPosition = SetPos;
+            Position = InitPosition;
             PassColor = color;
             
             SetInitData(Common.DrawingPriority.MagicStreamObject, Common.ActorType.Mirror, "MagicFilter");
         }
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/Filter.dds");
             Src = Common.CutTexture((int)(PassColor), 0, 66, 66);
 

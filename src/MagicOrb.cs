@@ -18,7 +18,7 @@ namespace FENNOVEL
             blue = Blue;
             SetInitData(Common.DrawingPriority.MagicStreamObject, Common.ActorType.Switch, "MagicOrb");
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/Orb.dds");
-            this.InitPositon = pos;
+            this.InitPosition = pos;
             int argb = 0;
             if (red)
             {
@@ -65,7 +65,7 @@ namespace FENNOVEL
             base.DrawingPriority = (int)Common.DrawingPriority.Object;
             CanPlayerControlThisActor = false;
             IsFlying = false;
-            Position = InitPositon;
+            Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
             ObjectRectangle rect = world.manager.CreateRectangle(42, 42, (ushort)Common.CollisionBits.Sensor, 0x0210);
             rect.PosX = Position.X;

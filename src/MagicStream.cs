@@ -32,12 +32,12 @@ namespace FENNOVEL
 			IgnoreObject = ignoreObject;
 			magicColor = color;
 
-			InitPositon = InitPos;
+			InitPosition = InitPos;
 			msDirect = direct;
 			SetInitData(Common.DrawingPriority.MagicStream , Common.ActorType.MagicStream ,
 				"MagicStream");
 
-			Position = InitPositon;
+			Position = InitPosition;
 
 			Texture = GraphicsManager.CreateTexture("gfx/gimmick/MagicStream.dds");
 		}

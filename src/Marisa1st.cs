@@ -70,12 +70,12 @@ namespace FENNOVEL
             HP = BossMAXHP;
             CurrentState = ActionState.Stand_Wait;
             IsHitToPlayer = true;
-            cTimer = new TimeCouter(3000);
+            cTimer = new TimeCounter(3000);
             IsInvincible = false;
 
             bulletList = new List<Bullet>();//生成しなおす
             player = (this.Scene as EntityStageScene).player;
-            body.SetPosition(InitPositon - new Vector2D(0, 5));
+            body.SetPosition(InitPosition - new Vector2D(0, 5));
             body.SetVelocityZero();
             body.EnableGravityEffect(true);
             Position = body.GetPosition();
@@ -201,9 +201,9 @@ namespace FENNOVEL
             {
                 CurrentState = NextState;
                 if (CurrentState == ActionState.Attack_Laser)
-                    cTimer = new TimeCouter(1000);
+                    cTimer = new TimeCounter(1000);
                 else
-                    cTimer = new TimeCouter(4500);
+                    cTimer = new TimeCounter(4500);
             }
         }
         private void Jump()
@@ -222,7 +222,7 @@ namespace FENNOVEL
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.Attack_Laser;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
             }
         }
         private void LaserAttack()
@@ -271,7 +271,7 @@ namespace FENNOVEL
             {
                 NextState = ActionState.FlyingToOut;
                 CurrentState = ActionState.Stand_Wait;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
             }
         }
         public void ActionDamage()
@@ -279,7 +279,7 @@ namespace FENNOVEL
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.Stand_Wait;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
                 IsHitToPlayer = true;
             }
         }
@@ -307,7 +307,7 @@ namespace FENNOVEL
             if (HP <= 0)
             {
                 CurrentState = ActionState.Dead;
-                cTimer = new TimeCouter(2000);
+                cTimer = new TimeCounter(2000);
                 SE_Dead.Play(false);
 
             }
@@ -315,7 +315,7 @@ namespace FENNOVEL
             {
 
                 CurrentState = ActionState.Damaged;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
                 SE_Damage.Play(false);
             }
 
@@ -377,7 +377,7 @@ namespace FENNOVEL
                             AttackCount = 3;
                             break;
                     }
-                    cTimer = new TimeCouter(3000);
+                    cTimer = new TimeCounter(3000);
                 }
 
             }
@@ -416,7 +416,7 @@ namespace FENNOVEL
                     CurrentState = ActionState.FlyingAttack;
 
                 }
-                cTimer = new TimeCouter(3000);
+                cTimer = new TimeCounter(3000);
 
             }
             else
@@ -499,7 +499,7 @@ namespace FENNOVEL
 
                 CurrentState = ActionState.Jump;
                 body.EnableGravityEffect(true);
-                cTimer = new TimeCouter(3500);
+                cTimer = new TimeCounter(3500);
             }
         }
 

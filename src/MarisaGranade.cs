@@ -14,7 +14,7 @@ namespace FENNOVEL
         public MarisaGranade(Vector2D SetPos,Vector2D Vel,bool EnableGravity)
         {
            
-            InitPositon = SetPos;
+            InitPosition = SetPos;
             InitVel = Vel;
             this.grav = EnableGravity;
             this.SetInitData(Common.DrawingPriority.Enemy,Common.ActorType.Enemy,"MarisaG");
@@ -28,7 +28,7 @@ namespace FENNOVEL
             this.effect.SetSize(new Vector2D(1, 1));
             Scene.AddActor(this.effect);
 
-            this.Position = InitPositon;
+            this.Position = InitPosition;
 
             world = ((EntityStageScene)this.Scene).GetWorld();
 

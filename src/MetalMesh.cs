@@ -16,7 +16,7 @@ namespace FENNOVEL
         public MetalMesh(Vector2D InitPosition, Vector2D TargetPosition, float Speed, int Wait)
         {
             this.TargetPosition = TargetPosition + new Vector2D(0, -16);
-            InitPositon = InitPosition + new Vector2D(0, -16);
+            this.InitPosition = InitPosition + new Vector2D(0, -16);
             Position = InitPosition;
 
             actorType = Common.ActorType.MovingFloor;
@@ -56,9 +56,9 @@ namespace FENNOVEL
         {
             SwitchBackFlag = true;
             WaitingTime = -1;
-            body.SetPosition(InitPositon);
+            body.SetPosition(InitPosition);
             CurrentSpeed = MaxSpeed;
-            Velocity = TargetPosition - InitPositon;
+            Velocity = TargetPosition - InitPosition;
             Velocity.Normalize();
         }
 
@@ -125,7 +125,7 @@ namespace FENNOVEL
         public override void OnUpdate()
         {
             
-            if (InitPositon == TargetPosition)
+            if (InitPosition == TargetPosition)
             {
                 Position = body.GetPosition();//動かないので自分のPositionを動かして反映させる
                 return;
@@ -168,9 +168,9 @@ namespace FENNOVEL
 
                 if (WaitingTime == -1)
                 {
-                    if ((body.GetPosition() - InitPositon).Length() < 2)
+                    if ((body.GetPosition() - InitPosition).Length() < 2)
                     {
-                        body.SetPosition(InitPositon);
+                        body.SetPosition(InitPosition);
                         WaitingTime = Wait;
                         CurrentSpeed = 0;
                     }

@@ -20,7 +20,7 @@ namespace FENNOVEL
         public MovingFloor(Vector2D InitPosition,Vector2D TargetPosition,float Speed,int Wait,Texture texture)
         {
             this.TargetPosition = TargetPosition;
-              this.InitPositon = InitPosition;
+              this.InitPosition = InitPosition;
 
               Position = InitPosition;
               
@@ -68,9 +68,9 @@ namespace FENNOVEL
         {
             SwitchBackFlag = true;
             WaitingTime = -1;
-            body.SetPosition(InitPositon);
+            body.SetPosition(InitPosition);
             CurrentSpeed = MaxSpeed;
-            Velocity = TargetPosition - InitPositon;
+            Velocity = TargetPosition - InitPosition;
             Velocity.Normalize();
           
         }
@@ -155,7 +155,7 @@ namespace FENNOVEL
         }
         public override void OnUpdate()
         {
-            if (InitPositon == TargetPosition)
+            if (InitPosition == TargetPosition)
             {
                Position = body.GetPosition();
 
@@ -208,9 +208,9 @@ namespace FENNOVEL
             {
                 if (WaitingTime == -1)
                 {
-                    if ((body.GetPosition() - InitPositon).Length() < 2)
+                    if ((body.GetPosition() - InitPosition).Length() < 2)
                     {
-                        body.SetPosition(InitPositon);
+                        body.SetPosition(InitPosition);
                         WaitingTime = Wait;
                         CurrentSpeed = 0;
                     }

@@ -16,8 +16,8 @@ namespace FENNOVEL
         public Neji_Big(Vector2D Pos, EntityStageScene ESS)
         {
             entityStageScene = ESS;
-            InitPositon = Pos;
-            Position = InitPositon;
+            InitPosition = Pos;
+            Position = InitPosition;
             this.DrawingPriority = (int)Common.DrawingPriority.Item;
             this.actorType = Common.ActorType.Item;
             ActorName = "Neji big";
@@ -54,8 +54,8 @@ namespace FENNOVEL
             if (isActive)
             {
                 Vector2D pos = new Vector2D();
-                pos.X = InitPositon.X + 1.5f * (float)Math.Cos((this.Time % 88) / 88f * 2 * (float)Math.PI);
-                pos.Y = InitPositon.Y + 1.5f * (float)Math.Sin((this.Time % 113) / 113f * 2 * (float)Math.PI);
+                pos.X = InitPosition.X + 1.5f * (float)Math.Cos((this.Time % 88) / 88f * 2 * (float)Math.PI);
+                pos.Y = InitPosition.Y + 1.5f * (float)Math.Sin((this.Time % 113) / 113f * 2 * (float)Math.PI);
                 this.Position = pos;
                 IsShown = true;
 

@@ -22,8 +22,8 @@ namespace FENNOVEL
         public Neji_Mini(Vector2D Pos, EntityStageScene ESS, bool InstantGet = false)
         {
             entityStageScene = ESS;
-            InitPositon = Pos;
-            Position = InitPositon;
+            InitPosition = Pos;
+            Position = InitPosition;
             DrawingPriority = (int)Common.DrawingPriority.Item;
             actorType = Common.ActorType.Item;
             ActorName = "Neji mini";
@@ -73,8 +73,8 @@ namespace FENNOVEL
             {
                 //動き
                 Vector2D Basepos = new Vector2D();
-                Basepos.X = InitPositon.X + (1 * (float)Math.Cos(((Time % 88) / 88.0f) * (Math.PI * 2)));
-                Basepos.Y = InitPositon.Y + (1 * (float)Math.Sin(((Time % 113) / 113.0f) * (Math.PI * 2)));
+                Basepos.X = InitPosition.X + (1 * (float)Math.Cos(((Time % 88) / 88.0f) * (Math.PI * 2)));
+                Basepos.Y = InitPosition.Y + (1 * (float)Math.Sin(((Time % 113) / 113.0f) * (Math.PI * 2)));
                 Position = Basepos;
 
                 IsShown = true;

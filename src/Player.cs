@@ -1521,7 +1521,7 @@ namespace FENNOVEL
             //天井にぶつかったら上に跳ね返るようの処理
             if (roofObj.Length > 0 && InAir)
             {
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 IsFlying = false;
                 foreach (var w in roofObj)
                 {
@@ -1552,7 +1552,7 @@ namespace FENNOVEL
             if (big_wallobj.Length > 0 && small_wallobj.Length > 0 && floorobj.Length > 0 && roofObj.Length > 0)
             {
                 IsFlying = false;
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 foreach (var w in floorobj)
                 {
                     CollisionObject f = w;
@@ -1621,7 +1621,7 @@ namespace FENNOVEL
 
                 else if (big_wallobj.Length > 0 && small_wallobj.Length == 0)
                 {
-                    FixeRightLeftPosition = true;
+                    FixRightLeftPosition = true;
                     IsFlying = false;
                     foreach (var w in big_wallobj)
                     {
@@ -1648,7 +1648,7 @@ namespace FENNOVEL
                 else if (big_wallobj.Length == 0 && small_wallobj.Length > 0)
                 {
                     IsFlying = false;
-                    FixeRightLeftPosition = true;
+                    FixRightLeftPosition = true;
                     foreach (var w in small_wallobj)
                     {
                         CollisionObject e = w;
@@ -1681,7 +1681,7 @@ namespace FENNOVEL
             if (roofObj.Length == 0 && floorobj.Length > 0)
             {
                 IsFlying = false;
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 foreach (var w in floorobj)
                 {
                     CollisionObject f = w;
@@ -1726,7 +1726,7 @@ namespace FENNOVEL
 
             if (roofObj.Length > 0 && floorobj.Length == 0)
             {
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 IsFlying = false;
                 foreach (var w in roofObj)
                 {
@@ -1757,7 +1757,7 @@ namespace FENNOVEL
             if (roofObj.Length > 0 && floorobj.Length > 0)
             {
                 IsFlying = false;
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 foreach (var w in roofObj)
                 {
                     CollisionObject ro = w;
@@ -1865,7 +1865,7 @@ namespace FENNOVEL
 
                 if (r.Length > 0)
                 {
-                    FixeRightLeftPosition = true;
+                    FixRightLeftPosition = true;
                     IsFlying = false;
                     foreach (var w in r)
                     {
@@ -1902,7 +1902,7 @@ namespace FENNOVEL
 
             if (big_wallobj.Length > 0 && small_wallobj.Length == 0)
             {
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 IsFlying = false;
                 foreach (var w in big_wallobj)
                 {
@@ -1927,7 +1927,7 @@ namespace FENNOVEL
             else if (big_wallobj.Length == 0 && small_wallobj.Length > 0)
             {
                 IsFlying = false;
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 foreach (var w in small_wallobj)
                 {
                     CollisionObject e = w;
@@ -1988,7 +1988,7 @@ namespace FENNOVEL
             if (roofObj.Length == 0 && floorobj.Length > 0)
             {
                 IsFlying = false;
-                FixeRightLeftPosition = true;
+                FixRightLeftPosition = true;
                 foreach (var w in floorobj)
                 {
                     CollisionObject f = w;
@@ -2032,7 +2032,7 @@ namespace FENNOVEL
             {
                 if (roofObj.Length > 0 && floorobj.Length == 0)
                 {
-                    FixeRightLeftPosition = true;
+                    FixRightLeftPosition = true;
                     IsFlying = false;
                     foreach (var w in roofObj)
                     {
@@ -2061,7 +2061,7 @@ namespace FENNOVEL
                 else if (roofObj.Length > 0 && floorobj.Length > 0)
                 {
                     IsFlying = false;
-                    FixeRightLeftPosition = true;
+                    FixRightLeftPosition = true;
                     foreach (var w in floorobj)
                     {
                         CollisionObject ro = w;

@@ -16,7 +16,7 @@ namespace FENNOVEL
 			pos += new Vector2D(0,24);
 			SwitchID = id;
 			Position = pos;
-			InitPositon = Position;
+			InitPosition = Position;
 			SetInitData(Common.DrawingPriority.Gimmick,Common.ActorType.Gimmick,"PushSwitch");
 		}
 		
@@ -30,7 +30,7 @@ namespace FENNOVEL
 			IsFlying = false;
 			Texture = umw.GraphicsManager.CreateTexture("gfx/gimmick/pushswitch.dds");
 			
-			Position = InitPositon;
+			Position = InitPosition;
 			
 			world = ((EntityStageScene)Scene).GetWorld();
 			ObjectRectangle Col = world.manager.CreateRectangle(55,16,(ushort)Common.CollisionBits.Sensor,(ushort)(Common.CollisionBits.Player | Common.CollisionBits.EnemyAttack | Common.CollisionBits.RigidObject));

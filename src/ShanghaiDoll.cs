@@ -22,8 +22,8 @@ namespace FENNOVEL
             StopByCliff = stopByCliff;
             this.Parent = Parent;
             this.BombCount = BombCount;
-            InitPositon = InitPos;
-            Position = InitPositon;
+            InitPosition = InitPos;
+            Position = InitPosition;
             actorType = Common.ActorType.Enemy;
             CanTake = true;
             IsFlying = false;
@@ -43,7 +43,7 @@ namespace FENNOVEL
         /// </summary>
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             world = GetScene().GetWorld();
             ObjectRectangle rect = world.manager.CreateRectangle(42, 42, 2, 243);
             rect.PosX = Position.X;
@@ -222,7 +222,7 @@ namespace FENNOVEL
 
                                             TouchToRightWall = true;
                                         }
-                                        FixeRightLeftPosition = true;
+                                        FixRightLeftPosition = true;
                                     }
                                 }
                             }
@@ -257,7 +257,7 @@ namespace FENNOVEL
                                             MoveFlag = true;
                                             TouchToLeftWall = true;
                                         }
-                                        FixeRightLeftPosition = true;
+                                        FixRightLeftPosition = true;
                                     }
                                 }
                             }
@@ -319,7 +319,7 @@ namespace FENNOVEL
                                             VanishFlag = true;
                                             return;
                                         }
-                                        FixeRightLeftPosition = true;
+                                        FixRightLeftPosition = true;
                                     }
                                 }
                             }
@@ -333,7 +333,7 @@ namespace FENNOVEL
                         }
                         else if (Left.Length > 0 && Right.Length == 0)
                         {
-                            FixeRightLeftPosition = true;
+                            FixRightLeftPosition = true;
                             IsFlying = false;//地面に当たったのでもう投げるモーションは無し.
                             foreach (var LeftObj in Left)
                             {
@@ -391,7 +391,7 @@ namespace FENNOVEL
                                                 return;
                                         }
                                     }
-                                    FixeRightLeftPosition = true;
+                                    FixRightLeftPosition = true;
                                 }
                             }
                             if (MoveFlag)
@@ -548,7 +548,7 @@ namespace FENNOVEL
             
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
 
             if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)//プレイヤー右向いてる場合
             {
@@ -567,7 +567,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             body.SetPosition(GetPlayer().Position + new Vector2D(0, 32));
             body.SetVelocity(new Vector2D(0, 7));
             return true;

@@ -25,8 +25,8 @@ namespace FENNOVEL
         {
             entityStageScene = ESS;
 
-            InitPositon = Pos;
-            Position = InitPositon;
+            InitPosition = Pos;
+            Position = InitPosition;
             this.Vanish = Vanish;
 
             DrawingPriority = (Int32)Common.DrawingPriority.Gimmick;
@@ -142,9 +142,9 @@ namespace FENNOVEL
         private Actor2DText TimerText;
         public TimerSwitch(Vector2D initPoint, Int32 SwitchID, Int32 MAXTime)
         {
-            InitPositon = initPoint;
+            InitPosition = initPoint;
             this.SwitchID = SwitchID;
-            Position = InitPositon;
+            Position = InitPosition;
             CanTake = false;
             ActorName = "OneTimeSwitch";
 
@@ -157,7 +157,7 @@ namespace FENNOVEL
 
         public override void EnterRoom()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             SetSwitchState(false);
 
             CurrentTime = -1;
@@ -181,7 +181,7 @@ namespace FENNOVEL
 
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/TimerSwitch.dds");
 
-            Position = InitPositon;
+            Position = InitPosition;
 
             world = ((EntityStageScene)this.Scene).GetWorld();
 

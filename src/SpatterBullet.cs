@@ -48,7 +48,7 @@ namespace FENNOVEL
 		{
             this.IsCollisionToRigidObject = isCollisionToRigidObject;
 			this.InitVelocity = InitVelocity;
-			this.InitPositon = InitPos;
+			this.InitPosition = InitPos;
 			this.CanTake = CanTake;
 			this.AngleVelocity = angleVelocity;
 			this.IsFlying = false;
@@ -85,7 +85,7 @@ namespace FENNOVEL
         #region OnStart
 		public override void OnStart()
 		{
-			this.Position = InitPositon;
+			this.Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
 
 			Collision2D.ObjectRectangle rect = world.manager.CreateRectangle(32, 32,
@@ -219,7 +219,7 @@ namespace FENNOVEL
 		{
 			this.IsFlying = true;
 			this.IsTaking = false;
-			this.FixeRightLeftPosition = false;
+			this.FixRightLeftPosition = false;
 
 			// プレイヤーの向きで速度の符合を変える
 			if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
@@ -245,7 +245,7 @@ namespace FENNOVEL
 		{
 			this.IsFlying = true;
 			this.IsTaking = false;
-			this.FixeRightLeftPosition = false;
+			this.FixRightLeftPosition = false;
 
 			this.body.SetPosition(GetPlayer().Position + new umw.Vector2D(0, 32));
 			this.body.SetVelocity(new umw.Vector2D(0, 7));

@@ -15,7 +15,7 @@ namespace FENNOVEL
         {
             IsCollisionToRigidObject = isCollisionToRigidObject;
             this.InitVelocity = InitVelocity;
-            InitPositon = InitPos;
+            InitPosition = InitPos;
             this.CanTake = CanTake;
             IsShown = false;
             IsFlying = false;
@@ -42,7 +42,7 @@ namespace FENNOVEL
         public override void EnterRoom() { BeVanished(); }
         public override void OnStart()
         {
-            Position = InitPositon;
+            Position = InitPosition;
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle rect = world.manager.CreateRectangle(10, 10, 2, 210);
             rect.PosX = Position.X;
@@ -145,7 +145,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             if (GetPlayer().GetPlayerDirection() == Common.Direction.Right)
             {
                 body.SetPosition(GetPlayer().Position + new Vector2D(42, -10));
@@ -162,7 +162,7 @@ namespace FENNOVEL
         {
             IsFlying = true;
             IsTaking = false;
-            FixeRightLeftPosition = false;
+            FixRightLeftPosition = false;
             body.SetPosition(GetPlayer().Position + new Vector2D(0, 32));
             body.SetVelocity(new Vector2D(0, 7));
             return true;

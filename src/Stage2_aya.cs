@@ -130,15 +130,15 @@ namespace FENNOVEL
             HP = BossMAXHP;
             CurrentState = ActionState.Wait;
             IsFlying = false;
-            cTimer = new TimeCouter(3000);
+            cTimer = new TimeCounter(3000);
             IsInvincible = false;
             player = ((EntityStageScene)Scene).player;
-            body.SetPosition(InitPositon - new Vector2D(0, 5));
+            body.SetPosition(InitPosition - new Vector2D(0, 5));
             body.SetVelocityZero();
             N = 0;
 
             Position = body.GetPosition();
-            CenterPosition = InitPositon;
+            CenterPosition = InitPosition;
             
             body.EnableGravityEffect(false);
             IsHitToPlayer = true;
@@ -534,7 +534,7 @@ namespace FENNOVEL
             if (HP <= 0)
             {
                 CurrentState = ActionState.Dead;
-                cTimer = new TimeCouter(2000);
+                cTimer = new TimeCounter(2000);
                 SE_Dead.Play(false);
                 foreach(var v in BulletList)
                 {
@@ -550,7 +550,7 @@ namespace FENNOVEL
                 SE_Damage.Play(false);
                 IsHitToPlayer = true;
                 CurrentState = ActionState.Damage;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
                 foreach (var v in BulletList)
                 {
                     if (v != null && v.IsAlive)
@@ -584,12 +584,12 @@ namespace FENNOVEL
                 if (HP == 1)
                 {
                     CurrentState = ActionState.GensouReady;
-                    cTimer = new TimeCouter(1500);
+                    cTimer = new TimeCounter(1500);
                 }
                 else
                 {
                     CurrentState = ActionState.Homing;
-                    cTimer = new TimeCouter(500);
+                    cTimer = new TimeCounter(500);
                 }
 
             }
@@ -616,7 +616,7 @@ namespace FENNOVEL
             if (cTimer.TerminalCount())
             {
                 IsInvincible = false;
-                cTimer = new TimeCouter(3000);
+                cTimer = new TimeCounter(3000);
                 CurrentState = ActionState.Wait;
                 CenterPosition = Position;
             }
@@ -703,7 +703,7 @@ namespace FENNOVEL
                     && Common.random.Next(0, 100) < 60)
                 {
                     CurrentState = ActionState.BulletSpread;
-                    cTimer = new TimeCouter(1500);
+                    cTimer = new TimeCounter(1500);
 
                 }
                 else
@@ -712,20 +712,20 @@ namespace FENNOVEL
                     {
                         case 4:
                             CurrentState = ActionState.Homing;
-                            cTimer = new TimeCouter(1200);
+                            cTimer = new TimeCounter(1200);
                             break;
 
                         case 3:
                             CurrentState = ActionState.Homing;
-                            cTimer = new TimeCouter(900);
+                            cTimer = new TimeCounter(900);
                             break;
                         case 2:
                             CurrentState = ActionState.Homing;
-                            cTimer = new TimeCouter(700);
+                            cTimer = new TimeCounter(700);
                             break;
                         case 1:
                             CurrentState = ActionState.Homing;
-                            cTimer = new TimeCouter(500);
+                            cTimer = new TimeCounter(500);
                             break;
                     }
                 }
@@ -777,7 +777,7 @@ namespace FENNOVEL
                         {
                             //弾幕モードへ
                             CurrentState = ActionState.GensouReady;
-                            cTimer = new TimeCouter(1000);
+                            cTimer = new TimeCounter(1000);
                             return;
                         }
                         else
@@ -787,7 +787,7 @@ namespace FENNOVEL
                         break;
                 }
                 CurrentState = ActionState.Homing;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
             }
         }
 
@@ -821,7 +821,7 @@ namespace FENNOVEL
                 if (body.GetPosition().LengthLessThanValue(GensoTarget, 150))
                 {
                     CurrentState = ActionState.GensouAttack;
-                    cTimer = new TimeCouter(1000);
+                    cTimer = new TimeCounter(1000);
                 }
             }
         }
@@ -859,12 +859,12 @@ namespace FENNOVEL
                 if (GensoCount <= 0)
                 {
                     CurrentState = ActionState.GensouBack;
-                    cTimer = new TimeCouter(6000);
+                    cTimer = new TimeCounter(6000);
                 }
                 else
                 {
                     CurrentState = ActionState.GensouAttack;
-                    cTimer = new TimeCouter(1000);
+                    cTimer = new TimeCounter(1000);
                 }
             }
         }
@@ -892,7 +892,7 @@ namespace FENNOVEL
             {
                 N = 4;
                 CurrentState = ActionState.BulletSpread;
-                cTimer = new TimeCouter(1500);
+                cTimer = new TimeCounter(1500);
             }
         }
 

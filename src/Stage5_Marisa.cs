@@ -109,9 +109,9 @@ namespace FENNOVEL
 			this.BlazingStar.Stop();
 			this.player = ((EntityStageScene)base.Scene).player;
 			this.CurrentState = ActionState.Stand_Wait;
-			this.cTimer = new TimeCouter(4000);
+			this.cTimer = new TimeCounter(4000);
 			this.HP = this.BossMAXHP;
-			this.body.SetPosition(this.InitPositon);
+			this.body.SetPosition(this.InitPosition);
 			this.body.SetVelocityZero();
 			this.body.EnableGravityEffect(true);
 			this.CheckCollision = true;
@@ -335,7 +335,7 @@ namespace FENNOVEL
 				LaserCircleHoming ReflectLaserT = new LaserCircleHoming(PosBuf, FirstAngle);
 				base.Scene.AddActor(ReflectLaserT);
 				this.CurrentState = ActionState.Stand_Wait;
-				this.cTimer = new TimeCouter(2000);
+				this.cTimer = new TimeCounter(2000);
 			}
 		}
 
@@ -362,17 +362,17 @@ namespace FENNOVEL
 					case 5:
 					case 3:
 						this.CurrentState = ActionState.FlyingToOut;
-						this.cTimer = new TimeCouter(3000);
+						this.cTimer = new TimeCounter(3000);
 						break;
 					case 4:
 						this.CurrentState = ActionState.FireAttack;
-						this.cTimer = new TimeCouter(7000);
+						this.cTimer = new TimeCounter(7000);
 						this.interval = 70;
 						break;
 					case 2:
 					case 1:
 						this.CurrentState = ActionState.MasterSparkReady;
-						this.cTimer = new TimeCouter(1000);
+						this.cTimer = new TimeCounter(1000);
 						break;
 				}
 			}
@@ -407,7 +407,7 @@ namespace FENNOVEL
 				this.body.EnableGravityEffect(true);
 				this.body.SetVelocityZero();
 				this.CurrentState = ActionState.MasterSparkCharge;
-				this.cTimer = new TimeCouter(3000);
+				this.cTimer = new TimeCounter(3000);
 			}
 		}
 
@@ -432,7 +432,7 @@ namespace FENNOVEL
 			if (this.cTimer.TerminalCount())
 			{
 				this.CurrentState = ActionState.MasterSpark;
-				this.cTimer = new TimeCouter(10000);
+				this.cTimer = new TimeCounter(10000);
 			}
 		}
 
@@ -479,7 +479,7 @@ namespace FENNOVEL
 			if (this.cTimer.TerminalCount()) {
 				this.SE_Charge.Play(false);
 				this.CurrentState = ActionState.Stand_Wait;
-				this.cTimer = new TimeCouter(3000);
+				this.cTimer = new TimeCounter(3000);
 			}
 		}
 		private void Maspa(Common.Direction Dir, Vector2D Offset, Vector2D size) {
@@ -527,13 +527,13 @@ namespace FENNOVEL
 				{
 					this.interval -= 10;
 					this.CurrentState = ActionState.FireAttack;
-					this.cTimer = new TimeCouter(this.interval * 100);
+					this.cTimer = new TimeCounter(this.interval * 100);
 				}
 				else
 				{
 					this.ThrowCount = 1;
 					this.CurrentState = ActionState.GranadeReady;
-					this.cTimer = new TimeCouter(2000);
+					this.cTimer = new TimeCounter(2000);
 				}
 			}
 		}
@@ -556,7 +556,7 @@ namespace FENNOVEL
 			if (this.cTimer.TerminalCount())
 			{
 				this.CurrentState = ActionState.GranadeThrow;
-				this.cTimer = new TimeCouter(100);
+				this.cTimer = new TimeCounter(100);
 			}
 		}
 		
@@ -574,12 +574,12 @@ namespace FENNOVEL
 				if (this.ThrowCount == 0)
 				{
 					this.CurrentState = ActionState.Stand_Wait;
-					this.cTimer = new TimeCouter(3000);
+					this.cTimer = new TimeCounter(3000);
 				}
 				else
 				{
 					this.CurrentState = ActionState.GranadeReady;
-					this.cTimer = new TimeCouter(1000);
+					this.cTimer = new TimeCounter(1000);
 				}
 			}
 		}
@@ -618,7 +618,7 @@ namespace FENNOVEL
 				{
 					this.AttackCount = 7;
 				}
-				this.cTimer = new TimeCouter(3000);
+				this.cTimer = new TimeCounter(3000);
 			}
 		}
 		
@@ -671,10 +671,10 @@ namespace FENNOVEL
 				}
 				if (this.HP == 3)
 				{
-					this.cTimer = new TimeCouter(2000);
+					this.cTimer = new TimeCounter(2000);
 					return;
 				}
-				this.cTimer = new TimeCouter(3000);
+				this.cTimer = new TimeCounter(3000);
 				return;
 			}
 			else
@@ -778,7 +778,7 @@ namespace FENNOVEL
 			if (this.GetPositionRate().X > 0.4f && this.GetPositionRate().X < 0.6f) {
 				this.CurrentState = ActionState.Jump;
 				this.body.EnableGravityEffect(true);
-				this.cTimer = new TimeCouter(3500);
+				this.cTimer = new TimeCounter(3500);
 			}
 		}
 		
@@ -805,7 +805,7 @@ namespace FENNOVEL
 			if (this.cTimer.TerminalCount())
 			{
 				this.CurrentState = ActionState.Stand_Wait;
-				this.cTimer = new TimeCouter(1000);
+				this.cTimer = new TimeCounter(1000);
 			}
 		}
 		
@@ -858,7 +858,7 @@ namespace FENNOVEL
 			if (this.cTimer.TerminalCount())
 			{
 				this.CurrentState = ActionState.SummonHoming;
-				this.cTimer = new TimeCouter(1000);
+				this.cTimer = new TimeCounter(1000);
 				this.IsHitToPlayer = true;
 			}
 		}
@@ -911,13 +911,13 @@ namespace FENNOVEL
 			if (this.HP <= 0)
 			{
 				this.CurrentState = ActionState.Dead;
-				this.cTimer = new TimeCouter(2000);
+				this.cTimer = new TimeCounter(2000);
 				this.SE_Dead.Play(false);
 			}
 			else
 			{
 				this.CurrentState = ActionState.Damaged;
-				this.cTimer = new TimeCouter(2000);
+				this.cTimer = new TimeCounter(2000);
 				this.SE_Damage.Play(false);
 			}
 			bool PlayBulletVanish = false;

@@ -160,7 +160,7 @@ private Vector2D offsetPosition;
             EnemyDirection = Common.Direction.Left;
             HP = BossMAXHP;
             InvincibleTimer = 0;
-            this.body.SetPosition(this.InitPositon);
+            this.body.SetPosition(this.InitPosition);
             IsInvincible = false;
             bulletList = new List<Bullet>();
             this.player = ((EntityStageScene)Scene).player;
@@ -171,7 +171,7 @@ private Vector2D offsetPosition;
             Effect_Damage.Stop();
             Effect_Guard.Stop();
             CurrentState = ActionState.Wait;
-            cTimer = new TimeCouter(2000);
+            cTimer = new TimeCounter(2000);
             Shake = ((EntityStageScene)Scene).Shake;
         }
 
@@ -332,7 +332,7 @@ public override void NewOnUpdate()
             if (GetPositionRate().Y > 1.2f)
             {
                 CurrentState = ActionState.FallAttack_Ready;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
                 CheckCollision = false;
                 body.SetVelocityZero();
             }
@@ -407,12 +407,12 @@ private bool TouchToFixed()
                 if(Expand.LengthLessThanValue(Position,player.Position,70))
                 {
                     CurrentState = ActionState.SwordAttack_Charge;
-                    cTimer = new TimeCouter(700);
+                    cTimer = new TimeCounter(700);
                 }
                 else if (player.GetPositionRate().Y < 0.5f)
                 {
                     CurrentState = ActionState.SwordAttack_Near;
-                    cTimer = new TimeCouter(2000);
+                    cTimer = new TimeCounter(2000);
                     return;
                 }
                 else
@@ -421,12 +421,12 @@ private bool TouchToFixed()
                     {
                         FallAttackCount = 3;
                         CurrentState = ActionState.FallAttack_Ready;
-                        cTimer = new TimeCouter(1000);
+                        cTimer = new TimeCounter(1000);
                     }
                     else
                     {
                         CurrentState = ActionState.HoppingAttack;
-                        cTimer = new TimeCouter(4000);
+                        cTimer = new TimeCounter(4000);
                     }
 
                 }
@@ -451,7 +451,7 @@ private bool TouchToFixed()
                 body.EnableGravityEffect(false);
                 CurrentState = ActionState.FallAttack_Fall;
                 body.SetVelocityZero();
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
                 CheckCollision = true;
             }
         }
@@ -468,7 +468,7 @@ private bool TouchToFixed()
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.FallAttack_Swing;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
             }
             else
             {
@@ -526,31 +526,31 @@ private bool TouchToFixed()
                     if (player.GetPositionRate().Y < 0.5f)
                     {
                         CurrentState = ActionState.SwordAttack_Near;
-                        cTimer = new TimeCouter(2000);
+                        cTimer = new TimeCounter(2000);
                         return;
                     }
                     if (Expand.LengthLessThanValue(Position, player.Position, 100))
                     {
                         CurrentState = ActionState.SwordAttack_Charge;
-                        cTimer = new TimeCouter(1000);
+                        cTimer = new TimeCounter(1000);
                         return;
                     }
                     if (HP == 1)
                     {
 
                         CurrentState = ActionState.SummonKaname;
-                        cTimer = new TimeCouter(2000);
+                        cTimer = new TimeCounter(2000);
                     }
                     else
                     {
                         CurrentState = ActionState.Wait;
-                        cTimer = new TimeCouter(1000);
+                        cTimer = new TimeCounter(1000);
                     }
                 }
                 else
                 {
                     CurrentState = ActionState.FallAttack_Ready;
-                    cTimer = new TimeCouter(1000);
+                    cTimer = new TimeCounter(1000);
                 }
             }
         }
@@ -579,7 +579,7 @@ private bool TouchToFixed()
                 }
 
                 CurrentState = ActionState.Wait;
-                cTimer = new TimeCouter(6000);
+                cTimer = new TimeCounter(6000);
             }
         }
 
@@ -631,12 +631,12 @@ private bool TouchToFixed()
                     if (player.GetPositionRate().Y < 0.5f)
                     {
                         CurrentState = ActionState.SwordAttack_Near;
-                        cTimer = new TimeCouter(2000);
+                        cTimer = new TimeCounter(2000);
                     }
                     else
                     {
                         CurrentState = ActionState.FallAttack_Ready;
-                        cTimer = new TimeCouter(1000);
+                        cTimer = new TimeCounter(1000);
                     }
                 }
             }
@@ -684,7 +684,7 @@ private bool TouchToFixed()
             {
                 body.SetVelocityZero();
                 CurrentState = ActionState.SwordAttack_Charge;
-                cTimer = new TimeCouter(700);
+                cTimer = new TimeCounter(700);
             }
         }
         private void ActionSwordReady()
@@ -706,7 +706,7 @@ private bool TouchToFixed()
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.SwordAttack_Swing;
-                cTimer = new TimeCouter(250);
+                cTimer = new TimeCounter(250);
             }
         }
         private void ActionSwordSwing()
@@ -732,7 +732,7 @@ private bool TouchToFixed()
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.Wait;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
             }
 
 
@@ -749,7 +749,7 @@ private bool TouchToFixed()
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.Wait;
-                cTimer = new TimeCouter(1000);
+                cTimer = new TimeCounter(1000);
             }
         }
         private void ActionDamaged()
@@ -765,7 +765,7 @@ private bool TouchToFixed()
             if (cTimer.TerminalCount())
             {
                 CurrentState = ActionState.Wait;
-                cTimer = new TimeCouter(200);
+                cTimer = new TimeCounter(200);
             }
         }
 
@@ -818,13 +818,13 @@ private bool TouchToFixed()
                         {
                             InvincibleTimer = 0;
                             this.CurrentState = ActionState.Dead;
-                            cTimer = new TimeCouter(3000);
+                            cTimer = new TimeCounter(3000);
                             this.SE_Damage.Play(false);
                         }
                         else
                         {
                             this.CurrentState = ActionState.Damaged;
-                            cTimer = new TimeCouter(2000);
+                            cTimer = new TimeCounter(2000);
                             this.Effect_Damage.Play(this.Position, false);
                             this.SE_Damage.Play(false);
                         }
@@ -846,7 +846,7 @@ private bool TouchToFixed()
             else if (InvincibleTimer == 0)
             {
                 this.CurrentState = ActionState.Damaged;
-                cTimer = new TimeCouter(2000);
+                cTimer = new TimeCounter(2000);
                 this.Effect_Damage.Play(this.Position, false);
                 this.SE_Damage.Play(false);
                 HP--;

@@ -1,12 +1,12 @@
 namespace FENNOVEL
 {
-    class TimeCouter
+    class TimeCounter
     {
         int MAX =30;
         int Now =0;
         public bool EndFlag = false;
         public bool InitFlag = true;
-        public TimeCouter(int SetMillSec)
+        public TimeCounter(int SetMillSec)
         {
             Now = 0;
             MAX = (int)(SetMillSec*0.06);

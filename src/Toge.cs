@@ -10,7 +10,7 @@ namespace FENNOVEL
         {
             pos += new Vector2D(0, 28);
             Position = pos;
-            InitPositon = Position;
+            InitPosition = Position;
 
             SetInitData(Common.DrawingPriority.Gimmick, Common.ActorType.Gimmick, "Toge");
         }
@@ -21,7 +21,7 @@ namespace FENNOVEL
             CanPlayerControlThisActor = false;
             IsFlying = false;
             Texture = GraphicsManager.CreateTexture("gfx/gimmick/Toge.dds");
-            Position = InitPositon;
+            Position = InitPosition;
 
             world = ((EntityStageScene)Scene).GetWorld();
             Collision2D.ObjectRectangle shape = world.manager.CreateRectangle(64, 10,

@@ -13,9 +13,9 @@ namespace FENNOVEL
         EffectActor ChangeEffect;
         public TogleSwitch(Vector2D initPoint, int SwitchID)
         {
-            InitPositon = initPoint;
+            InitPosition = initPoint;
             this.SwitchID = SwitchID;
-            Position = InitPositon;
+            Position = InitPosition;
 
             CanTake = false;
             actorType = Common.ActorType.Switch;
@@ -23,7 +23,7 @@ namespace FENNOVEL
         }
         public override void EnterRoom()
         {
-            Position = InitPositon;//位置を初期化
+            Position = InitPosition;//位置を初期化
             if (GetSwitchState())
             {
                 Src = Common.CutTexture(1, 0, 32, 32);
@@ -45,7 +45,7 @@ namespace FENNOVEL
             IsFlying = false;
 
             Texture = umw.GraphicsManager.CreateTexture("gfx/gimmick/TogleSwitch.dds");
-            Position = InitPositon;
+            Position = InitPosition;
 
             world = ((EntityStageScene)Scene).GetWorld();//このインスタンスを呼び出したステージの設定を受け取る
 
@@ -184,7 +184,7 @@ namespace FENNOVEL
             }
             SwitchID = id;
             Position = pos;
-            InitPositon = Position;
+            InitPosition = Position;
             SetInitData(Common.DrawingPriority.Gimmick, Common.ActorType.Gimmick, @"PushSwitch");
         }
         public override void OnStart()
@@ -198,7 +198,7 @@ namespace FENNOVEL
             IsFlying = false;
 
             Texture = umw.GraphicsManager.CreateTexture("gfx/gimmick/WeightSwitch.dds");
-            Position = InitPositon;
+            Position = InitPosition;
 
             world = ((EntityStageScene)Scene).GetWorld();//このインスタンスを呼び出したステージの設定を受け取る
 

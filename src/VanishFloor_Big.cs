@@ -11,7 +11,7 @@ namespace FENNOVEL
 
         public VanishFloor_Big(Vector2D InitPosition)
         {
-            InitPositon = InitPosition;
+            this.InitPosition = InitPosition;
             Position = InitPosition;
             actorType = Common.ActorType.Gimmick;
             OnMovingFloor = false;

@@ -15,7 +15,7 @@ namespace FENNOVEL
 
         public VanishFloor_mini(Vector2D InitPosition)
         {
-            this.InitPositon = InitPosition;
+            this.InitPosition = InitPosition;
             Position = InitPosition;
             actorType = Common.ActorType.Gimmick;
             OnMovingFloor = false;

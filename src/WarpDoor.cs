@@ -21,8 +21,8 @@ namespace FENNOVEL
 
 		public WarpDoor(Vector2D InitPos , int TargetSceneID , Vector2D tar)
 		{
-			InitPositon = InitPos;
-			Position = InitPositon;
+			InitPosition = InitPos;
+			Position = InitPosition;
 			this.TargetSceneID = TargetSceneID;
 			Target = tar;
 			base.Texture =

@@ -24,7 +24,7 @@ namespace FENNOVEL
 		public WeightBOX( Vector2D pos, bool IsBigSize)
 		{
 			this.IsBig = IsBigSize;
-			this.InitPositon = pos;
+			this.InitPosition = pos;
 			this.Position = pos;
 			this.actorType = Common.ActorType.BOX;
 			this.CanTake = false;
@@ -76,10 +76,10 @@ namespace FENNOVEL
 		public override void EnterRoom()
 		{
 			this.IsTaking = false;
-			this.body.SetPosition(this.InitPositon);
+			this.body.SetPosition(this.InitPosition);
 			this.body.SetVelocityZero();
-			this.Position = this.InitPositon;
-			this.FixeRightLeftPosition = true;
+			this.Position = this.InitPosition;
+			this.FixRightLeftPosition = true;
 
 			this.CollisionObjectList = new CollisionObject[0];
 			this.body.EnableGravityEffect(true);
@@ -228,7 +228,7 @@ namespace FENNOVEL
 									var floorpos = rect.PosY - currentpos.Y - (rect.Height / 2.0f + shape.Height / 2.0f);
 									if (floorpos.abs() > 21)
 									{
-										this.FixeRightLeftPosition = false;
+										this.FixRightLeftPosition = false;
 									}
 									else
 									{

@@ -11,16 +11,16 @@ namespace FENNOVEL
 		float AngleSpeed;
 		public WindmillSwitch(Vector2D initPoint, int SwitchID)
 		{
-			this.InitPositon = initPoint;
+			this.InitPosition = initPoint;
 			this.SwitchID = SwitchID;
-			this.Position = InitPositon;
+			this.Position = InitPosition;
 			this.CanTake = false;
 			this.ActorName = "WindmillSwitch";
 		}
 
 		public override void EnterRoom()
 		{
-			this.Position = InitPositon;
+			this.Position = InitPosition;
 			this.SetSwitchState(false);
 			this.AngleSpeed = 0;
 			this.Angle = 0;
@@ -38,7 +38,7 @@ namespace FENNOVEL
 			CanPlayerControlThisActor = false;
 			IsFlying = false;
 			this.Texture = GraphicsManager.CreateTexture("gfx/gimmick/WindmillSwitch.dds");
-			this.Position = InitPositon;
+			this.Position = InitPosition;
 			this.world = (base.Scene as EntityStageScene).GetWorld();
             ObjectRectangle shape = world.manager.CreateRectangle(32, 32, (ushort)Common.CollisionBits.Sensor, (ushort)Common.CollisionBits.Sensor);
 			shape.PosX = Position.X;

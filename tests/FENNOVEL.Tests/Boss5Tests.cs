@@ -72,7 +72,7 @@ namespace FENNOVEL.Tests
                 if (held == 0) Keyborad.SetKey(KeyCode.KEY_Z, false);
                 object timer = Bosses.Field<object>(boss, typeof(BossBase), "cTimer");
                 int blinking = Bosses.State(boss) != "Damaged" ? 0
-                    : Bosses.Field<int>(timer, typeof(TimeCouter), "MAX") - Bosses.Field<int>(timer, typeof(TimeCouter), "Now");
+                    : Bosses.Field<int>(timer, typeof(TimeCounter), "MAX") - Bosses.Field<int>(timer, typeof(TimeCounter), "Now");
                 float lineY = player.Position.Y - 10, flight = (boss.Position.X - player.Position.X - 42) / 7;
                 bool inTheAir = stage.AllActors.OfType<Block>().Any(b => Bosses.Field<bool>(b, typeof(BodyActor2D), "IsFlying"));
                 bool inTheWay = stage.AllActors.OfType<Block>().Any(b => !b.IsTaking && b.Position.X > player.Position.X
